@@ -1,0 +1,22 @@
+using Adjustment.CommonMxCommunication.DeviceStructs;
+using CommonMxCommunication.Communications;
+
+namespace Adjustment.CommonMxCommunication.Interfaces
+{
+    /// <summary>
+    /// The DeviceFunctionAnalyst interface.
+    /// </summary>
+    public interface IDeviceFunctionAnalyst
+    {
+        /// <summary>
+        /// The service analysys.
+        /// </summary>
+        /// <param name="device">
+        /// The device.
+        /// </param>
+        /// <param name="communication">
+        /// The communication.
+        /// </param>
+        void ServiceAnalysys(MxProtocolDevice device, MxDeviceCommunication communication);
+    }
+}

@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using CalibrationUtilityTool.CommonObject.Communication;
+using CalibrationUtilityTool.CommonObject.Services;
+using CalibrationUtilityTool.CommonObject.Type;
+using CalibrationUtilityTool.CommonObject.ValueTypes;
+
+namespace Adjustment.CommonMxCommunication.Services
+{
+
+    /// <summary>
+    /// Exposes, per sensor-type key, the enum choices allowed for that sensor.
+    /// </summary>
+    public class TypeSensorService:ITypeSensorService
+    {
+        /// <summary>
+        /// This reports the calibration container service's name rather than its own.
+        /// </summary>
+        public string Name => nameof(CalibrationContainerService);
+
+        public IReadOnlyDictionary<int, IReadOnlyList<Enum>> ContainerItems { get; }
+
+        public TypeSensorService(IReadOnlyDictionary<int, IReadOnlyList<Enum>> containerItems)
+        {
+            ContainerItems = containerItems;
+        }
+    }
+}

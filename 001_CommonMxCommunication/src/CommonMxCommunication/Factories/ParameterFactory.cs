@@ -1,0 +1,83 @@
+#region
+
+using System;
+using System.Linq;
+using Adjustment.CommonMxCommunication.Communications;
+using Adjustment.CommonMxCommunication.Converters;
+using CalibrationUtilityTool.CommonObject.Communication;
+using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+using CalibrationUtilityTool.CommonObject.ValueTypes;
+using CalibrationUtilityTool.Config.Logging;
+using CalibrationUtilityTool.Localization.Properties;
+using CommonMxCommunication.DeviceStructs;
+using CommonMxCommunication.Exceptions;
+using CommonMxCommunication.Helpers;
+using CommonMxCommunication.Interfaces;
+using ElementType = CalibrationUtilityTool.CommonObject.ConfigurationClasses.ElementType;
+using ValueTypes = CommonMxCommunication.DeviceStructs.ValueTypes;
+
+#endregion
+
+namespace CommonMxCommunication.Factories
+{
+	public static class ParameterFactory
+	{
+		/// <summary>
+		/// Builds a Parameter from a configuration node. Enum nodes take their default straight
+		/// from the DefaultValue modificator through ValueConverter; every other type goes through
+		/// the Modbus converter with a protocol fallback.
+		/// </summary>
+		public static Parameter GetParameter(string parameterName, ElementType elementType, Node node, IModbusValueConverter conveter, ParameterCatalogue parent)
+		{
+			var parameterLength = (int) node.Property.ValueSize;
+			var communication = GetParametersCommunication(node.Index, node.Modificators, parameterLength, node.Property.ValueType, conveter);
+			if (node.Property.ValueType == ValueTypes.Enum)
+			{
+                // NodeModificator is a struct, so FirstOrDefault yields a default instance with a
+                // null Value when no DefaultValue modificator exists, not a null reference.
+                var modificatorPossibleValueOfEnum = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.DefaultValue);
+                var defaultValue = ValueConverter.Convert(modificatorPossibleValueOfEnum.Value, node.Property.ValueType, node);
+                return new Parameter(parameterName, elementType, communication, defaultValue, parent);
+            }
+				
+			var @value = GetDefaultValue(node, conveter);
+			return new Parameter(parameterName, elementType, communication, @value, parent);
+		}
+
+		/// <summary>
+		/// Any failure while converting the stored default falls back to the protocol default for
+		/// the value type, so a malformed modificator never stops parameter creation.
+		/// </summary>
+		private static object GetDefaultValue(Node node, IModbusValueConverter conveter)
+		{
+            try
+            {
+                var mod = node.Modificators.FirstOrDefault(modificator => modificator.Header == ModificatorsValues.DefaultValue);
+				return mod.Value != null ? conveter.Convert(mod.Value) : ProtocolDefaultValues.GetDefaultValue(node.Property.ValueType, conveter);
+			}
+			catch (Exception)
+			{
+				return ProtocolDefaultValues.GetDefaultValue(node.Property.ValueType, conveter);
+			}
+		}
+
+		/// <summary>
+		/// A node without a ModbusRegister modificator gets a communication object with no register
+		/// and no converter.
+		/// </summary>
+		private static IParametersCommunication GetParametersCommunication(int index, System.Collections.Generic.IEnumerable<NodeModificator> modificators, int valueLength, ValueTypes type, IModbusValueConverter conveter)
+		{
+			var mod = modificators.FirstOrDefault(modificator => modificator.Header == ModificatorsValues.ModbusRegister);
+			if (mod.Value == null)
+			{
+				return new ParameterCommunication(index, Guid.Empty, null, valueLength, type, null);
+			}
+
+			// The register number is decoded with an unsigned converter of the modificator's own
+			// size and then narrowed to 16 bits.
+			var register = Convert.ToUInt16(new UnsignedModbusConverter(mod.Size).Convert(mod.Value));
+
+			return new ParameterCommunication(index, Guid.Empty, register, valueLength, type, conveter);
+		}
+	}
+}

@@ -1,0 +1,82 @@
+using System;
+using Calibration.Configuration.CalibrationTree;
+using JetBrains.Annotations;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Calibration.Configuration.JsonConverters
+{
+    /// <summary>
+    /// Конвертер для калибровки
+    /// Задает дискриминатор для выбора протокола связи 
+    /// </summary>
+    /// 
+    public class CalibrationTreeConverter : JsonConverter
+    {
+        /// <summary>
+        /// This flag is static, so it is shared by every serializer and thread. Once set,
+        /// CanConvert refuses all later trees, which lets the ToObject call below avoid recursing
+        /// into this converter.
+        /// </summary>
+        private static bool _wasConverted;
+
+        public override bool CanConvert(Type objectType)
+        {
+            // Returns false after the first conversion, so later reads fall back to default
+            // deserialization.
+            return objectType == typeof(CalibrationTree.CalibrationTree) && !_wasConverted;
+        }
+
+        [CanBeNull]
+        public override object ReadJson
+        (
+            JsonReader reader,
+            Type objectType,
+            object existingValue,
+            JsonSerializer serializer
+        )
+        {
+            JObject item = JObject.Load(reader);
+
+            // The protocol must be set on the CommunicationConverter before the tree's body is
+            // deserialized. That converter uses it to pick the concrete Communication type.
+            foreach (JsonConverter converter in serializer.Converters)
+            {
+                if (converter is CommunicationConverter)
+                {
+                    if (item.TryGetValue("protocol", StringComparison.InvariantCulture, out JToken token))
+                    {
+                        (converter as CommunicationConverter).Type = item["protocol"].Value<string>();
+                    }
+                    else
+                    {
+                        // If a CommunicationConverter is registered and "protocol" is missing, the
+                        // whole tree reads as null and the flag stays unset.
+                        return null;
+                    }
+                }
+            }
+
+            // Setting the flag before ToObject keeps this converter from being chosen again for
+            // the same type.
+            _wasConverted = true;
+            return item.ToObject<CalibrationTree.CalibrationTree>(serializer);
+        }
+
+        /// <summary>
+        /// Read-only converter, so serialization uses the default writer and WriteJson is never
+        /// reached.
+        /// </summary>
+        public override bool CanWrite => false;
+
+        public override void WriteJson
+        (
+            JsonWriter writer,
+            object value,
+            JsonSerializer serializer
+        )
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

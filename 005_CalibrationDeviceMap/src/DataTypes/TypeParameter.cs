@@ -1,0 +1,11 @@
+namespace Calibration.DeviceMap.DataTypes
+{
+    /// <summary>
+    /// Parameter kinds stored by name; renaming breaks stored maps.
+    /// </summary>
+    public enum TypeParameter
+    {
+        Incline,
+        Offset
+    }
+}

@@ -1,0 +1,11 @@
+namespace FenleLix.Tools 
+{
+    /// <summary>
+    /// Chooses between scanning the network and finding devices.
+    /// </summary>
+    public enum NetworkSearchMode
+    {
+        Scan,
+        Find
+    }
+}

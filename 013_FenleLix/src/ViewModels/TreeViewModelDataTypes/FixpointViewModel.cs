@@ -1,0 +1,53 @@
+using System;
+using Configurer.CommonObjects.ValueTypes;
+using PluginsCommonAccessLibrary;
+
+namespace FenleLix.ViewModels.TreeViewModelDataTypes
+{
+    /// <summary>
+    /// Thin wrapper that exposes a FixPoint model to the editors; equality and hashing delegate to
+    /// that model.
+    /// </summary>
+    public class FixpointViewModel : ITypableValue
+    {
+        private readonly FixPoint _fixPoint;
+
+        public FixpointViewModel(FixPoint fixpoint)
+        {
+            _fixPoint=fixpoint;
+        }
+
+        public object Clone()
+        {
+            // The clone wraps the same model instance, so changes made through the copy reach the
+            // original.
+            return new FixpointViewModel(_fixPoint);
+        }
+
+        public object ModelValue { get { return _fixPoint; } }
+
+        public FixPoint FixPointModel
+        {
+            get
+            {
+                return _fixPoint;
+            }
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (!(obj is FixpointViewModel))
+            {
+                return false;
+            }
+
+            var o = (FixpointViewModel)obj;
+            return _fixPoint.Equals(o._fixPoint);
+        }
+
+        public override int GetHashCode()
+        {
+            return _fixPoint.GetHashCode();
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Windows;
+using DevExpress.Mvvm.POCO;
+using FenleLix.ViewModels;
+using FenleLix.Models;
+using Jalmenex.Configuration;
+using Jalmenex.Common.Tools.WPFControls.WPFSDialog.WPFSaveFileDialog;
+using Jalmenex.Common.Messages;
+using DevExpress.Xpf.Ribbon;
+using FenleLix.ApplicationLayer.Analytics;
+
+namespace FenleLix.Views
+{
+    /// <summary>
+    /// Логика взаимодействия для MainWindowView.xaml
+    /// </summary>
+    [Export]
+    public partial class MainWindowView : DXRibbonWindow
+    {
+        #region Constructors
+
+        [ImportingConstructor]
+        public MainWindowView(CompositionContainer container)
+        {
+            // The view model comes from ViewModelSource so DevExpress can add its POCO features,
+            // such as the dialog services declared in XAML.
+            var vm = ViewModelSource.Create(() => new MainWindowViewModel());
+            vm.StartUpdateRoutine();
+            
+            // Imports are filled before DataContext is set, so bindings never see a view model
+            // that is only partly built.
+            AttributedModelServices.ComposeParts(
+                container,
+                vm);
+
+            DataContext = vm;
+
+            InitializeComponent();
+
+            // Loaded work waits until the window is on screen, and Activate brings it in front of
+            // the splash.
+            this.Loaded += (sender, args) =>
+            {
+                Activate();
+                vm.Loaded();
+            };
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+using Jalmenex.Configuration.MxCommunication;
+
+namespace FenleLix.Views
+{
+    /// <summary>
+    /// Interaction logic for SnifferView.xaml
+    /// </summary>
+    public partial class SnifferView : UserControl
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Traffic sniffer view, shown through SnifferDialogService.
+        /// </summary>
+        public SnifferView()
+        {
+            InitializeComponent();
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Configurer.CommonObjects.ConflictResolutionClasses
+{
+    /// <summary>
+    /// Maps a ConflictResolutionType to its resolution service.
+    /// </summary>
+    public interface IConflictResolutionFactory
+    {
+        IConflictResolutionService GetInstance(ConflictResolutionType type);
+    }
+}

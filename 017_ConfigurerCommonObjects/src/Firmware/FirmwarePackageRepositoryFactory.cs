@@ -1,0 +1,14 @@
+using NuGet;
+
+namespace Configurer.CommonObjects.Firmware
+{
+    public static class FirmwarePackageRepositoryFactory
+    {
+        /// <summary>
+        /// Builds a NuGet package repository through NuGet's default repository factory.
+        /// </summary>
+        public static IPackageRepository GetInstance(string packageRepositoryAddress = "")
+            => PackageRepositoryFactory.Default.CreateRepository("http://203.0.113.10:85/nuget");
+
+    }
+}

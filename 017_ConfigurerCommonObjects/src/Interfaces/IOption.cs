@@ -1,0 +1,10 @@
+namespace Configurer.CommonObjects.Interfaces
+{
+    /// <summary>
+    /// Named option entry.
+    /// </summary>
+    public interface IOption
+    {
+        string Name { get; }
+    }
+}

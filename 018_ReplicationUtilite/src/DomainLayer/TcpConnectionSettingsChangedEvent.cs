@@ -1,0 +1,7 @@
+namespace ReplicationUtilite.DomainLayer
+{
+    public class TcpConnectionSettingsChangedEvent : DomainEvent
+    {
+        
+    }
+}

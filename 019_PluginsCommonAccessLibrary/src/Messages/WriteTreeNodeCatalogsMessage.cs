@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace PluginsCommonAccessLibrary.Messages
+{
+    public class WriteTreeNodeCatalogsMessage : BaseOperateTreeNodeMessage
+    {
+        #region Public Methods
+        public WriteTreeNodeCatalogsMessage(List<object> treeNodeCatalogsGuids)
+        {
+            // Keeps the caller's list itself, so later edits to it show through; null stays null.
+            ItemsGuids = treeNodeCatalogsGuids;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace WatchCommonAccessLibrary
+{
+    public interface IWatchModule
+    {
+        IWatch CreateNewWatch();
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.ComponentModel;
+using System.Net;
+using System.Net.Sockets;
+
+namespace MxCommunicationTcp.Tools
+{
+    public static class ExtensionMethods
+    {
+        public static IPAddress ChangeLastOctet(this IPAddress ip, byte value)
+        {
+            if (ip.AddressFamily == AddressFamily.InterNetwork)
+            {
+                var ipBytes = ip.GetAddressBytes();
+                ipBytes[ipBytes.Length - 1] = value;
+                return new IPAddress(ipBytes);            
+            }
+            return ip;
+        }
+
+        
+        /// <summary>
+        /// Compares byte by byte from the first octet: -1 when ip1 is lower, 1 when higher, 0 when
+        /// equal or of different families.
+        /// </summary>
+        public static int Compare(this IPAddress ip1, IPAddress ip2)
+        {
+            int result = 0;
+            if (ip1.AddressFamily == ip2.AddressFamily)
+            {
+                var ip1Bytes = ip1.GetAddressBytes();
+                var ip2Bytes = ip2.GetAddressBytes();
+
+                for (int i = 0; i < ip1Bytes.Length; i++)
+                {
+                    if (ip1Bytes[i] < ip2Bytes[i])
+                    {
+                        result = -1;
+                        break;
+                    }
+                    if (ip1Bytes[i] > ip2Bytes[i])
+                    {
+                        result = 1;
+                        break;
+                    }
+                }
+            }
+            return result;
+        }
+
+        public static uint ToUint(this IPAddress ip)
+        {
+            if (ip.AddressFamily != AddressFamily.InterNetwork)
+                throw new NotSupportedException();
+            var converter = new ByteConverter();
+            uint result = 0;
+            var bytes = ip.GetAddressBytes();
+            int shift = 24;
+
+            foreach (var value in bytes)
+            {
+                if (result == 0)
+                {
+                    result = (uint)converter.ConvertTo(value, typeof(uint)) << shift;
+                    shift = shift - 8;
+                }
+                else
+                {
+                    if (shift >= 8)
+                        result = result + ((uint)converter.ConvertTo(value, typeof(uint)) << shift);
+                    else
+                        result = result + (uint)converter.ConvertTo(value, typeof(uint));
+                    shift = shift - 8;
+                    
+                }
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using DevExpress.Mvvm.DataAnnotations;
+using DevExpress.Mvvm.POCO;
+using FenleLix.Localization.Properties;
+
+namespace OfflineCommunication.InfrastructureLayer.Adapters.ViewModels
+{
+    /// <summary>
+    /// ViewModelSource generates a subclass of this type, so the constructor is protected and
+    /// instances come from Create.
+    /// </summary>
+    [POCOViewModel]
+    public class DeviceConfigurationVersionsViewModel
+    {
+        private ComboBoxValues _selectedValue;
+
+        public string Title => Resources.VersionTxt;
+
+        public List<ComboBoxValues> PossibleValues { get; set; }
+
+        public ComboBoxValues SelectedValue
+        {
+            get { return _selectedValue; }
+            set
+            {
+                // The value is stored before ValueChanged runs, so handlers already see the new
+                // selection.
+                _selectedValue = value;
+                OnValueChanged();
+                this.RaisePropertiesChanged();
+            }
+        }
+
+        public event EventHandler ValueChanged;
+
+        protected DeviceConfigurationVersionsViewModel()
+        { }
+
+        public static DeviceConfigurationVersionsViewModel Create()
+        {
+            return ViewModelSource.Create(() => new DeviceConfigurationVersionsViewModel());
+        }
+
+        private void OnValueChanged()
+        {
+            // Subscribers get the selected Value as the sender. While a subscriber is attached,
+            // SelectedValue must not be set to null.
+            ValueChanged?.Invoke(SelectedValue.Value, EventArgs.Empty);
+        }
+    }
+
+    public class ComboBoxValues
+    {
+        public ComboBoxValues(string title, object value)
+        {
+            Title = title;
+            Value = value;
+        }
+
+        public string Title { get; }
+        public object Value { get; }
+
+        /// <summary>
+        /// Lets the combo box show the Title without an item template.
+        /// </summary>
+        public override string ToString()
+        {
+            return Title;
+        }
+    }
+}

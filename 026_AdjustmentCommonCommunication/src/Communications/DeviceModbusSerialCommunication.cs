@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO.Ports;
+using System.Linq;
+using System.Threading.Tasks;
+using Adjustment.CommonCommunication.Services;
+using CalibrationUtilityTool.CommonObject;
+using CalibrationUtilityTool.CommonObject.Communication;
+using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+using CalibrationUtilityTool.Config.Logging;
+using CalibrationUtilityTool.Localization.Properties;
+using DevExpress.XtraPrinting.Native;
+using Modbus.Device;
+using Adjustment.CommunicationManager;
+using Adjustment.ModbusConfigurations.Communications;
+
+namespace Adjustment.CommonCommunication.Communications
+{
+    /// <summary>
+    /// Modbus RTU link over a serial port. The Modbus address is also shown in Address, for example
+    /// "5 (COM3)".
+    /// </summary>
+    public class DeviceModbusSerialCommunication : DeviceModbusCommunication
+    {
+        private readonly int _baudRate;
+        private readonly Parity _parity;
+        private readonly int _dataBits;
+        private readonly StopBits _stopBits;
+        private readonly string _serialPort;
+        /// <summary>
+        /// Short 150 ms timeouts suit a point-to-point serial line. Only the direction used by each
+        /// operation is set on the shared transport.
+        /// </summary>
+        private const int ModbusReadTimeout = 150;
+        private const int ModbusWriteTimeout = 150;
+
+        public DeviceModbusSerialCommunication(byte address, int baudRate, Parity parity, int dataBits, StopBits stopBits, string serialPort, IReadOnlyDictionary<string, IDeviceService> services)
+            : base($"{address} ({serialPort})", address, services)
+        {
+            _baudRate = baudRate;
+            _parity = parity;
+            _dataBits = dataBits;
+            _stopBits = stopBits;
+            _serialPort = serialPort;
+            ProtocolName = Resources.ConfigurationProtocol_ModbusRtu;
+        }
+
+        public override async Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters)
+        {
+            var paramList = parameters as IList<Parameter> ?? parameters.ToList();
+
+            //Получаем COM-порт для работы в одном потоке
+            SerialConnection comCommunication = CommunicationPool.GetSerialPortConnection(_serialPort, _baudRate, _parity, _dataBits, _stopBits);
+            // The port is fetched before the try, so if this call throws, nothing is released. The
+            // finally returns the port to the pool even when the write throws.
+            try
+            {
+                ModbusSerialMaster rtuMaster = ModbusSerialMaster.CreateRtu(comCommunication.Transport);
+                rtuMaster.Transport.WriteTimeout = ModbusWriteTimeout;
+
+                return await WriteModbusParameters(rtuMaster, ModbusAddress, paramList);
+            }
+            finally
+            {
+                CommunicationPool.ReleaseConnection(comCommunication);
+            }
+        }
+
+        public override async Task<Dictionary<Parameter, object>> ReadParametersValues(IEnumerable<Parameter> parameters)
+        {
+            var paramList = parameters as IList<Parameter> ?? parameters.ToList();
+
+            //Получаем COM-порт для работы в одном потоке
+            SerialConnection comCommunication = CommunicationPool.GetSerialPortConnection(_serialPort, _baudRate, _parity, _dataBits, _stopBits);
+            try
+            {
+                ModbusSerialMaster rtuMaster = ModbusSerialMaster.CreateRtu(comCommunication.Transport);
+                rtuMaster.Transport.ReadTimeout = ModbusReadTimeout;
+
+                return await ReadModbusParametersValues(rtuMaster, ModbusAddress, paramList);
+            }
+            finally
+            {
+                CommunicationPool.ReleaseConnection(comCommunication);
+            }
+        }
+
+        public override async Task<bool> CheckIsOnline()
+        {
+            try
+            {
+                //Получаем COM-порт для работы в одном потоке
+                var comCommunication = CommunicationPool.GetSerialPortConnection(_serialPort, _baudRate, _parity, _dataBits, _stopBits);
+                try
+                {
+                    //Создаем мастера
+                    var master = ModbusSerialMaster.CreateRtu(comCommunication.Transport);
+                    // Only the read timeout is set, because the check performs reads only.
+                    master.Transport.ReadTimeout = ModbusReadTimeout;
+                    //Проверяем наличие доступного сервиса проверки устрйоства в сети
+                    try
+                    {
+                        var checkingService = GetService<OnlineCheckService>();
+                        // With no check service or no check parameters, the device is reported
+                        // offline without touching the line.
+                        if (null == checkingService || checkingService.OnlineCheckParameters.IsEmpty())
+                        {
+                            return false;
+                        }
+                        foreach (var parameter in checkingService.OnlineCheckParameters)
+                        {
+                            // Values are applied one by one, so a failure partway through leaves
+                            // earlier device info updated.
+                            var value = await ((ModbusParameterCommunication)parameter.CommunicationParameters).ReadData(master, ModbusAddress, parameter.Value);
+                            SetDevInfoAttr(parameter.Name, value);
+                        }
+
+                        return true;
+                    }
+                    catch (Exception e)
+                    {
+                        JalmenexLogging.LogErrorException(typeof(DeviceModbusSerialCommunication), "", "", e, "");
+                        return false;
+                    }
+
+                }
+                finally
+                {
+                    CommunicationPool.ReleaseConnection(comCommunication);
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Runtime.Serialization;
+using System.Threading.Tasks;
+using Communication.HartLite;
+using Jalmenex.CommonConfiguration.Communications;
+using Jalmenex.Common.HartConfigurations.Extensions;
+using Jalmenex.Common.HartConfigurations.Interfaces;
+
+namespace Jalmenex.Common.HartConfigurations.Communications
+{
+    /// <summary>
+    /// Sends command 0x2A with the data bytes in reversed order.
+    /// </summary>
+    [DataContract]
+    public class HartCommand42Communication : HartWriteCommunicationBase
+    {
+        #region Constants
+        
+        /// <summary>
+        /// 0x2A is 42 decimal, matching the class name.
+        /// </summary>
+        private const byte Command = 0x2A;
+
+        #endregion Constants
+
+        #region Implementation of IHartWriteCommunication
+        
+        public override async Task WriteData(HartCommunicationLite master, HartParameterCommunication parent, ShortAddress shortAddress, LongAddress longAddress, HartParameter? writeParameter, ISharedBuffer sharedBuffer, byte[] data)
+        {
+            await WriteHartData(master, longAddress, Command, data.Reverse());
+            ParseResponse(writeParameter, sharedBuffer);
+        }
+        
+        #endregion Implementation of IHartWriteCommunication
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using Jalmenex.CommonConfiguration.Communications;
+using Jalmenex.Common.HartConfigurations.Communications;
+using Jalmenex.Common.HartConfigurations.Interfaces;
+
+namespace Jalmenex.Common.HartConfigurations.Factories
+{
+	/// <summary>
+	/// Maps each read command to the communication that serves it.
+	/// </summary>
+	public static class HartReadCommunicationFactory
+	{
+		public static IHartReadCommunication GetInstance(HartReadCommand command)
+		{
+			switch (command)
+			{
+				case HartReadCommand.MainReadCommand:
+					return new HartCommand0Communication();
+				case HartReadCommand.HartVariableCommand:
+					return new HartCommand1Communication();
+				case HartReadCommand.LoopCurrentCommand:
+					return new HartCommand2Communication();
+				case HartReadCommand.AdditionalParametersCommand:
+					return new HartCommand15Communication();
+				default:
+					// Unknown read commands throw ArgumentOutOfRangeException.
+					throw new ArgumentOutOfRangeException(nameof(command), "Unsupported command");
+			}
+		}
+	}
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using Configurer.CommonObjects.ConfigurationClasses;
+using Jalmenex.Common.ModbusConfigurations.Converters;
+using Jalmenex.GraphicsUtility.AddParameterMesage.Models;
+using Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol.Converter.Models;
+
+namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol.Converter.Resolvers
+{
+    public class ModbusStringConverterDataResolver : IModbusConverterDataResolver
+    {
+        private HashSet<ElementType> types = new HashSet<ElementType>
+        {
+            ElementType.String
+        };
+
+        /// <summary>
+        /// Unlike the other resolvers, a missing or non-string converter is not tolerated.
+        /// GetDataLength and GetTable throw on null, so the null check on ValueType never helps.
+        /// </summary>
+        public ModbusConverterDataBase GetConverterData(Parameter parameter)
+        {
+            var converter = GetTypedConverter(parameter);
+
+            var dataLength = converter.GetDataLength();
+            var valType = converter?.ValueType ?? string.Empty;
+            var table = converter.GetTable();
+
+            return new ModbusStringConverterData(valType, dataLength, table);
+        }
+
+        public bool IsForParameter(Parameter parameter)
+        {
+            return types.Contains(parameter.ParameterType);
+        }
+
+        private static StringConverter GetTypedConverter(Parameter parameter)
+        {
+            return parameter.GetTypedModbusConverter() as StringConverter;
+        }
+    }
+}
