@@ -27,7 +27,7 @@ namespace Jalmenex.Updater
 				foreach (var arg in line.Split(';'))
 				{
 					var pair = arg.Trim().Split(':');
-					if (pair.Length < 1)
+					if (pair.Length < 2)
 						throw new InvalidOperationException("Один аргумент обязателен.");
 
 					var value = pair[1].Trim();

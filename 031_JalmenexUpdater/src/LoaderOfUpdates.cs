@@ -164,10 +164,10 @@ namespace Jalmenex.Updater
 			{
 				var vcmp = !string.IsNullOrEmpty(param.FileComparison);
 
-				var srcName = Path.GetFullPath(string.IsNullOrEmpty(param.SourceFileName) ? param.Name : param.SourceFileName);
+				var srcName = Path.GetFullPath(Path.Combine(sourcePath, string.IsNullOrEmpty(param.SourceFileName) ? param.Name : param.SourceFileName));
 
-				var fileName = vcmp ? Path.GetFullPath(param.FileComparison) : srcName;
-				var version = Assembly.LoadFile(fileName).GetName().Version.ToString();
+				var fileName = vcmp ? Path.GetFullPath(Path.Combine(sourcePath, param.FileComparison)) : srcName;
+				var version = vcmp || !string.IsNullOrEmpty(param.Version) ? Assembly.LoadFile(fileName).GetName().Version.ToString() : null;
 
 				sb.Append("File: " + param.Name + " " + (File.Exists(srcName) ? Hash.ComputeMD5Checksum(srcName) : "0"));
 				if (param.Flags != Flags.None)

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Jalmenex.Updater;
+using UpdateServer;
+using Xunit;
+
+namespace Jalmenex.Tests
+{
+    public class UpdaterTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "updater-" + Guid.NewGuid().ToString("N"));
+        private readonly string _server, _local, _tmp;
+
+        public UpdaterTests()
+        {
+            _server = Directory.CreateDirectory(Path.Combine(_dir, "server")).FullName;
+            _local = Directory.CreateDirectory(Path.Combine(_dir, "local")).FullName;
+            _tmp = Path.Combine(_dir, "tmp");
+            File.WriteAllText(Path.Combine(_server, "app.txt"), "new content");
+            File.WriteAllText(Path.Combine(_local, "app.txt"), "old content");
+            File.WriteAllText(Path.Combine(_local, "obsolete.txt"), "to delete");
+            var hash = Hash.ComputeMD5Checksum(Path.Combine(_server, "app.txt"));
+            File.WriteAllText(Path.Combine(_server, Constants.ConfigFileName),
+                $"File: app.txt {hash} PostExecutable; Version: 2.1.0.0; CommandArguments: /silent" + Environment.NewLine +
+                "File: obsolete.txt 0 Delete" + Environment.NewLine);
+        }
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        private static async Task<LoaderOfUpdates> CheckAsync(string baseAddress, string tmp)
+        {
+            // As the configurer's UpdaterViewModel does it.
+            var loader = new LoaderOfUpdates(baseAddress, tmp);
+            using (var stream = await Task.Factory.FromAsync(loader.BeginOpenFile, loader.EndOpenFile, Constants.ConfigFileName, null))
+                loader.AnalyzeConfigFile(stream);
+            return loader;
+        }
+
+        [Fact]
+        public async Task ChecksForUpdatesAndReportsOfferedVersion()
+        {
+            using (var server = new UpdateFileServer(_server))
+            {
+                var loader = await CheckAsync(server.BaseAddress, _tmp);
+                Assert.True(loader.ExistUpdates(_local));
+                Assert.Equal("2.1.0.0", loader.GetExecutableParameters().Single().Version);
+            }
+        }
+
+        private class Host : IHost
+        {
+            public readonly List<string> Texts = new List<string>();
+            public void SetText(string text) { lock (Texts) Texts.Add(text); }
+        }
+
+        [Fact]
+        public async Task RunDownloadsChangedFilesAndDeletesObsoleteOnes()
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            using (var server = new UpdateFileServer(_server))
+            {
+                var loader = await CheckAsync(server.BaseAddress, _tmp);
+                var done = new TaskCompletionSource<IList<Parameter>>();
+                loader.AllTasksCompleted += (s, e) => done.TrySetResult(e.List);
+                var host = new Host();
+                loader.Run(_local, host);
+                Assert.Same(done.Task, await Task.WhenAny(done.Task, Task.Delay(20000)));
+                Assert.Equal(2, done.Task.Result.Count);
+                Assert.Equal("new content", File.ReadAllText(Path.Combine(_local, "app.txt")));
+                Assert.False(File.Exists(Path.Combine(_local, "obsolete.txt")));
+                Assert.Contains("Обновление 2 из 2...", host.Texts);
+                Assert.False(loader.ExistUpdates(_local));
+            }
+        }
+
+        [Fact]
+        public void GeneratesConfigFileFromFolder()
+        {
+            File.Copy(typeof(Hash).Assembly.Location, Path.Combine(_local, "lib.dll"));
+            var loader = new LoaderOfUpdates("http://127.0.0.1/", _tmp);
+            loader.AnalyzeConfigFile(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(
+                "File: app.txt" + Environment.NewLine + "File: lib.dll 0 PostExecutable; Version: 1")));
+            var generated = loader.UpdateConfig(_local);
+
+            var version = typeof(Hash).Assembly.GetName().Version;
+            Assert.Equal($"File: app.txt {Hash.ComputeMD5Checksum(Path.Combine(_local, "app.txt"))}" + Environment.NewLine +
+                         $"File: lib.dll {Hash.ComputeMD5Checksum(Path.Combine(_local, "lib.dll"))} PostExecutable; Version: {version}" + Environment.NewLine,
+                         generated);
+            loader.AnalyzeConfigFile(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(generated)));
+            Assert.False(loader.ExistUpdates(_local));
+        }
+
+        [Fact]
+        public void SegmentWithoutValueIsRefusedAndUnknownFileIsAConfigError()
+        {
+            var loader = new LoaderOfUpdates("http://127.0.0.1/", _tmp);
+            Assert.Throws<InvalidOperationException>(() => loader.AnalyzeConfigFile(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("File: a.txt 0; Version"))));
+            Assert.Throws<UpdaterException>(() => loader.AnalyzeConfigFile(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("Version: 1.0"))));
+        }
+    }
+}
