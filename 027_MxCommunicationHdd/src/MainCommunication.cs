@@ -34,7 +34,7 @@ namespace MxCommunicationHdd
     using Jalmenex.Common.Tools.Logging;
     using FenleLix.Localization.Properties;
 
-    using CommunicationManager;
+    using Adjustment.CommunicationManager;
 
     using Modbus.Device;
 

@@ -7,7 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using CommonMxCommunication;
 using CommonMxCommunication.Communications;
-using CommunicationManager;
+using Adjustment.CommunicationManager;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.DeviceInfoClasses;

@@ -40,9 +40,14 @@ namespace Adjustment.CommunicationManager
                     connectionInUse.Activate();
                     AvailableOpenConnections.Remove(tcpConnection.Name);
                     // A pooled socket may have dropped while idle; it has already left the
-                    // available set, so it is not handed out again.
+                    // available set, so it is not handed out again, and it is closed here.
                     if (!tcpConnection.Transport.Connected)
+                    {
+                        tcpConnection.Closed -= OnConnectionClosed;
+                        tcpConnection.Corrupted -= OnConnectionCorrupted;
+                        tcpConnection.Transport.Close();
                         throw new InvalidOperationException(address.ToString());
+                    }
 
                     ConnectionsInUse[tcpConnection.Name] = connectionInUse;
                     return tcpConnection;
@@ -86,7 +91,21 @@ namespace Adjustment.CommunicationManager
             }
         }
 
+        /// <summary>
+        /// True while a caller holds the port.
+        /// </summary>
+        public static bool IsBusySerialPortConnection(string portName)
+        {
+            return portName != null && ConnectionsInUse.ContainsKey(portName);
+        }
+
         public static SerialConnection GetSerialPortConnection(string portName, int baudRate, Parity parity, int dataBits, StopBits stopBits)
+        {
+            return GetSerialPortConnection(portName, baudRate, parity, dataBits, stopBits, true);
+        }
+
+        /// <param name="discardOutBuffer">false keeps the bytes a previous holder left queued on a reused port.</param>
+        public static SerialConnection GetSerialPortConnection(string portName, int baudRate, Parity parity, int dataBits, StopBits stopBits, bool discardOutBuffer)
         {
             Connection currentConnection = null;
 
@@ -105,7 +124,8 @@ namespace Adjustment.CommunicationManager
                     ConnectionsInUse[serialConnection.Name] = serialConnection;
                     // Drops bytes the previous holder left queued, so they are not sent ahead of
                     // this caller's data.
-                    serialConnection.Transport.DiscardOutBuffer();
+                    if (discardOutBuffer)
+                        serialConnection.Transport.DiscardOutBuffer();
                     return serialConnection;
                 }
 
@@ -117,7 +137,8 @@ namespace Adjustment.CommunicationManager
                     CheckSerialPortSettings(serialConnection.Transport, baudRate, parity, dataBits, stopBits);
                     AvailableOpenConnections.Remove(serialConnection.Name);
                     ConnectionsInUse[serialConnection.Name] = serialConnection;
-                    serialConnection.Transport.DiscardOutBuffer();
+                    if (discardOutBuffer)
+                        serialConnection.Transport.DiscardOutBuffer();
                     return serialConnection;
                 }
 

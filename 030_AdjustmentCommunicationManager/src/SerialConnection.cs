@@ -1,4 +1,6 @@
 using System.IO.Ports;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Timers;
 
 namespace Adjustment.CommunicationManager
@@ -12,6 +14,37 @@ namespace Adjustment.CommunicationManager
         }
 
         public SerialPort Transport { get; }
+
+        public Task WriteDataAsync(byte[] data)
+        {
+            return Task.Run(() => Transport.Write(data, 0, data.Length));
+        }
+
+        /// <summary>
+        /// Waits up to the port's read timeout for a first byte, then takes every byte that has
+        /// arrived.
+        /// </summary>
+        public Task<byte[]> ReadDataAsync()
+        {
+            return Task.Run(() =>
+            {
+                var first = (byte) Transport.ReadByte();
+                var rest = new byte[Transport.BytesToRead];
+                var read = rest.Length > 0 ? Transport.Read(rest, 0, rest.Length) : 0;
+                return new[] {first}.Concat(rest.Take(read)).ToArray();
+            });
+        }
+
+        public Task<byte[]> ReadDataAsync(int count)
+        {
+            return Task.Run(() =>
+            {
+                var data = new byte[count];
+                for (var read = 0; read < count;)
+                    read += Transport.Read(data, read, count - read);
+                return data;
+            });
+        }
 
         /// <summary>
         /// An empty name stands in when the port has none.

@@ -14,7 +14,7 @@ using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.ProjectClasses;
 using CommonMxCommunication.Communications;
-using CommunicationManager;
+using Adjustment.CommunicationManager;
 using CommonMxCommunication;
 using DevExpress.Mvvm.Native;
 using Timer = System.Timers.Timer;

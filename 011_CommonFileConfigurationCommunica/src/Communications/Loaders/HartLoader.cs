@@ -2,7 +2,7 @@ using System.Runtime.Serialization;
 using Communication.HartLite.DataPools;
 using Communication.HartLite.Replies;
 using Communication.HartLite.Requests;
-using CommunicationManager;
+using Adjustment.CommunicationManager;
 using Configurer.CommonObjects.Exceptions;
 
 namespace CommonFileConfigurationCommunication.Communications.Loaders

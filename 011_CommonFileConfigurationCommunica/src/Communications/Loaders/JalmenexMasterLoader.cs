@@ -3,7 +3,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using CommonFileConfigurationCommunication.Properties;
-using CommunicationManager;
+using Adjustment.CommunicationManager;
 using Configurer.CommonObjects.Exceptions;
 using OwenioNet;
 using OwenioNet.ExceptionHandler;

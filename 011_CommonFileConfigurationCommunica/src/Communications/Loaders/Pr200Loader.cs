@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using CommunicationManager;
+using Adjustment.CommunicationManager;
 using Configurer.CommonObjects.Exceptions;
 using Jalmenex.Common.Tools.Logging;
 using System.Runtime.Serialization;

@@ -4,7 +4,7 @@ using System.ServiceModel;
 using System.Threading.Tasks;
 using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Communications.Loaders;
-using CommunicationManager;
+using Adjustment.CommunicationManager;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.Services;
 using Jalmenex.Common.HartConfigurations.Communications;

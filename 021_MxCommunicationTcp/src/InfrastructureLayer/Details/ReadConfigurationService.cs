@@ -1,6 +1,6 @@
 using CommonMxCommunication;
 using CommonMxCommunication.Communications;
-using CommunicationManager;
+using Adjustment.CommunicationManager;
 using Configurer.CommonObjects.DeviceInfoClasses;
 using Modbus.Device;
 using Jalmenex.Common.Tools.Logging;
