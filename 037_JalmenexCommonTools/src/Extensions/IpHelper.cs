@@ -1,11 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 
-namespace MxCommunicationTcp.Tools
+namespace Jalmenex.Common.Tools.Extensions
 {
-    public static class ExtensionMethods
+    public static class IpHelper
     {
         public static IPAddress ChangeLastOctet(this IPAddress ip, byte value)
         {
@@ -75,6 +77,27 @@ namespace MxCommunicationTcp.Tools
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// Inclusive range, empty when start is above end. ToUint runs on first enumeration, so an
+        /// IPv6 argument throws only then.
+        /// </summary>
+        public static IEnumerable<IPAddress> GetIpRange(this IPAddress startIp, IPAddress endIp)
+        {
+            uint sIp = startIp.ToUint();
+            uint eIp = endIp.ToUint();
+
+            while (sIp <= eIp)
+            {
+                yield return new IPAddress(ReverseBytesArray(sIp));
+                sIp++;
+            }
+        }
+
+        public static uint ReverseBytesArray(this uint ip)
+        {
+            return (uint)BitConverter.ToInt32(BitConverter.GetBytes(ip).Reverse().ToArray(), 0);
         }
     }
 }
