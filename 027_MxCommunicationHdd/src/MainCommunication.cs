@@ -423,7 +423,7 @@ namespace MxCommunicationHdd
                                     // an empty one gives the folder itself.
                                     var deviceFilePath = Path.Combine(Path.GetDirectoryName(file), targFilePath);
 
-                                    FileDeviceConfiguration deviceConfiguration = new FileDeviceConfiguration(uniqueId, deviceModelName, version, deviceGroupName, name, hash, deviceFilePath);
+                                    FileDeviceConfiguration deviceConfiguration = new FileDeviceConfiguration(uniqueId, deviceModelName, name, deviceGroupName, version, hash, deviceFilePath);
 
                                     deviceConfigurationsMap.Add(deviceConfiguration);
                                 }

@@ -31,7 +31,7 @@ namespace FenleLix.ApplicationLayer
 
             var isOnline = await device.DeviceCommunication.CheckIsOnline();
             // AnotherOnline also counts as online.
-            device.IsDeviceOnline = isOnline == DeviceOnlineStatus.Online || isOnline == DeviceOnlineStatus.AnotherOnline;
+            device.IsDeviceOnline = isOnline == DeviceOnlineStatus.Online || isOnline == DeviceOnlineStatus.OnlineTreeMismatch;
         }
     }
 }

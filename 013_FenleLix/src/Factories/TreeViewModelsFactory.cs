@@ -284,7 +284,7 @@ namespace FenleLix.Factories
                                                 }, 
                                                 () => device.IsDeviceOnline 
                                                     && parameter.CommunicationParameters != null
-                                                    && (parameter.AccessRights == AccessRights.Readonly || parameter.AccessRights == AccessRights.Readwrite)),
+                                                    && (parameter.AccessRights == AccessRights.Read || parameter.AccessRights == AccessRights.ReadWrite)),
 
                                             new BitmapToImageSourceConverter().Convert(UIThemes.Icons16Pixel.Download, typeof(ImageSource), null, System.Globalization.CultureInfo.CurrentCulture) as ImageSource,
                                             new KeyGesture(Key.F5)
@@ -302,7 +302,7 @@ namespace FenleLix.Factories
                                                     && parameter.CommunicationParameters != null
                                                     && !parameter.IsValueError    //Запись значения доступна, если оно не сожержит ошибки
                                                     && parameter.IsChanged        //Запись значения доступна, если был внесён изменения в значение
-                                                    && (parameter.AccessRights != AccessRights.Readonly || 
+                                                    && (parameter.AccessRights != AccessRights.Read || 
                                                         !(parameter.AccessRights == AccessRights.Constructive))),
 
                                             new BitmapToImageSourceConverter().Convert(UIThemes.Icons16Pixel.Upload, typeof(ImageSource), null, System.Globalization.CultureInfo.CurrentCulture) as ImageSource,
@@ -494,7 +494,7 @@ namespace FenleLix.Factories
             // A folder is readable if at least one of its own parameters has communication
             // parameters and read rights, or any descendant folder is readable.
             if (catalog.Parameters.Any(parameter => parameter.CommunicationParameters != null 
-                                                && (parameter.AccessRights == AccessRights.Readonly || parameter.AccessRights == AccessRights.Readwrite)))
+                                                && (parameter.AccessRights == AccessRights.Read || parameter.AccessRights == AccessRights.ReadWrite)))
             {
                 return true;
             }
@@ -511,7 +511,7 @@ namespace FenleLix.Factories
             if (catalog.Parameters.Any(parameter => parameter.CommunicationParameters != null
                                                     && !parameter.IsValueError
                                                     && parameter.IsChanged
-                                                    && (parameter.AccessRights != AccessRights.Readonly
+                                                    && (parameter.AccessRights != AccessRights.Read
                                                         || !(parameter.AccessRights == AccessRights.Constructive))))
             {
                 return true;

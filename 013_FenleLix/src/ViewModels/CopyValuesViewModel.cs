@@ -113,7 +113,7 @@ namespace FenleLix.ViewModels
                 // range.
                 for (var i = 0; i < duplicatableDevice.Device.AllDeviceParameters.Count; i++)
                 {
-                    if (duplicatableDevice.Device.AllDeviceParameters[i].AccessRights != AccessRights.ReadOnly
+                    if (duplicatableDevice.Device.AllDeviceParameters[i].AccessRights != AccessRights.Read
                         && duplicatableDevice.Device.AllDeviceParameters[i].AccessRights != AccessRights.ParentEditInProjectModeOnly)
                     {
                         // Parameters with a communication option are network settings and are

@@ -73,7 +73,7 @@ namespace FenleLix.ViewModels
 			if (protocolService == null) throw new ArgumentException(nameof(protocolService));
 
 			ParamatersCommunications = protocolService.CreateCommunicationTable(
-				device.AllDeviceParameters.Where(par => par.CommunicationParameters != null && par.AccessRights != AccessRights.Denied && par.IsCatalogVisible()));
+				device.AllDeviceParameters.Where(par => par.CommunicationParameters != null && par.AccessRights != AccessRights.None && par.IsCatalogVisible()));
 			DeviceName = device.DeviceName + @" " + device.DeviceCommunication.AdditionalInfo;
 			_deviceProtocolInformation = new List<Tuple<string, string>>();
 			// Parameters with a communication option go first, followed by the protocol's own

@@ -409,7 +409,7 @@ namespace FenleLix.ViewModels
             {
                 IsBusy = true;
                 ReadWriteResult result = await Device.ReadParameters(parameters);
-                if (result.Status == ReadWriteStatus.PartialSucceed || result.Status == ReadWriteStatus.Failed)
+                if (result.Status == ReadWriteStatus.PartialSuccess || result.Status == ReadWriteStatus.Fail)
                 {
                     if (result.FailedParameters != null && result.FailedParameters.Any())
                     {
@@ -438,7 +438,7 @@ namespace FenleLix.ViewModels
                 IsBusy = false;
                 // A success notice is shown only for a full success. Partial and failed results
                 // show only the per-category errors.
-                if (result.Status == ReadWriteStatus.Succeed)
+                if (result.Status == ReadWriteStatus.Success)
                 {
                     NotificationService.CreateCustomNotification(new NotificationViewModel(Resources.NotificationParametersReadTitle,
                         Resources.NotificationFromDeviceTxt + " " + Name + " " + AdditionalInfo, true)).ShowAsync();
@@ -510,7 +510,7 @@ namespace FenleLix.ViewModels
             {
                 IsBusy = true;
                 ReadWriteResult result = await Device.WriteParameters(parameters);
-                if (result.Status == ReadWriteStatus.PartialSucceed || result.Status == ReadWriteStatus.Failed)
+                if (result.Status == ReadWriteStatus.PartialSuccess || result.Status == ReadWriteStatus.Fail)
                 {
                     if (result.FailedParameters != null && result.FailedParameters.Any())
                     {
@@ -528,7 +528,7 @@ namespace FenleLix.ViewModels
                 this.RaisePropertyChanged(vm => vm.DeviceImage);
                 this.RaisePropertyChanged(vm => vm.TopStatus);
                 IsBusy = false;
-                if (result.Status == ReadWriteStatus.Succeed)
+                if (result.Status == ReadWriteStatus.Success)
                 {
                     // A successful write with nothing updated stays silent.
                     if ((result.UpdatedParameters != null && result.UpdatedParameters.Any()) ||
@@ -653,17 +653,17 @@ namespace FenleLix.ViewModels
         public async Task<bool> CheckIsOnline()
         {
             var comResult = await Device.DeviceCommunication.CheckIsOnline();
-            if (comResult == DeviceOnlineStatus.VersionMismatch)
+            if (comResult == DeviceOnlineStatus.OnlineVersionMismatch)
             {
                 NotificationService.CreateCustomNotification(new NotificationViewModel("Version mismatch", "Bad luck, bro.", false)).ShowAsync();
             }
 
             // This overwrites the conflict flag on every check, so a conflict clears once the
             // device answers normally.
-            Device.IsDeviceConflict = comResult == DeviceOnlineStatus.Conflict;
+            Device.IsDeviceConflict = comResult == DeviceOnlineStatus.OnlineTreeMismatch;
             // Only Offline and MxNot count as offline. Conflict and VersionMismatch leave the
             // device online, although the method returns true only for Online.
-            Device.IsDeviceOnline = comResult != DeviceOnlineStatus.Offline && comResult != DeviceOnlineStatus.MxNot;
+            Device.IsDeviceOnline = comResult != DeviceOnlineStatus.Offline && comResult != DeviceOnlineStatus.OnlineTreeMismatchMx;
             UpdateNewFirmwareAvailableState();
             
             return comResult == DeviceOnlineStatus.Online;
@@ -747,7 +747,7 @@ namespace FenleLix.ViewModels
                     new DeviceInfoView() { DataContext = infoViewModel }.ShowDialog();
                 }
                 // A conflict counts as online, so both flags are set.
-                if (status == DeviceOnlineStatus.Conflict)
+                if (status == DeviceOnlineStatus.OnlineTreeMismatch)
                 {
                     Device.IsDeviceConflict = true;
                     Device.IsDeviceOnline = true;
@@ -755,7 +755,7 @@ namespace FenleLix.ViewModels
                                Resources.NotificationConflictMessage, false)).ShowAsync();
                     
                 }
-                if (status == DeviceOnlineStatus.MxNot)
+                if (status == DeviceOnlineStatus.OnlineTreeMismatchMx)
                 {
                     Device.IsDeviceConflict = false;
                     Device.IsDeviceOnline = false;

@@ -1136,9 +1136,9 @@ namespace FenleLix.ViewModels
                     var status = await dev.DeviceCommunication.CheckIsOnline();
                     // Both the "different new configuration" status and the address conflict
                     // status count as online. Only the address conflict sets the conflict flag.
-                    dev.IsDeviceOnline = status == DeviceOnlineStatus.OnlineDifferentNewConfiguration ||
-                                         status == DeviceOnlineStatus.OnlineConflictAddress;
-                    dev.IsDeviceConflict = status == DeviceOnlineStatus.OnlineConflictAddress;
+                    dev.IsDeviceOnline = status == DeviceOnlineStatus.Online ||
+                                         status == DeviceOnlineStatus.OnlineTreeMismatch;
+                    dev.IsDeviceConflict = status == DeviceOnlineStatus.OnlineTreeMismatch;
 
                     if (dev.IsDeviceOnline)
                     {

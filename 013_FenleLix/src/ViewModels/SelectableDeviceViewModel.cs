@@ -20,10 +20,10 @@ namespace FenleLix.ViewModels
 
         public SelectableDeviceViewModel(Device device) : base(device)
         {
-            // A device with any Error or Danger status cannot be selected; other status levels
+            // A device with any Critical status cannot be selected; other status levels
             // still allow it.
             IsSelectable = !device.Statuses.Any(status =>
-                status.ErrorLevel == ErrorLevel.Error || status.ErrorLevel == ErrorLevel.Danger);
+                status.ErrorLevel == ErrorLevel.Critical);
             // Selectable devices start selected and the rest start unselected, and the setter
             // keeps it that way.
             _isSelected = IsSelectable;

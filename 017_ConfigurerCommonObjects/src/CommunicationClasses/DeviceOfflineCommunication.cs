@@ -52,6 +52,11 @@ namespace Configurer.CommonObjects.CommunicationClasses
             return DeviceOnlineStatus.Offline;
         }
 
+        public async Task<DeviceOnlineStatus> CheckIsAutoDetected()
+        {
+            return DeviceOnlineStatus.Offline;
+        }
+
         /// <summary>
         /// Reports success for all given parameters without sending anything.
         /// </summary>
@@ -118,11 +123,15 @@ namespace Configurer.CommonObjects.CommunicationClasses
 
         public DeviceOfflineCommunication(
             IReadOnlyDictionary<string, IDeviceService> possbileServices,
-            string deviceProtocolName = "",
-            string version = "")
+            Bitmap onlineImage = null,
+            Bitmap offlineImage = null,
+            string offlineCommunicationName = "",
+            string programName = "")
         {
-            ProtocolName = deviceProtocolName;
-            Version = version;
+            OnlineImage = onlineImage;
+            OfflineImage = offlineImage;
+            ProtocolName = offlineCommunicationName;
+            Version = programName;
             // Copies the given services so later changes to the caller's dictionary do not affect
             // this instance.
             _possibleDeviceServices = possbileServices.ToDictionary(kvp => kvp.Key, kvp => kvp.Value);

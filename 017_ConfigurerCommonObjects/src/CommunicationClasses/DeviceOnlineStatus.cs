@@ -10,6 +10,7 @@ namespace Configurer.CommonObjects.CommunicationClasses
         OnlineProtected,
         OnlineTreeMismatch,
         OnlineVersionMismatch,
-        OnlineTreeMismatchMx
+        OnlineTreeMismatchMx,
+        DifferentSerialNumber
     }
 }

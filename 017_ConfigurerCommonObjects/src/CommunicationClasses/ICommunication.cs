@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Xml.Serialization;
@@ -38,14 +39,15 @@ namespace Configurer.CommonObjects.CommunicationClasses
         bool Visible { get; }
         Task<Device> ReadConfiguration(IDeviceConfiguration configuration);
         /// <summary>
-        /// Returns a communication bound to the given channel; channelName defaults to empty.
+        /// Returns a communication bound to the given channel; the images and channelName are optional.
         /// </summary>
-        IDeviceCommunication UpdateCommunication(IDeviceCommunication communication, CommunicationChannel channel, string channelName = "");
+        IDeviceCommunication UpdateCommunication(IDeviceCommunication communication, CommunicationChannel channel, Bitmap onlineImage = null, Bitmap offlineImage = null, string channelName = "");
         CommunicationChannel GetChannel(IDeviceCommunication communication);
         string GetChannelName(IDeviceCommunication communication);
         /// <summary>
         /// Receives all registered communications so this one can rebuild its configuration list.
         /// </summary>
         void RefreshConfigurations(IEnumerable<ICommunication> communications);
+        void CleanUp();
     }
 }

@@ -31,6 +31,7 @@ namespace Configurer.CommonObjects.CommunicationClasses
         /// Online.
         /// </summary>
         Task<DeviceOnlineStatus> CheckIsOnline();
+        Task<DeviceOnlineStatus> CheckIsAutoDetected();
         Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters);
         /// <summary>
         /// Write and Update both return ReadWriteStatus results, which can report partial success.

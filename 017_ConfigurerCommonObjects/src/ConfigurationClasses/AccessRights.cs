@@ -8,6 +8,10 @@ namespace Configurer.CommonObjects.ConfigurationClasses
         ReadWrite,
         Read,
         Write,
-        None
+        None,
+        Expert,
+        Constructive,
+        ParentEditInProjectModeOnly,
+        ExecuteCommand
     }
 }

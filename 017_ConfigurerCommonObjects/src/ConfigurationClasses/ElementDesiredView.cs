@@ -12,6 +12,7 @@ namespace Configurer.CommonObjects.ConfigurationClasses
         Ipv4,
         Bin,
         Phone,
-        FloatWithErrorCode
+        FloatWithErrorCode,
+        Toggle
     }
 }

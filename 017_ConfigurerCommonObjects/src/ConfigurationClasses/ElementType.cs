@@ -16,6 +16,13 @@ namespace Configurer.CommonObjects.ConfigurationClasses
         String,
         Stream,
         IpAddress,
-        Bool
+        Bool,
+        Byte,
+        Variant,
+        OpcTime,
+        Password,
+        GROUP,
+        MacAdress,
+        MSPLaboratory
     }
 }

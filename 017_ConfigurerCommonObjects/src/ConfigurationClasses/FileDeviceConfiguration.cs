@@ -1,3 +1,4 @@
+using System;
 using Configurer.CommonObjects.Interfaces;
 
 namespace Configurer.CommonObjects.ConfigurationClasses
@@ -17,7 +18,15 @@ namespace Configurer.CommonObjects.ConfigurationClasses
             IdentityHash = hash;
         }
 
+        public FileDeviceConfiguration(Guid id, string model, string name, string category, string version, string hash, string filePath)
+            : this(id.ToString(), name, category, version, hash, filePath)
+        {
+            Model = model;
+        }
+
         public string Id { get; }
+
+        public string Model { get; }
 
         public string Name { get; }
 

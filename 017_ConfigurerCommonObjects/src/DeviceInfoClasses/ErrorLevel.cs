@@ -7,6 +7,9 @@ namespace Configurer.CommonObjects.DeviceInfoClasses
     {
         Critical,
         AuthenticationRequired,
-        Waring
+        Waring,
+        NoError,
+        Reboot,
+        Free
     }
 }

@@ -7,6 +7,7 @@ namespace Configurer.CommonObjects.Firmware
     {
         Success,
         Error,
-        AlreadyInstalled
+        AlreadyInstalled,
+        NoConnection
     }
 }

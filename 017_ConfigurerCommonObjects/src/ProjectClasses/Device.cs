@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
-using Configurer.CommonObjects.Controllers;
 using Configurer.CommonObjects.DataValidators;
 using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.Exceptions;
@@ -17,7 +16,6 @@ using Jalmenex.Common.Tools.Logging;
 using Jalmenex.Configuration;
 using Enum = Configurer.CommonObjects.ValueTypes.Enum;
 using Attribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
-using Jalmenex.Configuration.Controllers;
 using Configurer.CommonObjects.Services;
 
 namespace Configurer.CommonObjects.ProjectClasses
@@ -126,19 +124,19 @@ namespace Configurer.CommonObjects.ProjectClasses
         public Device( 
             ParameterCatalogue rootParameterCatalogue,
             IDeviceCommunication comDevice,
-            string deviceName,
-            IList<AdditionalStatus> statuses = null,
+            string programName,
+            IList<AdditionalStatus> additionalStatusCollection = null,
             object cryptoKey = null
             )
         {
-            DeviceName = deviceName;
+            DeviceName = programName;
             // The user name starts equal to the fixed DeviceName and may be changed later.
-            UserDeviceName = deviceName;
+            UserDeviceName = programName;
             RootParameterCatalogue = rootParameterCatalogue ?? ParameterCatalogue.Empty;
             DeviceCommunication = comDevice;
             DeviceCommunication.CurrentDevice = this;
             Id = Guid.NewGuid();
-            Statuses = statuses ?? new List<AdditionalStatus>();
+            Statuses = additionalStatusCollection ?? new List<AdditionalStatus>();
             Key = cryptoKey;
             DeviceAdvancedInfos = new List<IDeviceAdvancedInfo>();
 

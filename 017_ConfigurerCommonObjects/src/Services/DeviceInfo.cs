@@ -9,7 +9,7 @@ namespace Configurer.CommonObjects.Services
     /// </summary>
     public class DeviceInfo
     {
-        public DeviceInfo(IReadOnlyList<Tuple<string, string, string>> mainInfo, IReadOnlyList<Tuple<string, string, string>> additionalInfo, string additionalInfoTitle)
+        public DeviceInfo(IReadOnlyList<Tuple<string, string, string>> mainInfo, IReadOnlyList<Tuple<string, string, string>> additionalInfo = null, string additionalInfoTitle = null)
         {
             MainInfo = mainInfo;
             AdditionalInfo = additionalInfo;

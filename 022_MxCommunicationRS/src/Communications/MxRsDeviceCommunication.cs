@@ -103,7 +103,7 @@ namespace MxCommunicationRS.Communications
                     {
                         throw new DeviceConflictException(Address, CurrentDevice.Id, isRequestSerial: true);
                     }
-                    if (isOnline == DeviceOnlineStatus.DifferentConfigurationId)
+                    if (isOnline == DeviceOnlineStatus.OnlineTreeMismatch)
                     {
                         throw new DeviceConflictException(Address, CurrentDevice.Id, isRequestSerial: false);
                     }
@@ -148,7 +148,7 @@ namespace MxCommunicationRS.Communications
                     {
                         throw new DeviceConflictException(Address, CurrentDevice.Id, isRequestSerial: true);
                     }
-                    if (isOnline == DeviceOnlineStatus.DifferentConfigurationId)
+                    if (isOnline == DeviceOnlineStatus.OnlineTreeMismatch)
                     {
                         throw new DeviceConflictException(Address, CurrentDevice.Id, isRequestSerial: false);
                     }
@@ -207,7 +207,7 @@ namespace MxCommunicationRS.Communications
                     {
                         throw new DeviceConflictException(Address, CurrentDevice.Id, isRequestSerial: true);
                     }
-                    if (isOnline == DeviceOnlineStatus.DifferentConfigurationId)
+                    if (isOnline == DeviceOnlineStatus.OnlineTreeMismatch)
                     {
                         throw new DeviceConflictException(Address, CurrentDevice.Id, isRequestSerial: false);
                     }
@@ -333,7 +333,7 @@ namespace MxCommunicationRS.Communications
                     {
                         throw new DeviceConflictException(Address, CurrentDevice.Id, isRequestSerial: true);
                     }
-                    if (isOnline == DeviceOnlineStatus.DifferentConfigurationId)
+                    if (isOnline == DeviceOnlineStatus.OnlineTreeMismatch)
                     {
                         throw new DeviceConflictException(Address, CurrentDevice.Id, isRequestSerial: false);
                     }

@@ -87,11 +87,11 @@ namespace FileConfigurationCommunication.Communications
 
             if (selectedDevice.IsDeviceOnline)
             {
-                selectedDevice.IsDeviceConflict = deviceStatus == DeviceOnlineStatus.Conflict;
+                selectedDevice.IsDeviceConflict = deviceStatus == DeviceOnlineStatus.OnlineTreeMismatch;
                 if (selectedDevice.IsDeviceConflict)
                 {
                     additionalStatuses.Add(
-                        new AdditionalStatus(ErrorLevel.Warning,
+                        new AdditionalStatus(ErrorLevel.Waring,
                             Resources.FileConfiguration_ConflictDetectOnSearch));
                 }
                 else
@@ -164,18 +164,18 @@ namespace FileConfigurationCommunication.Communications
                                 // device returns early.
                                 if (selectedDevice.IsDeviceOnline)
                                 {
-                                    selectedDevice.IsDeviceConflict = deviceStatus == DeviceOnlineStatus.Conflict;
+                                    selectedDevice.IsDeviceConflict = deviceStatus == DeviceOnlineStatus.OnlineTreeMismatch;
                                     if (selectedDevice.IsDeviceConflict)
                                     {
                                         additionalStatuses.Add(
-                                            new AdditionalStatus(ErrorLevel.Warning,
+                                            new AdditionalStatus(ErrorLevel.Waring,
                                                 Resources.FileConfiguration_ConflictDetectOnSearch));
                                     }
                                 }
                                 else
                                 {
                                     additionalStatuses.Add(
-                                        new AdditionalStatus(ErrorLevel.Warning,
+                                        new AdditionalStatus(ErrorLevel.Waring,
                                             Resources.FileConfiguration_DeviceOfflineWarning));
                                     // Parameters and attributes are not read from a rebuilt device
                                     // that is offline.
@@ -228,7 +228,7 @@ namespace FileConfigurationCommunication.Communications
                          attributeResult.FailedAttributes.Any()))
                     {
                         additionalStatuses.Add(
-                            new AdditionalStatus(ErrorLevel.Warning,
+                            new AdditionalStatus(ErrorLevel.Waring,
                                 Resources.FileConfiguration_PartialReadFailOnSearch));
                     }
                 }
@@ -237,7 +237,7 @@ namespace FileConfigurationCommunication.Communications
             {
                 JalmenexLogging.LogDebugMessage(typeof(MainCommunication), nameof(FindDeviceAsync), String.Empty,
                     "Device is offline", "");
-                additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Warning,
+                additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Waring,
                     Resources.FileConfiguration_DeviceOfflineWarning));
             }
             return selectedDevice;
@@ -265,7 +265,7 @@ namespace FileConfigurationCommunication.Communications
                 // list; the caller's status list is left untouched.
                 return new Device(null, null, _commonViewModel?.SelectedConfigurationToAdd?.Name, new List<AdditionalStatus>()
                     {
-                        new AdditionalStatus(ErrorLevel.Unknown, Resources.UnknownError)
+                        new AdditionalStatus(ErrorLevel.Critical, Resources.UnknownError)
                     }, null);
             }
 

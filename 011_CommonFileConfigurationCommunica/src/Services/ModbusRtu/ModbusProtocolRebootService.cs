@@ -45,7 +45,7 @@ namespace CommonFileConfigurationCommunication.Services.ModbusRtu
                 rebootParameter.Value = defaultValue;
 
                 if ((await deviceCommunication.WriteParameters(new[] { rebootParameter })).Status !=
-                    ReadWriteStatus.Ok)
+                    ReadWriteStatus.Success)
                     throw new CommunicationException();
 
             }

@@ -115,7 +115,7 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
         private void DataGridSelectionChanged()
         {
             // Only devices with a NotAccess status need a password.
-            if (SelectedDevice != null && SelectedDevice.Device.Statuses.Any(st => st.ErrorLevel == ErrorLevel.NotAccess))
+            if (SelectedDevice != null && SelectedDevice.Device.Statuses.Any(st => st.ErrorLevel == ErrorLevel.AuthenticationRequired))
             {
                 // Setting this opens the password popup through the POCO property change.
                 IsPasswordPopupOpen = true;
@@ -173,7 +173,7 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
                     _parentVm.AddDevice(device);
 
                     // проверяем статусы прибора. если он содержит ошибку доступа, то пароль был не верен.
-                    if (device.Statuses.Any(st => st.ErrorLevel == ErrorLevel.NotAccess))
+                    if (device.Statuses.Any(st => st.ErrorLevel == ErrorLevel.AuthenticationRequired))
                     {
                         // The device is still added; the user is told the password was wrong.
                         NotificationService.CreateCustomNotification(new NotificationViewModel(Resources.DeviceAdding, Resources.IncorrectPasswordInputTxt, false)).ShowAsync();

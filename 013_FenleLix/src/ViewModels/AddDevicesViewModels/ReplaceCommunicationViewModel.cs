@@ -126,7 +126,7 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
         {
           var versionNumber = deviceVersion.ToString().NormalizeFirmwareVersion().Major;
 
-          _device.IsDeviceConflict = deviceOnlineStatus == DeviceOnlineStatus.OnlineWrongFirmware;
+          _device.IsDeviceConflict = deviceOnlineStatus == DeviceOnlineStatus.OnlineVersionMismatch;
 
           if (deviceOnlineStatus == DeviceOnlineStatus.Online && deviceCommunication is DeviceModbusCommunication)
           {
@@ -153,8 +153,8 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
             }
           // The popup's OK button calls UnlockDevice, which retries this method with the entered
           // password.
-          case DeviceOnlineStatus.WrongPassword: IsPasswordPopupOpen = true; break;
-          case DeviceOnlineStatus.OnlineWrongFirmware: _device.IsDeviceOnline = true; this.GetService<ICurrentWindowService>().Close(); break;
+          case DeviceOnlineStatus.OnlineProtected: IsPasswordPopupOpen = true; break;
+          case DeviceOnlineStatus.OnlineVersionMismatch: _device.IsDeviceOnline = true; this.GetService<ICurrentWindowService>().Close(); break;
           default:
             {
               _device.IsDeviceOnline = false;

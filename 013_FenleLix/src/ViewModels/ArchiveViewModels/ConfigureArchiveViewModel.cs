@@ -184,7 +184,7 @@ namespace FenleLix.ViewModels.ArchiveViewModels
             {
                 // The online check runs before IsBusy is set, so an offline device never shows the
                 // busy state.
-                if (await DeviceViewModel.Device.DeviceCommunication.CheckIsOnline() == DeviceOnlineStatus.NotAnswer)
+                if (await DeviceViewModel.Device.DeviceCommunication.CheckIsOnline() == DeviceOnlineStatus.Offline)
                 {
                     // Thrown only to reach the shared catch, which shows the generic error
                     // notification.

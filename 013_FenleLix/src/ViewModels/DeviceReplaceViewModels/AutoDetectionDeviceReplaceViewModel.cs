@@ -51,8 +51,8 @@ namespace FenleLix.ViewModels.DeviceReplaceViewModels
                     var online = await newDevice.DeviceCommunication.CheckIsOnline();
                     // Conflict still counts as online, so parameters are read; the conflict is
                     // flagged separately.
-                    newDevice.IsDeviceOnline = online == DeviceOnlineStatus.Online || online == DeviceOnlineStatus.Conflict;
-                    newDevice.IsDeviceConflict = online == DeviceOnlineStatus.Conflict;
+                    newDevice.IsDeviceOnline = online == DeviceOnlineStatus.Online || online == DeviceOnlineStatus.OnlineTreeMismatch;
+                    newDevice.IsDeviceConflict = online == DeviceOnlineStatus.OnlineTreeMismatch;
                     newDevice.UserDeviceName = deviceViewModel.Device.UserDeviceName;
                     
                     if (newDevice.IsDeviceOnline)

@@ -62,8 +62,8 @@ namespace FenleLix.ViewModels.DeviceReplaceViewModels
                     var onlineStatus = await device.DeviceCommunication.CheckIsOnline();
                     // A device answering with another password still counts as online, but it is
                     // also flagged as a conflict.
-                    device.IsDeviceOnline = onlineStatus == DeviceOnlineStatus.Online || onlineStatus == DeviceOnlineStatus.OnlineWithAnotherPassword;
-                    device.IsDeviceConflict = onlineStatus == DeviceOnlineStatus.OnlineWithAnotherPassword;
+                    device.IsDeviceOnline = onlineStatus == DeviceOnlineStatus.Online || onlineStatus == DeviceOnlineStatus.OnlineProtected;
+                    device.IsDeviceConflict = onlineStatus == DeviceOnlineStatus.OnlineProtected;
 
                     if (device.IsDeviceOnline) { await device.ReadParameters(); }
                     else

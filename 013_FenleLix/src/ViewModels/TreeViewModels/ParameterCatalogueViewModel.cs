@@ -142,7 +142,7 @@ namespace FenleLix.ViewModels.TreeViewModels
         /// Hidden when it has no children or when its own rights are Notset; child visibility is
         /// not considered here.
         /// </summary>
-        public bool IsVisible => !IsCollectionEmpty && _accsessRights != AccessRights.Notset;
+        public bool IsVisible => !IsCollectionEmpty && _accsessRights != AccessRights.None;
 
         #endregion
 

@@ -46,7 +46,7 @@ namespace FenleLix.ViewModels.TreeViewModels
         {
             // A faulty value on a parameter with Notset rights is never shown, so it is logged
             // rather than left unseen.
-            if (Parameter.IsValueError && Parameter.AccessRights == AccessRights.Notset)
+            if (Parameter.IsValueError && Parameter.AccessRights == AccessRights.None)
             {
                 JalmenexLogging.LogErrorMessage(typeof(ParameterViewModel),
                     nameof(CheckForErrors),
@@ -150,7 +150,7 @@ namespace FenleLix.ViewModels.TreeViewModels
                 {
                     case AccessRights.Expert:
                         return false;
-                    case AccessRights.Notset:
+                    case AccessRights.None:
                         return false;
                     default:
                         return true;
@@ -164,7 +164,7 @@ namespace FenleLix.ViewModels.TreeViewModels
             {
                 switch (Parameter.AccessRights)
                 {
-                    case AccessRights.Common:
+                    case AccessRights.ReadWrite:
                         return true;
                     case AccessRights.Expert:
                         return true;
@@ -247,11 +247,11 @@ namespace FenleLix.ViewModels.TreeViewModels
             {
                 // The desired view overrides the element type; otherwise the template key is the
                 // type name plus "Template", so each ElementType needs a matching resource.
-                if (DesiredView == ElementDesiredView.BitMask)
+                if (DesiredView == ElementDesiredView.Bin)
                 {
                     return "BitMaskTemplate";
                 }
-                else if (DesiredView == ElementDesiredView.PhoneNumber)
+                else if (DesiredView == ElementDesiredView.Phone)
                 {
                     return "PhoneTemplate";
                 }

@@ -196,8 +196,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
 
                 // OnlineWithConflict still counts as online; only the conflict flag tells the two
                 // online states apart.
-                _device.IsDeviceOnline = status == DeviceOnlineStatus.Online || status == DeviceOnlineStatus.OnlineWithConflict;
-                _device.IsDeviceConflict = status == DeviceOnlineStatus.OnlineWithConflict;
+                _device.IsDeviceOnline = status == DeviceOnlineStatus.Online || status == DeviceOnlineStatus.OnlineTreeMismatch;
+                _device.IsDeviceConflict = status == DeviceOnlineStatus.OnlineTreeMismatch;
 
                 // Selected devices are refreshed only when the parent is the main window view
                 // model; any other parent skips it silently.

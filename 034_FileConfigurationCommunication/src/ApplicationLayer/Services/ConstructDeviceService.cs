@@ -22,7 +22,7 @@ namespace FileConfigurationCommunication.ApplicationLayer.Services
                 // or communication and a single error status, so callers can show the failure
                 // under the configuration name.
                 return new Device((ParameterCatalogue)null, (IDeviceCommunication)null, configurationName,
-                    new List<AdditionalStatus> {new AdditionalStatus(ErrorLevel.Error, Resources.FileConfiguration_UnknownError)}, null);
+                    new List<AdditionalStatus> {new AdditionalStatus(ErrorLevel.Critical, Resources.FileConfiguration_UnknownError)}, null);
             }
             // The caller's additional statuses are passed on only here; the null path replaces
             // them with its own error.

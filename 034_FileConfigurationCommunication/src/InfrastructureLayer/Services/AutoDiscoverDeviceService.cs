@@ -62,7 +62,7 @@ internal class AutoDiscoverDeviceService
 				return selectedDevice;
 			// A conflict still counts as online so the caller keeps the device, but flags it for a
 			// warning.
-			case DeviceOnlineStatus.Conflict:
+			case DeviceOnlineStatus.OnlineTreeMismatch:
 				selectedDevice.IsDeviceOnline = true;
 				selectedDevice.IsDeviceConflict = true;
 				return selectedDevice;

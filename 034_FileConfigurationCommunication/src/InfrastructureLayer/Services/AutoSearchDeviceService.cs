@@ -96,7 +96,7 @@ internal class AutoSearchDeviceService
 		if (discoveredDevice.IsDeviceConflict)
 		{
 			discoveredDevice.Statuses.Add(
-				new AdditionalStatus(ErrorLevel.Warning, Resources.FileConfiguration_ConflictDetectOnSearch));
+				new AdditionalStatus(ErrorLevel.Waring, Resources.FileConfiguration_ConflictDetectOnSearch));
 		}
 		else
 		{
@@ -109,7 +109,7 @@ internal class AutoSearchDeviceService
 			if (deviceVersionsProcessor.AreManyVersions)
 			{
 				var hasVersionInfoParameter = discoveredDevice.AllDeviceParameters.Any(par => par is
-					{ AccessRights: AccessRights.ReadOnly or AccessRights.ReadWrite, CommunicationParameters: not null } &&
+					{ AccessRights: AccessRights.Read or AccessRights.ReadWrite, CommunicationParameters: not null } &&
 					par.Options.Any(option => option is CommonFileConfigurationCommunication.Options.VersionInfoOption));
 
 				if (hasVersionInfoParameter)
@@ -128,7 +128,7 @@ internal class AutoSearchDeviceService
 				parametersReadingResult.FailedOutOfRangeParameters is { Count: > 0 } ||
 				attributesReadingResult.FailedAttributes is { Count: > 0 })
 			{
-				discoveredDevice.Statuses.Add(new AdditionalStatus(ErrorLevel.Warning,
+				discoveredDevice.Statuses.Add(new AdditionalStatus(ErrorLevel.Waring,
 					Resources.FileConfiguration_PartialReadFailOnSearch));
 			}
 			

@@ -50,7 +50,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 			// Only readable parameters carrying a VersionInfoOption and communication settings are
 			// polled, so this is a short read of the firmware version alone.
 			var version = await deviceWithInvalidVersion.DeviceCommunication
-				.UpdateParameters(deviceWithInvalidVersion.AllDeviceParameters.Where(par => (par.AccessRights == AccessRights.ReadOnly ||
+				.UpdateParameters(deviceWithInvalidVersion.AllDeviceParameters.Where(par => (par.AccessRights == AccessRights.Read ||
 					par.AccessRights == AccessRights.ReadWrite) && par.CommunicationParameters != null &&
 					par.Options.Any(option => option is VersionInfoOption)));
 			if (version.UpdatedParameters.Any())
@@ -83,10 +83,10 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 					discoveredDevice.IsDeviceOnline = onlineStatus != DeviceOnlineStatus.Offline;
                     if (discoveredDevice.IsDeviceOnline)
 					{
-						discoveredDevice.IsDeviceConflict = onlineStatus == DeviceOnlineStatus.Conflicted;
+						discoveredDevice.IsDeviceConflict = onlineStatus == DeviceOnlineStatus.OnlineTreeMismatch;
 						if (discoveredDevice.IsDeviceConflict)
 						{
-							additionalStatuses.Add(new AdditionalStatus(ErrorLevel.warning,
+							additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Waring,
 								Resources.FileConfiguration_ConflictDetectOnSearch));
 						}
 					}
@@ -94,7 +94,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 					{
 						// Statuses gathered here stay in this local list and are not returned to
 						// the caller.
-						additionalStatuses.Add(new AdditionalStatus(ErrorLevel.warning,
+						additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Waring,
 							Resources.FileConfiguration_DeviceOfflineWarning));
 						return discoveredDevice;
 					}

@@ -81,12 +81,12 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
             // Always true at this point.
             if (selectedDevice.IsDeviceOnline)
             {
-                selectedDevice.IsDeviceConflict = onlineStatus == DeviceOnlineStatus.Conflicted;
+                selectedDevice.IsDeviceConflict = onlineStatus == DeviceOnlineStatus.OnlineTreeMismatch;
                 // On a conflict no version discovery or reads are done and the device is returned
                 // as built.
                 if (selectedDevice.IsDeviceConflict)
                 {
-                    additionalStatuses.Add(new AdditionalStatus(ErrorLevel.warning,
+                    additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Waring,
                         Resources.FileConfiguration_ConflictDetectOnSearch));
                 }
                 else
@@ -95,7 +95,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
                     // readable version parameter; otherwise the selected configuration is kept.
                     if (deviceVersionsProcessor.AreManyVersions)
                     {
-                        if (selectedDevice.AllDeviceParameters.Any(par => (par.AccessRights == AccessRights.ReadOnly ||
+                        if (selectedDevice.AllDeviceParameters.Any(par => (par.AccessRights == AccessRights.Read ||
                                                                            par.AccessRights == AccessRights.ReadWrite) &&
                                                                           par.CommunicationParameters != null &&
                                                                           par.Options.Any(option =>
@@ -122,7 +122,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
                     {
                         // Partial read failures still return the device, flagged with a warning in
                         // its own statuses.
-                        selectedDevice.Statuses.Add(new AdditionalStatus(ErrorLevel.warning,
+                        selectedDevice.Statuses.Add(new AdditionalStatus(ErrorLevel.Waring,
                             Resources.FileConfiguration_PartialReadFailOnSearch));
                     }
 
@@ -156,7 +156,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 			else
             {
                 JalmenexLogging.LogDebugMessage(typeof(MainCommunication), nameof(FindDeviceAsync), string.Empty, "Device is offline");
-				additionalStatuses.Add(new AdditionalStatus(ErrorLevel.warning,
+				additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Waring,
 					Resources.FileConfiguration_DeviceOfflineWarning));
 			}
            

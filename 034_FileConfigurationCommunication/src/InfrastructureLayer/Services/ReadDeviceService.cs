@@ -19,7 +19,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 		public async Task<ReadWriteResult> ReadParameters(Device device)
 		{
 			return await device.DeviceCommunication.UpdateParameters(device.AllDeviceParameters.Where(par =>
-				(par.AccessRights == AccessRights.ReadOnly || par.AccessRights == AccessRights.ReadWrite) &&
+				(par.AccessRights == AccessRights.Read || par.AccessRights == AccessRights.ReadWrite) &&
 				par.CommunicationParameters != null));
 		}
 
@@ -46,7 +46,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 		private static IEnumerable<Attribute> SelectReadableAttributes(IEnumerable<Attribute> attributes) =>
 			attributes
 				.Where(att => att.CommunicationParameters != null &&
-							(att.AccessRights == AccessRights.ReadWrite || att.AccessRights == AccessRights.ReadOnly));
+							(att.AccessRights == AccessRights.ReadWrite || att.AccessRights == AccessRights.Read));
 
 		private static async Task<ReadWriteResult> ReadAttributesFromDevice(Device device,
 			IReadOnlyList<Attribute> readableAttributes)

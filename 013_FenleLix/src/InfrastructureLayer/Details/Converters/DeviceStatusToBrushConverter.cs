@@ -19,12 +19,12 @@ namespace FenleLix.InfrastructureLayer.Details.Converters
             }
 
             var opacity = 0.9;
-            if (statuses.Any(status => status.ErrorLevel == ErrorLevel.Error))
+            if (statuses.Any(status => status.ErrorLevel == ErrorLevel.Critical))
             {
                 return new SolidColorBrush(Colors.DarkGray) {Opacity = opacity};
             }
                 
-            if (statuses.Any(status => status.ErrorLevel == ErrorLevel.Warning))
+            if (statuses.Any(status => status.ErrorLevel == ErrorLevel.Waring))
             {
                 return new SolidColorBrush(Color.FromRgb(236, 182, 182));
             }

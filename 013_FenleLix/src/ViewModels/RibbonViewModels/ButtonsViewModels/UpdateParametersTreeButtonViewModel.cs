@@ -76,7 +76,7 @@ namespace FenleLix.ViewModels.RibbonViewModels.ButtonsViewModels
                 // The online flag is refreshed before the password check, so the device's online
                 // state is current whether or not the tree is reloaded now.
                 var onlineStatus = await SelectedDevices.FirstOrDefault()?.Device.DeviceCommunication.CheckIsOnline();
-                SelectedDevices.FirstOrDefault().Device.IsDeviceOnline = onlineStatus == DeviceOnlineStatus.Online || onlineStatus == DeviceOnlineStatus.OnlineAndLock;
+                SelectedDevices.FirstOrDefault().Device.IsDeviceOnline = onlineStatus == DeviceOnlineStatus.Online || onlineStatus == DeviceOnlineStatus.OnlineProtected;
 
                 // A protected device is not reloaded here. It is marked locked and the reload
                 // resumes in OnPasswordWasEnteredMessage once a password arrives.
@@ -120,7 +120,7 @@ namespace FenleLix.ViewModels.RibbonViewModels.ButtonsViewModels
                     SelectedDevices.FirstOrDefault()?.Device.DeviceCommunication);
 
                 var onlineStatus = await SelectedDevices.FirstOrDefault()?.Device.DeviceCommunication.CheckIsOnline();
-                SelectedDevices.FirstOrDefault().Device.IsDeviceOnline = onlineStatus == DeviceOnlineStatus.Online || onlineStatus == DeviceOnlineStatus.OnlineAndLock;
+                SelectedDevices.FirstOrDefault().Device.IsDeviceOnline = onlineStatus == DeviceOnlineStatus.Online || onlineStatus == DeviceOnlineStatus.OnlineProtected;
 
                 await deviceReplaceViewModel.Replace(
                     SelectedDevices.FirstOrDefault(),

@@ -64,8 +64,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                     {
                         // Any result other than Ok, not just Error, marks the firmware as not
                         // installed and skips the cleanup below.
-                        firmware.IsInstalled = packageResult.Value == DownloadResult.Ok;
-                        firmware.IsNotInstalled = packageResult.Value != DownloadResult.Ok;
+                        firmware.IsInstalled = packageResult.Value == DownloadResult.Success;
+                        firmware.IsNotInstalled = packageResult.Value != DownloadResult.Success;
 
                         if (firmware.IsInstalled)
                         {
@@ -120,7 +120,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                 }
             }
 
-            return DownloadResult.Ok;
+            return DownloadResult.Success;
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
 
             foreach (var packageResult in packagesDownloadResults)
             {
-                if (packageResult.Value == DownloadResult.Ok)
+                if (packageResult.Value == DownloadResult.Success)
                 {
                     var packagePath = Path.Combine(Configuration.Default.AutoDetectionFirmwareFilesPath,
                         package.Metadata.Title, package.Id,
@@ -173,7 +173,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                     return packageResult.Value;
             }
 
-            return DownloadResult.Ok;
+            return DownloadResult.Success;
         }
 
         /// <summary>

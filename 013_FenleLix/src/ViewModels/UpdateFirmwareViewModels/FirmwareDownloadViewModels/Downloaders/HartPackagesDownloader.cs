@@ -54,8 +54,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                     {
                         // Both flags are set so that exactly one of them is true; any non-Ok
                         // result counts as not installed.
-                        firmware.IsInstalled = packageResult.Value == DownloadResult.Ok;
-                        firmware.IsNotInstalled = packageResult.Value != DownloadResult.Ok;
+                        firmware.IsInstalled = packageResult.Value == DownloadResult.Success;
+                        firmware.IsNotInstalled = packageResult.Value != DownloadResult.Success;
 
                         if (firmware.IsInstalled)
                         {
@@ -70,7 +70,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                     }
                 }
             }
-            return DownloadResult.Ok;
+            return DownloadResult.Success;
         }
 
         private void RefreshConfiguration()

@@ -38,7 +38,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
 			{
 				foreach (AutoUpdateFirmwareInfo firmware in firmwares)
 				{
-					if (downloadResult.Value == DownloadResult.Failure)
+					if (downloadResult.Value == DownloadResult.Error)
 						return downloadResult.Value;
 
 					// Results are keyed by package Id, so each result applies only to the firmware
@@ -46,8 +46,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
 					if (downloadResult.Key != firmware.Package.Id)
 						continue;
 
-					firmware.IsInstalled = downloadResult.Value == DownloadResult.Successful;
-					firmware.IsNotInstalled = downloadResult.Value != DownloadResult.Successful;
+					firmware.IsInstalled = downloadResult.Value == DownloadResult.Success;
+					firmware.IsNotInstalled = downloadResult.Value != DownloadResult.Success;
 					if (firmware.IsInstalled)
 					{
 						// Files are looked up under Title\Id.Version, for example "Pack\Abc.1.2.0"
@@ -83,7 +83,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
 				}
 			}
 
-			return DownloadResult.Successful;
+			return DownloadResult.Success;
 		}
 
 		
@@ -100,7 +100,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
 
             foreach (KeyValuePair<string, DownloadResult> downloadResult in results)
             {
-                if (downloadResult.Value == DownloadResult.Successful)
+                if (downloadResult.Value == DownloadResult.Success)
                 {
                     var firmwareFilParentPath = Path.Combine(new[] { Configuration.Default.JalmenexFirmwareFilesPath, package.Title, $"{package.Id}.{package.Version}" });
                     var firmwareConfigParentPath = Path.Combine(new[] { Configuration.Default.JalmenexDevicesConfigurationPath, package.Title, $"{package.Id}.{package.Version}" });
@@ -131,7 +131,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                 }
             }
 
-            return DownloadResult.Successful;
+            return DownloadResult.Success;
         }
 
 		/// <summary>

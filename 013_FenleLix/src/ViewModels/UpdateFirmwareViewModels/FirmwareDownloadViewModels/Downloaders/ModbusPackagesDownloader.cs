@@ -48,8 +48,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                     if (packageResult.Key == firmware.Package.Id)
                     {
                         // Any result that is not Ok leaves the firmware marked as not installed.
-                        firmware.IsInstalled = packageResult.Value == DownloadResult.Ok;
-                        firmware.IsNotInstalled = packageResult.Value != DownloadResult.Ok;
+                        firmware.IsInstalled = packageResult.Value == DownloadResult.Success;
+                        firmware.IsNotInstalled = packageResult.Value != DownloadResult.Success;
 
                         if (firmware.IsInstalled)
                         {
@@ -62,7 +62,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                     }
                 }
             }
-            return DownloadResult.Ok;
+            return DownloadResult.Success;
         }
 
         private void RefreshConfiguration()

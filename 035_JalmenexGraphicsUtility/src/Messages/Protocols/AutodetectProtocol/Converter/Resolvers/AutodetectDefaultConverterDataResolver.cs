@@ -13,14 +13,14 @@ public class AutodetectDefaultConverterDataResolver : IAutodetectConverterDataRe
 {
     private readonly List<ElementType> _types =
     [
-        ElementType.eFloat,
-        ElementType.eUInteger,
-        ElementType.eInteger,
-        ElementType.eDate,
-        ElementType.eTime,
-        ElementType.eTStamp,
-        ElementType.eByteArray,
-        ElementType.eIpAddress
+        ElementType.Float,
+        ElementType.Unsigned,
+        ElementType.Signed,
+        ElementType.Date,
+        ElementType.Time,
+        ElementType.DateTime,
+        ElementType.Stream,
+        ElementType.IpAddress
     ];
 
     public bool IsForParameter(Parameter parameter)
@@ -38,14 +38,14 @@ public class AutodetectDefaultConverterDataResolver : IAutodetectConverterDataRe
         {
             Dictionary<ElementType, Type> parameterTypeToConverterType = new()
             {
-                { ElementType.eFloat, typeof(FloatModbusConveter) },
-                { ElementType.eUInteger, typeof(UnsignedModbusConverter) },
-                { ElementType.eInteger, typeof(SignedModbusConverter) },
-                { ElementType.eDate, typeof(DateConveter) },
-                { ElementType.eTStamp, typeof(DateTimeConveter) },
-                { ElementType.eTime, typeof(TimeConverter) },
-                { ElementType.eByteArray, typeof(StreamConveter) },
-                { ElementType.eIpAddress, typeof(IpAddressConverter) },
+                { ElementType.Float, typeof(FloatModbusConveter) },
+                { ElementType.Unsigned, typeof(UnsignedModbusConverter) },
+                { ElementType.Signed, typeof(SignedModbusConverter) },
+                { ElementType.Date, typeof(DateConveter) },
+                { ElementType.DateTime, typeof(DateTimeConveter) },
+                { ElementType.Time, typeof(TimeConverter) },
+                { ElementType.Stream, typeof(StreamConveter) },
+                { ElementType.IpAddress, typeof(IpAddressConverter) },
             };
             // Types outside the map, such as eEnum or eString, are left to the specialised
             // resolvers.

@@ -14,7 +14,7 @@ public class AutodetectEnumConverterDataResolver : IAutodetectConverterDataResol
 {
     public bool IsForParameter(Parameter parameter)
     {
-        return GetAutodetectConverterData(parameter) != null && parameter.ParameterType == ElementType.eEnum;
+        return GetAutodetectConverterData(parameter) != null && parameter.ParameterType == ElementType.Enum;
     }
 
     public AutodetectConverterDataBase GetConverterData(Parameter parameter)

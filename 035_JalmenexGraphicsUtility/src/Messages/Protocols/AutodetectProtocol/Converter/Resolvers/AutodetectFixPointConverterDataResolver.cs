@@ -11,11 +11,11 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.AutodetectProtocol.Convert
 /// </summary>
 public class AutodetectFixPointConverterDataResolver : IAutodetectConverterDataResolver
 {
-    private const ElementType _elementType = ElementType.eFixPoint;
+    private const ElementType _elementType = ElementType.FixPoint;
 
     public bool IsForParameter(Parameter parameter)
     {
-        return GetAutodetectConverterData(parameter) != null && parameter.ParameterType == ElementType.eFixPoint;
+        return GetAutodetectConverterData(parameter) != null && parameter.ParameterType == ElementType.FixPoint;
     }
 
     public AutodetectConverterDataBase GetConverterData(Parameter parameter)

@@ -11,11 +11,11 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.AutodetectProtocol.Convert
 /// </summary>
 public class AutodetectStringsConverterDataResolver : IAutodetectConverterDataResolver
 {
-    private const ElementType _elementType = ElementType.eString;
+    private const ElementType _elementType = ElementType.String;
 
     public bool IsForParameter(Parameter parameter)
     {
-        return GetAutodetectConverterData(parameter) != null && parameter.ParameterType == ElementType.eString;
+        return GetAutodetectConverterData(parameter) != null && parameter.ParameterType == ElementType.String;
     }
 
     public AutodetectConverterDataBase GetConverterData(Parameter parameter)

@@ -14,7 +14,7 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol.Converter.R
         /// </summary>
         private HashSet<ElementType> types = new HashSet<ElementType>
         {
-            ElementType.Bool, ElementType.Float, ElementType.Int, ElementType.IpAdress, ElementType.MacAdress,
+            ElementType.Bool, ElementType.Float, ElementType.Signed, ElementType.IpAddress, ElementType.MacAdress,
             ElementType.Time, ElementType.Stream, ElementType.MSPLaboratory
         };
 

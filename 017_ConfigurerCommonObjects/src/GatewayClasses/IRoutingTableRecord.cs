@@ -1,0 +1,9 @@
+namespace Configurer.CommonObjects.GatewayClasses
+{
+    /// <summary>
+    /// One record of a gateway routing table.
+    /// </summary>
+    public interface IRoutingTableRecord
+    {
+    }
+}
