@@ -122,7 +122,7 @@ namespace Configurer.CommonObjects.CommunicationClasses
         }
 
         public DeviceOfflineCommunication(
-            IReadOnlyDictionary<string, IDeviceService> possbileServices,
+            IEnumerable<KeyValuePair<string, IDeviceService>> possbileServices,
             Bitmap onlineImage = null,
             Bitmap offlineImage = null,
             string offlineCommunicationName = "",

@@ -11,12 +11,14 @@ namespace Configurer.CommonObjects.Exceptions
         public Guid DeviceId { get;  }
         public string DeviceAddress { get; }
         public bool IsMxDevice { get; }
+        public bool IsRequestSerial { get; }
 
-        public DeviceConflictException(string deviceAddress, Guid deviceId, bool isMxDevice = false)
+        public DeviceConflictException(string deviceAddress, Guid deviceId, bool isMxDevice = false, bool isRequestSerial = false)
         {
             DeviceAddress = deviceAddress;
             DeviceId = deviceId;
             IsMxDevice = isMxDevice;
+            IsRequestSerial = isRequestSerial;
         }
 
         public DeviceConflictException(string deviceAddress, Guid deviceId, Exception innerException, bool isMxDevice = false) : base(deviceAddress, innerException)

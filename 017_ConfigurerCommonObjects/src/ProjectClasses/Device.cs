@@ -188,7 +188,7 @@ namespace Configurer.CommonObjects.ProjectClasses
         public IList<AdditionalStatus> Statuses { get; private set; }
 
         [DataMember]
-        public IList<IDeviceAdvancedInfo> DeviceAdvancedInfos { get; set; }
+        public List<IDeviceAdvancedInfo> DeviceAdvancedInfos { get; set; }
 
         [IgnoreDataMember] 
         private bool _isDeviceConflict;

@@ -44,7 +44,7 @@ namespace FenleLix.ViewModels.DeviceReplaceViewModels
                 // IsBusy is never reset in this method.
                 deviceViewModel.IsBusy = true;
 
-                var newDevice = await deviceViewModel.Device.DeviceCommunication.RereadDevice(password);
+                var newDevice = await deviceViewModel.Device.DeviceCommunication.RereadDevice(password, System.Threading.CancellationToken.None);
 
                 if (newDevice != null)
                 {

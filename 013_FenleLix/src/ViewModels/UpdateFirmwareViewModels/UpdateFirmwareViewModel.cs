@@ -191,7 +191,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
                 {// если конфликт разрешен вычитываем все параметры так как они могли измениться.
                     // Parameters are reread only in conflict resolution and only when the device
                     // is online without a conflict.
-                    await _device.ReadAllParameters();
+                    await _device.ReadParameters();
                 }
 
                 // OnlineWithConflict still counts as online; only the conflict flag tells the two

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.ProjectClasses;
 using NuGet;
 
@@ -18,6 +19,6 @@ namespace Configurer.CommonObjects.Services.FirmwareServices
         /// <summary>
         /// Extracts the name and version pair used for package lookup.
         /// </summary>
-        Tuple<string, string> GetDeviceInfo(Device device);
+        Task<DeviceInfoData> GetDeviceInfo(Device device);
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Configurer.CommonObjects.DeviceInfoClasses;
 using NuGet;
 using UIThemes;
 
@@ -15,5 +16,9 @@ namespace Configurer.CommonObjects.Services.FirmwareServices
         IFirmwareContent SelectedFirmware { get; set; }
         string FirmwareCategory { get; set; }
         string SelectedVersion { get; set; }
+        IEnumerable<IFirmwareContent> Firmwares { get; }
+
+        void ChangeSelectedFirmwareToUpdate(IFirmwareContent firmware, string version);
+        void SelectFirmwareToUpdate(DeviceInfoData deviceInfo);
     }
 }
