@@ -44,15 +44,15 @@ namespace FenleLix.ViewModels.DeviceReplaceViewModels
                 // IsBusy is never reset in this method.
                 deviceViewModel.IsBusy = true;
 
-                var newDevice = await deviceViewModel.Device.DeviceCommunication.RereadDevice(password);
+                var newDevice = await deviceViewModel.Device.DeviceCommunication.RereadDevice(password, System.Threading.CancellationToken.None);
 
                 if (newDevice != null)
                 {
                     var online = await newDevice.DeviceCommunication.CheckIsOnline();
                     // Conflict still counts as online, so parameters are read; the conflict is
                     // flagged separately.
-                    newDevice.IsDeviceOnline = online == DeviceOnlineStatus.Online || online == DeviceOnlineStatus.Conflict;
-                    newDevice.IsDeviceConflict = online == DeviceOnlineStatus.Conflict;
+                    newDevice.IsDeviceOnline = online == DeviceOnlineStatus.Online || online == DeviceOnlineStatus.OnlineTreeMismatch;
+                    newDevice.IsDeviceConflict = online == DeviceOnlineStatus.OnlineTreeMismatch;
                     newDevice.UserDeviceName = deviceViewModel.Device.UserDeviceName;
                     
                     if (newDevice.IsDeviceOnline)

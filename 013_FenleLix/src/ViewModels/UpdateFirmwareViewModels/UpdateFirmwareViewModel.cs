@@ -191,13 +191,13 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
                 {// если конфликт разрешен вычитываем все параметры так как они могли измениться.
                     // Parameters are reread only in conflict resolution and only when the device
                     // is online without a conflict.
-                    await _device.ReadAllParameters();
+                    await _device.ReadParameters();
                 }
 
                 // OnlineWithConflict still counts as online; only the conflict flag tells the two
                 // online states apart.
-                _device.IsDeviceOnline = status == DeviceOnlineStatus.Online || status == DeviceOnlineStatus.OnlineWithConflict;
-                _device.IsDeviceConflict = status == DeviceOnlineStatus.OnlineWithConflict;
+                _device.IsDeviceOnline = status == DeviceOnlineStatus.Online || status == DeviceOnlineStatus.OnlineTreeMismatch;
+                _device.IsDeviceConflict = status == DeviceOnlineStatus.OnlineTreeMismatch;
 
                 // Selected devices are refreshed only when the parent is the main window view
                 // model; any other parent skips it silently.
