@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
 
 namespace Adjustment.ModbusConfigurations {
    /// <summary>
@@ -8,12 +8,12 @@ namespace Adjustment.ModbusConfigurations {
    /// tied to that length for its whole life.
    /// </summary>
    public static class ModbusConverterFactory {
-      public static Converters.IModbusValueConverter GetConverter(ElementType type, int dataLength, DesiredViewType desired, Dictionary<int, string> errorCodeStrings) {
+      public static Converters.IModbusValueConverter GetConverter(ElementType type, int dataLength, ElementDesiredView desired, Dictionary<int, string> errorCodeStrings) {
          switch (type) {
             case ElementType.Float:
                // Only Float honours the error-code view; for every other type the desired view is
                // ignored.
-               if (desired == DesiredViewType.DecimalWithErrorCode) {
+               if (desired == ElementDesiredView.FloatWithErrorCode) {
                   return new Converters.DecimalWithErrorCodeConveter<Converters.FloatModbusConveter>(dataLength, errorCodeStrings);
                }
                return new Converters.FloatModbusConveter(dataLength);
@@ -36,7 +36,7 @@ namespace Adjustment.ModbusConfigurations {
             case ElementType.OpcTime:
                // OpcTime has no converter, so callers receive null and must handle it themselves.
                return null;
-            case ElementType.IpAddress32:
+            case ElementType.IpAddress:
                return new Converters.IpAddressConverter();
             default:
                // Any ElementType without a case here fails immediately instead of returning a

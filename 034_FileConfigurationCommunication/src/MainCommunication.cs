@@ -25,8 +25,8 @@ using CommonFileConfigurationCommunication.ViewModels;
 using CommonFileConfigurationCommunication.Views;
 using CommunicationsUiControls.ViewModels;
 using FindViewModel = CommonFileConfigurationCommunication.ViewModels.FindViewModel;
-using Jalmenex.Common.ModbusConfigurations.Communications;
-using Jalmenex.Common.ModbusConfigurations.Converters;
+using Adjustment.ModbusConfigurations.Communications;
+using Adjustment.ModbusConfigurations.Converters;
 using Jalmenex.Common.Tools.Logging;
 using System.IO.Ports;
 

@@ -10,7 +10,7 @@ namespace Adjustment.ModbusConfigurations.Communications
     [DataContract]
     public class ModbusInputRegistersCommunication : ModbusParameterCommunication
     {
-        public override string ReadFunctionName => Resources.ReadDiscreteInputsFunction;
+        public override string ReadFunctionName => Resources.ReadInputRegistersFunction;
 
         public override string WriteFunctionName => Resources.NoName;
 
@@ -54,7 +54,7 @@ namespace Adjustment.ModbusConfigurations.Communications
             // built, so {AB, CD} becomes {CD, AB}.
             if (!IsLittleEndianWords)
             {
-                ushortData.WordSwap();
+                ModbusExtensions.WordSwap(ushortData);
             }
 
             byte[] data = ushortData.FromModbusUshorts();

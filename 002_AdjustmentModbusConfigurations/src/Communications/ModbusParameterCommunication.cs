@@ -1,7 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
-using CalibrationUtilityTool.CommonObject.Communication;
+using Configurer.CommonObjects.CommunicationClasses;
 using Adjustment.ModbusConfigurations.Converters;
 using Modbus.Device;
 
@@ -55,6 +56,18 @@ namespace Adjustment.ModbusConfigurations.Communications
 
 
         public bool IsLittleEndianWords => _isLittleEndianWords;
+
+        [IgnoreDataMember]
+        public List<Type> KnownTypes
+        {
+            get
+            {
+                var types = new List<Type> {GetType()};
+                if (_converter != null)
+                    types.Add(_converter.GetType());
+                return types;
+            }
+        }
 
         #endregion
 

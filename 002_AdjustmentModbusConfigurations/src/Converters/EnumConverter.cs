@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
-using CalibrationUtilityTool.CommonObject.ValueTypes;
+using Configurer.CommonObjects.ValueTypes;
 
 namespace Adjustment.ModbusConfigurations.Converters {
    /// <summary>
@@ -35,5 +35,10 @@ namespace Adjustment.ModbusConfigurations.Converters {
       }
 
       public string ValueType => "EnumValue";
+
+      /// <summary>
+      /// ConvertBack always writes two bytes.
+      /// </summary>
+      public int GetDataLength() => 2;
    }
 }

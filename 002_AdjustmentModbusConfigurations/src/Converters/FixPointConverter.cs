@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Adjustment.ModbusConfigurations.Converters;
-using CalibrationUtilityTool.CommonObject.ValueTypes;
+using Configurer.CommonObjects.ValueTypes;
 
 namespace Adjustment.ModbusConfigurations.Converters {
    /// <summary>
@@ -34,5 +34,7 @@ namespace Adjustment.ModbusConfigurations.Converters {
       }
 
       public string ValueType => $"FixPoint {_dataLength * 8}";
+
+      public int GetDataLength() => _dataLength;
    }
 }

@@ -49,5 +49,7 @@ namespace Adjustment.ModbusConfigurations.Converters {
       }
 
       public override string ValueType => $"Float {_dataLength * 8}";
+
+      public int GetDataLength() => _dataLength;
    }
 }

@@ -6,7 +6,7 @@ namespace Adjustment.ModbusConfigurations.Converters {
    [DataContract]
    public class SignedModbusConverter : BaseSimpleTypeConverter {
       [DataMember]
-      protected readonly int DataLength;
+      public readonly int DataLength;
 
       public SignedModbusConverter(int dataLength) {
          DataLength = dataLength;

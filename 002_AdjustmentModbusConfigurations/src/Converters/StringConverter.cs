@@ -2,7 +2,8 @@ using System;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
-using CalibrationUtilityTool.CommonTools;
+using Jalmenex.Common.Tools.Extensions;
+using Jalmenex.Configuration;
 
 namespace Adjustment.ModbusConfigurations.Converters {
    [DataContract]
@@ -46,5 +47,12 @@ namespace Adjustment.ModbusConfigurations.Converters {
       }
 
       public override string ValueType => $"String {_dataLength}";
+
+      public int GetDataLength() => _dataLength;
+
+      /// <summary>
+      /// The code page the text is read and written in.
+      /// </summary>
+      public int GetTable() => _table;
    }
 }

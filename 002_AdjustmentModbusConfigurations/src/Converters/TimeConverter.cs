@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Adjustment.ModbusConfigurations.Converters;
-using CalibrationUtilityTool.CommonObject.ValueTypes;
+using Configurer.CommonObjects.ValueTypes;
 
 namespace Adjustment.ModbusConfigurations.Converters {
    [DataContract]

@@ -6,7 +6,7 @@ namespace Adjustment.ModbusConfigurations.Converters {
    [DataContract]
    public class UnsignedModbusConverter : BaseSimpleTypeConverter {
       [DataMember]
-      protected readonly int DataLength;
+      public readonly int DataLength;
 
       public UnsignedModbusConverter(int dataLength) {
          DataLength = dataLength;

@@ -1,6 +1,6 @@
 using CommonMxCommunication.DeviceStructs.Sniffer;
 using Configurer.CommonObjects.GatewayClasses;
-using Jalmenex.Common.ModbusConfigurations.Frames;
+using Adjustment.ModbusConfigurations.Frames;
 using FenleLix.Localization.Properties;
 using System;
 using System.Linq;

@@ -1,6 +1,6 @@
 using CommonMxCommunication.DeviceStructs.Sniffer;
 using Configurer.CommonObjects.GatewayClasses;
-using Jalmenex.Common.ModbusConfigurations.Interfaces;
+using Adjustment.ModbusConfigurations.Interfaces;
 
 namespace FenleLix.GatewayModel
 {

@@ -1,6 +1,6 @@
 using CommonMxCommunication.DeviceStructs.Sniffer;
 using Configurer.CommonObjects.GatewayClasses;
-using Jalmenex.Common.ModbusConfigurations.DeviceStructs;
+using Adjustment.ModbusConfigurations.DeviceStructs;
 
 namespace FenleLix.GatewayModel
 {

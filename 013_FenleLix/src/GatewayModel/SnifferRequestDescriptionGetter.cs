@@ -1,7 +1,7 @@
 using Modbus.Message;
-using Jalmenex.Common.ModbusConfigurations.DeviceStructs;
-using Jalmenex.Common.ModbusConfigurations.Frames;
-using Jalmenex.Common.ModbusConfigurations.Interfaces;
+using Adjustment.ModbusConfigurations.DeviceStructs;
+using Adjustment.ModbusConfigurations.Frames;
+using Adjustment.ModbusConfigurations.Interfaces;
 using FenleLix.Localization.Properties;
 using System;
 using System.Linq;

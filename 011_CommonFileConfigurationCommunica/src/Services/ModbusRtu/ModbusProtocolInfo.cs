@@ -6,7 +6,7 @@ using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.Services;
 using FenleLix.Localization.Properties;
-using Jalmenex.Common.ModbusConfigurations.Communications;
+using Adjustment.ModbusConfigurations.Communications;
 
 namespace CommonFileConfigurationCommunication.Services.ModbusRtu
 {

@@ -1,7 +1,7 @@
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
-using Jalmenex.Common.ModbusConfigurations.Frames;
-using Jalmenex.Common.ModbusConfigurations.Interfaces;
+using Adjustment.ModbusConfigurations.Frames;
+using Adjustment.ModbusConfigurations.Interfaces;
 using FenleLix.Localization.Properties;
 using FenleLix.GatewayModel;
 

@@ -1,7 +1,7 @@
 using Configurer.CommonObjects.Services;
 using CommonMxCommunication.DeviceStructs.Sniffer;
 using CommonMxCommunication.Factories.Sniffer;
-using Jalmenex.Common.ModbusConfigurations.Frames;
+using Adjustment.ModbusConfigurations.Frames;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
 using DevExpress.Xpf.Bars;

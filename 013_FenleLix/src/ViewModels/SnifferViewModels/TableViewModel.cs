@@ -9,7 +9,7 @@ using FenleLix.Localization.Properties;
 using DevExpress.Xpf.CodeView;
 using FenleLix.GatewayModel;
 using Jalmenex.Common.Tools.Logging;
-using Jalmenex.Common.ModbusConfigurations.Frames;
+using Adjustment.ModbusConfigurations.Frames;
 
 namespace FenleLix.ViewModels.SnifferViewModels
 {

@@ -32,7 +32,7 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol
         /// </summary>
         public bool IsParameterSatisfied(Parameter parameter)
         {
-            return parameter.CommunicationParameters is Common.ModbusConfigurations.Communications
+            return parameter.CommunicationParameters is Adjustment.ModbusConfigurations.Communications
                 .ModbusParameterCommunication;
         }
 
@@ -44,7 +44,7 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol
         public ParameterMessage GetParameterMessage(Parameter parameter)
         {
             var modbusCommunication =
-                parameter.CommunicationParameters as Common.ModbusConfigurations.Communications
+                parameter.CommunicationParameters as Adjustment.ModbusConfigurations.Communications
                     .ModbusParameterCommunication;
 
             if (modbusCommunication == null)
@@ -93,17 +93,17 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol
         }
 
         private static CommonConfiguration.Communications.ModbusReadCommand GetModbusReadCommand(
-            Common.ModbusConfigurations.Communications.ModbusParameterCommunication paramCommunication)
+            Adjustment.ModbusConfigurations.Communications.ModbusParameterCommunication paramCommunication)
         {
             // Subclass checks decide the read command. Any communication that is not coils,
             // discrete inputs or holding registers is read as input registers.
             switch (paramCommunication)
             {
-                case Common.ModbusConfigurations.Communications.ModbusCoilsCommunication _:
+                case Adjustment.ModbusConfigurations.Communications.ModbusCoilsCommunication _:
                     return CommonConfiguration.Communications.ModbusReadCommand.Coils;
-                case Common.ModbusConfigurations.Communications.ModbusDiscreteInputsCommunication _:
+                case Adjustment.ModbusConfigurations.Communications.ModbusDiscreteInputsCommunication _:
                     return CommonConfiguration.Communications.ModbusReadCommand.DiscreteInput;
-                case Common.ModbusConfigurations.Communications.ModbusHoldingRegistryCommunication _:
+                case Adjustment.ModbusConfigurations.Communications.ModbusHoldingRegistryCommunication _:
                     return CommonConfiguration.Communications.ModbusReadCommand.Holding;
                 default:
                     return CommonConfiguration.Communications.ModbusReadCommand.Input;

@@ -1,6 +1,6 @@
 using Configurer.CommonObjects.ConfigurationClasses;
-using Jalmenex.Common.ModbusConfigurations.Communications;
-using Jalmenex.Common.ModbusConfigurations.Converters;
+using Adjustment.ModbusConfigurations.Communications;
+using Adjustment.ModbusConfigurations.Converters;
 
 namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol.Converter
 {

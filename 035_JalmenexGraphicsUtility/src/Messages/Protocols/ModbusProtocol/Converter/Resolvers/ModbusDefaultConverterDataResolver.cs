@@ -36,14 +36,14 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol.Converter.R
             // settings instead. Any other converter, or none, yields 0.
             var dataLength = converter switch
             {
-                Common.ModbusConfigurations.Converters.SignedModbusConverter s => s?.DataLength ?? 0,
-                Common.ModbusConfigurations.Converters.UnsignedModbusConverter s => s?.DataLength ?? 0,
-                Common.ModbusConfigurations.Converters.FloatModbusConveter s => s?.GetDataLength() ?? 0,
-                Common.ModbusConfigurations.Converters.EnumConverter s => s?.GetDataLength() ?? 0,
-                Common.ModbusConfigurations.Converters.StringConverter s => s?.GetDataLength() ?? 0,
-                Common.ModbusConfigurations.Converters.FixPointConverter s => s?.GetDataLength() ?? 0,
-                Common.ModbusConfigurations.Converters.IpAddressConverter _ => paramCommunication?.DataLength ?? 0,
-                Common.ModbusConfigurations.Converters.StreamConveter _ => paramCommunication?.DataLength ?? 0,
+                Adjustment.ModbusConfigurations.Converters.SignedModbusConverter s => s?.DataLength ?? 0,
+                Adjustment.ModbusConfigurations.Converters.UnsignedModbusConverter s => s?.DataLength ?? 0,
+                Adjustment.ModbusConfigurations.Converters.FloatModbusConveter s => s?.GetDataLength() ?? 0,
+                Adjustment.ModbusConfigurations.Converters.EnumConverter s => s?.GetDataLength() ?? 0,
+                Adjustment.ModbusConfigurations.Converters.StringConverter s => s?.GetDataLength() ?? 0,
+                Adjustment.ModbusConfigurations.Converters.FixPointConverter s => s?.GetDataLength() ?? 0,
+                Adjustment.ModbusConfigurations.Converters.IpAddressConverter _ => paramCommunication?.DataLength ?? 0,
+                Adjustment.ModbusConfigurations.Converters.StreamConveter _ => paramCommunication?.DataLength ?? 0,
                 _ => 0
             };
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.ValueTypes;
-using Jalmenex.Common.ModbusConfigurations.Converters;
+using Adjustment.ModbusConfigurations.Converters;
 using Jalmenex.GraphicsUtility.AddParameterMesage.Models;
 using Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol.Converter.Models;
 

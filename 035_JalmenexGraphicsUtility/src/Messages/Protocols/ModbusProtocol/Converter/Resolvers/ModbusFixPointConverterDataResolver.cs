@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Configurer.CommonObjects.ConfigurationClasses;
-using Jalmenex.Common.ModbusConfigurations.Converters;
+using Adjustment.ModbusConfigurations.Converters;
 using Jalmenex.GraphicsUtility.AddParameterMesage.Models;
 using Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol.Converter.Models;
 

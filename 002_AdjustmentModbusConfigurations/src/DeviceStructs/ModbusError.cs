@@ -1,0 +1,11 @@
+using Modbus.Message;
+
+namespace Adjustment.ModbusConfigurations.DeviceStructs
+{
+    /// <summary>
+    /// An exception response read from a captured frame.
+    /// </summary>
+    public class ModbusError : SlaveExceptionResponse
+    {
+    }
+}

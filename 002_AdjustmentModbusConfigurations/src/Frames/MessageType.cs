@@ -1,0 +1,8 @@
+namespace Adjustment.ModbusConfigurations.Frames
+{
+    public enum MessageType
+    {
+        Request,
+        Response
+    }
+}
