@@ -1,3 +1,4 @@
+using System;
 using System.IO.Ports;
 using System.Net;
 using System.Threading;
@@ -41,6 +42,20 @@ namespace Modbus.Tests
             Assert.True(serialNew.Transport.IsOpen && tcpNew.Transport.Connected);
             CommunicationPool.ReleaseConnection(serialNew);
             CommunicationPool.ReleaseConnection(tcpNew);
+        }
+
+        [Fact]
+        public async Task DroppedTcpLinkIsClosedNotLent()
+        {
+            var tcp = await CommunicationPool.GetTcpConnection(IPAddress.Loopback, _lines.TcpPort);
+            CommunicationPool.ReleaseConnection(tcp);
+            tcp.Transport.Client.Disconnect(false);
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => CommunicationPool.GetTcpConnection(IPAddress.Loopback, _lines.TcpPort));
+            Assert.Null(tcp.Transport.Client);
+            var fresh = await CommunicationPool.GetTcpConnection(IPAddress.Loopback, _lines.TcpPort);
+            Assert.NotSame(tcp, fresh);
+            CommunicationPool.ReleaseConnection(fresh);
         }
     }
 }
