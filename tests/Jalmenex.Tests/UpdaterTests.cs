@@ -72,7 +72,7 @@ namespace Jalmenex.Tests
                 Assert.Equal(2, done.Task.Result.Count);
                 Assert.Equal("new content", File.ReadAllText(Path.Combine(_local, "app.txt")));
                 Assert.False(File.Exists(Path.Combine(_local, "obsolete.txt")));
-                Assert.Contains("Обновление 2 из 2...", host.Texts);
+                Assert.True(SpinWait.SpinUntil(() => { lock (host.Texts) return host.Texts.Contains("Обновление 2 из 2..."); }, 5000));
                 Assert.False(loader.ExistUpdates(_local));
             }
         }
