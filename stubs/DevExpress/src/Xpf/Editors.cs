@@ -1,0 +1,61 @@
+// Stand-in for DevExpress.Xpf.Editors: plain WPF controls with the members the views and code use.
+using System.Collections;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DevExpress.Xpf.Editors
+{
+    public class BaseEdit : Control
+    {
+        public static readonly DependencyProperty EditValueProperty =
+            DependencyProperty.Register("EditValue", typeof(object), typeof(BaseEdit), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public object EditValue
+        {
+            get => GetValue(EditValueProperty);
+            set => SetValue(EditValueProperty, value);
+        }
+    }
+
+    public class TextEdit : BaseEdit
+    {
+        public string SelectedText { get; set; }
+    }
+
+    public class PasswordBoxEdit : TextEdit { }
+
+    public class PopupBaseEdit : TextEdit
+    {
+        public static readonly RoutedEvent PopupOpenedEvent =
+            EventManager.RegisterRoutedEvent("PopupOpened", RoutingStrategy.Direct, typeof(RoutedEventHandler), typeof(PopupBaseEdit));
+
+        public event RoutedEventHandler PopupOpened
+        {
+            add => AddHandler(PopupOpenedEvent, value);
+            remove => RemoveHandler(PopupOpenedEvent, value);
+        }
+    }
+
+    public class ListBoxEdit : BaseEdit
+    {
+        public static readonly DependencyProperty ItemsSourceProperty =
+            DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(ListBoxEdit), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty SelectedItemProperty =
+            DependencyProperty.Register("SelectedItem", typeof(object), typeof(ListBoxEdit), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public IEnumerable ItemsSource
+        {
+            get => (IEnumerable)GetValue(ItemsSourceProperty);
+            set => SetValue(ItemsSourceProperty, value);
+        }
+
+        public object SelectedItem
+        {
+            get => GetValue(SelectedItemProperty);
+            set => SetValue(SelectedItemProperty, value);
+        }
+
+        public IList SelectedItems { get; } = new System.Collections.ObjectModel.ObservableCollection<object>();
+    }
+}
