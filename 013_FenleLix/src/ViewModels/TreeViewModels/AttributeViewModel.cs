@@ -143,12 +143,12 @@ namespace FenleLix.ViewModels.TreeViewModels
         {
             get
             {
-                // Error is always empty here, so in practice Status is only Changed or Verified.
+                // Error is always empty here, so in practice Status is only Changed or Normal.
                 if (!string.IsNullOrEmpty(Error))
                     return Statuses.Error;
                 else if (IsChanged)
                     return Statuses.Changed;
-                else return Statuses.Verified;
+                else return Statuses.Normal;
             }
         }
 

@@ -9,8 +9,8 @@ using PluginsCommonAccessLibrary;
 namespace FenleLix.ViewModels.TreeViewModels
 {
     /// <summary>
-    /// Folder node whose status is rolled up from its children: any Error wins over any Edited,
-    /// otherwise Notedited.
+    /// Folder node whose status is rolled up from its children: any Error wins over any Changed,
+    /// otherwise Normal.
     /// </summary>
     public class ParameterCatalogueViewModel : BaseTreeNodeViewModel, ITreeNodeCatalog
     {
@@ -90,13 +90,13 @@ namespace FenleLix.ViewModels.TreeViewModels
             {
                 Status = Statuses.Error;
             }
-            else if (Children.Any(cat => cat.Status == Statuses.Edited))
+            else if (Children.Any(cat => cat.Status == Statuses.Changed))
             {
-                Status = Statuses.Edited;
+                Status = Statuses.Changed;
             }
             else
             {
-                Status = Statuses.Notedited;
+                Status = Statuses.Normal;
             }
 
             OnPropertyChanged(() => IsChanged);
@@ -119,13 +119,13 @@ namespace FenleLix.ViewModels.TreeViewModels
             {
                 Status = Statuses.Error;
             }
-            else if (Children.Any(cat => cat.Status == Statuses.Edited))
+            else if (Children.Any(cat => cat.Status == Statuses.Changed))
             {
-                Status = Statuses.Edited;
+                Status = Statuses.Changed;
             }
             else
             {
-                Status = Statuses.Notedited;
+                Status = Statuses.Normal;
             }
         }
 
@@ -153,21 +153,21 @@ namespace FenleLix.ViewModels.TreeViewModels
         {
             get
             {
-                // Notset acts as "not computed yet": the first read derives the status from the
+                // Unknown acts as "not computed yet": the first read derives the status from the
                 // children without raising PropertyChanged.
-                if (_status == Statuses.Notset)
+                if (_status == Statuses.Unknown)
                 {
                     if (Children.Any(cat => cat.Status == Statuses.Error))
                     {
                         _status = Statuses.Error;
                     }
-                    else if (Children.Any(cat => cat.Status == Statuses.Edited))
+                    else if (Children.Any(cat => cat.Status == Statuses.Changed))
                     {
-                        _status = Statuses.Edited;
+                        _status = Statuses.Changed;
                     }
                     else
                     {
-                        _status = Statuses.Notedited;
+                        _status = Statuses.Normal;
                     }
                 }
 

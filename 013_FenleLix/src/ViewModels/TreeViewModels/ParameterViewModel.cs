@@ -196,10 +196,10 @@ namespace FenleLix.ViewModels.TreeViewModels
                 }
                 if (Parameter.Status is EditedStatus)
                 {
-                    return Statuses.Edited;
+                    return Statuses.Changed;
                 }
 
-                return Statuses.Notedited;
+                return Statuses.Normal;
             }
         }
 
