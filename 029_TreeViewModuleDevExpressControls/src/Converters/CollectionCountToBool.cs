@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using TreeViewModule.DevExpressControls.ViewModels;
+using Jalmenex.UI.Framework.Converters;
 
 namespace TreeViewModule.DevExpressControls.Converters
 {

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using PluginsCommonAccessLibrary;
 using PluginsCommonAccessLibrary.BaseValueTypes;
+using Jalmenex.UI.Framework.Converters;
 
 namespace TreeViewModule.DevExpressControls.Converters
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using PluginsCommonAccessLibrary;
+using Jalmenex.UI.Framework.Converters;
 
 namespace TreeViewModule.DevExpressControls.Converters
 {

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using PluginsCommonAccessLibrary;
+using Jalmenex.UI.Framework.Converters;
 
 namespace TreeViewModule.DevExpressControls.Converters
 {

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Text;
 using System.Windows.Controls;
 using PluginsCommonAccessLibrary.BaseValueTypes;
+using Jalmenex.UI.Framework.Converters;
 
 namespace TreeViewModule.DevExpressControls.Converters
 {

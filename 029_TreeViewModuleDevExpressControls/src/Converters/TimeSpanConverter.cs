@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using PluginsCommonAccessLibrary.BaseValueTypes;
 using TreeViewModule.DevExpressControls.ExtensionMethods;
+using Jalmenex.UI.Framework.Converters;
 
 namespace TreeViewModule.DevExpressControls.Converters
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 
-namespace CommonFileConfigurationCommunication.ViewModels
+namespace Jalmenex.UI.Framework.ViewModels
 {
     /// <summary>
     /// Pairs a displayed title with the value it selects. ToString returns the title so that

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Markup;
 
-namespace TreeViewModule.DevExpressControls.Converters
+namespace Jalmenex.UI.Framework.Converters
 {
     /// <summary>
     /// Lets a converter be written directly in XAML as a markup extension. Every use of one T
