@@ -17,7 +17,7 @@ namespace DevExpress.Mvvm
         bool IsExecuting { get; }
     }
 
-    public abstract class CommandBase : IDelegateCommand
+    public abstract class CommandBase<T> : IDelegateCommand
     {
         private readonly bool _useCommandManager;
         private EventHandler _canExecuteChanged;
@@ -76,7 +76,7 @@ namespace DevExpress.Mvvm
         }
     }
 
-    public class DelegateCommand<T> : CommandBase
+    public class DelegateCommand<T> : CommandBase<T>
     {
         private readonly Action<T> _execute;
         private readonly Func<T, bool> _canExecute;
@@ -118,7 +118,7 @@ namespace DevExpress.Mvvm
     /// <summary>
     /// Runs a task; while it runs the command cannot be executed again unless allowMultipleExecution is set.
     /// </summary>
-    public class AsyncCommand : CommandBase, IAsyncCommand
+    public class AsyncCommand : CommandBase<object>, IAsyncCommand
     {
         private readonly Func<Task> _execute;
         private readonly Func<bool> _canExecute;

@@ -1,5 +1,6 @@
 // Stand-in for DevExpress.Xpf.Editors: plain WPF controls with the members the views and code use.
 using System.Collections;
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -56,6 +57,6 @@ namespace DevExpress.Xpf.Editors
             set => SetValue(SelectedItemProperty, value);
         }
 
-        public IList SelectedItems { get; } = new System.Collections.ObjectModel.ObservableCollection<object>();
+        public ObservableCollection<object> SelectedItems { get; } = new ObservableCollection<object>();
     }
 }
