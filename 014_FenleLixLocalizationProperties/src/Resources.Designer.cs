@@ -355,6 +355,12 @@ namespace FenleLix.Localization.Properties {
             }
         }
         
+        public static string CaseManagerUnknownСontainerNameTxt {
+            get {
+                return ResourceManager.GetString("CaseManagerUnknownСontainerNameTxt", resourceCulture);
+            }
+        }
+        
         public static string Category {
             get {
                 return ResourceManager.GetString("Category", resourceCulture);
@@ -571,6 +577,24 @@ namespace FenleLix.Localization.Properties {
             }
         }
         
+        public static string ConfigurationProtocol_CalibrationFileWasNotFound {
+            get {
+                return ResourceManager.GetString("ConfigurationProtocol_CalibrationFileWasNotFound", resourceCulture);
+            }
+        }
+        
+        public static string ConfigurationProtocol_CalibrationTreeCountsError {
+            get {
+                return ResourceManager.GetString("ConfigurationProtocol_CalibrationTreeCountsError", resourceCulture);
+            }
+        }
+        
+        public static string ConfigurationProtocol_CalibrationTreeLimitsError {
+            get {
+                return ResourceManager.GetString("ConfigurationProtocol_CalibrationTreeLimitsError", resourceCulture);
+            }
+        }
+        
         public static string ConfigurationProtocol_CodesysChannelModificator {
             get {
                 return ResourceManager.GetString("ConfigurationProtocol_CodesysChannelModificator", resourceCulture);
@@ -655,15 +679,33 @@ namespace FenleLix.Localization.Properties {
             }
         }
         
+        public static string ConfigurationProtocol_DeviceFactoryIdParameterName {
+            get {
+                return ResourceManager.GetString("ConfigurationProtocol_DeviceFactoryIdParameterName", resourceCulture);
+            }
+        }
+        
         public static string ConfigurationProtocol_DeviceInfoContainerServiceNotFound {
             get {
                 return ResourceManager.GetString("ConfigurationProtocol_DeviceInfoContainerServiceNotFound", resourceCulture);
             }
         }
         
+        public static string ConfigurationProtocol_DeviceNameParameterName {
+            get {
+                return ResourceManager.GetString("ConfigurationProtocol_DeviceNameParameterName", resourceCulture);
+            }
+        }
+        
         public static string ConfigurationProtocol_DeviceVersionNotSupportedError {
             get {
                 return ResourceManager.GetString("ConfigurationProtocol_DeviceVersionNotSupportedError", resourceCulture);
+            }
+        }
+        
+        public static string ConfigurationProtocol_DeviceVersionParameterName {
+            get {
+                return ResourceManager.GetString("ConfigurationProtocol_DeviceVersionParameterName", resourceCulture);
             }
         }
         
@@ -778,6 +820,12 @@ namespace FenleLix.Localization.Properties {
         public static string ConfigurationProtocol_InvalidArgument {
             get {
                 return ResourceManager.GetString("ConfigurationProtocol_InvalidArgument", resourceCulture);
+            }
+        }
+        
+        public static string ConfigurationProtocol_LocalizationFileWasNotFound {
+            get {
+                return ResourceManager.GetString("ConfigurationProtocol_LocalizationFileWasNotFound", resourceCulture);
             }
         }
         
@@ -2293,6 +2341,12 @@ namespace FenleLix.Localization.Properties {
             }
         }
         
+        public static string Inputs {
+            get {
+                return ResourceManager.GetString("Inputs", resourceCulture);
+            }
+        }
+        
         public static string IpAddress {
             get {
                 return ResourceManager.GetString("IpAddress", resourceCulture);
@@ -2548,6 +2602,12 @@ namespace FenleLix.Localization.Properties {
         public static string ModbusWriteFunction {
             get {
                 return ResourceManager.GetString("ModbusWriteFunction", resourceCulture);
+            }
+        }
+        
+        public static string MxProtocol {
+            get {
+                return ResourceManager.GetString("MxProtocol", resourceCulture);
             }
         }
         
@@ -2824,6 +2884,12 @@ namespace FenleLix.Localization.Properties {
         public static string OperationFailed {
             get {
                 return ResourceManager.GetString("OperationFailed", resourceCulture);
+            }
+        }
+        
+        public static string Outputs {
+            get {
+                return ResourceManager.GetString("Outputs", resourceCulture);
             }
         }
         
