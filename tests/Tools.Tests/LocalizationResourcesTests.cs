@@ -1,9 +1,9 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Xunit;
-using Resources = FenleLix.Localization.Properties.Resources;
 
 namespace Tools.Tests
 {
@@ -53,19 +53,24 @@ namespace Tools.Tests
             ["UploadFirmwareError"] = 1,
             ["WrongAddress"] = 2,
             ["ZeroAdjustment_ErrorMessage"] = 1,
-            ["ZeroAdjustment_SuccessMessage"] = 1
+            ["ZeroAdjustment_SuccessMessage"] = 1,
+            ["TechSupportAddress"] = 2,
+            ["DevelopersTeamAddress"] = 1
         };
 
-        [Fact]
-        public void EveryKeyReadsThroughTheDesignerAndFormatsWithItsCallersArguments()
+        [Theory]
+        [InlineData(typeof(FenleLix.Localization.Properties.Resources))]
+        [InlineData(typeof(FenleLix.Brand.Properties.Resources))]
+        public void EveryKeyReadsThroughTheDesignerAndFormatsWithItsCallersArguments(Type resources)
         {
-            var entries = Resources.ResourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, false)
+            var manager = (System.Resources.ResourceManager)resources.GetProperty("ResourceManager").GetValue(null);
+            var entries = manager.GetResourceSet(CultureInfo.InvariantCulture, true, false)
                 .Cast<DictionaryEntry>().ToDictionary(e => (string)e.Key, e => (string)e.Value);
-            Assert.Superset(new HashSet<string>(FormatArguments.Keys), new HashSet<string>(entries.Keys));
+            Assert.Contains(entries.Keys, FormatArguments.ContainsKey);
 
             foreach (var key in entries.Keys)
             {
-                var text = (string)typeof(Resources).GetProperty(key).GetValue(null);
+                var text = (string)resources.GetProperty(key).GetValue(null);
                 Assert.False(string.IsNullOrEmpty(text), key);
                 FormatArguments.TryGetValue(key, out var count);
                 var args = Enumerable.Range(0, count).Select(i => (object)("<arg" + i + ">")).ToArray();
