@@ -1,5 +1,5 @@
 using Calibration.Configuration;
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 using System;
 using System.IO;
 using Calibration.Configuration.CalibrationTree;

@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
 using CalibrationUtilityTool.CommonObject.DeviceMap;
-using CalibrationUtilityTool.CommonTools.Serialization;
+using Jalmenex.Common.Tools.Serialization;
 using Calibration.DeviceMap.Models;
 using Calibration.DeviceMap.Models.Communication;
 

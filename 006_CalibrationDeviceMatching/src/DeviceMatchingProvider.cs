@@ -1,6 +1,6 @@
 using Calibration.DeviceMatching.Models;
 using CalibrationUtilityTool.Config;
-using CalibrationUtilityTool.CommonTools.Serialization;
+using Jalmenex.Common.Tools.Serialization;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -37,7 +37,7 @@ namespace Calibration.DeviceMatching
         {
             // The JSON list is taken from the second line only; with fewer than two lines First
             // throws.
-            return (ContainerProtocolMatchingParameter)global::CalibrationUtilityTool.CommonTools.Serialization.Serialization.DeserializeJson(data.Skip(1).First(), typeof(ContainerProtocolMatchingParameter), null);
+            return (ContainerProtocolMatchingParameter)global::Jalmenex.Common.Tools.Serialization.Serialization.DeserializeJson(data.Skip(1).First(), typeof(ContainerProtocolMatchingParameter), null);
         }
     }
 }

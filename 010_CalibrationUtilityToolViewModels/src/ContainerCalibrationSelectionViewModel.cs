@@ -3,7 +3,7 @@ using System.Linq;
 using CalibrationUtilityTool.CommonObject;
 using CalibrationUtilityTool.CommonObject.Services;
 using CalibrationUtilityTool.CommonObject.Type;
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using Microsoft.Win32;
-using Jalmenex.Common.Messages;
 using Jalmenex.Common.Tools.Logging;
 using Jalmenex.Common.Tools.WPFControls.WPFMessageBox;
 using FenleLix.ApplicationLayer.Analytics;

@@ -5,7 +5,7 @@ using Adjustment.MxCommunicationRS.Communications;
 using Adjustment.MxCommunicationRS.Views;
 using CalibrationUtilityTool.CommonObject;
 using CalibrationUtilityTool.CommonObject.Communication;
-using CalibrationUtilityTool.Config.Logging;
+using Jalmenex.Common.Tools.Logging;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -34,8 +34,8 @@ namespace Adjustment.MxCommunicationRS
             get { return SerialPortChannel.GetSerialPortChannels(255); }
         }
 
-        public string Title { get { return CalibrationUtilityTool.Brand.Properties.Resources.MxProtocolName; } }
-        public string ProtocolName { get { return CalibrationUtilityTool.Localization.Properties.Resources.MxProtocol; } }
+        public string Title { get { return FenleLix.Brand.Properties.Resources.MxProtocolName; } }
+        public string ProtocolName { get { return FenleLix.Localization.Properties.Resources.MxProtocol; } }
 
         public bool CanSearchDevice { get { return true; } }
 

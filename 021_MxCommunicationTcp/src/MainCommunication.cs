@@ -448,7 +448,7 @@ namespace MxCommunicationTcp
         /// <summary>
         /// Имя поддерживаемого протокола
         /// </summary>
-        public string ProtocolName => CommonMxCommunication.Properties.Resources.MxProtocol;
+        public string ProtocolName => FenleLix.Localization.Properties.Resources.MxProtocol;
 
         /// <summary>
         /// Флаг доступности функции сканирования

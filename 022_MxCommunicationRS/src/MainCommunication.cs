@@ -81,7 +81,7 @@ namespace MxCommunicationRS
 		/// </summary>
 		public IEnumerable<CommunicationChannel> Channels => SerialPortChannel.GetSerialPortChannels(255);
 		public string Title => FenleLix.Brand.Properties.Resources.MxProtocolName;
-		public string ProtocolName => CommonMxCommunication.Properties.Resources.MxProtocol;
+		public string ProtocolName => FenleLix.Localization.Properties.Resources.MxProtocol;
 		/// <summary>
 		/// Each access creates a new view. The scan view binds to the scan view model, and every
 		/// other view binds to the shared MainViewModel, so settings entered in one view show in

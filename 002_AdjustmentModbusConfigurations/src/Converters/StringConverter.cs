@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
-using CalibrationUtilityTool.CommonTools;
+using Jalmenex.Common.Tools.Extensions;
 
 namespace Adjustment.ModbusConfigurations.Converters {
    [DataContract]

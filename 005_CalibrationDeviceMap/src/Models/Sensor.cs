@@ -2,8 +2,8 @@ using System;
 using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
-using CalibrationUtilityTool.CommonTools;
-using CalibrationUtilityTool.Localization.Properties;
+using CommonMxCommunication.ExtensionMethods;
+using FenleLix.Localization.Properties;
 
 namespace Calibration.DeviceMap.Models
 {

@@ -1,4 +1,4 @@
-using CalibrationUtilityTool.CommonTools.Serialization;
+using Jalmenex.Common.Tools.Serialization;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 

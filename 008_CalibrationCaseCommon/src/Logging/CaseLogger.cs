@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Mvvm.Native;
 using CalibrationCaseCommon.Interface;
-using CalibrationUtilityTool.Config.Logging;
+using Jalmenex.Common.Tools.Logging;
 
 namespace CalibrationCaseCommon.Logging
 {

@@ -11,7 +11,7 @@ using CalibrationCaseCommon.Properties;
 using CalibrationCaseCommon.ViewModels.GridViewModel;
 using CalibrationCaseCommon.ViewModels.LoggingViewModels;
 using CalibrationCaseCommon.ViewModels.ToolbarGridViewModels;
-using CalibrationUtilityTool.Config.Logging;
+using Jalmenex.Common.Tools.Logging;
 using Calibration.Configuration;
 using Calibration.Configuration.TreeNodes;
 using DevExpress.Mvvm;

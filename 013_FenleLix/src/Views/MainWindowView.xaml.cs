@@ -5,8 +5,6 @@ using DevExpress.Mvvm.POCO;
 using FenleLix.ViewModels;
 using FenleLix.Models;
 using Jalmenex.Configuration;
-using Jalmenex.Common.Tools.WPFControls.WPFSDialog.WPFSaveFileDialog;
-using Jalmenex.Common.Messages;
 using DevExpress.Xpf.Ribbon;
 using FenleLix.ApplicationLayer.Analytics;
 

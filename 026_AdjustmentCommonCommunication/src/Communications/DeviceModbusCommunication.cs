@@ -8,8 +8,8 @@ using Adjustment.ModbusConfigurations.Communications;
 using CalibrationUtilityTool.CommonObject;
 using CalibrationUtilityTool.CommonObject.Communication;
 using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
-using CalibrationUtilityTool.Config.Logging;
-using CalibrationUtilityTool.Localization.Properties;
+using Jalmenex.Common.Tools.Logging;
+using FenleLix.Localization.Properties;
 using Modbus.Device;
 
 namespace Adjustment.CommonCommunication.Communications
@@ -77,14 +77,14 @@ namespace Adjustment.CommonCommunication.Communications
                     // failing parameter and all parameters after it. For example, with five
                     // parameters and a drop on the third, two succeed and three fail.
                     failed = failed.Concat(parameters.Except(sucessful)).ToList();
-                    message = Resources.ConfigurationProtocol_WriteParamsDisconnectError;
+                    message = Resources.WriteParamsDisconnectError;
                     break;
                 }
                 catch (IOException ioe)
                 {
                     JalmenexLogging.LogErrorException(classType, method, parameter.Name, ioe, mxParameterCom.ToString());
                     failed = failed.Concat(parameters.Except(sucessful)).ToList();
-                    message = Resources.ConfigurationProtocol_WriteParamsDisconnectError;
+                    message = Resources.WriteParamsDisconnectError;
                     break;
                 }
                 catch (TimeoutException)
@@ -92,14 +92,14 @@ namespace Adjustment.CommonCommunication.Communications
                     // A timeout message replaces any earlier message, while an unknown error only
                     // fills an empty message, so a timeout takes priority.
                     failed.Add(parameter);
-                    message = Resources.ConfigurationProtocol_WriteParamsTimeoutError;
+                    message = Resources.WriteParamsTimeoutError;
                 }
                 catch (Exception)
                 {
                     failed.Add(parameter);
                     if (string.IsNullOrWhiteSpace(message))
                     {
-                        message = Resources.ConfigurationProtocol_WriteUnknownError;
+                        message = Resources.WriteUnknownError;
                     }
                 }
             }

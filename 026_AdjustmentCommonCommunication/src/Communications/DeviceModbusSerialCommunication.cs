@@ -7,8 +7,8 @@ using Adjustment.CommonCommunication.Services;
 using CalibrationUtilityTool.CommonObject;
 using CalibrationUtilityTool.CommonObject.Communication;
 using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
-using CalibrationUtilityTool.Config.Logging;
-using CalibrationUtilityTool.Localization.Properties;
+using Jalmenex.Common.Tools.Logging;
+using FenleLix.Localization.Properties;
 using DevExpress.XtraPrinting.Native;
 using Modbus.Device;
 using Adjustment.CommunicationManager;
@@ -42,7 +42,7 @@ namespace Adjustment.CommonCommunication.Communications
             _dataBits = dataBits;
             _stopBits = stopBits;
             _serialPort = serialPort;
-            ProtocolName = Resources.ConfigurationProtocol_ModbusRtu;
+            ProtocolName = Resources.ModbusRtu;
         }
 
         public override async Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters)

@@ -8,8 +8,8 @@ using Adjustment.ModbusConfigurations.Communications;
 using CalibrationUtilityTool.CommonObject;
 using CalibrationUtilityTool.CommonObject.Communication;
 using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
-using CalibrationUtilityTool.Config.Logging;
-using CalibrationUtilityTool.Localization.Properties;
+using Jalmenex.Common.Tools.Logging;
+using FenleLix.Localization.Properties;
 using DevExpress.XtraPrinting.Native;
 using Modbus;
 using Modbus.Device;
@@ -36,7 +36,7 @@ namespace Adjustment.CommonCommunication.Communications
         {
             _ipPort = ipPort;
             _ipAddress = ipAddress;
-            ProtocolName = Resources.ConfigurationProtocol_ModbusTcp;
+            ProtocolName = Resources.ModbusTcp;
         }
 
         public override async Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters)

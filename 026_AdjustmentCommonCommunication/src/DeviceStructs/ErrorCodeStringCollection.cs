@@ -8,7 +8,7 @@ namespace Adjustment.CommonCommunication.DeviceStructs
 
     using Adjustment.CommonCommunication.Properties;
 
-    using CalibrationUtilityTool.CommonTools;
+    using CommonMxCommunication.ExtensionMethods;
 
     #endregion
 

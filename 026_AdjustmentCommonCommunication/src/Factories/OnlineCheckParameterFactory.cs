@@ -9,7 +9,7 @@ namespace Adjustment.CommonCommunication.Factories
     using Adjustment.ModbusConfigurations.Communications;
 
     using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
-    using CalibrationUtilityTool.Localization.Properties;
+    using FenleLix.Localization.Properties;
 
     /// <summary>
     /// Supplies the identification parameters that ServiceFactory hands to the online-check service

@@ -15,9 +15,9 @@ namespace Adjustment.CommonCommunication.Factories
     using CalibrationUtilityTool.CommonObject;
     using CalibrationUtilityTool.CommonObject.Communication;
     using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
-    using CalibrationUtilityTool.CommonTools;
+    using Jalmenex.Common.Tools;
     using CalibrationUtilityTool.CommonObject.ValueTypes;
-    using CalibrationUtilityTool.Config.Logging;
+    using Jalmenex.Common.Tools.Logging;
 
     using ElementType = CalibrationUtilityTool.CommonObject.ConfigurationClasses.ElementType;
     using Enum = CalibrationUtilityTool.CommonObject.ValueTypes.Enum;

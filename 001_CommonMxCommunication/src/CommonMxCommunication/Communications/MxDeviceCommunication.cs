@@ -11,8 +11,8 @@ using CalibrationUtilityTool.CommonObject;
 using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
 using CalibrationUtilityTool.CommonObject.Communication;
 using CalibrationUtilityTool.CommonObject.Services;
-using CalibrationUtilityTool.Config.Logging;
-using CalibrationUtilityTool.Localization.Properties;
+using Jalmenex.Common.Tools.Logging;
+using FenleLix.Localization.Properties;
 using Modbus.Device;
 
 namespace CommonMxCommunication.Communications
@@ -155,20 +155,20 @@ namespace CommonMxCommunication.Communications
                     // Parameters that failed before the disconnect are already in failed, and
                     // Except only removes the successful ones, so they can appear twice.
                     failed = failed.Concat(parameters.Except(sucessful)).ToList();
-                    message = Resources.ConfigurationProtocol_WriteParamsDisconnectError;
+                    message = Resources.WriteParamsDisconnectError;
                     break;
                 }
                 catch (System.IO.IOException e)
                 {
                     JalmenexLogging.LogErrorException(type, method, parameter.Name, e, mxParameterCom.ToString());
                     failed = failed.Concat(parameters.Except(sucessful)).ToList();
-                    message = Resources.ConfigurationProtocol_WriteParamsDisconnectError;
+                    message = Resources.WriteParamsDisconnectError;
                     break;
                 }
                 catch (TimeoutException)
                 {
                     failed.Add(parameter);
-                    message = Resources.ConfigurationProtocol_WriteParamsTimeoutError;
+                    message = Resources.WriteParamsTimeoutError;
                 }
                 catch (Exception)
                 {
@@ -177,7 +177,7 @@ namespace CommonMxCommunication.Communications
                     // when nothing more specific was recorded.
                     if (string.IsNullOrWhiteSpace(message))
                     {
-                        message = Resources.ConfigurationProtocol_WriteUnknownError;
+                        message = Resources.WriteUnknownError;
                     }
                 }
             }

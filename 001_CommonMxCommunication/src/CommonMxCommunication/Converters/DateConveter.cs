@@ -3,7 +3,7 @@
 using System;
 using System.Runtime.Serialization;
 using Adjustment.CommonMxCommunication.Converters;
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 using CommonMxCommunication.Helpers;
 
 #endregion

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Runtime.Serialization;
 using CalibrationUtilityTool.CommonObject.ValueTypes;
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 using CommonMxCommunication.Interfaces;
 using CommonMxCommunication.DeviceStructs;
 

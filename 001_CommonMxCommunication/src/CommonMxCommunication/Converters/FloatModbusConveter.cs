@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.Serialization;
 using CalibrationUtilityTool.CommonObject.Devices;
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 using CommonMxCommunication.DeviceStructs;
 
 namespace CommonMxCommunication.Converters

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Runtime.Serialization;
 using CalibrationUtilityTool.CommonObject.Devices;
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 
 namespace CommonMxCommunication.Converters
 {

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Runtime.Serialization;
 using Adjustment.CommonMxCommunication.Helpers;
 using CalibrationUtilityTool.CommonObject.Devices;
-using CalibrationUtilityTool.CommonTools;
-using CalibrationUtilityTool.Localization.Properties;
+using Jalmenex.Common.Tools.Extensions;
+using FenleLix.Localization.Properties;
 using System.Text;
 namespace CommonMxCommunication.Converters
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Adjustment.CommonMxCommunication.Converters;
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 
 namespace CommonMxCommunication.Converters
 {

@@ -5,7 +5,7 @@ using Adjustment.CommonMxCommunication.Converters;
 using CalibrationUtilityTool.CommonObject.Communication;
 using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
 using CalibrationUtilityTool.CommonObject.ValueTypes;
-using CalibrationUtilityTool.Config.Logging;
+using Jalmenex.Common.Tools.Logging;
 using Calibration.Configuration.Communications;
 using Calibration.Configuration.DataTypes;
 using Calibration.Configuration.TreeNodes;

@@ -1,4 +1,4 @@
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 using CommonMxCommunication.Exceptions;
 using CommonMxCommunication.Interfaces;
 using CommonMxCommunication.Strategies;

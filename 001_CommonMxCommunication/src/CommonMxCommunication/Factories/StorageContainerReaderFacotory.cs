@@ -1,7 +1,7 @@
 #region
 
-using CalibrationUtilityTool.Config.Logging;
-using CalibrationUtilityTool.Localization.Properties;
+using Jalmenex.Common.Tools.Logging;
+using FenleLix.Localization.Properties;
 using CommonMxCommunication.Exceptions;
 using CommonMxCommunication.Interfaces;
 using CommonMxCommunication.Strategies;

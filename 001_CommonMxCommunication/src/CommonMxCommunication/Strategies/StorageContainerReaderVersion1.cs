@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 using CommonMxCommunication.DeviceStructs;
 using CommonMxCommunication.Exceptions;
 using CommonMxCommunication.ExtensionMethods;

@@ -7,7 +7,7 @@ using CalibrationCaseCommon.Interface;
 using CalibrationCaseCommon.Properties;
 using CalibrationCaseCommon.ViewModels;
 using Calibration.Configuration.TreeNodes;
-using CalibrationUtilityTool.Config.Logging;
+using Jalmenex.Common.Tools.Logging;
 using CalibrationUtilityTool.CommonResources.Extensions;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using CalibrationCalculation.Models;
 using CalibrationCalculation.Interfaces;
 using CalibrationUtilityTool.CommonObject;
-using CalibrationUtilityTool.Config.Logging;
+using Jalmenex.Common.Tools.Logging;
 using DevExpress.Mvvm.Native;
 using DevExpress.Mvvm.POCO;
 using DevExpress.Xpf.CodeView;

@@ -12,7 +12,7 @@ namespace CalibrationCaseCommon.ViewModels.GridViewModel
     using Interface;
     using Types;
     using CalibrationUtilityTool.CommonResources.Extensions;
-    using CalibrationUtilityTool.Config.Logging;
+    using Jalmenex.Common.Tools.Logging;
     using Properties;
 
     /// <summary>ViewModel базовой строки</summary>

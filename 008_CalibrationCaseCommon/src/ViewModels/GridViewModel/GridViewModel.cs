@@ -41,7 +41,7 @@ namespace CalibrationCaseCommon.ViewModels.GridViewModel
 			{
 				// Casts without checking the type; a non-null value that is not a GridRowViewModel
 				// throws here.
-				CalibrationUtilityTool.Config.Logging.JalmenexLogging.LogTraceMessage(GetType(), "SetCurrentRow",((GridRowViewModel)value).Number.ToString(), Properties.Resources.LogCalibrationChannelChanged);
+				Jalmenex.Common.Tools.Logging.JalmenexLogging.LogTraceMessage(GetType(), "SetCurrentRow",((GridRowViewModel)value).Number.ToString(), Properties.Resources.LogCalibrationChannelChanged);
 			}
 			((GridRowViewModel)value)?.SetPreset();
 			((GridRowViewModel)value)?.SetSelectedNotification();

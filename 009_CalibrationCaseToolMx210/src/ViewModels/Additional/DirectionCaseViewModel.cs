@@ -15,7 +15,7 @@ using Calibration.DeviceMap;
 using Calibration.DeviceMap.Models;
 using CalibrationCaseToolMx210.Properties;
 using CalibrationUtilityTool.CommonObject;
-using CalibrationUtilityTool.CommonTools;
+using CommonMxCommunication.ExtensionMethods;
 
 namespace CalibrationCaseToolMx210.ViewModels.Additional
 {

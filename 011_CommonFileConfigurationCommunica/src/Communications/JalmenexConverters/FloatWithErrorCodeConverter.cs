@@ -79,7 +79,7 @@ namespace CommonFileConfigurationCommunication.Communications.JalmenexConverters
                 }
 
                 // The code is formatted into the generic error resource text.
-                return string.Format(Jalmenex.Common.CommonResources.Properties.ErrorCodeResources.Err,
+                return string.Format(Adjustment.CommonMxCommunication.Properties.ErrorCodeResources.Err,
                     code);
             }
 

@@ -11,6 +11,7 @@ using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.XtraPrinting.Native;
 using Jalmenex.Common.Tools.Extensions;
+using Jalmenex.Configuration;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
 using Jalmenex.UI.Framework.Messages;

@@ -20,7 +20,6 @@ using Jalmenex.Common.Tools.Logging;
 using Jalmenex.Configuration;
 using Jalmenex.UI.Framework.Messages;
 using Jalmenex.GraphicsUtility.Models;
-using DevexpressMvvmExtensions = Jalmenex.Common.Tools.DevexpressMvvmExtensions;
 
 namespace FenleLix.ViewModels.AddDevicesViewModels
 {

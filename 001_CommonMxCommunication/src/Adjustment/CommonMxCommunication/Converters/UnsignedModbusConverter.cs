@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 using CommonMxCommunication.Converters;
 
 namespace Adjustment.CommonMxCommunication.Converters

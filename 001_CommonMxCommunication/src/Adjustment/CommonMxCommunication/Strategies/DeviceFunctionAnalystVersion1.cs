@@ -11,7 +11,7 @@ using static CommonMxCommunication.ExtensionMethods.NodePropertyExtensions;
 using CalibrationUtilityTool.CommonObject.Type;
 using CalibrationUtilityTool.CommonObject.ValueTypes;
 using System.Collections.Generic;
-using CalibrationUtilityTool.Config.Logging;
+using Jalmenex.Common.Tools.Logging;
 using CommonMxCommunication.DeviceStructs;
 using Adjustment.CommonMxCommunication.DeviceStructs;
 using ValueTypes = CommonMxCommunication.DeviceStructs.ValueTypes;

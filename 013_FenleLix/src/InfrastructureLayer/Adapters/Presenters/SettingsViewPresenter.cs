@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Configurer.CommonObjects.UnitTesting;
-using Jalmenex.Common.Tools.NuGet;
 
 namespace FenleLix.InfrastructureLayer.Adapters.Presenters
 {

@@ -6,6 +6,7 @@ using FenleLix.InfrastructureLayer.Adapters;
 using FenleLix.ViewModels;
 using Jalmenex.Common.CommonResources.Extensions;
 using Jalmenex.Common.Tools.Extensions;
+using Jalmenex.Configuration;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
 
