@@ -1,5 +1,5 @@
 using DevExpress.Mvvm;
-using CalibrationUtilityTool.CommonResources.CustomMessageBox;
+using Jalmenex.Common.CommonResources.CustomMessageBox;
 
 namespace CalibrationCaseCommon.Interface
 {

@@ -1,6 +1,6 @@
 using DevExpress.Mvvm;
 using CalibrationCaseCommon.Interface;
-using CalibrationUtilityTool.CommonResources.CustomMessageBox;
+using Jalmenex.Common.CommonResources.CustomMessageBox;
 
 namespace CalibrationCaseCommon.Logging
 {
