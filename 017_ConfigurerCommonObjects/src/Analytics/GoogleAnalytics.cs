@@ -119,9 +119,7 @@ namespace Configurer.CommonObjects.Analytics
             Task.Factory.ContinueWhenAll(allTasks, delegate { } )
                 .ContinueWith(delegate(Task onCompletedTask)
                 {
-                    // IsCompleted is also true for faulted tasks, so this check alone does not
-                    // exclude failures.
-                    if (allTasks.All(t => t.IsCompleted))
+                    if (allTasks.All(t => t.Status == TaskStatus.RanToCompletion))
                     {
                         Settings.Default.GoogleAnalyticsInitialInfoSet = true;
                         Settings.Default.Save();

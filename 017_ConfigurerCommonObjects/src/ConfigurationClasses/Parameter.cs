@@ -47,6 +47,11 @@ namespace Configurer.CommonObjects.ConfigurationClasses
             Id = !id.HasValue || id == Guid.Empty ? Guid.NewGuid() : id.Value;
         }
 
+        public Parameter(string name, ElementType parameterType, IParametersCommunication comParams, object value, ParameterCatalogue parent = null)
+            : this(name, name, new int[0], AccessRights.ReadWrite, parameterType, new Attribute[0], new IOption[0], comParams, value, parent)
+        {
+        }
+
         [DataMember]
         public IEnumerable<Attribute> Attributes { get; private set; }
         [DataMember]

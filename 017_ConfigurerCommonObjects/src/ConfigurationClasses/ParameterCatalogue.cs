@@ -38,6 +38,11 @@ namespace Configurer.CommonObjects.ConfigurationClasses
             Id = id ?? Guid.NewGuid();
         }
 
+        public ParameterCatalogue(string name, IList<ParameterCatalogue> subCatalogues, IList<Parameter> parameters, ParameterCatalogue parent, int index)
+            : this(name, name, new int[0], subCatalogues, parameters, parent, new IOption[0], AccessRights.ReadWrite, index)
+        {
+        }
+
         [DataMember]
         public object Id { get; private set; }
 

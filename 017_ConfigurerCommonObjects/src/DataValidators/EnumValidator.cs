@@ -75,7 +75,7 @@ namespace Configurer.CommonObjects.DataValidators
 
         protected bool Equals(EnumValidator other)
         {
-            return _minValue.Title == other._minValue.Title && _maxValue.Title == other._maxValue.Title;
+            return _minValue.Value == other._minValue.Value && _maxValue.Value == other._maxValue.Value;
         }
 
         public override int GetHashCode()

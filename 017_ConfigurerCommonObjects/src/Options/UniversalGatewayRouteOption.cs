@@ -10,6 +10,6 @@ namespace Configurer.CommonObjects.Options
     public class UniversalGatewayRouteOption : IOption
     {
         [DataMember]
-        public string Name { get; private set; } = "UniversalGatewayModeOption";
+        public string Name { get; private set; } = "UniversalGatewayRouteOption";
     }
 }

@@ -40,15 +40,15 @@ namespace Configurer.CommonObjects.ValueTypes
 
         protected bool Equals(EnumValue other)
         {
-            return Equals(ElementPossibleValues, other.ElementPossibleValues) && SelectedValue.Equals(other.SelectedValue);
+            return ElementPossibleValues.SequenceEqual(other.ElementPossibleValues) && SelectedValue.Equals(other.SelectedValue);
         }
 
         public override int GetHashCode()
         {
             unchecked
             {
-                var hashCode = (ElementPossibleValues != null ? ElementPossibleValues.GetHashCode() : 0) * 397;
-                return hashCode;
+                // Built from the selection only, so values that Equals finds equal hash alike.
+                return SelectedValue.GetHashCode() * 397;
             }
         }
     }

@@ -108,22 +108,18 @@ namespace Configurer.CommonObjects.ValueTypes
 
             if (PointPosition < 0)
             {
-                var valueStr = Value.ToString(CultureInfo.CurrentCulture);
+                // The digits are placed without the sign, which is put back in front at the end.
+                var valueStr = Math.Abs(Value).ToString(CultureInfo.CurrentCulture);
+                var sign = Value < 0 ? CultureInfo.CurrentCulture.NumberFormat.NegativeSign : string.Empty;
 
                 if (valueStr.Length > Math.Abs(PointPosition))
                 {
                     // Enough digits: the separator goes PointPosition places from the end. (1234,
-                    // -2) gives "12.34" in an invariant-style culture.
-                    if (Value > 0)
-                        return
-                            valueStr.Insert(
-                                valueStr.Length + PointPosition,
-                                CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
-
-                    return
-                        valueStr.Insert(
-                            valueStr.Length + PointPosition,
-                            "0" + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                    // -2) gives "12.34" and (-1234, -2) gives "-12.34" in an invariant-style culture.
+                    return sign +
+                           valueStr.Insert(
+                               valueStr.Length + PointPosition,
+                               CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 }
 
 
@@ -131,13 +127,13 @@ namespace Configurer.CommonObjects.ValueTypes
                 // "0.005". (12, -2) adds none and gives "0.12".
                 var builder = new StringBuilder();
                 builder.Append(
-                    "0" + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                    "0" + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 for (var i = 0; i < Math.Abs(valueStr.Length + PointPosition); i++)
                 {
                     builder.Append("0");
                 }
 
-                return $"{builder}{valueStr}";
+                return $"{sign}{builder}{valueStr}";
             }
 
             return Value.ToString(CultureInfo.CurrentCulture);
