@@ -541,7 +541,7 @@ namespace FenleLix.Factories
                     // B was copied, the count is 1, so this folder's parameter at index 1 is the
                     // paste target. If the Id is not found, the count equals the parent's full
                     // parameter count.
-                    var temp = _clipboardViewModel.Clipboard.Head?.GetParent().Parameters.TakeWhile(parameter => parameter.Id != _clipboardViewModel.Clipboard.Head?.GetId()).Count();
+                    var temp = _clipboardViewModel.Clipboard.Head?.GetParent().Parameters.TakeWhile(parameter => !parameter.Id.Equals(_clipboardViewModel.Clipboard.Head?.GetId())).Count();
                     // The target folder must have a parameter at that same position. A copied
                     // parameter at index 4 cannot be pasted into a folder of four parameters.
                     if (catalog.Parameters.Count > temp)
@@ -557,10 +557,10 @@ namespace FenleLix.Factories
                 else if (_clipboardViewModel.Clipboard.Head is ParameterCatalogue)
                 {
                     //Проверка каталогов на совпадение размерности
-                    var dimCurrent = ParameterCatalogHelper.GetCatalogDepth(catalog);
+                    var dimCurrent = ParameterCatalogHelper.GetCatalogDepth(catalog, 0);
                     // Depth is compared first, so folders of different nesting depth are rejected
                     // before any pairwise check.
-                    var dimClipboard = ParameterCatalogHelper.GetCatalogDepth(_clipboardViewModel.Clipboard.Head as ParameterCatalogue);
+                    var dimClipboard = ParameterCatalogHelper.GetCatalogDepth(_clipboardViewModel.Clipboard.Head as ParameterCatalogue, 0);
 
                     if (dimCurrent != dimClipboard)   //если не совпадает, то возвращаем false
                     {

@@ -330,7 +330,7 @@ namespace FenleLix.InfrastructureLayer.Adapters.Presenters
 
             // Gives the rebooted device 5 seconds before the single ping attempt.
             await Task.Delay(TimeSpan.FromSeconds(5));
-            return await deviceCommunication.Ping();
+            return await deviceCommunication.Ping(System.Threading.CancellationToken.None);
         }
 
         private async Task ReplaceDevice(DeviceInUpdateViewModel device)

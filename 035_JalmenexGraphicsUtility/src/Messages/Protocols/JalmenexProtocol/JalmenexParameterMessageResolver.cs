@@ -79,7 +79,7 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.JalmenexProtocol
         private static Dictionary<long, string> GetPossibleEnumValues(Parameter parameter)
         {
             return (parameter.Value as EnumValue)?.ElementPossibleValues?.ToDictionary(
-                       x => x.Value,
+                       x => (long)x.Value,
                        x => x.Title) ??
                                   new Dictionary<long, string>();
         }

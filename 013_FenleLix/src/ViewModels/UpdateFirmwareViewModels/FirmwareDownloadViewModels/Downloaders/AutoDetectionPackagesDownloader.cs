@@ -8,6 +8,7 @@ using Configurer.CommonObjects.Firmware;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 using NuGet;
+using LocalPackage = Configurer.CommonObjects.Firmware.LocalPackage;
 using Jalmenex;
 using FenleLix.FirmwareAutoUpdateModels;
 

@@ -9,6 +9,7 @@ using Configurer.CommonObjects.Firmware;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 using NuGet;
+using LocalPackage = Configurer.CommonObjects.Firmware.LocalPackage;
 using FenleLix.FirmwareAutoUpdateModels;
 using Configuration = Jalmenex.Configuration;
 

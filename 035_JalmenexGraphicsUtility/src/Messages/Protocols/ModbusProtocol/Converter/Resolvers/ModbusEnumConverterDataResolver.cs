@@ -42,7 +42,7 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol.Converter.R
         private Dictionary<long, string> GetPossibleValues(Parameter parameter)
         {
             return (parameter.Value as EnumValue)?.ElementPossibleValues
-                       .ToDictionary(x => x.Value, x => x.Title)
+                       .ToDictionary(x => (long)x.Value, x => x.Title)
                    ?? new Dictionary<long, string>();
         }
 
