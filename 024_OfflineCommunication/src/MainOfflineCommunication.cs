@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using Configurer.CommonObjects.BasePayloadClasses;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.Interfaces;
 using Configurer.CommonObjects.ProjectClasses;

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using Configurer.CommonObjects.Classes;
 using FenleLix.Messages;
 using FenleLix.ViewModels;
 using Jalmenex.Common.Tools.Logging;

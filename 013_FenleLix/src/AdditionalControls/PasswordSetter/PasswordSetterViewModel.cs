@@ -20,7 +20,6 @@ using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.Services;
 using FenleLix.Messages;
-using Configurer.CommonObjects.Buses;
 
 namespace FenleLix.AdditionalControls.PasswordSetter
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Configurer.CommonObjects.Buses;
 using Configurer.CommonObjects.ProjectClasses;
 
 namespace FenleLix.ViewModels.AddDevicesViewModels

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Jalmenex.Common.Tools.Logging;
 using Jalmenex.Common.Tools.Extensions;
 using Configurer.CommonObjects.Exceptions;
-using Configurer.CommonObjects.ServiceInfoClasses;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using FenleLix.Messages;

@@ -12,7 +12,6 @@ using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.Services;
 using Configurer.CommonObjects.Services.FirmwareServices;
 using CommonMxCommunication;
-using Configurer.CommonObjects.Enums;
 using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.Helpers;
 using DevExpress.Mvvm.UI.Interactivity;

@@ -5,7 +5,6 @@ using Configurer.CommonObjects.ProjectClasses;
 using CommonFileConfigurationCommunication.Factories;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Jalmenex.Common.Tools.Logging;
-using Configurer.CommonObjects.ConfigurationClasses.ConfigurationEntities;
 using System.Collections.Generic;
 using Configurer.CommonObjects.Interfaces;
 using Configurer.CommonObjects.DeviceInfoClasses;

@@ -7,7 +7,6 @@ using Configurer.CommonObjects.ConfigurationClasses;
 using CommunicationsUiControls.ViewModels;
 using Jalmenex.Common.Tools.Logging;
 using Jalmenex.Configuration;
-using Configurer.CommonObjects.Logging;
 using FenleLix.Localization.Properties;
 using Jalmenex.CommonConfiguration;
 

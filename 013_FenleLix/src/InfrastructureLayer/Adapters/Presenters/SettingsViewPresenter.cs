@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Configurer.CommonObjects.UnitTesting;
 using Jalmenex.Common.Tools.NuGet;
 
 namespace FenleLix.InfrastructureLayer.Adapters.Presenters

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Configurer.CommandLineManaging.Tools;
 using Configurer.CommonObjects.Services;
-using Configurer.CommonObjects.VersionSelectorViewModels;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;

@@ -6,7 +6,6 @@ using FenleLix.Localization.Properties;
 using System.Linq;
 using System.Threading.Tasks;
 using Configurer.CommonObjects.ConfigurationClasses;
-using Configurer.CommonObjects.Enums;
 using FenleLix.Classes;
 using Configurer.CommonObjects.Services;
 
