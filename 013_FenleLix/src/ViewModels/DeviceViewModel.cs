@@ -26,6 +26,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Attribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
+using Clipboard = System.Windows.Clipboard;
 using Brand = FenleLix.Brand;
 
 namespace FenleLix.ViewModels
