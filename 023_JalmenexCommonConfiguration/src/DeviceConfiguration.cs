@@ -9,6 +9,7 @@ namespace Jalmenex.CommonConfiguration
     using System.Collections.Generic;
     using DataTypes;
     using Communications;
+    using JalmenexDataType = Communications.JalmenexDataType;
     using TreeNodes;
 
     [Serializable]
@@ -69,13 +70,13 @@ namespace Jalmenex.CommonConfiguration
             {
                 [new JalmenexDataType.ClkFrmDateTime(3, 0b0011_0001, false, false).GetType()] = ConfigValueType.DateTime.ToString(),
                 [new JalmenexDataType.DecDot(false).GetType()] = ConfigValueType.FixPoint.ToString(),
-                [new JalmenexDataType.Float(4, exchange2143: false).GetType()] = ConfigValueType.Float.ToString(),
-                [new JalmenexDataType.I(2, exchange2143: false).GetType()] = ConfigValueType.Integer.ToString(),
-                [new JalmenexDataType.DecDotSgnd(exchange2143: false).GetType()] = ConfigValueType.FixPoint.ToString(),
-                [new JalmenexDataType.StoredDot(exchange2143: false).GetType()] = ConfigValueType.Float.ToString(),
-                [new JalmenexDataType.Ascii(stringLength: 8).GetType()] = ConfigValueType.String.ToString(),
-                [new JalmenexDataType.ClkFrmTime(byteSize: 3, 0b0011_0001, exchange2143: false).GetType()] = ConfigValueType.TimeSpan.ToString(),
-                [new JalmenexDataType.U(2, exchange2143: false).GetType()] = ConfigValueType.Uinteger.ToString(),
+                [new JalmenexDataType.Float(4, false).GetType()] = ConfigValueType.Float.ToString(),
+                [new JalmenexDataType.I(2, false).GetType()] = ConfigValueType.Integer.ToString(),
+                [new JalmenexDataType.DecDotSgnd(false).GetType()] = ConfigValueType.FixPoint.ToString(),
+                [new JalmenexDataType.StoredDot(false).GetType()] = ConfigValueType.Float.ToString(),
+                [new JalmenexDataType.Ascii(8).GetType()] = ConfigValueType.String.ToString(),
+                [new JalmenexDataType.ClkFrmTime(3, 0b0011_0001, false).GetType()] = ConfigValueType.TimeSpan.ToString(),
+                [new JalmenexDataType.U(2, false).GetType()] = ConfigValueType.Uinteger.ToString(),
                 [new JalmenexDataType.Bool(0b0010_0001, 0b0011_0010, 2, false).GetType()] = ConfigValueType.Enumeration.ToString(),
                 [new JalmenexDataType.Enum(2).GetType()] = ConfigValueType.Enumeration.ToString()
             };

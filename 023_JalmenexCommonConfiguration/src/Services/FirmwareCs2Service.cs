@@ -1,7 +1,5 @@
 using System;
 
-using Jalmenex.CommonConfiguration.Common;
-
 namespace Jalmenex.CommonConfiguration.Services {
 	/// <summary>
 	/// Adds no members; all update behaviour comes from FirmwareLocalUpdateService.
