@@ -8,11 +8,11 @@ namespace Calibration.Configuration
         {
             switch (providerType)
             {
-                case DataTypes.ProviderType.Json5:
+                case DataTypes.ProviderType.JSON5:
                     return new CalibrationTreeProviderJson5();
 
                 default:
-                    // Any provider type other than Json5 is rejected.
+                    // Any provider type other than JSON5 is rejected.
                     throw new ArgumentOutOfRangeException();
             }
         }

@@ -14,7 +14,11 @@ namespace Calibration.Configuration
         [CanBeNull]
         public static string DeviceLanguage { get; set; }
 
-        private static string Language { get; set; }
+        private static string Language
+        {
+            get => DeviceLanguage;
+            set => DeviceLanguage = value;
+        }
 
         private static string Brand { get; set; }
 

@@ -13,6 +13,8 @@ namespace Jalmenex.CommonConfiguration
         DateTime,
         TimeSpan,
         FixPoint,
-        Enumeration
+        Enumeration,
+        Boolean,
+        Byte
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using Calibration.Configuration.Communications.JalmenexDataType;
+using Jalmenex.CommonConfiguration.Communications.JalmenexDataType;
 
 namespace Calibration.Configuration.Communications
 {

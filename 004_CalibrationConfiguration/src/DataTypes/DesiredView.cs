@@ -6,6 +6,8 @@ namespace Calibration.Configuration.DataTypes
     public enum DesiredView
     {
         None = 0,
-        DecimalWithErrorCode = 1
+        DecimalWithErrorCode = 1,
+        Extended = 2,
+        Temperature = 3
     }
 }

@@ -14,15 +14,14 @@ namespace Calibration.Configuration.JsonConverters
     public class CalibrationTreeConverter : JsonConverter
     {
         /// <summary>
-        /// This flag is static, so it is shared by every serializer and thread. Once set,
-        /// CanConvert refuses all later trees, which lets the ToObject call below avoid recursing
+        /// Set while ReadJson reads the tree body, so the ToObject call below does not recurse
         /// into this converter.
         /// </summary>
-        private static bool _wasConverted;
+        private bool _wasConverted;
 
         public override bool CanConvert(Type objectType)
         {
-            // Returns false after the first conversion, so later reads fall back to default
+            // Returns false while a tree is being read, so the body falls back to default
             // deserialization.
             return objectType == typeof(CalibrationTree.CalibrationTree) && !_wasConverted;
         }
@@ -60,7 +59,14 @@ namespace Calibration.Configuration.JsonConverters
             // Setting the flag before ToObject keeps this converter from being chosen again for
             // the same type.
             _wasConverted = true;
-            return item.ToObject<CalibrationTree.CalibrationTree>(serializer);
+            try
+            {
+                return item.ToObject<CalibrationTree.CalibrationTree>(serializer);
+            }
+            finally
+            {
+                _wasConverted = false;
+            }
         }
 
         /// <summary>
