@@ -1,7 +1,7 @@
 using System.Linq;
 using Calibration.Configuration.CalibrationTree;
 using CalibrationUtilityTool.Localization.Properties;
-using CalibrationUtilityTool.Config.Logging;
+using Jalmenex.Common.Tools.Logging;
 
 namespace Calibration.Configuration
 {
