@@ -1,6 +1,6 @@
 using System.Linq;
 using Calibration.Configuration.CalibrationTree;
-using CalibrationUtilityTool.Localization.Properties;
+using FenleLix.Localization.Properties;
 using Jalmenex.Common.Tools.Logging;
 
 namespace Calibration.Configuration
