@@ -7,6 +7,7 @@ using Calibration.Configuration.CalibrationTree.ContainerSystem;
 using Calibration.Configuration.Communications;
 using Calibration.Configuration.DataTypes;
 using Jalmenex.Common.Tools.Logging;
+using Jalmenex.CommonConfiguration.Communications.JalmenexDataType;
 using Xunit;
 
 public class CalibrationTreeTests
@@ -60,6 +61,19 @@ public class CalibrationTreeTests
         Assert.Equal("Датчик", sensor.FullName);
 
         Assert.Throws<FileNotFoundException>(() => provider.DeserializeCalibrationData(Catalog(Tree("\"timeout\": { \"value\": 500 },", 2).Replace("\"S1\"", "5"))));
+    }
+
+    [Fact]
+    public void JalmenexTreeGetsJalmenexCommunicationWithItsDataType()
+    {
+        var tree = Tree("\"timeout\": { \"value\": 500 },", 2).Replace("Modbus RTU", "Jalmenex").Replace(
+            "{ \"register\": 20, \"length\": 2, \"isLittleEndianWords\": true, \"readCommand\": 3, \"writeCommand\": 16 }",
+            "{ \"hsh\": \"r.Cf\", \"idx\": 2, \"dtype\": { \"type\": \"DEC_dot\", \"isBcd\": true } }");
+
+        var loaded = new CalibrationTreeProviderFactory().GetInstance(ProviderType.JSON5).DeserializeCalibrationData(Catalog(tree));
+
+        var com = (JalmenexCommunication)loaded.Inputs.Sensors[0].Channels[0].CalibrationAlgorithm.CalibrationCoefficients[1].Communication;
+        Assert.Equal(("r.Cf", 2, true), (com.HashName, com.Index, ((DecDot)com.JalmenexDataType).IsBcd));
     }
 
     [Fact]
