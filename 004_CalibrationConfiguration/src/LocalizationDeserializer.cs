@@ -1,22 +1,29 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Calibration.Configuration.LocalizationTree;
+using FenleLix.Brand.Properties;
 using Newtonsoft.Json.Linq;
 
 namespace Calibration.Configuration
 {
     /// <summary>
     /// Читает файл переводов вида
-    /// { "brand": "Jalmenex", "ru": { "key": "текст" }, "en": { "key": "text" }, "de": {...}, "uk": {...} }
-    /// и передает его в ValueLinker. Файл без "brand" переводами не считается.
+    /// { "ru": { "key": "текст" }, "en": { "key": "text" }, "de": {...}, "uk": {...} }
+    /// и передает его в ValueLinker с брендом сборки. Файл с другими полями переводами не считается.
     /// </summary>
     public class LocalizationDeserializer : ILocalizationDeserializer
     {
+        private static readonly string[] Branches = { "en", "ru", "de", "uk" };
+
         public void Deserialize(string path)
         {
             JObject json = JObject.Parse(File.ReadAllText(path));
 
-            string brand = json.Value<string>("brand") ?? throw new InvalidDataException(path);
+            if (!json.HasValues || json.Properties().Any(property => !Branches.Contains(property.Name)))
+            {
+                throw new InvalidDataException(path);
+            }
 
             var localization = new Localization();
             Fill(localization.En, json["en"]);
@@ -24,7 +31,7 @@ namespace Calibration.Configuration
             Fill(localization.De, json["de"]);
             Fill(localization.Uk, json["uk"]);
 
-            ValueLinker.Initialize(brand, ValueLinker.DeviceLanguage, localization);
+            ValueLinker.Initialize(Resources.CompanyShortName, ValueLinker.DeviceLanguage, localization);
         }
 
         private static void Fill(LocalizationBranch branch, JToken items)

@@ -12,7 +12,7 @@ using Xunit;
 
 public class CalibrationTreeTests
 {
-    private const string Localization = "{ \"brand\": \"Jalmenex\"," +
+    private const string Localization = "{" +
         " \"ru\": { \"dev\": \"Прибор\", \"in\": \"Входы\", \"pt\": \"Датчик\", \"deg\": \"град\", \"ch\": \"Канал \" }," +
         " \"en\": { \"dev\": \"Device\", \"in\": \"Inputs\", \"pt\": \"Sensor\", \"deg\": \"degC\", \"ch\": \"Channel \" } }";
 
