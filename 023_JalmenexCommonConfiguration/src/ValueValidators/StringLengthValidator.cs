@@ -10,7 +10,7 @@ namespace Jalmenex.CommonConfiguration.ValueValidators
         [XmlAttribute] public override string Name { get; set; } = "StringLengthValidator";
 
         [XmlAttribute]
-        [LocalizedDisplayName("StringLengthValidator")]
+        [LocalizedDisplayName("MaxLength")]
         public int MaxLength { get; set; }
 
         /// <summary>
