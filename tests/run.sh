@@ -6,4 +6,4 @@ cd "$(dirname "$0")/.."
 mkdir -p stubs/SerialLine/bin
 gcc -shared -fPIC -o stubs/SerialLine/bin/libserialline.so stubs/SerialLine/serialline.c -ldl
 dotnet build FenleLix.slnx
-LD_PRELOAD="$PWD/stubs/SerialLine/bin/libserialline.so" dotnet test FenleLix.slnx --no-build "$@"
+LD_PRELOAD="$PWD/stubs/SerialLine/bin/libserialline.so" dotnet test FenleLix.slnx --no-build "$@" -- RunConfiguration.DisableAppDomain=true

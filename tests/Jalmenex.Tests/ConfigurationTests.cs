@@ -49,7 +49,7 @@ namespace Jalmenex.Tests
         [Fact]
         public void ReadsRegistryValueBack()
         {
-            const string path = @"Software\JalmenexTests";
+            var path = @"Software\JalmenexTests" + Guid.NewGuid().ToString("N");
             using (var key = Registry.CurrentUser.CreateSubKey(path))
                 key.SetValue("InstallPath", "/opt/configurer");
             try
