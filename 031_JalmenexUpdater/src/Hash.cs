@@ -10,11 +10,6 @@ namespace Jalmenex.Updater
 	public static class Hash
 	{
 		/// <summary>
-		/// Объект класса типа <see cref="MD5"/>E.
-		/// </summary>
-		private static readonly MD5 _md5 = new MD5CryptoServiceProvider();
-
-		/// <summary>
 		/// Вычисляет контрольную сумму файла по алгоритму <see cref="MD5"/>E.
 		/// </summary>
 		/// <param name="path">Путь к файлу, для которого необходимо подсчитать контрольную сумму.</param>
@@ -25,10 +20,11 @@ namespace Jalmenex.Updater
 			try
 			{
 				using (var fs = File.OpenRead(path))
+				using (var md5 = new MD5CryptoServiceProvider())
 				{
 					var fileData = new byte[fs.Length];
 					fs.Read(fileData, 0, (int)fs.Length);
-					var checkSum = BitConverter.ToString(_md5.ComputeHash(fileData)).Replace("-", string.Empty);
+					var checkSum = BitConverter.ToString(md5.ComputeHash(fileData)).Replace("-", string.Empty);
 					return checkSum;
 				}
 			}

@@ -349,6 +349,10 @@ namespace Jalmenex.Updater
 			{
 				return true;
 			}
+			catch (UpdaterException ex) when (ex.InnerException is IOException)
+			{
+				return true;
+			}
 			catch (UpdaterException)
 			{
 				return false;

@@ -24,9 +24,17 @@ namespace Jalmenex.Tests
             File.WriteAllText(Path.Combine(_local, "app.txt"), "old content");
             File.WriteAllText(Path.Combine(_local, "obsolete.txt"), "to delete");
             var hash = Hash.ComputeMD5Checksum(Path.Combine(_server, "app.txt"));
-            File.WriteAllText(Path.Combine(_server, Constants.ConfigFileName),
-                $"File: app.txt {hash} PostExecutable; Version: 2.1.0.0; CommandArguments: /silent" + Environment.NewLine +
-                "File: obsolete.txt 0 Delete" + Environment.NewLine);
+            var config = $"File: app.txt {hash} PostExecutable; Version: 2.1.0.0; CommandArguments: /silent" + Environment.NewLine +
+                         "File: obsolete.txt 0 Delete" + Environment.NewLine;
+            // Changed files beside one the local folder lacks, downloaded in parallel.
+            foreach (var name in new[] { "lib.txt", "data.txt", "plugin.txt" })
+            {
+                File.WriteAllText(Path.Combine(_server, name), new string(name[0], 200000));
+                if (name != "plugin.txt")
+                    File.WriteAllText(Path.Combine(_local, name), "old");
+                config += $"File: {name} {Hash.ComputeMD5Checksum(Path.Combine(_server, name))}" + Environment.NewLine;
+            }
+            File.WriteAllText(Path.Combine(_server, Constants.ConfigFileName), config);
         }
 
         public void Dispose() => Directory.Delete(_dir, true);
@@ -58,7 +66,7 @@ namespace Jalmenex.Tests
         }
 
         [Fact]
-        public async Task RunDownloadsChangedFilesAndDeletesObsoleteOnes()
+        public async Task RunDownloadsChangedAndNewFilesAndDeletesObsoleteOnes()
         {
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
             using (var server = new UpdateFileServer(_server))
@@ -69,10 +77,13 @@ namespace Jalmenex.Tests
                 var host = new Host();
                 loader.Run(_local, host);
                 Assert.Same(done.Task, await Task.WhenAny(done.Task, Task.Delay(20000)));
-                Assert.Equal(2, done.Task.Result.Count);
+                Assert.Equal(5, done.Task.Result.Count);
+                Assert.All(done.Task.Result, p => Assert.Null(p.Error));
                 Assert.Equal("new content", File.ReadAllText(Path.Combine(_local, "app.txt")));
+                foreach (var name in new[] { "lib.txt", "data.txt", "plugin.txt" })
+                    Assert.Equal(File.ReadAllText(Path.Combine(_server, name)), File.ReadAllText(Path.Combine(_local, name)));
                 Assert.False(File.Exists(Path.Combine(_local, "obsolete.txt")));
-                Assert.True(SpinWait.SpinUntil(() => { lock (host.Texts) return host.Texts.Contains("Обновление 2 из 2..."); }, 5000));
+                Assert.True(SpinWait.SpinUntil(() => { lock (host.Texts) return host.Texts.Contains("Обновление 5 из 5..."); }, 5000));
                 Assert.False(loader.ExistUpdates(_local));
             }
         }
