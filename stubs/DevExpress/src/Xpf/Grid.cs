@@ -33,6 +33,7 @@ namespace DevExpress.Xpf.Grid
         public GridColumnWidth Width { get; set; }
         public double MinWidth { get; set; }
         public bool ReadOnly { get; set; }
+        public DataTemplateSelector CellTemplateSelector { get; set; }
     }
 
     public class GridColumn : ColumnBase { }
@@ -311,6 +312,9 @@ namespace DevExpress.Xpf.Grid
 
     public class TreeListView : DataViewBase
     {
+        public string KeyFieldName { get; set; }
+        public string ParentFieldName { get; set; }
+
         public TreeListNodeCollection Nodes { get; } = new TreeListNodeCollection();
 
         public void ExpandAllNodes() => SetExpanded(Nodes, true);
