@@ -26,6 +26,13 @@ namespace FenleLix.ViewModels.TreeViewModelDataTypes
 
         public object ModelValue { get { return _fixPoint; } }
 
+        public ITypableValue NullValue => new FixpointViewModel(new FixPoint(0, _fixPoint.PointPosition));
+
+        public bool CompareType(ITypableValue value)
+        {
+            return (value as FixpointViewModel)?._fixPoint.PointPosition == _fixPoint.PointPosition;
+        }
+
         public FixPoint FixPointModel
         {
             get

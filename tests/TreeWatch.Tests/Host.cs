@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using Adjustment.CommunicationManager;
+using Adjustment.ModbusConfigurations.Communications;
+using Adjustment.ModbusConfigurations.Converters;
+using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
+using Configurer.CommonObjects.DataValidators;
+using Configurer.CommonObjects.Interfaces;
+using Configurer.CommonObjects.Options;
+using Configurer.CommonObjects.ProjectClasses;
+using FenleLix.Classes;
+using FenleLix.Factories;
+using FenleLix.ViewModels.TreeViewModels;
+using Modbus.Device;
+using ModbusDevice;
+using PluginsCommonAccessLibrary;
+using WatchCommonAccessLibrary;
+using Attribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
+
+// The connection pool and the messenger are static.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TreeWatch.Tests
+{
+    /// <summary>
+    /// What the configurer (013, not built yet) and a Modbus protocol plug-in hand to the tree and
+    /// watch plug-ins: devices of 017's model whose parameters are read and written by 002's Modbus
+    /// communications over the NModbus master, against the Modbus device stand-in on 127.0.0.1.
+    /// </summary>
+    internal static class Host
+    {
+        private static int _nextPort = 15400;
+
+        /// <summary>
+        /// Device "TRM": Settings (Setpoint holding 10, 0..500, with attribute "Unit"; Mode holding 11)
+        /// and Settings.Network (Address holding 12; Extra holding 13 when withExtra).
+        /// </summary>
+        public static Device NewDevice(ModbusDeviceStandIn standIn, int port, bool withExtra = true)
+        {
+            var root = new ParameterCatalogue("Settings", "Settings", new[] { 0 }, new List<ParameterCatalogue>(), new List<Parameter>(), null, new IOption[0], AccessRights.ReadWrite);
+            var network = new ParameterCatalogue("Network", "Network", new[] { 0 }, new List<ParameterCatalogue>(), new List<Parameter>(), root, new IOption[0], AccessRights.ReadWrite);
+            root.SubCatalogues.Add(network);
+            root.Parameters.Add(Holding("Setpoint", 10, root, new NumericValidator<ulong>(0, 500), new Attribute("Unit", "C", AccessRights.Read, ElementType.String)));
+            root.Parameters.Add(Holding("Mode", 11, root, null));
+            network.Parameters.Add(Holding("Address", 12, network, null));
+            if (withExtra)
+            {
+                network.Parameters.Add(Holding("Extra", 13, network, null));
+            }
+            return new Device(root, new ModbusTcpLink(port, standIn.UnitId), "TRM");
+        }
+
+        private static Parameter Holding(string name, ushort address, ParameterCatalogue parent, IValidator validator, params Attribute[] attributes) =>
+            new Parameter(name, name, new[] { 0 }, AccessRights.ReadWrite, ElementType.Unsigned, attributes, new IOption[0],
+                new ModbusHoldingRegistryCommunication(name, address, address, 1, new UnsignedModbusConverter(2), false), 0UL, parent, validator);
+
+        /// <summary>
+        /// A device stand-in holding the given holding registers, answering on the next free test port.
+        /// </summary>
+        public static (ModbusDeviceStandIn standIn, int port) StartStandIn(params (ushort address, ushort value)[] holding)
+        {
+            var file = Path.Combine(Path.GetTempPath(), "treewatch-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllLines(file, holding.Select(h => $"holding {h.address} {h.value}"));
+            var standIn = new ModbusDeviceStandIn(file);
+            var port = standIn.StartTcp(Interlocked.Increment(ref _nextPort));
+            return (standIn, port);
+        }
+
+        /// <summary>
+        /// The device's tree as the configurer's TreeViewModelsFactory.ConstructTree builds it
+        /// (folders first, then parameters), without its context commands.
+        /// </summary>
+        public static ParameterCatalogueViewModel ConstructTree(ParameterCatalogue catalogue, ITypableValueFactory factory)
+        {
+            var children = new ObservableCollection<ITreeNode>();
+            foreach (var subCatalogue in catalogue.SubCatalogues)
+            {
+                children.Add(ConstructTree(subCatalogue, factory));
+            }
+            foreach (var parameter in catalogue.Parameters)
+            {
+                children.Add(new ParameterViewModel(parameter, factory));
+            }
+            return new ParameterCatalogueViewModel(catalogue, factory, children);
+        }
+    }
+
+    /// <summary>
+    /// A Modbus TCP device link as a protocol plug-in hands it to a device: each parameter is read
+    /// and written through its 002 communication, over a pooled connection (030).
+    /// </summary>
+    internal sealed class ModbusTcpLink : IDeviceCommunication
+    {
+        private readonly int _port;
+        private readonly byte _unit;
+
+        public ModbusTcpLink(int port, byte unit)
+        {
+            _port = port;
+            _unit = unit;
+        }
+
+        public List<DateTime> Reads { get; } = new List<DateTime>();
+
+        public string ProtocolName => "Modbus TCP";
+        public string Address => _unit.ToString();
+        public string Version => "1";
+        public string IdentityHash => "";
+        public string AdditionalInfo => "";
+        public Device CurrentDevice { get; set; }
+        public Bitmap OnlineImage { get; set; }
+        public Bitmap OfflineImage { get; set; }
+
+        public ICommunicationSettings GetCommunicationSettings() => null;
+        public Task<DeviceOnlineStatus> CheckIsOnline() => Task.FromResult(DeviceOnlineStatus.Online);
+        public Task<DeviceOnlineStatus> CheckIsAutoDetected() => CheckIsOnline();
+
+        public async Task<ReadWriteResult> UpdateParameters(IEnumerable<Parameter> parameters)
+        {
+            lock (Reads)
+            {
+                Reads.Add(DateTime.UtcNow);
+            }
+            var list = parameters.ToList();
+            await OverMaster(async master =>
+            {
+                foreach (var parameter in list)
+                {
+                    var communication = (ModbusParameterCommunication)parameter.CommunicationParameters;
+                    parameter.UpdateValueFromDevice(await communication.ReadData(master, _unit, parameter.Value));
+                }
+            });
+            return new ReadWriteResult(list);
+        }
+
+        public async Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters)
+        {
+            var list = parameters.ToList();
+            await OverMaster(async master =>
+            {
+                foreach (var parameter in list)
+                {
+                    await ((ModbusParameterCommunication)parameter.CommunicationParameters).WriteData(master, _unit, parameter.Value);
+                }
+            });
+            return new ReadWriteResult(list);
+        }
+
+        private async Task OverMaster(Func<ModbusMaster, Task> action)
+        {
+            var connection = await CommunicationPool.GetTcpConnection(IPAddress.Loopback, _port);
+            try
+            {
+                await action(ModbusIpMaster.CreateIp(connection.Transport));
+            }
+            finally
+            {
+                CommunicationPool.ReleaseConnection(connection);
+            }
+        }
+
+        public Task<Dictionary<Parameter, object>> ReadParametersValues(IEnumerable<Parameter> parameters) => throw new NotSupportedException();
+        public Task<ReadWriteResult> WriteAttributes(IEnumerable<Attribute> attributes, IEnumerable<Parameter> parameters) => throw new NotSupportedException();
+        public Task<ReadWriteResult> UpdateAttributes(IEnumerable<Attribute> attributes, IEnumerable<Parameter> parameters) => throw new NotSupportedException();
+        public Task<Dictionary<Attribute, object>> ReadAttributesValues(IEnumerable<Attribute> attributes, IEnumerable<Parameter> parameters) => throw new NotSupportedException();
+        public Task<Device> RereadDevice(string password, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public Task<bool> Ping(CancellationToken cancellationToken) => Task.FromResult(true);
+        public T GetService<T>() where T : class => null;
+        public IDictionary<string, IDeviceService> GetServices() => new Dictionary<string, IDeviceService>();
+    }
+
+    /// <summary>
+    /// The configurer's watch communication of one device (013 WatchCommunication) as the host hands
+    /// it to the watch: its own class posts errors through the WPF dispatcher, which does not load
+    /// under Mono, so this one does the same reads and writes without it.
+    /// </summary>
+    internal sealed class HostWatchCommunication : IWatchableCommunication
+    {
+        private readonly Device _device;
+
+        public HostWatchCommunication(Device device)
+        {
+            _device = device;
+        }
+
+        public async Task Read(IEnumerable<IWatchable> watchables)
+        {
+            var map = watchables.OfType<Watchable>().ToDictionary(watch => watch.Parameter);
+            var result = await _device.DeviceCommunication.UpdateParameters(map.Keys.Where(parameter => parameter.CommunicationParameters != null));
+            foreach (var parameter in result.FailedParameters)
+            {
+                map[parameter].ErrorMessage = "read failed";
+            }
+        }
+
+        public async Task Write(IEnumerable<IWatchable> watchables)
+        {
+            var parameters = watchables.OfType<Watchable>().Select(watch =>
+            {
+                var parameter = (Parameter)watch.Parameter.Clone();
+                parameter.Value = watch.ValueToWrite.ModelValue;
+                return parameter;
+            }).Where(parameter => !parameter.IsValueError).ToList();
+            if (parameters.Any())
+            {
+                await _device.DeviceCommunication.WriteParameters(parameters);
+            }
+        }
+
+        public bool Equals(IWatchableCommunication other) => _device.Id.Equals((other as HostWatchCommunication)?._device.Id);
+
+        public override bool Equals(object obj) => Equals(obj as IWatchableCommunication);
+
+        public override int GetHashCode() => _device.Id.GetHashCode();
+    }
+}
