@@ -24,6 +24,7 @@ namespace TreeViewModule.DevExpressControls.ViewModels
         private ObservableCollection<TreeNodeViewModel> _nodes = new ObservableCollection<TreeNodeViewModel>();
         private Predicate<ITreeNode> _filter;
         private bool _areAttributesVisible;
+        private TreeNodeViewModel _focusedRow;
 
         public TreeViewModel(ITreeMerger merger, TreeViewModelFactory factory)
         {
@@ -46,6 +47,19 @@ namespace TreeViewModule.DevExpressControls.ViewModels
             {
                 _nodes = value;
                 OnPropertyChanged(nameof(Nodes));
+            }
+        }
+
+        /// <summary>
+        /// The row under the cursor, whose context menu the grid shows.
+        /// </summary>
+        public TreeNodeViewModel FocusedRow
+        {
+            get => _focusedRow;
+            set
+            {
+                _focusedRow = value;
+                OnPropertyChanged(nameof(FocusedRow));
             }
         }
 

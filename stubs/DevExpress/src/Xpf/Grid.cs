@@ -139,6 +139,15 @@ namespace DevExpress.Xpf.Grid
             set => SetValue(ItemsSourceProperty, value);
         }
 
+        public static readonly DependencyProperty CurrentItemProperty =
+            DependencyProperty.Register("CurrentItem", typeof(object), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public object CurrentItem
+        {
+            get => GetValue(CurrentItemProperty);
+            set => SetValue(CurrentItemProperty, value);
+        }
+
         public ObservableCollection<ColumnBase> Columns { get; } = new ObservableCollection<ColumnBase>();
 
         public object DataController { get; }
