@@ -41,6 +41,8 @@ namespace TreeWatch.Tests
         {
             var configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
             var plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"../../../../../013_FenleLix/bin/{configuration}/net48/Plugins");
+            // The configurer's Bootstrapper puts this folder in a DirectoryCatalog; under Mono that
+            // catalogue fails on the views' WPF types, so each plug-in's module type is catalogued.
             var exported = new List<string>();
             foreach (var file in Directory.GetFiles(plugins, "*.dll"))
             {
