@@ -4,27 +4,28 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Adjustment.CommonMxCommunication.Communications;
 using Adjustment.CommonMxCommunication.DeviceStructs;
 using Adjustment.CommonMxCommunication.Helpers;
 using Adjustment.CommonMxCommunication.Strategies;
-using CalibrationUtilityTool.CommonObject;
-using CalibrationUtilityTool.CommonObject.Communication;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+using Configurer.CommonObjects.ProjectClasses;
+using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
+using Configurer.CommonObjects.DeviceInfoClasses;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
+using CommonMxCommunication.Communications;
 using CommonMxCommunication.Exceptions;
 using CommonMxCommunication.Factories;
 using CommonMxCommunication.Interfaces;
 using Modbus.Device;
-using ElementType = CalibrationUtilityTool.CommonObject.ConfigurationClasses.ElementType;
+using ElementType = Configurer.CommonObjects.ConfigurationClasses.ElementType;
 using MxDeviceCommunication = CommonMxCommunication.Communications.MxDeviceCommunication;
 using MxProtocolDevice = Adjustment.CommonMxCommunication.DeviceStructs.MxProtocolDevice;
 using Node = CommonMxCommunication.DeviceStructs.Node;
 using NodeModificator = CommonMxCommunication.DeviceStructs.NodeModificator;
 using ValueTypes = CommonMxCommunication.DeviceStructs.ValueTypes;
 
-namespace Adjustment.CommonMxCommunication
+namespace CommonMxCommunication
 {
     /// <summary>
     /// Builds the parameter tree the calibration tool works with from a device's decoded
@@ -32,7 +33,7 @@ namespace Adjustment.CommonMxCommunication
     /// </summary>
     public class DeviceConstructor
     {
-        public Device ConstructDevice(MxProtocolDevice mxDevice, MxDeviceCommunication communucation, string password)
+        public Device ConstructDevice(MxProtocolDevice mxDevice, IDeviceCommunication communucation, List<AdditionalStatus> statuses)
         {
             var configurationTree = mxDevice.ConfigurationTree;
             try
@@ -40,7 +41,7 @@ namespace Adjustment.CommonMxCommunication
                 // The root starts at step -1 so that CreateCatalogue's increment gives it step 0,
                 // which becomes its name when no language modificator is present.
                 var rootCatalogue = CreateCatalogue(configurationTree, -1, null);
-                return new Device(rootCatalogue, communucation, new CustomParameterFactory()) {IsDeviceOnline = true};
+                return new Device(rootCatalogue, communucation, mxDevice.Name, statuses) {IsDeviceOnline = true};
             }
             catch (Exception e)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using Adjustment.CommonMxCommunication.DeviceStructs;
@@ -9,8 +10,9 @@ using CommonMxCommunication.Exceptions;
 using CommonMxCommunication.Factories;
 using CommonMxCommunication.Helpers;
 using CommonMxCommunication.Interfaces;
+using Configurer.CommonObjects.DeviceInfoClasses;
 
-namespace Adjustment.CommonMxCommunication
+namespace CommonMxCommunication
 {
     /// <summary>
     /// Decrypts a device program, verifies its CRC and parses it into a node tree. The reader
@@ -20,11 +22,15 @@ namespace Adjustment.CommonMxCommunication
     {
         private readonly byte[] _deviceProgram;
         private readonly string _version;
+        private readonly string _deviceName;
+        private readonly List<AdditionalStatus> _statuses;
 
-        public DeviceSerializer(byte[] deviceProgram, string version)
+        public DeviceSerializer(byte[] deviceProgram, string deviceName, string version, List<AdditionalStatus> statuses)
         {
             _deviceProgram = deviceProgram;
+            _deviceName = deviceName;
             _version = version;
+            _statuses = statuses;
         }
 
         public MxProtocolDevice ReadConfiguration(string password)
@@ -55,7 +61,7 @@ namespace Adjustment.CommonMxCommunication
                 // The first node read is treated as the tree root, and the rest are passed on as
                 // the remaining nodes. An empty sequence makes First throw.
                 return new MxProtocolDevice(
-                    nodesTree.First(), nodesTree.Skip(1).ToList(), device, _version);
+                    nodesTree.First(), nodesTree.Skip(1).ToList(), device, _version) {Name = _deviceName};
         }
 
         /// <summary>

@@ -1,15 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO.Ports;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
-using Adjustment.CommonMxCommunication.Communications;
 using Adjustment.CommonMxCommunication.Services;
-using CalibrationUtilityTool.CommonObject;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
-using CalibrationUtilityTool.CommonObject.Communication;
+using Configurer.CommonObjects.ProjectClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
+using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.DeviceInfoClasses;
 using CalibrationUtilityTool.CommonObject.Services;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
@@ -20,10 +21,17 @@ namespace CommonMxCommunication.Communications
     [DataContract(IsReference = true)]
     public abstract class MxDeviceCommunication: IDeviceCommunication
     {
-        protected MxDeviceCommunication(byte modbusAddress, string address)
+        protected MxDeviceCommunication(byte device, string address, string groupAddresses = "", string version = "",
+            AlgorithmParameters algorithmParameters = null, bool isRequestSerial = false)
         {
-            ModbusAddress = modbusAddress;
+            ModbusAddress = device;
             Address = address;
+            GroupAddresses = groupAddresses;
+            Version = version;
+            AlgorithmName = algorithmParameters?.Name;
+            AlgorithmGroup = algorithmParameters?.Group;
+            AlgorithmNumber = algorithmParameters?.Number;
+            IsRequestSerial = isRequestSerial;
             
             _availableServices = new Dictionary<string, IDeviceService>
             {
@@ -54,10 +62,48 @@ namespace CommonMxCommunication.Communications
         [DataMember]
         public Device CurrentDevice { get; set; }
 
+        [DataMember]
+        public string Version { get; private set; }
+
+        [DataMember]
+        public string GroupAddresses { get; private set; }
+
+        [DataMember]
+        public string AlgorithmName { get; internal set; }
+
+        [DataMember]
+        public string AlgorithmGroup { get; internal set; }
+
+        [DataMember]
+        public string AlgorithmNumber { get; internal set; }
+
+        /// <summary>
+        /// A device answering with another factory number but the same configuration is a
+        /// conflict rather than the same device.
+        /// </summary>
+        [DataMember]
+        public bool IsRequestSerial { get; private set; }
+
+        public string IdentityHash => Id;
+
+        public string AdditionalInfo => Address;
+
+        [DataMember]
+        public Bitmap OnlineImage { get; set; }
+
+        [DataMember]
+        public Bitmap OfflineImage { get; set; }
+
+        public IReadOnlyDictionary<string, IDeviceService> CommunicationServices => AvailableServices;
+
+        public IDictionary<string, IDeviceService> GetServices() => AvailableServices;
+
+        public Task<DeviceOnlineStatus> CheckIsAutoDetected() => CheckIsOnline();
+
         /// <summary>
         /// Returns false rather than throwing when the master cannot be obtained.
         /// </summary>
-        public async Task<bool> CheckIsOnline()
+        public async Task<DeviceOnlineStatus> CheckIsOnline()
         {
             try
             {
@@ -66,11 +112,11 @@ namespace CommonMxCommunication.Communications
             }
             catch (Exception)
             {
-                return false;
+                return DeviceOnlineStatus.Offline;
             }
         }
 
-        protected async Task<bool> CheckIsOnline(ModbusMaster master)
+        protected async Task<DeviceOnlineStatus> CheckIsOnline(ModbusMaster master)
         {
             try
             {
@@ -85,7 +131,7 @@ namespace CommonMxCommunication.Communications
                     // CurrentDevice.
                     if (deviceFactoryNumber == Id && devNumber == Dev && deviceFirmwareNumber == Ver)
                     {
-                        return true;
+                        return DeviceOnlineStatus.Online;
                     }
 
                     // A null third argument is passed here; what it controls is not visible in
@@ -94,14 +140,19 @@ namespace CommonMxCommunication.Communications
                     var device = await connection.ReadConfigurationAsync(CopyBaseCommunication(), Password,
                                                                          CancellationToken.None);
                     var result = CurrentDevice.Equals(device);
+                    if (!result)
+                    {
+                        return DeviceOnlineStatus.OnlineTreeMismatch;
+                    }
+                    if (IsRequestSerial && deviceFactoryNumber != Id)
+                    {
+                        return DeviceOnlineStatus.DifferentSerialNumber;
+                    }
                     // Id is only replaced once the full configuration matches, so a device that
                     // returns a new factory number but the same configuration stays recognised.
-                    if (result)
-                    {
-                        Id = deviceFactoryNumber;
-                    }
+                    Id = deviceFactoryNumber;
 
-                    return result;
+                    return DeviceOnlineStatus.Online;
                 }
                 finally
                 {
@@ -110,7 +161,7 @@ namespace CommonMxCommunication.Communications
             }
             catch (Exception)
             {
-                return false;
+                return DeviceOnlineStatus.Offline;
             }
         }
 
@@ -119,6 +170,17 @@ namespace CommonMxCommunication.Communications
         public abstract Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters);
         public abstract Task<Dictionary<Parameter, object>> ReadParametersValues(IEnumerable<Parameter> parameters);
         public abstract Task<Device> RereadDevice(string password, CancellationToken cancellationToken);
+        public abstract Task<ReadWriteResult> UpdateParameters(IEnumerable<Parameter> parameters);
+        public abstract Task<ReadWriteResult> WriteAttributes(IEnumerable<Configurer.CommonObjects.ConfigurationClasses.Attribute> attributes, IEnumerable<Parameter> parametersWithAttributes);
+        public abstract Task<ReadWriteResult> UpdateAttributes(IEnumerable<Configurer.CommonObjects.ConfigurationClasses.Attribute> attributes, IEnumerable<Parameter> parametersWithAttributes);
+        public abstract Task<Dictionary<Configurer.CommonObjects.ConfigurationClasses.Attribute, object>> ReadAttributesValues(IEnumerable<Configurer.CommonObjects.ConfigurationClasses.Attribute> attributes, IEnumerable<Parameter> parametersWithAttributes);
+        public abstract Task<bool> Ping(CancellationToken cancellationToken);
+        public abstract ICommunicationSettings GetCommunicationSettings();
+        public abstract Task LockConnection();
+        public abstract void ReleaseConnection();
+        public abstract Task WriteDataAsync(byte[] message);
+        public abstract Task<byte[]> ReadDataAsync();
+        public abstract Task<byte[]> ReadDataAsync(int count);
         public abstract Task<ModbusMaster> GetModbusMaster();
         public abstract void ReleaseModbusMaster();
         protected abstract MxDeviceCommunication CopyBaseCommunication();
@@ -189,8 +251,50 @@ namespace CommonMxCommunication.Communications
             }
 
             return sucessful.Any() 
-                ? new ReadWriteResult(sucessful, failed, ReadWriteStatus.PartialSucessful, message)
-                : new ReadWriteResult(sucessful, failed, ReadWriteStatus.Failed, message);
+                ? new ReadWriteResult(sucessful, failed, ReadWriteStatus.PartialSuccess, message)
+                : new ReadWriteResult(sucessful, failed, ReadWriteStatus.Fail, message);
+        }
+
+        /// <summary>
+        /// Reads parameters one at a time and applies each value to its parameter. A disconnect
+        /// stops the loop and marks the rest as failed; any other error marks only that parameter.
+        /// </summary>
+        protected async Task<ReadWriteResult> UpdateModbusParameters(ModbusMaster master, byte slaveAddress, IEnumerable<Parameter> parameters)
+        {
+            const string method = "UpdateModbusParameters";
+            var type = typeof (MxDeviceCommunication);
+            var updated = new List<Parameter>();
+            var failed = new List<Parameter>();
+            var outOfRange = new List<Parameter>();
+
+            foreach (var parameter in parameters)
+            {
+                var mxParameterCom = (ParameterCommunication) parameter.CommunicationParameters;
+                try
+                {
+                    var value = await mxParameterCom.ReadRegistry(master, slaveAddress, parameter.Value);
+                    if (parameter.UpdateValueFromDevice(value) == ParameterUpdateResult.OutOfRange)
+                    {
+                        outOfRange.Add(parameter);
+                    }
+                    updated.Add(parameter);
+                }
+                catch (Exception e) when (e is InvalidOperationException || e is System.IO.IOException)
+                {
+                    JalmenexLogging.LogErrorException(type, method, parameter.Name, e, mxParameterCom.ToString());
+                    failed.AddRange(parameters.Except(updated));
+                    break;
+                }
+                catch (Exception e)
+                {
+                    JalmenexLogging.LogErrorException(type, method, parameter.Name, e, mxParameterCom.ToString());
+                    failed.Add(parameter);
+                }
+            }
+
+            var status = !failed.Any() ? ReadWriteStatus.Success
+                : updated.Any() ? ReadWriteStatus.PartialSuccess : ReadWriteStatus.Fail;
+            return new ReadWriteResult(updated, failed, outOfRange, status);
         }
 
         /// <summary>

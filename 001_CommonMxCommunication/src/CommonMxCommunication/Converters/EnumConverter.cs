@@ -5,8 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Adjustment.CommonMxCommunication.Converters;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
-using CalibrationUtilityTool.CommonObject.ValueTypes;
+using Configurer.CommonObjects.ConfigurationClasses;
+using Configurer.CommonObjects.ValueTypes;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
 using CommonMxCommunication.DeviceStructs;
@@ -76,12 +76,12 @@ namespace CommonMxCommunication.Converters
 
 		public object Convert(byte[] rawValue)
 		{
-            var possibleValues= new List<CalibrationUtilityTool.CommonObject.ValueTypes.Enum>();
+            var possibleValues= new List<Configurer.CommonObjects.ValueTypes.Enum>();
 			// Builds max-min entries, at least one, with values numbered from 1. Out-of-range raw
 			// values fall back to the first entry.
 			for (int i = 0; i < Math.Max(_maximumValue-_minimumValue,(int) 1); i++)
 			{
-                possibleValues.Add(new CalibrationUtilityTool.CommonObject.ValueTypes.Enum(_strings==null?i.ToString(): _strings[i],i+1));
+                possibleValues.Add(new Configurer.CommonObjects.ValueTypes.Enum(_strings==null?i.ToString(): _strings[i],i+1));
 				
 			}
             var unsignedConverter = new UnsignedModbusConverter(rawValue.Length);

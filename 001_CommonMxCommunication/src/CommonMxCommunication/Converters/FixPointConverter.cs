@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Runtime.Serialization;
-using CalibrationUtilityTool.CommonObject.ValueTypes;
+using Configurer.CommonObjects.ValueTypes;
 using FenleLix.Localization.Properties;
 using CommonMxCommunication.Interfaces;
 using CommonMxCommunication.DeviceStructs;

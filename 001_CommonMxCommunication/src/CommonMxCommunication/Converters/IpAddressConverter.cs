@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Runtime.Serialization;
-using CalibrationUtilityTool.CommonObject.Devices;
 using FenleLix.Localization.Properties;
 
 namespace CommonMxCommunication.Converters
@@ -14,12 +13,12 @@ namespace CommonMxCommunication.Converters
         {
             // Register bytes are stored least significant first, so they are reversed into network
             // order. For example, {4,3,2,1} becomes 1.2.3.4.
-            return new IPAddress(rawValue.Reverse().ToArray());
+            return new IPAddress(Enumerable.Reverse(rawValue).ToArray());
         }
 
         public override byte[] ConvertBack(object value)
         {
-            return ((IPAddress) value).GetAddressBytes().Reverse().ToArray();
+            return Enumerable.Reverse(((IPAddress) value).GetAddressBytes()).ToArray();
         }
 
         public override string ValueType

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
-using CalibrationUtilityTool.CommonObject.Devices;
 using FenleLix.Localization.Properties;
 
 namespace CommonMxCommunication.Converters

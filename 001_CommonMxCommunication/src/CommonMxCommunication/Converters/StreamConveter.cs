@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using CalibrationUtilityTool.CommonObject.Devices;
 
 namespace CommonMxCommunication.Converters
 {

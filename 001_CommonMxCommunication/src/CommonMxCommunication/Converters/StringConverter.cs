@@ -3,8 +3,8 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using Adjustment.CommonMxCommunication.Helpers;
-using CalibrationUtilityTool.CommonObject.Devices;
 using Jalmenex.Common.Tools.Extensions;
+using Jalmenex.Configuration;
 using FenleLix.Localization.Properties;
 using System.Text;
 namespace CommonMxCommunication.Converters

@@ -1,6 +1,6 @@
 #region
 
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
 using System;
 
 #endregion
@@ -42,25 +42,25 @@ namespace CommonMxCommunication.DeviceStructs
                 case ModificatorsValues.MinValue:
 					return type;
 				case ModificatorsValues.AccessRights:
-					return ElementType.BOOLEAN;
+					return ElementType.Bool;
 				case ModificatorsValues.JalmenexHashName:
 					return ElementType.GROUP;
 				case ModificatorsValues.ParameterIndex:
-					return ElementType.BOOLEAN;
+					return ElementType.Bool;
 				case ModificatorsValues.ModbusRegister:
-					return ElementType.BOOLEAN;
+					return ElementType.Bool;
 				case ModificatorsValues.Password:
-					return ElementType.BOOLEAN;
+					return ElementType.Bool;
 				case ModificatorsValues.FixPointPosition:
-					return ElementType.BOOLEAN;
+					return ElementType.Bool;
 				case ModificatorsValues.DesiredView:
-					return ElementType.BOOLEAN;
+					return ElementType.Bool;
 				case ModificatorsValues.StringValueNumber:
-					return ElementType.BOOLEAN;
+					return ElementType.Bool;
 				case ModificatorsValues.CodesysChannel:
-					return ElementType.BOOLEAN;
+					return ElementType.Bool;
 				case ModificatorsValues.ConfigAccessRights:
-					return ElementType.BOOLEAN;
+					return ElementType.Bool;
 				default:
 					throw new ArgumentOutOfRangeException();
 			}

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Adjustment.CommonMxCommunication.Converters;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
 using CommonMxCommunication.Converters;
 using CommonMxCommunication.DeviceStructs;
 using CommonMxCommunication.Interfaces;
@@ -32,7 +32,7 @@ namespace CommonMxCommunication.Factories
                         // Only the modificator with header 9 decides the float variant; without it
                         // a plain float converter is used.
                         var mod = node.Modificators.FirstOrDefault(m => m.Header == 9);
-                        if (mod == null)
+                        if (mod.Value == null)
                         {
                             return new FloatModbusConveter(dataSize);
                         }
@@ -52,10 +52,10 @@ namespace CommonMxCommunication.Factories
                 case ElementType.FixPoint:
                     return new FixPointConverter(dataSize, node);
 
-                case ElementType.UInt:
+                case ElementType.Unsigned:
                     return new UnsignedModbusConverter(dataSize);
 
-                case ElementType.Int:
+                case ElementType.Signed:
                     return new SignedModbusConverter(dataSize);
 
                 case ElementType.Date:

@@ -1,25 +1,27 @@
 using System;
 using System.Linq;
-using Adjustment.CommonMxCommunication.Communications;
 using Adjustment.CommonMxCommunication.Converters;
-using CalibrationUtilityTool.CommonObject.Communication;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
-using CalibrationUtilityTool.CommonObject.ValueTypes;
+using CalibrationUtilityTool.CommonObject;
+using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
+using Configurer.CommonObjects.ValueTypes;
 using Jalmenex.Common.Tools.Logging;
-using Calibration.Configuration.Communications;
+using Jalmenex.CommonConfiguration;
+using Jalmenex.CommonConfiguration.Communications;
 using Calibration.Configuration.DataTypes;
-using Calibration.Configuration.TreeNodes;
+using Jalmenex.CommonConfiguration.TreeNodes;
+using CommonMxCommunication.Communications;
 using CommonMxCommunication.DeviceStructs;
 using CommonMxCommunication.Interfaces;
-using ConfigParameter = Calibration.Configuration.TreeNodes.Parameter;
-using Parameter = CalibrationUtilityTool.CommonObject.ConfigurationClasses.Parameter;
-using Enum = CalibrationUtilityTool.CommonObject.ValueTypes.Enum;
+using ConfigParameter = Jalmenex.CommonConfiguration.TreeNodes.Parameter;
+using Parameter = Configurer.CommonObjects.ConfigurationClasses.Parameter;
+using Enum = Configurer.CommonObjects.ValueTypes.Enum;
 
 namespace CommonMxCommunication.Factories
 {
     internal partial class CustomParameterFactory : IParameterConvertor
     {
-        public Parameter Convert(Calibration.Configuration.TreeNodes.Parameter parameter)
+        public Parameter Convert(Jalmenex.CommonConfiguration.TreeNodes.Parameter parameter)
         {
             return CreateParameter(parameter);
         }
@@ -72,10 +74,10 @@ namespace CommonMxCommunication.Factories
             switch (type)
             {
                 case ConfigValueType.Integer:
-                    return ElementType.Int;
+                    return ElementType.Signed;
 
-                case ConfigValueType.UnsignedInteger:
-                    return ElementType.UInt;
+                case ConfigValueType.Uinteger:
+                    return ElementType.Unsigned;
 
                 case ConfigValueType.Float:
                     return ElementType.Float;
@@ -89,7 +91,7 @@ namespace CommonMxCommunication.Factories
                 case ConfigValueType.DateTime:
                     return ElementType.DateTime;
 
-                case ConfigValueType.Time:
+                case ConfigValueType.TimeSpan:
                     return ElementType.Time;
 
                 case ConfigValueType.FixPoint:
@@ -105,11 +107,11 @@ namespace CommonMxCommunication.Factories
             }
         }
 
-        private static DesiredViewType GetDesiredView(string valueType)
+        private static ElementDesiredView GetDesiredView(string valueType)
         {
             // An empty or null view falls back to Basic.
             if (string.IsNullOrEmpty(valueType))
-                valueType = DesiredView.Basic.ToString();
+                valueType = DesiredView.None.ToString();
 
             // On a failed parse only a warning is logged; type keeps the enum default, and the
             // switch below decides whether that maps or throws.
@@ -121,11 +123,11 @@ namespace CommonMxCommunication.Factories
 
             switch (type)
             {
-                case DesiredView.Basic:
-                    return DesiredViewType.Base;
+                case DesiredView.None:
+                    return ElementDesiredView.None;
 
                 case DesiredView.Extended:
-                    return DesiredViewType.Extended;
+                    return ElementDesiredView.FloatWithErrorCode;
 
                 default:
                     throw new ArgumentOutOfRangeException(valueType);
@@ -140,17 +142,17 @@ namespace CommonMxCommunication.Factories
         {
             switch (type)
             {
-                case ElementType.Int:
+                case ElementType.Signed:
                     return System.Convert.ToInt64(configurationValue);
 
                 case ElementType.FixPoint:
                     // Throws InvalidCastException if the configured default is not a configuration
                     // FixPoint.
-                    var fixpoint = (Calibration.Configuration.DataTypes.FixPoint)configurationValue;
+                    var fixpoint = (Jalmenex.CommonConfiguration.DataTypes.FixPoint)configurationValue;
                     
-                    return new CalibrationUtilityTool.CommonObject.ValueTypes.FixPoint((long)fixpoint.Value, fixpoint.PointPosition);
+                    return new Configurer.CommonObjects.ValueTypes.FixPoint((long)fixpoint.Value, fixpoint.PointPosition);
 
-                case ElementType.UInt:
+                case ElementType.Unsigned:
                     return System.Convert.ToUInt64(configurationValue);
                     
                 case ElementType.Float:
@@ -160,9 +162,9 @@ namespace CommonMxCommunication.Factories
                     // The enum list is sorted by Id, but the default entry is the first in
                     // configuration order, not the lowest Id; an empty value list makes First()
                     // throw.
-                    var cfgEnumeration = (Calibration.Configuration.DataTypes.Enumeration) configurationValue;
+                    var cfgEnumeration = (Jalmenex.CommonConfiguration.DataTypes.Enumeration) configurationValue;
                     var trueEnum = cfgEnumeration.Values.Select(e => new Enum(e.Name, e.Id)).ToList();
-                    return new CalibrationUtilityTool.CommonObject.ValueTypes.EnumValue(
+                    return new Configurer.CommonObjects.ValueTypes.EnumValue(
                         trueEnum.OrderBy(en => en.Value).ToList(),
                         trueEnum.First()
                     );
@@ -192,7 +194,7 @@ namespace CommonMxCommunication.Factories
             
         }
         
-        private static IParametersCommunication CreateCommunication(ModbusCommunication communication, string paramName, ElementType type, DesiredViewType desired)
+        private static IParametersCommunication CreateCommunication(ModbusCommunication communication, string paramName, ElementType type, ElementDesiredView desired)
         {
             // A link with neither a read nor a write command yields no communication; callers
             // receive null.
@@ -205,11 +207,11 @@ namespace CommonMxCommunication.Factories
             }
             // Length counts 16-bit registers, so it is doubled to bytes; for example, a length of
             // 2 gives 4 bytes.
-            IModbusValueConverter converter = ModbusConverterFactory.GetConverter(type, communication.Length * 2, desired, ErrorCodeStringCollection.Strings);
+            IModbusValueConverter converter = ModbusConverterFactory.GetConverter(type, (int) communication.Length * 2, desired, ErrorCodeStringCollection.Strings);
 
             // The first argument is always 0 here, and the same byte length is passed to the link
             // as to the converter.
-            return new ParameterCommunication(0, communication.Id, communication.Registry, (communication.Length * 2), type, converter);
+            return new ParameterCommunication(0, communication.Id, communication.Registry, (int) (communication.Length * 2), (ValueTypes) type, converter);
 
 
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Adjustment.CommonMxCommunication.Converters;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
 using CommonMxCommunication.Converters;
 using CommonMxCommunication.DeviceStructs;
 using CommonMxCommunication.Interfaces;
@@ -21,7 +21,7 @@ namespace CommonMxCommunication.Factories
         /// <param name="desired">Предпочтительный тип отображения параметра</param>
         /// <param name="errorCodeStrings">Коды ошибок (типизированные)</param>
         /// <returns>Конвертер</returns>
-        public static IModbusValueConverter GetConverter(ElementType type, int dataLength, DesiredViewType desired, Dictionary<int, string> errorCodeStrings)
+        public static IModbusValueConverter GetConverter(ElementType type, int dataLength, ElementDesiredView desired, Dictionary<int, string> errorCodeStrings)
         {
             // Here the Float variant is chosen by the preferred view rather than by a node
             // modificator.
@@ -30,16 +30,16 @@ namespace CommonMxCommunication.Factories
                 case ElementType.Float:
                     // Extended view adds error-code decoding to the decimal value; Base gives a
                     // plain float.
-                    if (desired == DesiredViewType.Extended)
+                    if (desired == ElementDesiredView.FloatWithErrorCode)
                     {
                         return new DecimalWithErrorCodeConveter<FloatModbusConveter>(dataLength, errorCodeStrings);
                     }
                     return new FloatModbusConveter(dataLength);
 
-                case ElementType.UInt:
+                case ElementType.Unsigned:
                     return new UnsignedModbusConverter(dataLength);
 
-                case ElementType.Int:
+                case ElementType.Signed:
                     return new SignedModbusConverter(dataLength);
 
                 case ElementType.DateTime:

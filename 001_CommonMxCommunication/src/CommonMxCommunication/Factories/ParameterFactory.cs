@@ -2,18 +2,18 @@
 
 using System;
 using System.Linq;
-using Adjustment.CommonMxCommunication.Communications;
 using Adjustment.CommonMxCommunication.Converters;
-using CalibrationUtilityTool.CommonObject.Communication;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
-using CalibrationUtilityTool.CommonObject.ValueTypes;
+using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
+using Configurer.CommonObjects.ValueTypes;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
+using CommonMxCommunication.Communications;
 using CommonMxCommunication.DeviceStructs;
 using CommonMxCommunication.Exceptions;
 using CommonMxCommunication.Helpers;
 using CommonMxCommunication.Interfaces;
-using ElementType = CalibrationUtilityTool.CommonObject.ConfigurationClasses.ElementType;
+using ElementType = Configurer.CommonObjects.ConfigurationClasses.ElementType;
 using ValueTypes = CommonMxCommunication.DeviceStructs.ValueTypes;
 
 #endregion

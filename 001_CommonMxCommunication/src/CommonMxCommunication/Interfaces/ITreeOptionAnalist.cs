@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using CommonMxCommunication.DeviceStructs;
+using Configurer.CommonObjects.DeviceInfoClasses;
 
 namespace CommonMxCommunication.Interfaces
 {
@@ -11,6 +13,6 @@ namespace CommonMxCommunication.Interfaces
         ///     The SetNodeOptions.
         /// </summary>
         /// <param name="node">The node<see cref="Node" />.</param>
-        void SetNodeOptions(Node node);
+        void SetNodeOptions(Node node, List<AdditionalStatus> statuses);
     }
 }

@@ -1,12 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using Adjustment.CommonMxCommunication.ExtensionMethods;
-using CalibrationUtilityTool.CommonObject.Communication;
+using Configurer.CommonObjects.CommunicationClasses;
 using CommonMxCommunication.DeviceStructs;
 using CommonMxCommunication.Interfaces;
 using Modbus.Device;
 
-namespace Adjustment.CommonMxCommunication.Communications
+namespace CommonMxCommunication.Communications
 {
     [DataContract]
     public class ParameterCommunication: IParametersCommunication
@@ -18,12 +21,14 @@ namespace Adjustment.CommonMxCommunication.Communications
 
         public object Id { get; private set; }
 
+        public List<Type> KnownTypes => DeviceModbusConnection.KnownTypes.ToList();
+
         internal int Index
         {
             get { return _index; }
         }
 
-        internal IModbusValueConverter Converter
+        public IModbusValueConverter Converter
         {
             get { return _converter; }
         }
@@ -33,12 +38,12 @@ namespace Adjustment.CommonMxCommunication.Communications
             get { return _converter.ValueType; }
         }
 
-        internal ushort WordsLength
+        public ushort WordsLength
         {
             get { return _wordsLength; }
         }
 
-        internal ushort? ModbusRegistry
+        public ushort? ModbusRegistry
         {
             get { return _modbusRegistry; }
         }

@@ -1,7 +1,9 @@
 using Adjustment.CommonMxCommunication.Interfaces;
 using Adjustment.CommonMxCommunication.Strategies;
+using CommonMxCommunication.Interfaces;
+using CommonMxCommunication.Strategies;
 
-namespace Adjustment.CommonMxCommunication.Factories
+namespace CommonMxCommunication.Factories
 {
     /// <summary>
     /// The analysts factory.
@@ -17,10 +19,15 @@ namespace Adjustment.CommonMxCommunication.Factories
         /// <returns>
         /// The <see cref="IDeviceFunctionAnalyst"/>.
         /// </returns>
-        public static IDeviceFunctionAnalyst GetDeviceFunctionAnalyst(string version, object addition)
+        public static IDeviceFunctionAnalyst GetDeviceFunctionAnalyst(string version, object addition = null)
         {
             // The version argument is ignored; every device gets the version 1 analyst.
             return new DeviceFunctionAnalystVersion1(addition);
+        }
+
+        public static ITreeOptionAnalist GetTreeOptionAnalist(string version)
+        {
+            return new TreeOptionAnalistVersion1();
         }
 
     }

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using Adjustment.CommonMxCommunication.DeviceStructs;
 using CommonMxCommunication.Communications;
+using Configurer.CommonObjects.DeviceInfoClasses;
 
 namespace Adjustment.CommonMxCommunication.Interfaces
 {
@@ -17,6 +19,6 @@ namespace Adjustment.CommonMxCommunication.Interfaces
         /// <param name="communication">
         /// The communication.
         /// </param>
-        void ServiceAnalysys(MxProtocolDevice device, MxDeviceCommunication communication);
+        void ServiceAnalysys(MxProtocolDevice device, MxDeviceCommunication communication, List<AdditionalStatus> statuses = null);
     }
 }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CalibrationUtilityTool.CommonObject.Communication;
+using Configurer.CommonObjects.CommunicationClasses;
 using CalibrationUtilityTool.CommonObject.Services;
 using CommonMxCommunication.Communications;
 using Node = CommonMxCommunication.DeviceStructs.Node;

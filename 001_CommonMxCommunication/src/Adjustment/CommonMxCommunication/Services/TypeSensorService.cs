@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using CalibrationUtilityTool.CommonObject.Communication;
+using Configurer.CommonObjects.CommunicationClasses;
 using CalibrationUtilityTool.CommonObject.Services;
 using CalibrationUtilityTool.CommonObject.Type;
-using CalibrationUtilityTool.CommonObject.ValueTypes;
+using Configurer.CommonObjects.ValueTypes;
 
 namespace Adjustment.CommonMxCommunication.Services
 {

@@ -3,17 +3,18 @@ using Adjustment.CommonMxCommunication.ExtensionMethods;
 using Adjustment.CommonMxCommunication.Interfaces;
 using Adjustment.CommonMxCommunication.Services;
 using CalibrationUtilityTool.CommonObject;
-using CalibrationUtilityTool.CommonObject.Communication;
+using Configurer.CommonObjects.CommunicationClasses;
 using CalibrationUtilityTool.CommonObject.Services;
 using CommonMxCommunication.Converters;
 using MxDeviceCommunication = CommonMxCommunication.Communications.MxDeviceCommunication;
 using static CommonMxCommunication.ExtensionMethods.NodePropertyExtensions;
 using CalibrationUtilityTool.CommonObject.Type;
-using CalibrationUtilityTool.CommonObject.ValueTypes;
+using Configurer.CommonObjects.ValueTypes;
 using System.Collections.Generic;
 using Jalmenex.Common.Tools.Logging;
 using CommonMxCommunication.DeviceStructs;
 using Adjustment.CommonMxCommunication.DeviceStructs;
+using Configurer.CommonObjects.DeviceInfoClasses;
 using ValueTypes = CommonMxCommunication.DeviceStructs.ValueTypes;
 
 namespace Adjustment.CommonMxCommunication.Strategies
@@ -30,19 +31,19 @@ namespace Adjustment.CommonMxCommunication.Strategies
         {
             _ext = addition as DeviceCommunicationExtension;
             // With no extension or serializer, the ID list is empty and no calibration containers
-            // are found. ServiceAnalysys still dereferences _ext.
+            // are found, and ServiceAnalysys registers no matching service.
             _availableCalibContainerIds = _ext?.Serializer?.GetAvailableCalibContainerIds() ??
                                           new List<int>();
         }
 
-        public void ServiceAnalysys(MxProtocolDevice device, MxDeviceCommunication communication)
+        public void ServiceAnalysys(MxProtocolDevice device, MxDeviceCommunication communication, List<AdditionalStatus> statuses = null)
         {
-            if (!communication.AvailableServices.ContainsKey(nameof(IDevMatchingService)))
+            if (_ext?.Serializer != null && !communication.AvailableServices.ContainsKey(nameof(IDevMatchingService)))
             {
                 communication.AvailableServices[nameof(IDevMatchingService)] = _ext.Serializer.GetDevMatchService();
             }
 
-            var sensTypInfDict = _ext.Serializer.GetDevTypeSensorReg() ?? new Dictionary<int, SensRangeInf>();
+            var sensTypInfDict = _ext?.Serializer?.GetDevTypeSensorReg() ?? new Dictionary<int, SensRangeInf>();
 
             foreach (var node in device.AllNodesFlatten.Where(node => node.IsFolder))
             {

@@ -1,6 +1,6 @@
 using System.Linq;
 
-namespace Adjustment.CommonCommunication.Extensions
+namespace CommonMxCommunication.ExtensionMethods
 {
     public static class IpAddressExtension
     {
