@@ -14,7 +14,7 @@ using System.Threading;
 
 namespace ModbusDevice
 {
-    public sealed class ModbusDeviceStandIn : IDisposable
+    public sealed partial class ModbusDeviceStandIn : IDisposable
     {
         private readonly Dictionary<string, Dictionary<ushort, ushort>> _tables = new[] {"coil", "input", "holding", "inputregister"}
             .ToDictionary(kind => kind, kind => new Dictionary<ushort, ushort>());

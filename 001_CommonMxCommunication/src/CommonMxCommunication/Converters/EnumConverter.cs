@@ -77,9 +77,9 @@ namespace CommonMxCommunication.Converters
 		public object Convert(byte[] rawValue)
 		{
             var possibleValues= new List<Configurer.CommonObjects.ValueTypes.Enum>();
-			// Builds max-min entries, at least one, with values numbered from 1. Out-of-range raw
+			// Builds max-min+1 entries, at least one, with values numbered from 1. Out-of-range raw
 			// values fall back to the first entry.
-			for (int i = 0; i < Math.Max(_maximumValue-_minimumValue,(int) 1); i++)
+			for (int i = 0; i < Math.Max(_maximumValue-_minimumValue+1,(int) 1); i++)
 			{
                 possibleValues.Add(new Configurer.CommonObjects.ValueTypes.Enum(_strings==null?i.ToString(): _strings[i],i+1));
 				
