@@ -30,8 +30,7 @@ namespace CommonMxCommunication.ExtensionMethods
 		{
 			if (property.ValueType != ValueTypes.Enum)
 			{
-				// The message names EnumSize even though this is EnumLength.
-				throw new ArgumentException($"{typeof (NodeProperty)} of {property.ValueType} in {nameof (EnumSize)}");
+				throw new ArgumentException($"{typeof (NodeProperty)} of {property.ValueType} in {nameof (EnumLength)}");
 			}
 
 			return (int)((property.ValueSize + 7) / 8L);

@@ -117,7 +117,7 @@ namespace CommonMxCommunication.Factories
             // switch below decides whether that maps or throws.
             if (!System.Enum.TryParse(valueType, true, out DesiredView type))
             {
-                JalmenexLogging.LogWarnMessage(typeof(ParameterFactory), nameof(GetDesiredView), valueType, "Parameter valueType mismatch", "");
+                JalmenexLogging.LogWarnMessage(typeof(CustomParameterFactory), nameof(GetDesiredView), valueType, "Parameter valueType mismatch", "");
             }
 
 

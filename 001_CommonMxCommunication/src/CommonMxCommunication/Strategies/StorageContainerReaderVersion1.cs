@@ -139,7 +139,7 @@ namespace CommonMxCommunication.Strategies
 						var pathList =
 							_version == 3 || modificator.Value == null ? nodeCounter : BitConverter.ToInt32(modificator.Value, 0);
 
-						var node = new Node(property, propertyBytes, nodeDescriptorRaw, nodeValue, parent, modificatorsList, pathId, pathList);
+						var node = new Node(property, propertyBytes, nodeDescriptorRaw, nodeValue, parent, modificatorsList, pathId++, pathList);
 
 						parent?.Children.Add(node);
 						recursionDepth++;

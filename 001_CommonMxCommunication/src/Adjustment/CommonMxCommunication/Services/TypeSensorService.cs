@@ -12,10 +12,7 @@ namespace Adjustment.CommonMxCommunication.Services
     /// </summary>
     public class TypeSensorService:ITypeSensorService
     {
-        /// <summary>
-        /// This reports the calibration container service's name rather than its own.
-        /// </summary>
-        public string Name => nameof(CalibrationContainerService);
+        public string Name => nameof(TypeSensorService);
 
         public IReadOnlyDictionary<int, IReadOnlyList<Enum>> ContainerItems { get; }
 
