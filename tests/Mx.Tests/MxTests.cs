@@ -110,7 +110,7 @@ namespace Mx.Tests
         {
             var communication = new TcpMxCommunication(MxLines.TcpPort);
             Parameter Unsigned(string name, ushort register) => new Parameter(name, ElementType.Unsigned,
-                new ParameterCommunication(0, Guid.Empty, register, 2, ValueTypes.Unsigned, new Adjustment.CommonMxCommunication.Converters.UnsignedModbusConverter(2)), 5UL);
+                new ParameterCommunication(0, Guid.Empty, register, 2, ValueTypes.Unsigned, new UnsignedModbusConverter(2)), 5UL);
             var missing = Unsigned("Missing", 0x40);
 
             var result = await communication.WriteParameters(new[] {missing, Unsigned("Present", 0x30)});
@@ -223,7 +223,7 @@ namespace Mx.Tests
                 Assert.Equal(raw, converter.ConvertBack(value));
             }
 
-            RoundTrip(new Adjustment.CommonMxCommunication.Converters.UnsignedModbusConverter(2), new byte[] {0x34, 0x12}, 0x1234UL);
+            RoundTrip(new UnsignedModbusConverter(2), new byte[] {0x34, 0x12}, 0x1234UL);
             RoundTrip(new SignedModbusConverter(2), new byte[] {0xFE, 0xFF}, -2L);
             RoundTrip(new FloatModbusConveter(4), BitConverter.GetBytes(1.5f), 1.5m);
             RoundTrip(new TimeConverter(4), new byte[] {90, 0, 0, 0}, TimeSpan.FromSeconds(90));

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Adjustment.CommonMxCommunication.Converters;
 using Adjustment.CommonMxCommunication.ExtensionMethods;
 using Adjustment.CommonMxCommunication.Services;
 using CommonMxCommunication.Communications;

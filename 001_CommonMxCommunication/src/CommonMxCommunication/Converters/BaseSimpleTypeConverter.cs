@@ -1,7 +1,7 @@
 #region
 
 using System.Runtime.Serialization;
-using Adjustment.CommonMxCommunication.Converters;
+using CommonMxCommunication.Converters;
 using CommonMxCommunication.Interfaces;
 
 #endregion

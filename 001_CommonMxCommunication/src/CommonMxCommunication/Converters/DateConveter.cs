@@ -2,7 +2,7 @@
 
 using System;
 using System.Runtime.Serialization;
-using Adjustment.CommonMxCommunication.Converters;
+using CommonMxCommunication.Converters;
 using FenleLix.Localization.Properties;
 using CommonMxCommunication.Helpers;
 

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using Adjustment.CommonMxCommunication.Converters;
+using CommonMxCommunication.Converters;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.ValueTypes;
 using Jalmenex.Common.Tools.Logging;

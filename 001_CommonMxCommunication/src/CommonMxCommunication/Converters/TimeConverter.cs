@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using Adjustment.CommonMxCommunication.Converters;
+using CommonMxCommunication.Converters;
 using FenleLix.Localization.Properties;
 
 namespace CommonMxCommunication.Converters

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
-using Adjustment.CommonMxCommunication.Converters;
+using CommonMxCommunication.Converters;
 
 
 namespace CommonMxCommunication.Converters

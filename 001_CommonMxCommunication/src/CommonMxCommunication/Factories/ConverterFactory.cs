@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Adjustment.CommonMxCommunication.Converters;
 using Configurer.CommonObjects.ConfigurationClasses;
 using CommonMxCommunication.Converters;
 using CommonMxCommunication.DeviceStructs;

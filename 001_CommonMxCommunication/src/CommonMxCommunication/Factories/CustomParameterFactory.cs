@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Adjustment.CommonMxCommunication.Converters;
+using CommonMxCommunication.Converters;
 using CalibrationUtilityTool.CommonObject;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;

@@ -2,7 +2,7 @@
 
 using System;
 using System.Linq;
-using Adjustment.CommonMxCommunication.Converters;
+using CommonMxCommunication.Converters;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.ValueTypes;

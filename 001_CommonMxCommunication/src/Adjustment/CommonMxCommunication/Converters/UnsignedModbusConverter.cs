@@ -2,9 +2,8 @@ using System;
 using System.Linq;
 using System.Runtime.Serialization;
 using FenleLix.Localization.Properties;
-using CommonMxCommunication.Converters;
 
-namespace Adjustment.CommonMxCommunication.Converters
+namespace CommonMxCommunication.Converters
 {
     [DataContract]
     public class UnsignedModbusConverter : BaseSimpleTypeConverter

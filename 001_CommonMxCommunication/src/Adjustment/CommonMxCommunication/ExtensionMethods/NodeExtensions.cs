@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Adjustment.CommonMxCommunication.Converters;
+using CommonMxCommunication.Converters;
 using CommonMxCommunication.DeviceStructs;
 
 namespace Adjustment.CommonMxCommunication.ExtensionMethods
