@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using CalibrationUtilityTool.CommonObject.Communication;
+using Configurer.CommonObjects.CommunicationClasses;
 using CalibrationUtilityTool.CommonObject.Services;
 using CalibrationUtilityTool.CommonObject.Type;
-using CalibrationUtilityTool.CommonObject.ValueTypes;
+using Configurer.CommonObjects.ValueTypes;
 
 namespace Adjustment.CommonMxCommunication.Services
 {
@@ -12,10 +12,7 @@ namespace Adjustment.CommonMxCommunication.Services
     /// </summary>
     public class TypeSensorService:ITypeSensorService
     {
-        /// <summary>
-        /// This reports the calibration container service's name rather than its own.
-        /// </summary>
-        public string Name => nameof(CalibrationContainerService);
+        public string Name => nameof(TypeSensorService);
 
         public IReadOnlyDictionary<int, IReadOnlyList<Enum>> ContainerItems { get; }
 
