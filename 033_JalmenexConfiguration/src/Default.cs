@@ -74,5 +74,24 @@ namespace Jalmenex.Configuration
                 return Path.Combine(ProgramDataPath, AdjustmentAppDataPath, "AppParameters");
             }
         }
+        /// <summary>
+        /// Rules matching calibrated devices to their plug-ins, read when no other file is given.
+        /// </summary>
+        public static string DefaultCalibrationDeviceMatchingFile
+        {
+            get
+            {
+                return Path.Combine(ProgramDataPath, AdjustmentAppDataPath, "DeviceMatching.xml");
+            }
+        }
+
+        /// <summary>
+        /// Identity lines that open the calibration tool's files.
+        /// </summary>
+        public static class CalibConfig
+        {
+            public static readonly string MapId = "CalibrationDeviceMap";
+            public static readonly string CaseId = "CalibrationCase";
+        }
     }
 }

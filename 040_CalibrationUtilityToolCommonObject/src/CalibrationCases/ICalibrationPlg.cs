@@ -1,0 +1,9 @@
+namespace CalibrationUtilityTool.CommonObject.CalibrationCases
+{
+    /// <summary>
+    /// Marks a part that a calibration plug-in supplies.
+    /// </summary>
+    public interface ICalibrationPlg
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CalibrationUtilityTool.CommonObject.CalibrationCases
+{
+    public interface IConfigurationCaseHeader
+    {
+        int? Id { get; }
+
+        string Name { get; }
+    }
+}

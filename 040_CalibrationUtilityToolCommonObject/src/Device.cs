@@ -1,0 +1,20 @@
+using Configurer.CommonObjects.CommunicationClasses;
+using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+
+namespace CalibrationUtilityTool.CommonObject
+{
+    /// <summary>
+    /// A device as the calibration tool holds it: the common device together with the convertor
+    /// that turns the parameters of a calibration case into parameters of this device.
+    /// </summary>
+    public class Device : Configurer.CommonObjects.ProjectClasses.Device
+    {
+        public Device(IDeviceCommunication comDevice, IParameterConvertor parameterConvertor)
+            : base(null, comDevice, string.Empty)
+        {
+            ParameterConvertor = parameterConvertor;
+        }
+
+        public IParameterConvertor ParameterConvertor { get; }
+    }
+}
