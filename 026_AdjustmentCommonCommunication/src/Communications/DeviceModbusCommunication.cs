@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Drawing;
 using System.Runtime.Serialization;
+using System.Threading;
 using System.Threading.Tasks;
 using Adjustment.ModbusConfigurations.Communications;
-using CalibrationUtilityTool.CommonObject;
-using CalibrationUtilityTool.CommonObject.Communication;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
+using Configurer.CommonObjects.ProjectClasses;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
 using Modbus.Device;
@@ -109,7 +111,7 @@ namespace Adjustment.CommonCommunication.Communications
             }
             // Partial means at least one write succeeded; AllFailed means none did. An empty
             // parameter list counts as full success.
-            return sucessful.Any() ? new ReadWriteResult(sucessful, failed, ReadWriteStatus.Partial, message) : new ReadWriteResult(sucessful, failed, ReadWriteStatus.AllFailed, message);
+            return sucessful.Any() ? new ReadWriteResult(sucessful, failed, ReadWriteStatus.PartialSuccess, message) : new ReadWriteResult(sucessful, failed, ReadWriteStatus.Fail, message);
         }
 
         /// <summary>
@@ -148,7 +150,39 @@ namespace Adjustment.CommonCommunication.Communications
 
         public Dictionary<string, IDeviceService> AvailableServices => _availableServices ?? new Dictionary<string, IDeviceService>();
 
-        public abstract Task<bool> CheckIsOnline();
+        public abstract Task<DeviceOnlineStatus> CheckIsOnline();
+
+        public abstract ICommunicationSettings GetCommunicationSettings();
+
+        public string Version => Ver;
+
+        public string IdentityHash => Id;
+
+        public string AdditionalInfo => string.Empty;
+
+        public Bitmap OnlineImage { get; set; }
+
+        public Bitmap OfflineImage { get; set; }
+
+        public Task<DeviceOnlineStatus> CheckIsAutoDetected() => CheckIsOnline();
+
+        public Task<ReadWriteResult> UpdateParameters(IEnumerable<Parameter> parameters) => WriteParameters(parameters);
+
+        public async Task<bool> Ping(CancellationToken cancellationToken) => await CheckIsOnline() == DeviceOnlineStatus.Online;
+
+        public IDictionary<string, IDeviceService> GetServices() => AvailableServices;
+
+        /// <summary>
+        /// A calibrated device is reached through its parameters only; it has no attributes and no
+        /// device tree to read again.
+        /// </summary>
+        public Task<ReadWriteResult> WriteAttributes(IEnumerable<Configurer.CommonObjects.ConfigurationClasses.Attribute> attributes, IEnumerable<Parameter> parametersWithAttributes) => throw new NotSupportedException();
+
+        public Task<ReadWriteResult> UpdateAttributes(IEnumerable<Configurer.CommonObjects.ConfigurationClasses.Attribute> attributes, IEnumerable<Parameter> parametersWithAttributes) => throw new NotSupportedException();
+
+        public Task<Dictionary<Configurer.CommonObjects.ConfigurationClasses.Attribute, object>> ReadAttributesValues(IEnumerable<Configurer.CommonObjects.ConfigurationClasses.Attribute> attributes, IEnumerable<Parameter> parametersWithAttributes) => throw new NotSupportedException();
+
+        public Task<Device> RereadDevice(string password, CancellationToken cancellationToken) => throw new NotSupportedException();
 
         public abstract Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters);
 

@@ -4,9 +4,9 @@ using System.IO.Ports;
 using System.Linq;
 using System.Threading.Tasks;
 using Adjustment.CommonCommunication.Services;
-using CalibrationUtilityTool.CommonObject;
-using CalibrationUtilityTool.CommonObject.Communication;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
+using Configurer.CommonObjects.ProjectClasses;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
 using DevExpress.XtraPrinting.Native;
@@ -43,6 +43,19 @@ namespace Adjustment.CommonCommunication.Communications
             _stopBits = stopBits;
             _serialPort = serialPort;
             ProtocolName = Resources.ModbusRtu;
+        }
+
+        public override ICommunicationSettings GetCommunicationSettings()
+        {
+            return new SerialCommunicationSettings
+            {
+                Address = ModbusAddress.ToString(),
+                BaudRate = _baudRate,
+                DataBits = _dataBits,
+                Parity = _parity,
+                StopBits = _stopBits,
+                Port = _serialPort
+            };
         }
 
         public override async Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters)
@@ -85,7 +98,7 @@ namespace Adjustment.CommonCommunication.Communications
             }
         }
 
-        public override async Task<bool> CheckIsOnline()
+        public override async Task<DeviceOnlineStatus> CheckIsOnline()
         {
             try
             {
@@ -105,7 +118,7 @@ namespace Adjustment.CommonCommunication.Communications
                         // offline without touching the line.
                         if (null == checkingService || checkingService.OnlineCheckParameters.IsEmpty())
                         {
-                            return false;
+                            return DeviceOnlineStatus.Offline;
                         }
                         foreach (var parameter in checkingService.OnlineCheckParameters)
                         {
@@ -115,12 +128,12 @@ namespace Adjustment.CommonCommunication.Communications
                             SetDevInfoAttr(parameter.Name, value);
                         }
 
-                        return true;
+                        return DeviceOnlineStatus.Online;
                     }
                     catch (Exception e)
                     {
                         JalmenexLogging.LogErrorException(typeof(DeviceModbusSerialCommunication), "", "", e, "");
-                        return false;
+                        return DeviceOnlineStatus.Offline;
                     }
 
                 }
@@ -131,7 +144,7 @@ namespace Adjustment.CommonCommunication.Communications
             }
             catch (Exception)
             {
-                return false;
+                return DeviceOnlineStatus.Offline;
             }
         }
     }

@@ -5,9 +5,9 @@ using System.Threading.Tasks;
 using Adjustment.CommonCommunication.Services;
 using Adjustment.CommunicationManager;
 using Adjustment.ModbusConfigurations.Communications;
-using CalibrationUtilityTool.CommonObject;
-using CalibrationUtilityTool.CommonObject.Communication;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.ConfigurationClasses;
+using Configurer.CommonObjects.ProjectClasses;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
 using DevExpress.XtraPrinting.Native;
@@ -37,6 +37,11 @@ namespace Adjustment.CommonCommunication.Communications
             _ipPort = ipPort;
             _ipAddress = ipAddress;
             ProtocolName = Resources.ModbusTcp;
+        }
+
+        public override ICommunicationSettings GetCommunicationSettings()
+        {
+            return new TcpCommunicationSettings { IpAddress = _ipAddress.ToString(), IpPort = _ipPort.ToString() };
         }
 
         public override async Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters)
@@ -84,7 +89,7 @@ namespace Adjustment.CommonCommunication.Communications
         /// SetDevInfoAttr. Any error, including failure to get a connection, gives false rather
         /// than an exception.
         /// </summary>
-        public override async Task<bool> CheckIsOnline()
+        public override async Task<DeviceOnlineStatus> CheckIsOnline()
         {
             try
             {
@@ -102,7 +107,7 @@ namespace Adjustment.CommonCommunication.Communications
                         // it is reported offline.
                         if (null == checkingService || checkingService.OnlineCheckParameters.IsEmpty())
                         {
-                            return false;
+                            return DeviceOnlineStatus.Offline;
                         }
                         foreach (var parameter in checkingService.OnlineCheckParameters)
                         {
@@ -110,12 +115,12 @@ namespace Adjustment.CommonCommunication.Communications
                             SetDevInfoAttr(parameter.Name, value);
                         }
 
-                        return true;
+                        return DeviceOnlineStatus.Online;
                     }
                     catch (Exception e)
                     {
                         JalmenexLogging.LogErrorException(typeof(DeviceModbusSerialCommunication), "", "", e, "");
-                        return false;
+                        return DeviceOnlineStatus.Offline;
                     }
 
                 }
@@ -127,7 +132,7 @@ namespace Adjustment.CommonCommunication.Communications
             catch (Exception e)
             {
                 var message = e.Message;
-                return false;
+                return DeviceOnlineStatus.Offline;
             }
         }
     }

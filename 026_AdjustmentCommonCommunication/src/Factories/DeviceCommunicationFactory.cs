@@ -5,7 +5,7 @@ namespace Adjustment.CommonCommunication.Factories
 
     using Adjustment.CommonCommunication.Communications;
 
-    using CalibrationUtilityTool.CommonObject.Communication;
+    using Configurer.CommonObjects.CommunicationClasses;
 
     // Фабрика по созданию  методов коммуникации для полявления новых сервисов
     internal static class DeviceCommunicationFactory
@@ -15,7 +15,7 @@ namespace Adjustment.CommonCommunication.Factories
         internal static IDeviceCommunication CreateCommunication(
             string configurationProtocol,
             IReadOnlyDictionary<string, IDeviceService> services,
-            IDeviceCommunicationSettings settings,
+            ICommunicationSettings settings,
             string version = "")
         {
             // Protocol names must match exactly, case included. "Jalmenex" throws
@@ -25,21 +25,21 @@ namespace Adjustment.CommonCommunication.Factories
                 case "Modbus RTU":
                     // The cast throws InvalidCastException unless the settings are the serial
                     // kind, and the address must parse as a byte from 0 to 255.
-                    var serial = (SerialPortDeviceCommunicationSettings)settings;
+                    var serial = (SerialCommunicationSettings)settings;
                     return new DeviceModbusSerialCommunication(
-                        byte.Parse(settings.Address),
+                        byte.Parse(serial.Address),
                         serial.BaudRate,
                         serial.Parity,
                         serial.DataBits,
                         serial.StopBits,
-                        serial.SerialPort,
+                        serial.Port,
                         services);
 
                 case "Modbus TCP":
-                    var tcp = (TcpPortDeviceCommunicationSettings)settings;
+                    var tcp = (TcpCommunicationSettings)settings;
                     return new DeviceModbusTcpCommunication(
-                        tcp.IpAddress,
-                        tcp.IpPort,
+                        System.Net.IPAddress.Parse(tcp.IpAddress),
+                        int.Parse(tcp.IpPort),
                         services);
 
                 case "Jalmenex":

@@ -3,7 +3,7 @@ namespace Adjustment.CommonCommunication.Factories
     #region Using Directives
 
     using CalibrationUtilityTool.CommonObject;
-    using CalibrationUtilityTool.CommonObject.Communication;
+    using Configurer.CommonObjects.CommunicationClasses;
 
     #endregion
 
@@ -14,7 +14,7 @@ namespace Adjustment.CommonCommunication.Factories
     {
         #region Methods
 
-        public static Device CreateDevice(IDeviceCommunicationSettings settings, string configurationProtocol)
+        public static Device CreateDevice(ICommunicationSettings settings, string configurationProtocol)
         {
             // Services are built first because the communication takes them, and both factories
             // get the same protocol string.

@@ -4,11 +4,11 @@ namespace Adjustment.CommonCommunication.Factories
     using System.Collections.Generic;
 
     using Adjustment.CommonCommunication.Communications;
-    using Adjustment.CommonCommunication.DeviceStructs;
     using Adjustment.ModbusConfigurations;
     using Adjustment.ModbusConfigurations.Communications;
 
-    using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+    using CommonMxCommunication.DeviceStructs;
+    using Configurer.CommonObjects.ConfigurationClasses;
     using FenleLix.Localization.Properties;
 
     /// <summary>
@@ -31,18 +31,18 @@ namespace Adjustment.CommonCommunication.Factories
                                Resources.ConfigurationProtocol_DeviceNameParameterName,
                                ElementType.String,
                                new ModbusHoldingRegistryCommunication(Resources.ConfigurationProtocol_DeviceNameParameterName, Guid.Empty, 0xF000, 16,
-                               ModbusConverterFactory.GetConverter(ElementType.String, 32, DesiredViewType.Default, ErrorCodeStringCollection.Strings)),
+                               ModbusConverterFactory.GetConverter(ElementType.String, 32, ElementDesiredView.None, ErrorCodeStringCollection.Strings), true),
                                string.Empty)
                                ,
                            new Parameter(
                                Resources.ConfigurationProtocol_DeviceVersionParameterName,
                                ElementType.String,
-                               new ModbusHoldingRegistryCommunication(Resources.ConfigurationProtocol_DeviceVersionParameterName, Guid.Empty, 0xF010, 16, ModbusConverterFactory.GetConverter(ElementType.String, 32, DesiredViewType.Default, ErrorCodeStringCollection.Strings)),
+                               new ModbusHoldingRegistryCommunication(Resources.ConfigurationProtocol_DeviceVersionParameterName, Guid.Empty, 0xF010, 16, ModbusConverterFactory.GetConverter(ElementType.String, 32, ElementDesiredView.None, ErrorCodeStringCollection.Strings), true),
                                string.Empty),
                            new Parameter(
                                Resources.ConfigurationProtocol_DeviceFactoryIdParameterName,
                                ElementType.String,
-                               new ModbusHoldingRegistryCommunication(Resources.ConfigurationProtocol_DeviceFactoryIdParameterName, Guid.Empty, 0xF074, 16, ModbusConverterFactory.GetConverter(ElementType.String, 32, DesiredViewType.Default, ErrorCodeStringCollection.Strings)),
+                               new ModbusHoldingRegistryCommunication(Resources.ConfigurationProtocol_DeviceFactoryIdParameterName, Guid.Empty, 0xF074, 16, ModbusConverterFactory.GetConverter(ElementType.String, 32, ElementDesiredView.None, ErrorCodeStringCollection.Strings), true),
                                string.Empty)
                        };
         }

@@ -13,14 +13,17 @@ namespace Adjustment.CommonCommunication.Factories
     using Calibration.Configuration.DataTypes;
 
     using CalibrationUtilityTool.CommonObject;
-    using CalibrationUtilityTool.CommonObject.Communication;
+    using Configurer.CommonObjects.CommunicationClasses;
+    using Configurer.CommonObjects.ConfigurationClasses;
     using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+    using CommonMxCommunication.DeviceStructs;
     using Jalmenex.Common.Tools;
-    using CalibrationUtilityTool.CommonObject.ValueTypes;
+    using Jalmenex.CommonConfiguration;
+    using Configurer.CommonObjects.ValueTypes;
     using Jalmenex.Common.Tools.Logging;
 
-    using ElementType = CalibrationUtilityTool.CommonObject.ConfigurationClasses.ElementType;
-    using Enum = CalibrationUtilityTool.CommonObject.ValueTypes.Enum;
+    using ElementType = Configurer.CommonObjects.ConfigurationClasses.ElementType;
+    using Enum = Configurer.CommonObjects.ValueTypes.Enum;
 
     /// <summary>
     ///     Фабрика по созданию параметров для общения с прибором
@@ -34,7 +37,7 @@ namespace Adjustment.CommonCommunication.Factories
         /// </summary>
         /// <param name="parameter">конфигурационные данные о параметре</param>
         /// <returns></returns>
-        public CalibrationUtilityTool.CommonObject.ConfigurationClasses.Parameter Convert(
+        public Configurer.CommonObjects.ConfigurationClasses.Parameter Convert(
             Calibration.Configuration.CalibrationTree.Base.Parameter parameter)
         {
             return CreateParameter(parameter);
@@ -49,14 +52,14 @@ namespace Adjustment.CommonCommunication.Factories
         /// </summary>
         /// <param name="configParameter">конфигурационные данные о параметре</param>
         /// <returns></returns>
-        private CalibrationUtilityTool.CommonObject.ConfigurationClasses.Parameter CreateParameter(
+        private Configurer.CommonObjects.ConfigurationClasses.Parameter CreateParameter(
             Calibration.Configuration.CalibrationTree.Base.Parameter configParameter)
         {
             // Throws ArgumentException when the configured type name is not a ConfigValueType.
             // Matching ignores case.
             var type = GetType(configParameter.ValueType);
 
-            DesiredViewType desired = DesiredViewType.Default;
+            ElementDesiredView desired = ElementDesiredView.None;
 
             // Modbus mappings are built here with an empty name and the Default view, and other
             // kinds go to the two-argument overload. The result can be null when no Modbus command
@@ -65,7 +68,7 @@ namespace Adjustment.CommonCommunication.Factories
                 configParameter.Communication is ModbusCommunication ? CreateCommunication((ModbusCommunication)configParameter.Communication, string.Empty , type, desired) : CreateCommunication(configParameter, type);
              var value = ConvertDefaultValue(configParameter.Value, type);
 
-            return new CalibrationUtilityTool.CommonObject.ConfigurationClasses.Parameter(
+            return new Configurer.CommonObjects.ConfigurationClasses.Parameter(
                 string.Empty, 
                 type, 
                 communication, 
@@ -92,30 +95,30 @@ namespace Adjustment.CommonCommunication.Factories
                     return ElementType.Byte;
                 case ConfigValueType.DateTime:
                     return ElementType.DateTime;
-                case ConfigValueType.Decimal:
+                case ConfigValueType.FixPoint:
                     return ElementType.FixPoint;
-                case ConfigValueType.Enum:
-                    return ElementType.EnumType;
+                case ConfigValueType.Enumeration:
+                    return ElementType.Enum;
                 case ConfigValueType.Float:
                     return ElementType.Float;
-                case ConfigValueType.Int:
-                    return ElementType.Int;
+                case ConfigValueType.Integer:
+                    return ElementType.Signed;
                 case ConfigValueType.String:
                     return ElementType.String;
-                case ConfigValueType.Uint:
-                    return ElementType.Uint;
+                case ConfigValueType.Uinteger:
+                    return ElementType.Unsigned;
                 default:
                     throw new ArgumentOutOfRangeException(valueType);
             }
         }
 
-        private static DesiredViewType GetDesiredView(string valueType)
+        private static ElementDesiredView GetDesiredView(string valueType)
         {
             // A missing view name falls back to Default. An unknown name is logged as a warning
             // before ArgumentException is thrown.
             if (string.IsNullOrEmpty(valueType))
             {
-                valueType = DesiredView.Default.ToString();
+                valueType = DesiredView.None.ToString();
             }
 
             DesiredView type;
@@ -127,10 +130,10 @@ namespace Adjustment.CommonCommunication.Factories
 
             switch (type)
             {
-                case DesiredView.Default:
-                    return DesiredViewType.Default;
+                case DesiredView.None:
+                    return ElementDesiredView.None;
                 case DesiredView.Temperature:
-                    return DesiredViewType.Temperature;
+                    return ElementDesiredView.FloatWithErrorCode;
                 default:
                     throw new ArgumentOutOfRangeException(valueType);
             }
@@ -149,21 +152,21 @@ namespace Adjustment.CommonCommunication.Factories
                     // Convert.
                     return System.Convert.ToDecimal(configurationValue);
                 case ElementType.FixPoint:
-                    var val = (Calibration.Configuration.DataTypes.FixPoint)configurationValue;
-                    return new CalibrationUtilityTool.CommonObject.ValueTypes.FixPoint((long)val.Value, val.PointPosition);
-                case ElementType.Uint:
+                    var val = (Jalmenex.CommonConfiguration.DataTypes.FixPoint)configurationValue;
+                    return new Configurer.CommonObjects.ValueTypes.FixPoint((long)val.Value, val.PointPosition);
+                case ElementType.Unsigned:
                     // Negative values throw OverflowException, and null becomes 0.
                     return System.Convert.ToUInt64(configurationValue);
-                case ElementType.Int:
+                case ElementType.Signed:
                     return System.Convert.ToInt64(configurationValue);
-                case ElementType.EnumType:
+                case ElementType.Enum:
                     // An empty enumeration throws at First(). The list is sorted by Value, but the
                     // selected item stays the first in configuration order, so the two can differ.
                     var enumList =
-                        ((Calibration.Configuration.DataTypes.Enumeration)configurationValue).Values.Select(
+                        ((Jalmenex.CommonConfiguration.DataTypes.Enumeration)configurationValue).Values.Select(
                             e => new Enum(e.Name, e.Id)).ToList();
                     return
-                        new CalibrationUtilityTool.CommonObject.ValueTypes.EnumValue(enumList.OrderBy(en => en.Value).ToList(), enumList.First(), 0);
+                        new Configurer.CommonObjects.ValueTypes.EnumValue(enumList.OrderBy(en => en.Value).ToList(), enumList.First(), 0);
                 case ElementType.Byte:
                 case ElementType.DateTime:
                 case ElementType.Bool:
@@ -182,7 +185,7 @@ namespace Adjustment.CommonCommunication.Factories
             }
         }
 
-        private static IParametersCommunication CreateCommunication(ModbusCommunication communication, string paramName, ElementType type, DesiredViewType desired)
+        private static IParametersCommunication CreateCommunication(ModbusCommunication communication, string paramName, ElementType type, ElementDesiredView desired)
         {
             // A mapping with neither command gets no communication at all.
             if (communication.ModbusReadCommand == null && communication.ModbusWriteCommand == null)
@@ -196,7 +199,7 @@ namespace Adjustment.CommonCommunication.Factories
                 type, 
                 (int)communication.Length * 2, 
                 desired,
-                DeviceStructs.ErrorCodeStringCollection.Strings);
+                ErrorCodeStringCollection.Strings);
 
             // Read-only mappings pick the type from the read command. A read command with no case
             // falls through to null.
@@ -204,9 +207,9 @@ namespace Adjustment.CommonCommunication.Factories
             {
                 switch (communication.ModbusReadCommand)
                 {
-                    case ModbusReadCommand.ReadCoilsStatus:
-                        return new ModbusCoilsCommunication(paramName, communication.Id, communication.Register, communication.Length, modbusConverter);
-                    case ModbusReadCommand.ReadInputStatus:
+                    case ModbusReadCommand.ReadCoil:
+                        return new ModbusCoilsCommunication(paramName, communication.Id, communication.Register, communication.Length, modbusConverter, false);
+                    case ModbusReadCommand.ReadDiscreteInputs:
                         return new ModbusDiscreteInputsCommunication(paramName, communication.Id, communication.Register, communication.Length, modbusConverter);
                     case ModbusReadCommand.ReadHoldingRegisters:
                         return new ModbusHoldingRegistryCommunication(paramName, communication.Id, communication.Register, communication.Length, modbusConverter, false, communication.IsLittleEndian, communication.IsLittleEndianWords);
@@ -221,13 +224,13 @@ namespace Adjustment.CommonCommunication.Factories
             {
                 switch (communication.ModbusWriteCommand)
                 {
-                    case ModbusWriteCommand.ForceSingleCoil:
-                        return new ModbusCoilsCommunication(paramName, communication.Id, communication.Register, communication.Length, modbusConverter);
-                    case ModbusWriteCommand.PresetSingleRegister:
+                    case ModbusWriteCommand.WriteSingleCoil:
+                        return new ModbusCoilsCommunication(paramName, communication.Id, communication.Register, communication.Length, modbusConverter, false);
+                    case ModbusWriteCommand.WriteSingleRegister:
                         return new ModbusHoldingRegistryCommunication(paramName, communication.Id, communication.Register, communication.Length, modbusConverter, false, communication.IsLittleEndian, communication.IsLittleEndianWords);
-                    case ModbusWriteCommand.ForceMultipleCoils:
+                    case ModbusWriteCommand.WriteMultipleCoils:
                         return new ModbusCoilsCommunication(paramName, communication.Id, communication.Register, communication.Length, modbusConverter, true);
-                    case ModbusWriteCommand.PresetMultipleRegisters:
+                    case ModbusWriteCommand.WriteMultipleRegisters:
                         return new ModbusHoldingRegistryCommunication(paramName, communication.Id, communication.Register, communication.Length, modbusConverter, true, communication.IsLittleEndian, communication.IsLittleEndianWords);
                 }
             }

@@ -3,11 +3,10 @@ namespace Adjustment.CommonCommunication.Factories
     using System;
     using System.Collections.Generic;
 
-    using Adjustment.CommonCommunication.DeviceStructs;
     using Adjustment.CommonCommunication.Services;
 
-    using CalibrationUtilityTool.CommonObject.Communication;
-    using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
+    using Configurer.CommonObjects.CommunicationClasses;
+    using Configurer.CommonObjects.ConfigurationClasses;
 
     internal static class ServiceFactory
     {
@@ -20,7 +19,7 @@ namespace Adjustment.CommonCommunication.Factories
         /// <param name = "settings">параметры коммуникации</param>
         /// <returns></returns>
         internal static IReadOnlyDictionary<string, IDeviceService> CreateServices(
-            string configurationProtocol, IDeviceCommunicationSettings settings)
+            string configurationProtocol, ICommunicationSettings settings)
         {
             var dict = new Dictionary<string, IDeviceService>();
             IEnumerable<Parameter> onlineParameters = new List<Parameter>();
