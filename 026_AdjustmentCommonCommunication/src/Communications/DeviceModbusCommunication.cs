@@ -200,22 +200,23 @@ namespace Adjustment.CommonCommunication.Communications
         }
 
         /// <summary>
-        /// Matching ignores case; unknown names are ignored. The value must be a string or null, or
+        /// The names are the online-check parameters' names (device name, version, factory id);
+        /// matching ignores case; unknown names are ignored. The value must be a string or null, or
         /// the cast throws.
         /// </summary>
         protected void SetDevInfoAttr(string name, object value)
         {
-            switch (name.ToUpper())
+            if (string.Equals(name, Resources.ConfigurationProtocol_DeviceNameParameterName, StringComparison.OrdinalIgnoreCase))
             {
-                case "DEV":
-                    Dev = (string)value;
-                    break;
-                case "VER":
-                    Ver = (string)value;
-                    break;
-                case "ID":
-                    Id = (string)value;
-                    break;
+                Dev = (string)value;
+            }
+            else if (string.Equals(name, Resources.ConfigurationProtocol_DeviceVersionParameterName, StringComparison.OrdinalIgnoreCase))
+            {
+                Ver = (string)value;
+            }
+            else if (string.Equals(name, Resources.ConfigurationProtocol_DeviceFactoryIdParameterName, StringComparison.OrdinalIgnoreCase))
+            {
+                Id = (string)value;
             }
         }
     }
