@@ -78,7 +78,7 @@ namespace Calibration.DeviceMap
     /// </summary>
     public class ConfigurationMapProviderJSON : IConfigurationMapProvider
     {
-        public string Identity => CalibrationUtilityTool.Config.Default.CalibConfig.MapId;
+        public string Identity => Jalmenex.Configuration.Default.CalibConfig.MapId;
 
         public ConfigurationMap ReadConfiguration(string filePath)
         {

@@ -1,5 +1,5 @@
 using Calibration.DeviceMatching.Models;
-using CalibrationUtilityTool.Config;
+using Jalmenex.Configuration;
 using Jalmenex.Common.Tools.Serialization;
 using System.Collections.Generic;
 using System.Linq;
