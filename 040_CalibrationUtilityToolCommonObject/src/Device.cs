@@ -1,5 +1,4 @@
 using Configurer.CommonObjects.CommunicationClasses;
-using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
 
 namespace CalibrationUtilityTool.CommonObject
 {
