@@ -7,7 +7,7 @@ namespace Adjustment.CommonCommunication.Factories
     using Adjustment.ModbusConfigurations;
     using Adjustment.ModbusConfigurations.Communications;
 
-    using CommonMxCommunication.DeviceStructs;
+    using global::CommonMxCommunication.DeviceStructs;
     using Configurer.CommonObjects.ConfigurationClasses;
     using FenleLix.Localization.Properties;
 

@@ -12,17 +12,30 @@ namespace Adjustment.CommonCommunication.Factories
         #region Public Methods and Operators
 
         /// <summary>
-        ///     метод для создания параметра калибровочного сценария для общения с прибором
+        ///     метод для создания параметра файла конфигурации для общения с прибором; the Modbus
+        ///     mapping is carried over by name, since the two command enums number their members
+        ///     differently
         /// </summary>
-        public Parameter Convert(Calibration.Configuration.TreeNodes.Parameter parameter)
+        public Parameter Convert(Jalmenex.CommonConfiguration.TreeNodes.Parameter parameter)
         {
+            var modbus = parameter.Communication as Jalmenex.CommonConfiguration.Communications.ModbusCommunication;
             return CreateParameter(
                 new Calibration.Configuration.CalibrationTree.Base.Parameter
                     {
                         ValueType = parameter.ValueType,
                         DefaultValue = parameter.DefaultValue,
                         Value = parameter.DefaultValue,
-                        Communication = parameter.Communication
+                        Communication = modbus == null
+                                            ? null
+                                            : new ModbusCommunication
+                                                  {
+                                                      Register = modbus.Registry,
+                                                      Length = modbus.Length,
+                                                      IsLittleEndian = modbus.IsLittleEndian,
+                                                      IsLittleEndianWords = modbus.IsLittleEndianWords,
+                                                      ModbusReadCommand = modbus.ModbusReadCommand == null ? (ModbusReadCommand?)null : (ModbusReadCommand)System.Enum.Parse(typeof(ModbusReadCommand), modbus.ModbusReadCommand.ToString()),
+                                                      ModbusWriteCommand = modbus.ModbusWriteCommand == null ? (ModbusWriteCommand?)null : (ModbusWriteCommand)System.Enum.Parse(typeof(ModbusWriteCommand), modbus.ModbusWriteCommand.ToString())
+                                                  }
                     });
         }
 

@@ -15,8 +15,7 @@ namespace Adjustment.CommonCommunication.Factories
     using CalibrationUtilityTool.CommonObject;
     using Configurer.CommonObjects.CommunicationClasses;
     using Configurer.CommonObjects.ConfigurationClasses;
-    using CalibrationUtilityTool.CommonObject.ConfigurationClasses;
-    using CommonMxCommunication.DeviceStructs;
+    using global::CommonMxCommunication.DeviceStructs;
     using Jalmenex.Common.Tools;
     using Jalmenex.CommonConfiguration;
     using Configurer.CommonObjects.ValueTypes;
