@@ -27,7 +27,7 @@ namespace CalibrationModels.Tests
         }
 
         private SerialCommunicationSettings Serial(string address = "1") =>
-            new SerialCommunicationSettings {Address = address, BaudRate = 9600, DataBits = 8, Parity = Parity.None, StopBits = StopBits.One, Port = _lines.MasterPort};
+            new SerialCommunicationSettings {Address = address, BaudRate = 115200, DataBits = 8, Parity = Parity.None, StopBits = StopBits.One, Port = _lines.MasterPort};
 
         private TcpCommunicationSettings Tcp() => new TcpCommunicationSettings {IpAddress = "127.0.0.1", IpPort = _lines.TcpPort.ToString()};
 

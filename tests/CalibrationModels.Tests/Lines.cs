@@ -51,7 +51,7 @@ namespace CalibrationModels.Tests
                 {
                 }
             }
-            Device.StartSerial(devicePort);
+            Device.StartSerial(devicePort, 115200);
         }
 
         public ModbusDeviceStandIn Device { get; }
