@@ -24,6 +24,7 @@ using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.ProjectClasses;
+using Device = Configurer.CommonObjects.ProjectClasses.Device;
 using Configurer.CommonObjects.ValueTypes;
 using Jalmenex.CommonConfiguration.Communications;
 using Modbus.Device;
