@@ -27,12 +27,11 @@ namespace Jalmenex.Common.HartConfigurations.Communications
 	        // A valid buffer skips the bus round trip entirely.
 	        if (IsSharedBufferValid(sharedBuffer))
 	        {
-		        return GetValueFromSharedBuffer(readParameter, sharedBuffer);
+		        return new FixedCurrentValueConverter().Convert(GetValueFromSharedBuffer(readParameter, sharedBuffer));
 	        }
 	        await ReadHartData(master, longAddress, Command);
 	        var value = ParseResponse(readParameter, sharedBuffer);
-	        // Only a freshly read value goes through FixedCurrentValueConverter; the cached path
-	        // returns the getter's bytes unconverted.
+	        // Both paths give the step index that command 40 writes back.
 	        return new FixedCurrentValueConverter().Convert(value);
         }
         

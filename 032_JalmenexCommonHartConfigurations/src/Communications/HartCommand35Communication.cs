@@ -29,9 +29,9 @@ namespace Jalmenex.Common.HartConfigurations.Communications
             var anotherRange = await parent.ReadCommunication.ReadData(master, shortAddress, longAddress, GetParameterToRestore(writeParameter.Value), sharedBuffer);
             // These reads go through the parent's read communication and may use its cached
             // values.
-            var unitOfMeasurement = await parent.ReadCommunication.ReadData(master, shortAddress, longAddress, HartParameter.PrimaryVariableUnit, sharedBuffer);
+            var unitOfMeasurement = await parent.ReadCommunication.ReadData(master, shortAddress, longAddress, HartParameter.UnitOfMeasurement, sharedBuffer);
             // Payload order is unit, upper, lower, each four bytes: nine bytes total.
-            var buffer = writeParameter == HartParameter.PvUpperLimit
+            var buffer = writeParameter == HartParameter.UpperRangeValue
                 ? FormatBytes(unitOfMeasurement, data.Reverse(), anotherRange.Reverse())
                 : FormatBytes(unitOfMeasurement, anotherRange.Reverse(), data.Reverse());
             await WriteHartData(master, longAddress, Command, buffer);
@@ -42,7 +42,7 @@ namespace Jalmenex.Common.HartConfigurations.Communications
         
         private static HartParameter GetParameterToRestore(HartParameter writeParameter)
         {
-            return writeParameter != HartParameter.PvUpperLimit ? HartParameter.PvUpperLimit : HartParameter.PvLowerLimit;
+            return writeParameter != HartParameter.UpperRangeValue ? HartParameter.UpperRangeValue : HartParameter.LowerRangeValue;
         }
         
         /// <summary>

@@ -6,7 +6,6 @@ using Configurer.CommonObjects.CommunicationClasses;
 using Communication.HartLite;
 using Jalmenex.Common.HartConfigurations.Auxiliary;
 using Jalmenex.Common.HartConfigurations.Converters;
-using Jalmenex.CommonConfiguration.BaseClasses;
 using Jalmenex.CommonConfiguration.Communications;
 using Jalmenex.CommonConfiguration.Extensions;
 using Configurer.CommonObjects.ValueTypes;

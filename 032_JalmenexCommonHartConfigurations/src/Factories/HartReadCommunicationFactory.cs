@@ -14,13 +14,13 @@ namespace Jalmenex.Common.HartConfigurations.Factories
 		{
 			switch (command)
 			{
-				case HartReadCommand.MainReadCommand:
+				case HartReadCommand.Command0:
 					return new HartCommand0Communication();
-				case HartReadCommand.HartVariableCommand:
+				case HartReadCommand.Command1:
 					return new HartCommand1Communication();
-				case HartReadCommand.LoopCurrentCommand:
+				case HartReadCommand.Command2:
 					return new HartCommand2Communication();
-				case HartReadCommand.AdditionalParametersCommand:
+				case HartReadCommand.Command15:
 					return new HartCommand15Communication();
 				default:
 					// Unknown read commands throw ArgumentOutOfRangeException.

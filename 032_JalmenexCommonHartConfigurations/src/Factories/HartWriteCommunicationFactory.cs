@@ -15,15 +15,15 @@ namespace Jalmenex.Common.HartConfigurations.Factories
 		{
 			switch (command)
 			{
-				case HartWriteCommand.ChangeConfiguration34:
+				case HartWriteCommand.Command34:
 					return new HartCommand34Communication();
-				case HartWriteCommand.ChangeConfiguration35:
+				case HartWriteCommand.Command35:
 					return new HartCommand35Communication();
-				case HartWriteCommand.ChangeConfiguration40:
+				case HartWriteCommand.Command40:
 					return new HartCommand40Communication();
-				case HartWriteCommand.ChangeConfiguration44:
+				case HartWriteCommand.Command44:
 					return new HartCommand44Communication();
-				case HartWriteCommand.ChangeConfiguration47:
+				case HartWriteCommand.Command47:
 					return new HartCommand47Communication();
 				default:
 					// Commands without a case, for example 6, 42 and 43, throw here.

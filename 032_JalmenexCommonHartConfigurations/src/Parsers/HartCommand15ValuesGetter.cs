@@ -21,15 +21,15 @@ namespace Jalmenex.Common.HartConfigurations.Parsers
         {
             switch (readParameter)
             {
-                case HartParameter.TfType:
+                case HartParameter.TransferFunctionCode:
                     return ((Command15SharedBuffer) sharedBuffer).TransferFunctionCode;
-                case HartParameter.PrimaryVariableUnit:
+                case HartParameter.UnitOfMeasurement:
                     return ((Command15SharedBuffer) sharedBuffer).PrimaryVariableUnit;
-                case HartParameter.PvUpperLimit:
+                case HartParameter.UpperRangeValue:
                     return ((Command15SharedBuffer) sharedBuffer).PrimaryVariableUpperRangeValue;
-                case HartParameter.PvLowerLimit:
+                case HartParameter.LowerRangeValue:
                     return ((Command15SharedBuffer) sharedBuffer).PrimaryVariableLowerRangeValue;
-                case HartParameter.PvDamping:
+                case HartParameter.DampingValue:
                     return ((Command15SharedBuffer) sharedBuffer).PrimaryVariableDampingValue;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(readParameter), "Unsupported parameter");

@@ -19,7 +19,7 @@ namespace Jalmenex.Common.HartConfigurations.Parsers
             {
                 case HartParameter.PrimaryVariableValue:
                     return ((Command1SharedBuffer)sharedBuffer).PrimaryVariableValue;
-                case HartParameter.PrimaryVariableUnit:
+                case HartParameter.UnitOfMeasurement:
                     return ((Command1SharedBuffer)sharedBuffer).PrimaryVariableUnit;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(readParameter), "Unsupported parameter");

@@ -15,7 +15,7 @@ namespace Jalmenex.Common.HartConfigurations.Parsers
         public object GetValue(HartParameter readParameter, ISharedBuffer sharedBuffer)
         {
             // Every other parameter throws ArgumentOutOfRangeException.
-            if (readParameter == HartParameter.FixedCurrentValue)
+            if (readParameter == HartParameter.AlarmLoopCurrent)
             {
                 return ((Command2SharedBuffer) sharedBuffer).FixedCurrentValue;
             }
