@@ -5,7 +5,8 @@
 // 47 (transfer function). Its values come from a text file, one "<name> <value>" a line:
 //   polling manufacturer devicetype deviceid(hex, 3 bytes) unit pv current upper lower damping
 //   transfer alarm
-// An unknown command answers response code 64, too few data bytes code 5. Frames for another
+// An unknown command answers response code 64, too few data bytes code 5, a negative damping
+// code 4. Frames for another
 // address, or with a wrong checksum, get no answer.
 using System;
 using System.Collections.Generic;
@@ -19,7 +20,7 @@ namespace HartDevice
 {
     public sealed class HartDeviceStandIn : IDisposable
     {
-        public const byte CommandNotImplemented = 64, TooFewDataBytes = 5;
+        public const byte CommandNotImplemented = 64, TooFewDataBytes = 5, PassedParameterTooSmall = 4;
 
         private readonly Dictionary<string, string> _values;
         private SerialPort _port;
@@ -96,6 +97,10 @@ namespace HartDevice
                     case 6 when data.Length >= 1:
                         _values["polling"] = data[0].ToString();
                         reply = data.Take(1).ToArray();
+                        break;
+                    case 34 when data.Length >= 4 && BitConverter.ToSingle(data.Take(4).Reverse().ToArray(), 0) < 0:
+                        code = PassedParameterTooSmall;
+                        reply = data.Take(4).ToArray();
                         break;
                     case 34 when data.Length >= 4:
                         SetFloat("damping", data, 0);
