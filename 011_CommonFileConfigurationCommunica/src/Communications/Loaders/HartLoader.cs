@@ -1,7 +1,4 @@
 using System.Runtime.Serialization;
-using Communication.HartLite.DataPools;
-using Communication.HartLite.Replies;
-using Communication.HartLite.Requests;
 using Adjustment.CommunicationManager;
 using Configurer.CommonObjects.Exceptions;
 
