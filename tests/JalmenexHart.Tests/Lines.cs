@@ -32,6 +32,7 @@ namespace JalmenexHart.Tests
                 "t.in 42C80000", // Float 100.0
                 "a.in:2 01F4", // I, index 2: 500
                 "clk 14061A0A1E00", // CLK_frm, binary: 2020-06-26 10:30:00
+                "apl 00", // save-config command
                 ""));
             File.WriteAllText(Path.Combine(Folder, "hart.txt"), string.Join("\n",
                 "polling 0", "manufacturer 0x26", "devicetype 0xE2", "deviceid 0A0B0C", "unit 32", "pv 12.5",

@@ -25,7 +25,6 @@ using Jalmenex.Common.HartConfigurations.Converters;
 using Jalmenex.CommonConfiguration;
 using Jalmenex.CommonConfiguration.Communications;
 using Jalmenex.CommonConfiguration.NodeOptions;
-using OwenioNet.Types;
 using FenleLix.Localization.Properties;
 using Attribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
 using Enum = Configurer.CommonObjects.ValueTypes.Enum;
@@ -62,10 +61,7 @@ namespace CommonFileConfigurationCommunication.Factories
             switch (ProtocolOf(configuration))
             {
                 case Protocols.Jalmenex:
-                    var jalmenexSettings = settings as JalmenexSerialPortDeviceCommunicationSettings
-                                           ?? new JalmenexSerialPortDeviceCommunicationSettings(serial.Address, serial.BaudRate, serial.Parity,
-                                               serial.DataBits, serial.StopBits, serial.SerialPort, AddressLengthType.Bits8);
-                    var loader = new JalmenexMasterLoader {CommunicationSettings = jalmenexSettings};
+                    var loader = new JalmenexMasterLoader {CommunicationSettings = settings};
                     Add(new JalmenexProtocolInfo(protocol));
                     if (With<DeviceInfoOption>(configuration, parameters).Any())
                         Add(new JalmenexInfoService(loader, With<DeviceInfoOption>(configuration, parameters)));

@@ -24,7 +24,7 @@ namespace CommonFileConfigurationCommunication.Communications.JalmenexConverters
             var valueToConvert = ((EnumValue)value).SelectedValue.Value;
             // BitConverter gives little-endian bytes on x86. The lowest DataLength bytes are kept
             // and reversed into big-endian order. Example: 258 with DataLength 2 becomes 01 02.
-            return BitConverter.GetBytes(valueToConvert).Take(DataLength).ToArray().Reverse().ToArray();
+            return BitConverter.GetBytes(valueToConvert).Take(DataLength).Reverse().ToArray();
         }
 
         public override object ConvertBack(byte[] bytes, object oldValue)
@@ -34,7 +34,7 @@ namespace CommonFileConfigurationCommunication.Communications.JalmenexConverters
                 var oldEnumValue = (EnumValue)oldValue;
                 // The bytes are reversed back to little-endian and then combined. Example: 01 02
                 // gives 258.
-                var val = System.Convert.ToInt32(ConvertLittleEndian(bytes.Reverse().ToArray()));
+                var val = System.Convert.ToInt32(ConvertLittleEndian(bytes.AsEnumerable().Reverse().ToArray()));
 
                 var newEnumValue =
                     oldEnumValue.ElementPossibleValues.First(en => en.Value == val);

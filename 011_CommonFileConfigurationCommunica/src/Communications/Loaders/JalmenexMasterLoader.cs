@@ -8,6 +8,7 @@ using Configurer.CommonObjects.Exceptions;
 using OwenioNet;
 using OwenioNet.ExceptionHandler;
 using OwenioNet.Log;
+using OwenioNet.Types;
 
 namespace CommonFileConfigurationCommunication.Communications.Loaders
 {
@@ -32,9 +33,16 @@ namespace CommonFileConfigurationCommunication.Communications.Loaders
         public IDeviceCommunicationSettings CommunicationSettings
         {
             get { return _communicationSettings; }
-            // Settings of any other type become null, and the read and write methods then fail
-            // with a NullReferenceException on first use.
-            set { _communicationSettings = value as JalmenexSerialPortDeviceCommunicationSettings; }
+            // Plain serial settings (a replaced port or address) keep the address length in use;
+            // settings of any other type become null.
+            set
+            {
+                _communicationSettings = value as JalmenexSerialPortDeviceCommunicationSettings
+                    ?? (value is SerialPortDeviceCommunicationSettings serial
+                        ? new JalmenexSerialPortDeviceCommunicationSettings(serial.Address, serial.BaudRate, serial.Parity, serial.DataBits,
+                            serial.StopBits, serial.SerialPort, _communicationSettings?.AddressLengthType ?? AddressLengthType.Bits8)
+                        : null);
+            }
         }
 
         #region Fields and properties

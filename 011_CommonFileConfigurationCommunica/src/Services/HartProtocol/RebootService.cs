@@ -20,7 +20,7 @@ namespace CommonFileConfigurationCommunication.Services.HartProtocol
         [DataMember]
         private HartLoader _loader;
         public ILoader Loader => _loader;
-        public string Name => "ZeroAdjustmentService";
+        public string Name => "RebootService";
 
         public RebootService(IDeviceCommunicationSettings settings)
         {
