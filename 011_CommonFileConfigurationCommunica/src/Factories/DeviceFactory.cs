@@ -170,7 +170,10 @@ namespace CommonFileConfigurationCommunication.Factories
             var attributes = node.Options.OfType<RebootOption>().Any()
                 ? new[] {new Attribute(Resources.DefaultValue, value, AccessRights.Read, type)}
                 : new Attribute[0];
-            return new Parameter(node.Name, node.Name, new int[0], node.IsReadOnly ? AccessRights.Read : AccessRights.ReadWrite, type, attributes,
+            var access = node.IsReadOnly ? AccessRights.Read : AccessRights.ReadWrite;
+            if (node.Communication is HartCommunication hart)
+                access = hart.HartReadCommand == null ? AccessRights.Write : hart.HartWriteCommand == null ? AccessRights.Read : access;
+            return new Parameter(node.Name, node.Name, new int[0], access, type, attributes,
                 RuntimeOptions(node), CreateCommunication(node, type, view), value, parent, null, view, node.Suffix ?? string.Empty,
                 node.IsOperative, node.UniqueId);
         }
