@@ -79,6 +79,29 @@ namespace JalmenexHart.Tests
             Assert.Equal(0f, device.RootParameterCatalogue.Parameters.Single(p => p.Name == "PV").Value);
         }
 
+        // J011-5 (Modbus): the reboot parameter is written with its default value.
+        [Fact]
+        public async Task RebootsAModbusDevice()
+        {
+            var config = new DeviceConfiguration {Name = "MU110", Version = "1.2", Protocol = new Protocol("Modbus RTU", new[] {Channels.Com})};
+            Parameter Register(int id, string name, ushort register, ulong value) =>
+                new Parameter(id, 0, Guid.NewGuid(), ConfigValueType.Uinteger.ToString())
+                {
+                    Name = name, DefaultValue = value,
+                    Communication = new ModbusCommunication {Registry = register, Length = 1, ModbusWriteCommand = ModbusWriteCommand.WriteSingleRegister}
+                };
+            var reboot = Register(1, "Reboot", 16, 1);
+            reboot.Options.Add(new Jalmenex.CommonConfiguration.NodeOptions.RebootOption());
+            var model = Register(2, "Model", 17, 7);
+            model.Options.Add(new Jalmenex.CommonConfiguration.NodeOptions.OnlineCheckOption());
+            config.Nodes.AddRange(new Node[] {reboot, model});
+
+            var device = FileDevices.Build(config, _lines.Folder, new SerialPortDeviceCommunicationSettings("3", 9600, Parity.None, 8, StopBits.One, _lines.ModbusPort));
+            Assert.Equal(DeviceOnlineStatus.Online, await device.DeviceCommunication.CheckIsOnline());
+            await device.DeviceCommunication.GetService<IRebootService>().Reboot(device.DeviceCommunication);
+            Assert.Equal(1, _lines.Modbus.Value("holding", 16));
+        }
+
         private sealed class Progress : IProgress<int>
         {
             public readonly List<int> Values = new List<int>();

@@ -47,6 +47,8 @@ namespace JalmenexHart.Tests
             Assert.Equal(500L, Named(device, "a.in").Value);
             Assert.Equal("off", ((EnumValue) Named(device, "r.oe").Value).SelectedValue.Title);
             Assert.Equal(new DateTime(2020, 6, 26, 10, 30, 0), Named(device, "clk").Value);
+            var communication = Named(device, "t.in").CommunicationParameters;
+            Assert.Same(communication, device.GetParameterCommunicationById(((JalmenexParameterCommunication) communication).Id));
 
             Named(device, "t.in").Value = 25.5f;
             Named(device, "a.in").Value = -3L;

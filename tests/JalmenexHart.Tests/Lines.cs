@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using HartDevice;
 using JalmenexDevice;
+using ModbusDevice;
 using Xunit;
 
 // The connection pool is static and shared by every test class.
@@ -12,12 +13,12 @@ using Xunit;
 namespace JalmenexHart.Tests
 {
     /// <summary>
-    /// A Jalmenex device and a HART device stand-in, each on one end of a socat pty pair under
+    /// A Jalmenex, a HART and a Modbus device stand-in, each on one end of a socat pty pair under
     /// /tmp/issue12; the tests talk to the other ends. Needs LD_PRELOAD of stubs/SerialLine.
     /// </summary>
     public sealed class Lines : IDisposable
     {
-        private readonly Process[] _socat = new Process[2];
+        private readonly Process[] _socat = new Process[3];
 
         public Lines()
         {
@@ -25,6 +26,7 @@ namespace JalmenexHart.Tests
             Directory.CreateDirectory(Folder);
             JalmenexPort = Pair(0, "jalmenex");
             HartPort = Pair(1, "hart");
+            ModbusPort = Pair(2, "modbus");
             File.WriteAllText(Path.Combine(Folder, "jalmenex.txt"), string.Join("\n",
                 "dev 4D4B3131302D3232", // ASCII "MK110-22"
                 "ver 56312E3035", // ASCII "V1.05"
@@ -41,6 +43,9 @@ namespace JalmenexHart.Tests
             Jalmenex.StartSerial(JalmenexPort + ".device");
             Hart = new HartDeviceStandIn(Path.Combine(Folder, "hart.txt"));
             Hart.StartSerial(HartPort + ".device");
+            File.WriteAllText(Path.Combine(Folder, "modbus.txt"), "holding 16 0\nholding 17 7\n");
+            Modbus = new ModbusDeviceStandIn(Path.Combine(Folder, "modbus.txt"), 3);
+            Modbus.StartSerial(ModbusPort + ".device");
         }
 
         public string Folder { get; }
@@ -51,7 +56,12 @@ namespace JalmenexHart.Tests
         /// <summary>The master's end of the HART device's line.</summary>
         public string HartPort { get; }
 
+        /// <summary>The master's end of the Modbus device's line.</summary>
+        public string ModbusPort { get; }
+
         public JalmenexDeviceStandIn Jalmenex { get; }
+
+        public ModbusDeviceStandIn Modbus { get; }
 
         public HartDeviceStandIn Hart { get; }
 
@@ -68,6 +78,7 @@ namespace JalmenexHart.Tests
         {
             Jalmenex.Dispose();
             Hart.Dispose();
+            Modbus.Dispose();
             foreach (var socat in _socat)
                 socat.Kill();
         }

@@ -1,5 +1,6 @@
 using System.IO.Ports;
 using System.Runtime.Serialization;
+using Configurer.CommonObjects.CommunicationClasses;
 
 namespace CommonFileConfigurationCommunication.Communications
 {
@@ -57,6 +58,14 @@ namespace CommonFileConfigurationCommunication.Communications
                 return new SerialPort(SerialPort, BaudRate, Parity, DataBits, StopBits);
             }
         }
+
+        /// <summary>The same settings as the common objects hold them (a device communication's copy constructor takes those).</summary>
+        public static implicit operator SerialCommunicationSettings(SerialPortDeviceCommunicationSettings settings) =>
+            new SerialCommunicationSettings
+            {
+                Address = settings.Address, BaudRate = settings.BaudRate, Parity = settings.Parity, DataBits = settings.DataBits,
+                StopBits = settings.StopBits, Port = settings.SerialPort
+            };
 
         /// <summary>
         /// The arguments are stored without any checks; out-of-range values only fail later, when

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO.Ports;
 using System.Linq;
+using Adjustment.CommonCommunication.Communications;
 using Adjustment.ModbusConfigurations.Communications;
 using ModbusConverters = Adjustment.ModbusConfigurations.Converters;
 using CommonFileConfigurationCommunication.Communications;
@@ -101,14 +102,23 @@ namespace CommonFileConfigurationCommunication.Factories
             return new Device(root, new DeviceOfflineCommunication(services, null, null, title, configuration.Version), configuration.Name);
         }
 
+        /// <summary>
+        /// A Modbus RTU device; its communication looks services up by the name of the type asked
+        /// for, so they are keyed that way.
+        /// </summary>
         private static Device CreateModbusDevice(DeviceConfiguration configuration, SerialPortDeviceCommunicationSettings settings, ParameterCatalogue root,
             IList<Parameter> parameters, Dictionary<string, IDeviceService> services, List<AdditionalStatus> additionalStatuses)
         {
+            services[nameof(IReadWriteService)] = new ReadWriteService();
             services[nameof(IProtocolInfoService)] = new ModbusProtocolInfo(configuration.Protocol?.Name);
+            services[nameof(Adjustment.CommonCommunication.Services.OnlineCheckService)] =
+                new Adjustment.CommonCommunication.Services.OnlineCheckService(With<OnlineCheckOption>(configuration, parameters));
             var reboot = With<RebootOption>(configuration, parameters);
             if (reboot.Any())
-                services[nameof(ModbusProtocolRebootService)] = new ModbusProtocolRebootService(reboot);
-            throw new NotSupportedException("Modbus devices need the Modbus device communication");
+                services[nameof(IRebootService)] = new ModbusProtocolRebootService(reboot);
+            var communication = new DeviceModbusSerialCommunication(byte.Parse(settings.Address), configuration.Version, null, null, configuration.Version,
+                settings.BaudRate, settings.Parity, settings.DataBits, settings.StopBits, settings.SerialPort, services);
+            return new Device(root, communication, configuration.Name, additionalStatuses);
         }
 
         private enum Protocols

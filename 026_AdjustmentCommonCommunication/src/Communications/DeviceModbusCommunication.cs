@@ -158,7 +158,7 @@ namespace Adjustment.CommonCommunication.Communications
 
         public string IdentityHash => Id;
 
-        public string AdditionalInfo => string.Empty;
+        public string AdditionalInfo { get; protected set; } = string.Empty;
 
         public Bitmap OnlineImage { get; set; }
 

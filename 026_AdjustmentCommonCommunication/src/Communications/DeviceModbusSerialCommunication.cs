@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading.Tasks;
@@ -43,6 +44,24 @@ namespace Adjustment.CommonCommunication.Communications
             _stopBits = stopBits;
             _serialPort = serialPort;
             ProtocolName = Resources.ModbusRtu;
+        }
+
+        /// <summary>A device of a configuration file, with the version and images it was shown with.</summary>
+        public DeviceModbusSerialCommunication(byte address, string version, Bitmap onlineImage, Bitmap offlineImage, string additionalInfo,
+            int baudRate, Parity parity, int dataBits, StopBits stopBits, string serialPort, IReadOnlyDictionary<string, IDeviceService> services)
+            : this(address, baudRate, parity, dataBits, stopBits, serialPort, services)
+        {
+            Ver = version;
+            OnlineImage = onlineImage;
+            OfflineImage = offlineImage;
+            AdditionalInfo = additionalInfo;
+        }
+
+        /// <summary>The same device on other serial settings.</summary>
+        public DeviceModbusSerialCommunication(DeviceModbusSerialCommunication old, SerialCommunicationSettings settings)
+            : this(byte.Parse(settings.Address), old.Version, old.OnlineImage, old.OfflineImage, old.AdditionalInfo, settings.BaudRate,
+                settings.Parity, settings.DataBits, settings.StopBits, settings.Port, old.AvailableServices)
+        {
         }
 
         public override ICommunicationSettings GetCommunicationSettings()
