@@ -137,6 +137,7 @@ namespace JalmenexHart.Tests
         [Fact]
         public void TimeoutsRefuseValuesOutOfRangeAndPersistGoodOnes()
         {
+            var previous = new JalmenexReadWriteTimeout().Value;
             var jalmenex = new JalmenexReadWriteTimeout {Value = 100};
             Assert.False(jalmenex.IsValid);
             Assert.Contains("160", jalmenex.Error);
@@ -155,7 +156,7 @@ namespace JalmenexHart.Tests
             modbus.SaveChanges();
             Assert.Equal(150, new ModbusReadWriteTimeout().Value);
 
-            new JalmenexReadWriteTimeout {Value = 160}.SaveChanges();
+            new JalmenexReadWriteTimeout {Value = previous}.SaveChanges();
         }
     }
 }

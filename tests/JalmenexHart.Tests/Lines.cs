@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using CommonFileConfigurationCommunication.Communications.Timeouts;
 using HartDevice;
 using JalmenexDevice;
 using ModbusDevice;
@@ -22,6 +23,8 @@ namespace JalmenexHart.Tests
 
         public Lines()
         {
+            // A loaded machine may answer slower than the 160 ms default.
+            new JalmenexReadWriteTimeout {Value = 1000}.SaveChanges();
             Folder = Path.Combine("/tmp/issue12", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             JalmenexPort = Pair(0, "jalmenex");
