@@ -76,7 +76,7 @@ namespace CommonFileConfigurationCommunication.Communications
         }
 
         /// <summary>Runs a job with a HART master on the pooled serial connection, one job at a time.</summary>
-        public async Task WithMaster(System.Func<HartCommunicationLite, Task> job)
+        private async Task WithMaster(System.Func<HartCommunicationLite, Task> job)
         {
             await _line.WaitAsync();
             var connection = CommunicationPool.GetSerialPortConnection(_settings.SerialPort, _settings.BaudRate, _settings.Parity, _settings.DataBits, _settings.StopBits);
