@@ -83,6 +83,11 @@ namespace CalibrationModels.Tests
                 var read = await device.DeviceCommunication.ReadParametersValues(new[] {gain, signal});
                 Assert.Equal(12.5m, read[gain]);
                 Assert.Equal(4321UL, read[signal]);
+
+                // The configurer's read (Device.ReadParameters) updates the values from the device.
+                var updated = await device.DeviceCommunication.UpdateParameters(new[] {signal});
+                Assert.Equal(ReadWriteStatus.Success, updated.Status);
+                Assert.Equal(4321UL, signal.Value);
             }
         }
 

@@ -166,7 +166,21 @@ namespace Adjustment.CommonCommunication.Communications
 
         public Task<DeviceOnlineStatus> CheckIsAutoDetected() => CheckIsOnline();
 
-        public Task<ReadWriteResult> UpdateParameters(IEnumerable<Parameter> parameters) => WriteParameters(parameters);
+        /// <summary>
+        /// Reads the parameters' values from the device into the parameters; a parameter that could
+        /// not be read is reported as failed.
+        /// </summary>
+        public async Task<ReadWriteResult> UpdateParameters(IEnumerable<Parameter> parameters)
+        {
+            var paramList = parameters.ToList();
+            var values = await ReadParametersValues(paramList);
+            foreach (var value in values)
+                value.Key.UpdateValueFromDevice(value.Value);
+            var updated = paramList.Where(values.ContainsKey).ToList();
+            var failed = paramList.Where(parameter => !values.ContainsKey(parameter)).ToList();
+            return new ReadWriteResult(updated, failed,
+                failed.Count == 0 ? ReadWriteStatus.Success : updated.Count == 0 ? ReadWriteStatus.Fail : ReadWriteStatus.PartialSuccess);
+        }
 
         public async Task<bool> Ping(CancellationToken cancellationToken) => await CheckIsOnline() == DeviceOnlineStatus.Online;
 
