@@ -339,6 +339,17 @@ namespace DevExpress.Xpf.Grid.LookUp
     {
         private readonly GridControl _grid = new GridControl();
 
+        public static readonly DependencyProperty ItemsSourceProperty =
+            DependencyProperty.Register("ItemsSource", typeof(object), typeof(LookUpEdit), new PropertyMetadata(null));
+
+        public object ItemsSource
+        {
+            get => GetValue(ItemsSourceProperty);
+            set => SetValue(ItemsSourceProperty, value);
+        }
+
+        public string DisplayMember { get; set; }
+
         public GridControl GetGridControl() => _grid;
     }
 }
