@@ -239,7 +239,7 @@ namespace FileConfigurationCommunication
             {
                 // The error is logged and then rethrown, so the caller still receives the original
                 // exception.
-                JalmenexLogging.LogErrorException(typeof(MainCommunication), "FindDeviceAsync", _commonViewModel?.SelectedConfigurationToAdd?.Name, e.Message, e, "");
+                JalmenexLogging.LogErrorException(typeof(MainCommunication), nameof(ReadConfiguration), _commonViewModel?.SelectedConfigurationToAdd?.Name, e.Message, e, "");
                 throw;
             }
          

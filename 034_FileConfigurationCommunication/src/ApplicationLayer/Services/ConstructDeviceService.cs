@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Common.Tools;
 using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Factories;
 using Configurer.CommonObjects.CommunicationClasses;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Common.Tools;
 using FileConfigurationCommunication.ApplicationLayer.Interfaces;
 using FileConfigurationCommunication.DomainLayer.Interfaces;
 using CommunicationsUiControls.ViewModels;

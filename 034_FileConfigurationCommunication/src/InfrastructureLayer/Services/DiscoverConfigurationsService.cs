@@ -1,4 +1,3 @@
-using CommonFileConfigurationCommunication.Types;
 using System;
 using System.Collections.Generic;
 using System.IO;
