@@ -25,7 +25,6 @@ using Jalmenex.Common.HartConfigurations.Converters;
 using Jalmenex.CommonConfiguration;
 using Jalmenex.CommonConfiguration.Communications;
 using Jalmenex.CommonConfiguration.NodeOptions;
-using OwenioNet.Types;
 using FenleLix.Localization.Properties;
 using Attribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
 using Enum = Configurer.CommonObjects.ValueTypes.Enum;
@@ -62,10 +61,7 @@ namespace CommonFileConfigurationCommunication.Factories
             switch (ProtocolOf(configuration))
             {
                 case Protocols.Jalmenex:
-                    var jalmenexSettings = settings as JalmenexSerialPortDeviceCommunicationSettings
-                                           ?? new JalmenexSerialPortDeviceCommunicationSettings(serial.Address, serial.BaudRate, serial.Parity,
-                                               serial.DataBits, serial.StopBits, serial.SerialPort, AddressLengthType.Bits8);
-                    var loader = new JalmenexMasterLoader {CommunicationSettings = jalmenexSettings};
+                    var loader = new JalmenexMasterLoader {CommunicationSettings = settings};
                     Add(new JalmenexProtocolInfo(protocol));
                     if (With<DeviceInfoOption>(configuration, parameters).Any())
                         Add(new JalmenexInfoService(loader, With<DeviceInfoOption>(configuration, parameters)));
@@ -174,7 +170,10 @@ namespace CommonFileConfigurationCommunication.Factories
             var attributes = node.Options.OfType<RebootOption>().Any()
                 ? new[] {new Attribute(Resources.DefaultValue, value, AccessRights.Read, type)}
                 : new Attribute[0];
-            return new Parameter(node.Name, node.Name, new int[0], node.IsReadOnly ? AccessRights.Read : AccessRights.ReadWrite, type, attributes,
+            var access = node.IsReadOnly ? AccessRights.Read : AccessRights.ReadWrite;
+            if (node.Communication is HartCommunication hart)
+                access = hart.HartReadCommand == null ? AccessRights.Write : hart.HartWriteCommand == null ? AccessRights.Read : access;
+            return new Parameter(node.Name, node.Name, new int[0], access, type, attributes,
                 RuntimeOptions(node), CreateCommunication(node, type, view), value, parent, null, view, node.Suffix ?? string.Empty,
                 node.IsOperative, node.UniqueId);
         }
