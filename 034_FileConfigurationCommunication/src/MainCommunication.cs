@@ -25,6 +25,7 @@ using CommonFileConfigurationCommunication.ViewModels;
 using CommonFileConfigurationCommunication.Views;
 using CommunicationsUiControls.ViewModels;
 using FindViewModel = CommonFileConfigurationCommunication.ViewModels.FindViewModel;
+using Adjustment.CommonCommunication.Communications;
 using Adjustment.ModbusConfigurations.Communications;
 using Adjustment.ModbusConfigurations.Converters;
 using Jalmenex.Common.Tools.Logging;
@@ -83,8 +84,6 @@ namespace FileConfigurationCommunication
             typeof(ModbusHoldingRegistryCommunication),
             typeof(ModbusInputRegistersCommunication),
             typeof(ModbusParameterCommunication),
-            typeof(ModbusAttributeCommunication),
-            typeof(ModbusAttributeHoldingRegisterCommunication),
 
             typeof(BaseSimpleTypeConverter),
             typeof(DateConveter),
@@ -98,9 +97,7 @@ namespace FileConfigurationCommunication
             typeof(StringConverter),
             typeof(TimeConverter),
             typeof(TimeZoneConverter),
-            typeof(UnsignedModbusConverter),
-            typeof(BaseAttributeConverter),
-            typeof(BooleanAttributeConverter)
+            typeof(UnsignedModbusConverter)
         };
 
         /// <summary>

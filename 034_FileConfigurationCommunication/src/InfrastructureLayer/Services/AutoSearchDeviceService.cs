@@ -12,6 +12,7 @@ using Jalmenex.Configuration;
 using FenleLix.Localization.Properties;
 using System;
 using System.Linq;
+using Adjustment.CommonCommunication.Communications;
 using CommonFileConfigurationCommunication.Communications;
 using CommunicationsUiControls.ViewModels;
 using CommonFileConfigurationCommunication.ViewModels;

@@ -4,6 +4,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Adjustment.CommonCommunication.Communications;
 using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Options;
 using CommonFileConfigurationCommunication.ViewModels;
