@@ -31,7 +31,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 			}
 			catch (Exception ex)
 			{
-				JalmenexLogging.LogErrorException(typeof(MainCommunication), nameof(DisplayConfigurations), string.Empty, ex);
+				JalmenexLogging.LogErrorException(typeof(DisplayDeviceConfigurationsService), nameof(DisplayConfigurations), string.Empty, ex);
 			}
 		}
 	}

@@ -156,7 +156,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
             }
 			else
             {
-                JalmenexLogging.LogDebugMessage(typeof(MainCommunication), nameof(FindDeviceAsync), string.Empty, "Device is offline");
+                JalmenexLogging.LogDebugMessage(typeof(ManualSearchDeviceService), nameof(FindDeviceAsync), string.Empty, "Device is offline");
 				additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Waring,
 					Resources.FileConfiguration_DeviceOfflineWarning));
 			}
