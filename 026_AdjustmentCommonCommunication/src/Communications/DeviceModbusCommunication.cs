@@ -166,7 +166,20 @@ namespace Adjustment.CommonCommunication.Communications
 
         public Task<DeviceOnlineStatus> CheckIsAutoDetected() => CheckIsOnline();
 
-        public Task<ReadWriteResult> UpdateParameters(IEnumerable<Parameter> parameters) => WriteParameters(parameters);
+        /// <summary>
+        /// Reads the parameters from the device into their values, as Device.ReadParameters expects.
+        /// </summary>
+        public async Task<ReadWriteResult> UpdateParameters(IEnumerable<Parameter> parameters)
+        {
+            var paramList = parameters.ToList();
+            var values = await ReadParametersValues(paramList);
+            foreach (var value in values)
+                value.Key.UpdateValueFromDevice(value.Value);
+            var failed = paramList.Where(p => !values.ContainsKey(p)).ToList();
+            return failed.Any()
+                ? new ReadWriteResult(values.Keys.ToList(), failed, values.Any() ? ReadWriteStatus.PartialSuccess : ReadWriteStatus.Fail, Resources.ReadParametersError)
+                : new ReadWriteResult(values.Keys.ToList());
+        }
 
         public async Task<bool> Ping(CancellationToken cancellationToken) => await CheckIsOnline() == DeviceOnlineStatus.Online;
 
