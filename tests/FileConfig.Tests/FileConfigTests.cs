@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.ReflectionModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.ProjectClasses;
-using Mono.Cecil;
+using FileConfigurationCommunication;
 using Xunit;
 
 namespace FileConfig.Tests
@@ -27,7 +30,7 @@ namespace FileConfig.Tests
         private static object ValueOf(Device device, string name) => device.AllDeviceParameters.Single(p => p.Name == name).Value;
 
         /// <summary>Manual mode with the description of the given version chosen in the settings panel.</summary>
-        private static Protocol Manual(string version, string address = "5")
+        private static MainCommunication Manual(string version, string address = "5")
         {
             var plugin = Bench.Plugin();
             plugin.CommonViewModel.IsManualSetMode = true;
@@ -37,19 +40,26 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public void J034_1_TheConfigurersCommunicationsFolderHoldsExactlyOneExportOfTheProtocol()
+        public void J034_1_MefFindsExactlyOneProtocolInTheConfigurersCommunicationsFolder()
         {
-            var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../013_FenleLix/bin/Debug/net48/Communications/FileConfigurationCommunication.dll");
+            var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../013_FenleLix/bin/Debug/net48/Communications");
+            var contract = AttributedModelServices.GetContractName(typeof(ICommunication));
 
-            // MEF's catalogue loads each exported class, and MainCommunication (its views are WPF
-            // controls) does not load under Mono: the export attributes are read from the metadata.
-            using (var module = ModuleDefinition.ReadModule(file))
+            // DirectoryCatalog takes every type of each assembly there; under Mono the views (WPF
+            // UserControls) do not load, so the catalogue is made of the types that do.
+            var assembly = Assembly.LoadFrom(Path.Combine(folder, "FileConfigurationCommunication.dll"));
+            Type[] types;
+            try
             {
-                var exports = module.Types.Where(t => t.CustomAttributes.Any(a => a.AttributeType.FullName == typeof(ExportAttribute).FullName &&
-                                                                                  ((TypeReference) a.ConstructorArguments.Single().Value).FullName == typeof(ICommunication).FullName));
-
-                Assert.Equal("FileConfigurationCommunication.MainCommunication", Assert.Single(exports).FullName);
+                types = assembly.GetTypes();
             }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            var parts = new TypeCatalog(types).Parts.Where(p => p.ExportDefinitions.Any(e => e.ContractName == contract)).ToList();
+
+            Assert.Equal(typeof(MainCommunication).FullName, ReflectionModelServices.GetPartType(Assert.Single(parts)).Value.FullName);
         }
 
         [Fact]
@@ -75,7 +85,7 @@ namespace FileConfig.Tests
             var speed = plugin.CommonViewModel.SpeedSettings;
             speed.SelectedValue = speed.PossibleValues.Single(v => Equals(v.Value, 9600));
 
-            var device = await plugin.FindDeviceAsync(_bench.Channel, CancellationToken.None);
+            var device = await plugin.FindDeviceAsync(_bench.Channel, "", CancellationToken.None);
 
             Assert.Equal("MV110", device.DeviceName);
             Assert.True(device.IsDeviceOnline);
@@ -84,7 +94,7 @@ namespace FileConfig.Tests
             Assert.Equal(9600, ((SerialCommunicationSettings) device.DeviceCommunication.GetCommunicationSettings()).BaudRate);
 
             plugin.FindViewModel.DeviceAddress = "7";
-            Assert.Null(await plugin.FindDeviceAsync(_bench.Channel, CancellationToken.None));
+            Assert.Null(await plugin.FindDeviceAsync(_bench.Channel, "", CancellationToken.None));
         }
 
         [Fact]
@@ -93,7 +103,7 @@ namespace FileConfig.Tests
             var plugin = Bench.Plugin();
             plugin.FindViewModel.DeviceAddress = "5";
 
-            var device = await plugin.FindDeviceAsync(_bench.Channel, CancellationToken.None);
+            var device = await plugin.FindDeviceAsync(_bench.Channel, "", CancellationToken.None);
 
             Assert.Equal("MV110", device.DeviceName);
             Assert.Contains("Hysteresis", Names(device));
@@ -104,7 +114,7 @@ namespace FileConfig.Tests
         {
             var plugin = Manual("1.0");
 
-            var device = await plugin.FindDeviceAsync(_bench.Channel, CancellationToken.None);
+            var device = await plugin.FindDeviceAsync(_bench.Channel, "", CancellationToken.None);
 
             Assert.Equal(new[] {"Firmware", "Device type", "Setpoint", "Hysteresis"}, Names(device));
             Assert.Equal(3UL, ValueOf(device, "Hysteresis"));
