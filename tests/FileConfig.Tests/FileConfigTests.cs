@@ -119,5 +119,74 @@ namespace FileConfig.Tests
             Assert.Equal(new[] {"Firmware", "Device type", "Setpoint", "Hysteresis"}, Names(device));
             Assert.Equal(3UL, ValueOf(device, "Hysteresis"));
         }
+
+        [Fact]
+        public async Task J034_5_ScansAnAddressRangeAndReportsEachDeviceFound()
+        {
+            var plugin = Manual("2.0");
+            plugin.AddressStart = 4;
+            plugin.AddressEnd = 6;
+            var reported = new List<Device>();
+
+            var devices = await plugin.ScanNetworkAsync(_bench.Channel, "", new SyncProgress(p => reported.Add(p.Device)), CancellationToken.None);
+
+            Assert.Equal("MV110", Assert.Single(devices).DeviceName);
+            Assert.Equal(devices, reported);
+        }
+
+        [Fact]
+        public async Task J034_7_OpensADeviceOfflineFromItsDescription()
+        {
+            var plugin = Bench.Plugin();
+
+            var device = await plugin.ReadConfiguration(plugin.DeviceConfigurations.Single(c => c.Name == "MV110" && c.Version == "2.0"));
+
+            Assert.Equal("MV110", device.DeviceName);
+            Assert.IsType<DeviceOfflineCommunication>(device.DeviceCommunication);
+            Assert.Equal(new[] {"Firmware", "Device type", "Setpoint", "Hysteresis"}, Names(device));
+            await Assert.ThrowsAsync<ArgumentException>(() => plugin.ReadConfiguration(new OtherConfiguration()));
+        }
+
+        [Fact]
+        public async Task J034_8_ReplacesAnOfflineDevicesCommunicationWithTheLine()
+        {
+            var plugin = Bench.Plugin();
+            var device = await plugin.ReadConfiguration(plugin.DeviceConfigurations.Single(c => c.Name == "MV110" && c.Version == "2.0"));
+            plugin.FindViewModel.DeviceAddress = "5";
+
+            var online = plugin.UpdateCommunication(device.DeviceCommunication, _bench.Channel);
+
+            Assert.Equal(DeviceOnlineStatus.Online, await online.CheckIsOnline());
+            plugin.FindViewModel.DeviceAddress = "7";
+            var moved = plugin.UpdateCommunication(online, _bench.Channel);
+            Assert.Equal(("7", _bench.MasterPort), (((SerialCommunicationSettings) moved.GetCommunicationSettings()).Address, ((SerialCommunicationSettings) moved.GetCommunicationSettings()).Port));
+            Assert.Equal(DeviceOnlineStatus.Offline, await moved.CheckIsOnline());
+        }
+
+        [Fact]
+        public async Task J034_9_ReportsTheChannelOfAFoundDevice()
+        {
+            var plugin = Manual("2.0");
+            var device = await plugin.FindDeviceAsync(_bench.Channel, "", CancellationToken.None);
+
+            Assert.Equal(_bench.MasterPort, plugin.GetChannelName(device.DeviceCommunication));
+        }
+
+        private sealed class OtherConfiguration : Configurer.CommonObjects.Interfaces.IDeviceConfiguration
+        {
+            public string Id => "1";
+            public string Name => "Other";
+            public string Version => "1";
+            public string Category => "";
+            public string IdentityHash => "";
+            public object Bundle => null;
+        }
+
+        private sealed class SyncProgress : IProgress<ScanNetworkAsyncProgress>
+        {
+            private readonly Action<ScanNetworkAsyncProgress> _report;
+            public SyncProgress(Action<ScanNetworkAsyncProgress> report) => _report = report;
+            public void Report(ScanNetworkAsyncProgress value) => _report(value);
+        }
     }
 }

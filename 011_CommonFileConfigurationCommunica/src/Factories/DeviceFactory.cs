@@ -92,14 +92,16 @@ namespace CommonFileConfigurationCommunication.Factories
         /// <summary>An offline device, e.g. one added from the file without a line.</summary>
         public static Device CreateDevice(DeviceConfiguration configuration, string title, string category)
         {
-            var root = CreateCatalogue(configuration);
-            var services = new Dictionary<string, IDeviceService>
-            {
-                [nameof(IProtocolInfoService)] = ProtocolOf(configuration) == Protocols.Modbus
-                    ? (IDeviceService) new ModbusProtocolInfo(configuration.Protocol?.Name)
-                    : new JalmenexProtocolInfo(configuration.Protocol?.Name)
-            };
-            return new Device(root, new DeviceOfflineCommunication(services, null, null, title, configuration.Version), configuration.Name);
+            // The device keeps the services it has on a line, so that the plug-in's
+            // UpdateCommunication brings it online with them; offline only the protocol table is
+            // handed out.
+            var device = CreateDevice(configuration, new SerialPortDeviceCommunicationSettings("1", 9600, Parity.None, 8, StopBits.One, string.Empty),
+                new List<AdditionalStatus>(), category);
+            var services = device.DeviceCommunication.GetServices().ToDictionary(service => service.Key, service => service.Value);
+            services[nameof(IProtocolInfoService)] = ProtocolOf(configuration) == Protocols.Modbus
+                ? (IDeviceService) new ModbusProtocolInfo(configuration.Protocol?.Name)
+                : new JalmenexProtocolInfo(configuration.Protocol?.Name);
+            return new Device(device.RootParameterCatalogue, new DeviceOfflineCommunication(services, null, null, title, configuration.Version), configuration.Name);
         }
 
         /// <summary>
