@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using Configurer.CommonObjects.ConfigurationClasses;
 using Jalmenex.CommonConfiguration;
 using Jalmenex.CommonConfiguration.Communications;
+using Jalmenex.CommonConfiguration.Communications.JalmenexDataType;
 using Jalmenex.CommonConfiguration.NodeOptions;
 using Jalmenex.CommonConfiguration.TreeNodes;
 
@@ -27,6 +29,21 @@ namespace FileConfig.Tests
             File.WriteAllText(Path.Combine(root, "Sensors", "PD100", "1.0", "readme.txt"), "not a description");
         }
 
+        /// <summary>
+        /// A Jalmenex-protocol description saved outside the catalogues, as a project refers to it;
+        /// its "Hardware" parameter asks for the device-information service.
+        /// </summary>
+        public static FileDeviceConfiguration SavedJalmenexDevice()
+        {
+            var config = Device("TC100", "1.0");
+            var hardware = DeviceConfiguration.CreateJalmenexParameter("Hardware", "hard", new U(2, false), 1);
+            hardware.Options.Add(new DeviceInfoOption());
+            config.Nodes.Add(hardware);
+            var file = Path.Combine(Path.GetDirectoryName(Bench.Root), "TC100.owencfg");
+            DeviceConfiguration.Serialize(config, file);
+            return new FileDeviceConfiguration(config.UniqueId, "TC100", "TC100", "Saved", "1.0", config.Hash, file);
+        }
+
         public static string PathOf(string catalogue, string name, string version) =>
             Path.Combine(Bench.Root, catalogue, name, version, name + ".owencfg");
 
@@ -50,7 +67,7 @@ namespace FileConfig.Tests
         private static void Add(DeviceConfiguration config, int id, string name, string type, ushort register, uint length, object defaultValue,
             params NodeOption[] options)
         {
-            var parameter = new Parameter(id, 0, Guid.NewGuid(), type)
+            var parameter = new Jalmenex.CommonConfiguration.TreeNodes.Parameter(id, 0, Guid.NewGuid(), type)
             {
                 Name = name,
                 Communication = new ModbusCommunication {Id = Guid.NewGuid(), Registry = register, Length = length}

@@ -164,12 +164,18 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public async Task J034_9_ReportsTheChannelOfAFoundDevice()
+        public async Task J034_9_ReportsTheChannelThatTheDevicesServicesUse()
         {
-            var plugin = Manual("2.0");
-            var device = await plugin.FindDeviceAsync(_bench.Channel, "", CancellationToken.None);
+            var plugin = Bench.Plugin();
+            var device = await plugin.ReadConfiguration(Descriptions.SavedJalmenexDevice());
+            plugin.FindViewModel.DeviceAddress = "5";
 
-            Assert.Equal(_bench.MasterPort, plugin.GetChannelName(device.DeviceCommunication));
+            var communication = plugin.UpdateCommunication(device.DeviceCommunication, _bench.Channel);
+
+            Assert.Equal(_bench.MasterPort, plugin.GetChannelName(communication));
+            // A Modbus device of a description has no service that needs the line.
+            var modbus = await plugin.ReadConfiguration(plugin.DeviceConfigurations.Single(c => c.Name == "MV110" && c.Version == "2.0"));
+            Assert.Equal(string.Empty, plugin.GetChannelName(plugin.UpdateCommunication(modbus.DeviceCommunication, _bench.Channel)));
         }
 
         private sealed class OtherConfiguration : Configurer.CommonObjects.Interfaces.IDeviceConfiguration
