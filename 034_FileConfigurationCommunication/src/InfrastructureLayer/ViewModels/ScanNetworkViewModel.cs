@@ -150,9 +150,7 @@ public class ScanNetworkViewModel : System.ComponentModel.IDataErrorInfo
 
 	private void ValidateMin()
 	{
-		// Reads the end through its text property, so while an end error is active this converts
-		// an empty string, which Convert.ToInt32 rejects.
-		if (Convert.ToInt32(_model.AddressStart) > Convert.ToInt32(AddressEnd))
+		if (Convert.ToInt32(_model.AddressStart) > Convert.ToInt32(_model.AddressEnd))
 		{
 			_lastError = Resources.ConfigurationProtocol_RS_AddressMinGreaterThenMaxError;
 			_errorType = ValidationError.StartRange;
@@ -169,7 +167,7 @@ public class ScanNetworkViewModel : System.ComponentModel.IDataErrorInfo
 
 	private void ValidateMax()
 	{
-		if (Convert.ToInt32(AddressStart) > Convert.ToInt32(_model.AddressEnd))
+		if (Convert.ToInt32(_model.AddressStart) > Convert.ToInt32(_model.AddressEnd))
 		{
 			_lastError = Resources.ConfigurationProtocol_RS_AddressMaxLesserThenMinError;
 			_errorType = ValidationError.EndRange;
