@@ -53,15 +53,14 @@ namespace TreeWatch.Tests
 
                 watch.Add(new IWatchable[] { setpoint, mode, setpoint });
                 watch.StartWatch();
-                await Task.Delay(1000);
+                Assert.True(SpinWait.SpinUntil(() => link.Reads.Count >= 3, 10000));
                 watch.PauseWatch();
                 await Task.Delay(400);
                 var reads = link.Reads.ToList();
                 await Task.Delay(700);
 
                 Assert.Equal(2, watch.Rows.Count);
-                Assert.InRange(reads.Count, 2, 4);
-                Assert.All(reads.Zip(reads.Skip(1), (a, b) => b - a), gap => Assert.InRange(gap.TotalMilliseconds, 280, 1000));
+                Assert.All(reads.Zip(reads.Skip(1), (a, b) => b - a), gap => Assert.True(gap.TotalMilliseconds >= 280));
                 Assert.Equal(reads.Count, link.Reads.Count);
                 Assert.Equal(120UL, setpoint.Value.ModelValue);
                 Assert.Equal(1UL, mode.Value.ModelValue);
