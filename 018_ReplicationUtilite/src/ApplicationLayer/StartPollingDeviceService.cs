@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Modbus.Device;
 using Jalmenex.MxProtocolCommon.Connections;
 using Jalmenex.MxProtocolCommon.Cryptography;
-using Jalmenex.MxProtocolCommon.Exceptions;
 using ReplicationUtilite.ApplicationLayer.ContainersVer2;
 using ReplicationUtilite.DomainLayer;
 using ReplicationUtilite.Properties;

@@ -1,4 +1,6 @@
 using ReplicationUtilite.Factories;
+using ReplicationUtilite.Infrastructure.Details;
+using ReplicationUtilite.InfrastructureLayer.Adapters;
 using ReplicationUtilite.ViewModels;
 using ReplicationUtilite.Views;
 using System.Drawing;
@@ -13,7 +15,7 @@ namespace ReplicationUtilite.Domain_Layer
         /// <summary>
         /// All dependencies go unchanged to the base class, which supplies the fields used in Run.
         /// </summary>
-        public DefaultStartUp(SerialPort serialPort, Device device, TransmitterLazySingleton transmitterSingleton, ResourceManager resourceManager) : base(serialPort, device, transmitterSingleton, resourceManager) { }
+        public DefaultStartUp(SerialPort serialPort, Device device, TransmitterLazySingleton transmitterSingleton, ResourceManager resourceManager) : base(serialPort, device, transmitterSingleton, new ResourcesRepository(resourceManager)) { }
 
         /// <summary>
         /// Builds the page chain greeting, port settings, project loading, each view model holding
@@ -30,7 +32,7 @@ namespace ReplicationUtilite.Domain_Layer
                                         new PortSettingsPage(
                                             new PortSettingsViewModel(_transmitterSingleton, _serialPort, _device, _verificationDeviceController,
                                             new LoadProjectPage(
-                                                new LoadProjectPageViewModel(_resourceLoader, _transmitterSingleton.GetInstance(), _device, _verificationDeviceController, null)
+                                                new LoadProjectPageViewModel(_resourceLoader, _transmitterSingleton.GetInstance(), _device, _verificationDeviceController, _serialPort)
                                             )
                                         )))                               
                                     );

@@ -11,7 +11,6 @@ using Modbus.Data;
 using Modbus.Device;
 using System.Collections.Generic;
 using Jalmenex.MxProtocolCommon;
-using Jalmenex.MxProtocolCommon.Modbus;
 using TransportLevel;
 using ReplicationUtilite.Properties;
 

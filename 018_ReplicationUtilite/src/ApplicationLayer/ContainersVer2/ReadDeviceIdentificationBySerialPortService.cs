@@ -3,7 +3,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Jalmenex.MxProtocolCommon.Connections;
-using ReplicationUtilite.ApplicationLayer.ComparisonRequestReplies;
 using ReplicationUtilite.DomainLayer;
 using Wintellect.Threading.AsyncProgModel;
 

@@ -1,13 +1,8 @@
 using System;
 using Modbus.Device;
-using Jalmenex.Mx4.TestTask.Logging;
 using Jalmenex.MxProtocolCommon;
 using Jalmenex.MxProtocolCommon.Connections;
-using Jalmenex.MxProtocolCommon.Modbus;
-using Jalmenex.MxProtocolCommon.Requests;
-using ReplicationUtilite.ApplicationLayer.ComparisonRequestReplies;
 using ReplicationUtilite.ApplicationLayer.Temp;
-using ReplicationUtilite.Utils;
 
 namespace ReplicationUtilite.ApplicationLayer.ContainersVer2
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Management;
+using ReplicationUtilite.ApplicationLayer;
 using ReplicationUtilite.Factories;
 
 namespace ReplicationUtilite.Infrastructure.Details
@@ -13,6 +14,7 @@ namespace ReplicationUtilite.Infrastructure.Details
 		protected readonly SerialPort _serialPort;
 		protected readonly TransmitterLazySingleton _transmitterSingleton;
 		protected readonly Device _device;
+		protected readonly VerifyDeviceService _verificationDeviceController;
 
 		private bool _disposed;
 
@@ -23,6 +25,8 @@ namespace ReplicationUtilite.Infrastructure.Details
 			_serialPort = serialPort;
 			_device = device;
 			_transmitterSingleton = transmitterSingleton;
+			_verificationDeviceController = new VerifyDeviceService(resourceRepo, new ReadDeviceIdentificationService(),
+				new ReadJalmenexDeviceIdentificationService());
 		}
 
 		/// <summary>

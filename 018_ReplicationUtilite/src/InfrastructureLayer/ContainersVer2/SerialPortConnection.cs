@@ -57,10 +57,13 @@ namespace ReplicationUtilite.InfrastructureLayer.ContainersVer2
             // The close runs on the caller's synchronization context, so this must be called where
             // one exists, such as the UI thread. Otherwise FromCurrentSynchronizationContext
             // throws.
+            // The close is not tied to the token, so a cancelled transfer closes the port too; a
+            // failed transfer is rethrown after the close.
             return contTask.ContinueWith(t =>
             {
                 _serialPort.Close();
-            }, token, TaskContinuationOptions.None,
+                t.GetAwaiter().GetResult();
+            }, CancellationToken.None, TaskContinuationOptions.None,
             TaskScheduler.FromCurrentSynchronizationContext());
         }
 
@@ -72,8 +75,8 @@ namespace ReplicationUtilite.InfrastructureLayer.ContainersVer2
             {
                 _serialPort.Close();
                 // Rethrows the transfer's failure after the port has been closed.
-                return t.Result;
-            }, token,
+                return t.GetAwaiter().GetResult();
+            }, CancellationToken.None,
             TaskContinuationOptions.None,
             TaskScheduler.FromCurrentSynchronizationContext());
         }

@@ -1,0 +1,8 @@
+namespace ReplicationUtilite
+{
+    public enum ConnectionType
+    {
+        SerialPort,
+        Ethernet
+    }
+}
