@@ -94,6 +94,9 @@ namespace JalmenexDevice
         /// <summary>Lets another file of this class answer packets of its own (the loader).</summary>
         partial void AnswerOther(byte[] packet, ref byte[] answer);
 
+        /// <summary>Lets another file of this class answer loader frames, which end with 'U' (0x55).</summary>
+        partial void AnswerLoader(byte[] packet, ref byte[] answer);
+
         private static byte[] Error(byte[] head, byte code)
         {
             head[0] |= ErrorFlag;
@@ -162,14 +165,19 @@ namespace JalmenexDevice
                     frame.Clear();
                     inFrame = true;
                 }
-                else if (c == '\r' && inFrame)
+                else if ((c == '\r' || c == LoaderEndByte) && inFrame)
                 {
                     inFrame = false;
                     var packet = FromWire(frame.ToString());
-                    var answer = packet == null ? null : Answer(packet);
+                    byte[] answer = null;
+                    if (c == LoaderEndByte)
+                        AnswerLoader(packet, ref answer);
+                    else if (packet != null)
+                        answer = Answer(packet);
                     if (answer != null)
                     {
-                        var bytes = Encoding.ASCII.GetBytes(ToWire(answer));
+                        // An answer ends as its request did: '\r', or 'U' for a loader frame.
+                        var bytes = Encoding.ASCII.GetBytes(ToWire(answer).TrimEnd('\r') + (char) c);
                         _port.Write(bytes, 0, bytes.Length);
                     }
                 }

@@ -14,7 +14,7 @@ using System.Threading;
 
 namespace ModbusDevice
 {
-    public sealed class ModbusDeviceStandIn : IDisposable
+    public sealed partial class ModbusDeviceStandIn : IDisposable
     {
         private readonly Dictionary<string, Dictionary<ushort, ushort>> _tables = new[] {"coil", "input", "holding", "inputregister"}
             .ToDictionary(kind => kind, kind => new Dictionary<ushort, ushort>());
@@ -72,6 +72,10 @@ namespace ModbusDevice
         {
             if (request[0] != UnitId)
                 return null;
+            byte[] fileAnswer = null;
+            AnswerFile(request, ref fileAnswer);
+            if (fileAnswer != null)
+                return fileAnswer.Length > 0 ? fileAnswer : null;
             var function = request[1];
             var start = Word(request, 2);
             var count = Word(request, 4);
@@ -118,6 +122,9 @@ namespace ModbusDevice
                 }
             }
         }
+
+        /// <summary>Lets another file of this class answer requests of its own (file transfer); an empty answer means silence.</summary>
+        partial void AnswerFile(byte[] request, ref byte[] answer);
 
         private bool Exists(string kind, ushort start, ushort count) =>
             count > 0 && Enumerable.Range(start, count).All(a => _tables[kind].ContainsKey((ushort) a));
