@@ -26,12 +26,7 @@ namespace ReplicationUtilite.Views
             connectionType.SelectedItem = viewModel.ConnectionType;
             connectionType.SelectedIndexChanged += (sender, args) => _viewModel.ConnectionType = (ConnectionType) connectionType.SelectedItem;
             var ipAddress = new TextBox {Width = 240, Text = viewModel.IpAddress};
-            var ipError = new ErrorProvider();
-            ipAddress.TextChanged += (sender, args) =>
-            {
-                _viewModel.IpAddress = ipAddress.Text;
-                ipError.SetError(ipAddress, _viewModel.ConnectionType == ConnectionType.Ethernet ? _viewModel.Error : null);
-            };
+            ipAddress.TextChanged += (sender, args) => _viewModel.IpAddress = ipAddress.Text;
             var address = new NumericUpDown {Minimum = 1, Maximum = 2047, Value = viewModel.Address};
             address.ValueChanged += (sender, args) => _viewModel.Address = (int) address.Value;
             var password = new TextBox {Width = 240, UseSystemPasswordChar = true};
