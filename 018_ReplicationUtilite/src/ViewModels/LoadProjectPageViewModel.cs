@@ -90,7 +90,7 @@ namespace ReplicationUtilite.ViewModels
             }, TaskContinuationOptions.ExecuteSynchronously);
         }
 
-        private Task WriteByModbus(CancellationToken token)
+        private async Task WriteByModbus(CancellationToken token)
         {
             var masterFactory = new ModbusMasterFactory(_serialPort);
             var taskDelay = new TaskDelayService();
@@ -108,7 +108,10 @@ namespace ReplicationUtilite.ViewModels
             var processor = new CheckDeviceAfterWritingProcessor(readIdentification, taskDelay, masterFactory,
                 new WriteFirmwareProcessor(_resourcesRepository, masterFactory, writeFiles, MainPresenter,
                     new WaitForDeviceThenWriteProcessor(masterFactory, readIdentification, taskDelay, writeUserProgram), writeUserProgram));
-            return processor.Handle(new WriteProgramCommand(connection, _device, _device.Password ?? string.Empty, null, _device.Identification), token);
+            // The device now connected may be the next one of a series: its firmware version is read anew.
+            using (var master = await masterFactory.CreateByDevice(_device, token))
+                _device.Identification = await readIdentification.ReadByModbus(master, connection, token);
+            await processor.Handle(new WriteProgramCommand(connection, _device, _device.Password ?? string.Empty, null, _device.Identification), token);
         }
     }
 }
