@@ -9,7 +9,7 @@ namespace ReplicationUtilite.Views
     public sealed class MainForm : Form
     {
         private readonly MainViewModel _viewModel;
-        private readonly Label _title = new Label {Dock = DockStyle.Top, Height = 32, Padding = new Padding(8)};
+        private readonly Label _title = new Label {Dock = DockStyle.Top, Height = 40, Padding = new Padding(8)};
         private readonly Panel _pageHost = new Panel {Dock = DockStyle.Fill};
         private readonly ProgressBar _progress = new ProgressBar {Dock = DockStyle.Fill};
         private readonly Button _next = new Button {Text = "Next >", Dock = DockStyle.Right};
