@@ -7,10 +7,15 @@ using System.Text;
 using JalmenexDevice;
 using ModbusDevice;
 using ReplicationUtilite;
+using System.Threading;
+using Jalmenex.MxProtocolCommon.Connections;
+using Jalmenex.MxProtocolCommon.Cryptography;
 using ReplicationUtilite.ApplicationLayer;
+using ReplicationUtilite.ApplicationLayer.ContainersVer2;
 using ReplicationUtilite.Domain_Layer;
 using ReplicationUtilite.Factories;
 using ReplicationUtilite.InfrastructureLayer.Adapters;
+using ReplicationUtilite.InfrastructureLayer.Details;
 using ReplicationUtilite.ViewModels;
 using Xunit;
 using ReadDeviceIdentificationService = ReplicationUtilite.ApplicationLayer.ReadDeviceIdentificationService;
@@ -216,6 +221,16 @@ namespace Replication.Tests
                     return 0;
                 });
             }
+        }
+
+        [Fact]
+        public void WaitingForADeviceThatDoesNotComeBackEndsWithTheLostCommunication()
+        {
+            var wait = new WaitForDeviceService(new ReplicationUtilite.ApplicationLayer.ContainersVer2.ReadDeviceIdentificationService(),
+                new ModbusMasterFactory(new SerialPort()), new TaskDelayService());
+            var device = new Device {ConnectionType = ConnectionType.Ethernet, IpAddress = "127.0.0.1"};
+            var lost = Assert.Throws<AggregateException>(() => wait.Wait(new ModbusConnection(1, new MxDesCrypter()), device, CancellationToken.None, 0).Wait(10000));
+            Assert.Equal("Communication with the device was lost.", Assert.IsType<CommunicationWithDeviceWasLostException>(lost.InnerException).Message);
         }
 
         [Fact]
