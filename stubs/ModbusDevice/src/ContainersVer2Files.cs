@@ -2,9 +2,9 @@
 // transfer block of holding registers. 0xE000 file number, 0xE001-0xE002 offset, 0xE003 command
 // (1 take the window at the offset, 2 put the file at the offset into the window, 3 commit the
 // written file, the offset being its length), 0xE004-0xE005 file length, 0xE006 the 120-register
-// window. Files travel encrypted with the device password (DES-CBC, key the first 8 bytes of the
-// MD5 of the password in code page 1251, IV "MxFileIV"; the plain data zero-padded to 8 bytes and
-// followed by its length and CRC-32, little-endian); a commit that does not decrypt is refused
+// window. Files travel encrypted with the device password (DES-CBC, IV "superkey", the key two
+// running hashes of the password; the plain data zero-padded to 8 bytes and followed by its
+// length and CRC-32, little-endian); a commit that does not decrypt is refused
 // with exception code 4. File 2 is the firmware: after it the device restarts, silent for
 // RebootMilliseconds, and its version registers (0xF010, 16) take the word after "FIRMWARE ".
 using System;
@@ -139,12 +139,11 @@ namespace ModbusDevice
         private byte[] Cipher(byte[] data, bool encrypt)
         {
             using (var des = DES.Create())
-            using (var md5 = MD5.Create())
             {
                 des.Mode = CipherMode.CBC;
                 des.Padding = PaddingMode.None;
-                des.Key = md5.ComputeHash(Encoding.GetEncoding(1251).GetBytes(Password ?? string.Empty)).Take(8).ToArray();
-                des.IV = Encoding.ASCII.GetBytes("MxFileIV");
+                des.Key = Key(Password);
+                des.IV = Encoding.ASCII.GetBytes("superkey");
                 using (var transform = encrypt ? des.CreateEncryptor() : des.CreateDecryptor())
                 using (var stream = new MemoryStream())
                 {
@@ -153,6 +152,30 @@ namespace ModbusDevice
                     return stream.ToArray();
                 }
             }
+        }
+
+        /// <summary>The DES key of a password: two running hashes over its odd and even bytes (code page 1251); bytes 1..8 without one.</summary>
+        private static byte[] Key(string password)
+        {
+            if (string.IsNullOrEmpty(password))
+                return new byte[] {1, 2, 3, 4, 5, 6, 7, 8};
+            var bytes = Encoding.GetEncoding(1251).GetBytes(password);
+            uint first = 0, second = 0;
+            for (var i = 0; i < bytes.Length; i++)
+            {
+                if (i % 2 == 0)
+                {
+                    first += bytes[i];
+                    first -= (first << 13) | (first >> 19);
+                }
+                else
+                {
+                    second += bytes[i];
+                    second -= (second << 13) | (second >> 19);
+                }
+            }
+
+            return BitConverter.GetBytes(first).Concat(BitConverter.GetBytes(second)).ToArray();
         }
 
         private static uint Crc32(byte[] data)
