@@ -226,7 +226,7 @@ namespace Replication.Tests
         [Fact]
         public void WaitingForADeviceThatDoesNotComeBackEndsWithTheLostCommunication()
         {
-            var wait = new WaitForDeviceService(new ReplicationUtilite.ApplicationLayer.ContainersVer2.ReadDeviceIdentificationService(),
+            var wait = new WaitForDeviceService(new ReadDeviceIdentificationService(),
                 new ModbusMasterFactory(new SerialPort()), new TaskDelayService());
             var device = new Device {ConnectionType = ConnectionType.Ethernet, IpAddress = "127.0.0.1"};
             var lost = Assert.Throws<AggregateException>(() => wait.Wait(new ModbusConnection(1, new MxDesCrypter()), device, CancellationToken.None, 0).Wait(10000));

@@ -12,7 +12,6 @@ using ReplicationUtilite.InfrastructureLayer.Details;
 using ReplicationUtilite.Properties;
 using ReplicationUtilite.Views;
 using TransportLevel;
-using ReadDeviceIdentificationService = ReplicationUtilite.ApplicationLayer.ContainersVer2.ReadDeviceIdentificationService;
 
 namespace ReplicationUtilite.ViewModels
 {
