@@ -132,6 +132,20 @@ namespace Replication.Tests
                 // The next device of the same firmware gets the parameters and the program only.
                 Assert.True(ui.Run(page.Write).Wait(30000));
                 Assert.Equal(1, device.FirmwareWrites);
+
+                using (var silent = new Line())
+                {
+                    var silentPort = new SerialPort(silent.Master, 9600);
+                    var nothing = new LoadProjectPageViewModel(Series200, new TransmitterLazySingleton(silentPort).GetInstance(), new Device(), Verification(Series200), silentPort);
+                    ui.Run(() =>
+                    {
+                        nothing.Activate(main);
+                        return 0;
+                    });
+                    Assert.Throws<AggregateException>(() => ui.Run(nothing.Write).Wait(30000));
+                    Assert.Equal("The device is not connected.", nothing.State);
+                    Assert.False(nothing.IsWriting);
+                }
             }
         }
 

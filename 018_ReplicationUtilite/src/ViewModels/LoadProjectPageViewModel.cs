@@ -7,6 +7,7 @@ using ReplicationUtilite.ApplicationLayer;
 using ReplicationUtilite.ApplicationLayer.ContainersVer2;
 using ReplicationUtilite.ApplicationLayer.Series200;
 using ReplicationUtilite.ApplicationLayer.Temp;
+using ReplicationUtilite.Domain_Layer;
 using ReplicationUtilite.InfrastructureLayer.ContainersVer2;
 using ReplicationUtilite.InfrastructureLayer.Details;
 using ReplicationUtilite.Properties;
@@ -84,7 +85,7 @@ namespace ReplicationUtilite.ViewModels
             return write.ContinueWith(t =>
             {
                 IsWriting = false;
-                State = t.IsFaulted ? t.Exception.GetBaseException().Message : t.IsCanceled ? null : Resources.ProjectWritten;
+                State = t.IsFaulted ? t.Exception.GetBaseInnerException().Message : t.IsCanceled ? null : Resources.ProjectWritten;
                 t.GetAwaiter().GetResult();
             }, TaskContinuationOptions.ExecuteSynchronously);
         }
