@@ -7,6 +7,7 @@
 // length and CRC-32, little-endian); a commit that does not decrypt is refused
 // with exception code 4. File 2 is the firmware: after it the device restarts, silent for
 // RebootMilliseconds, and its version registers (0xF010, 16) take the word after "FIRMWARE ".
+// The program takes the device password as --password <text>.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +20,7 @@ namespace ModbusDevice
     public sealed partial class ModbusDeviceStandIn
     {
         public const ushort FileControl = 0xE000, FileLength = 0xE004, FileWindow = 0xE006, WindowRegisters = 120;
-        public const ushort FirmwareFile = 2, VersionRegister = 0xF010;
+        public const ushort FirmwareFile = 2, FirmwareVersionRegister = 0xF010;
 
         private readonly Dictionary<ushort, byte[]> _files = new Dictionary<ushort, byte[]>();
         private readonly List<byte> _incoming = new List<byte>();
@@ -112,7 +113,7 @@ namespace ModbusDevice
                 return;
             var version = Encoding.ASCII.GetBytes(firmware.Substring(9).Split(' ', '\r', '\n')[0]);
             for (var i = 0; i < 16; i++)
-                _tables["holding"][(ushort) (VersionRegister + i)] =
+                _tables["holding"][(ushort) (FirmwareVersionRegister + i)] =
                     (ushort) (((i * 2 < version.Length ? version[i * 2] : 0) << 8) | (i * 2 + 1 < version.Length ? version[i * 2 + 1] : 0));
         }
 
