@@ -10,10 +10,11 @@ namespace ReplicationUtilite.Views
     public sealed class PortSettingsPage : WizardPage
     {
         private readonly PortSettingsViewModel _viewModel;
-        private readonly Label _deviceState = new Label {AutoSize = true};
-        private readonly Label _portDescription = new Label {AutoSize = true};
-        private readonly Label _connectingError = new Label {AutoSize = true, ForeColor = System.Drawing.Color.DarkRed};
-        private readonly Label _errorMessage = new Label {AutoSize = true, ForeColor = System.Drawing.Color.DarkRed};
+        private static readonly System.Drawing.Size StateSize = new System.Drawing.Size(420, 0);
+        private readonly Label _deviceState = new Label {AutoSize = true, MaximumSize = StateSize};
+        private readonly Label _portDescription = new Label {AutoSize = true, MaximumSize = StateSize};
+        private readonly Label _connectingError = new Label {AutoSize = true, MaximumSize = StateSize, ForeColor = System.Drawing.Color.DarkRed};
+        private readonly Label _errorMessage = new Label {AutoSize = true, MaximumSize = StateSize, ForeColor = System.Drawing.Color.DarkRed};
 
         public PortSettingsPage(PortSettingsViewModel viewModel) : base(viewModel)
         {
@@ -50,7 +51,7 @@ namespace ReplicationUtilite.Views
             _deviceState.Text = _viewModel.DeviceState;
             _portDescription.Text = _viewModel.PortDescription;
             _connectingError.Text = _viewModel.ConnectingError;
-            _errorMessage.Text = _viewModel.ErrorMessage;
+            _errorMessage.Text = _viewModel.ErrorMessage != _viewModel.ConnectingError ? _viewModel.ErrorMessage : null;
         }
 
         private static void AddRow(TableLayoutPanel layout, string caption, Control control)
