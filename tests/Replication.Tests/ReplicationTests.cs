@@ -226,9 +226,11 @@ namespace Replication.Tests
                 Assert.False(main.NextButtonEnabled);
 
                 ui.Run(() => page.Password = "1234");
-                Line.Eventually(() => page.ErrorMessage == null && main.NextButtonEnabled);
+                // The page polls the device; under load one poll may time out, so the state is
+                // awaited rather than read once.
+                Line.Eventually(() => page.ErrorMessage == null && main.NextButtonEnabled
+                                      && page.DeviceState == "Connected device: MV210-101, firmware 1.0.");
                 Assert.Equal("1234", target.Password);
-                Assert.Equal("Connected device: MV210-101, firmware 1.0.", page.DeviceState);
                 ui.Run(() =>
                 {
                     page.Deactivate();
