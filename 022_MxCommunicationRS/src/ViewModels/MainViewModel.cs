@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO.Ports;
 using System.Linq;
+using DevExpress.Mvvm.POCO;
 using FenleLix.Localization.Properties;
 using Jalmenex.UI.Framework.ViewModels;
 using MxCommunicationRS.Properties;
@@ -67,7 +68,7 @@ namespace MxCommunicationRS.ViewModels
 			                    		new ComboBoxValues(2.ToString(), StopBits.Two)
 			                    	};
 
-			ConnectionSettings = new TitledComboBoxViewModel(Resources.ConnectionSettings, autoModes);
+			ConnectionSettings = ViewModelSource.Create(() => new TitledComboBoxViewModel(Resources.ConnectionSettings, autoModes));
 			// If the saved setting matches no entry, the SelectedValue already held by
 			// TitledComboBoxViewModel is kept.
 			var connectionSetting = ConnectionSettings.PossibleValues.FirstOrDefault(val => val.Value.Equals(Settings.Default.IsAuto));
@@ -87,7 +88,7 @@ namespace MxCommunicationRS.ViewModels
 			                                   		OnPropertyChanged<bool>(() => SettingsVisibility);
 			                                   	};
 
-			SpeedSettings = new TitledComboBoxViewModel(Resources.Speed, speedValues);
+			SpeedSettings = ViewModelSource.Create(() => new TitledComboBoxViewModel(Resources.Speed, speedValues));
 			var speedSetting = SpeedSettings.PossibleValues.FirstOrDefault(val => val.Value.Equals(Settings.Default.Speed));
 			SpeedSettings.SelectedValue = speedSetting ?? SpeedSettings.SelectedValue;
 			_model.BaudRate = (int)SpeedSettings.SelectedValue.Value;
@@ -97,7 +98,7 @@ namespace MxCommunicationRS.ViewModels
 			                              		Settings.Default.Speed = _model.BaudRate;
 			                              		Settings.Default.Save();
 			                              	};
-			DataBitsSettings = new TitledComboBoxViewModel(Resources.DataBits, dataBitsValues);
+			DataBitsSettings = ViewModelSource.Create(() => new TitledComboBoxViewModel(Resources.DataBits, dataBitsValues));
 			var dataBitSetting = DataBitsSettings.PossibleValues.FirstOrDefault(val => val.Value.Equals(Settings.Default.DataBits));
 			DataBitsSettings.SelectedValue = dataBitSetting ?? DataBitsSettings.SelectedValue;
 			_model.DataBits = (int)DataBitsSettings.SelectedValue.Value;
@@ -107,7 +108,7 @@ namespace MxCommunicationRS.ViewModels
 			                                 		Settings.Default.DataBits = _model.DataBits;
 			                                 		Settings.Default.Save();
 			                                 	};
-			ParitySettings = new TitledComboBoxViewModel(Resources.Parity, paritySettings);
+			ParitySettings = ViewModelSource.Create(() => new TitledComboBoxViewModel(Resources.Parity, paritySettings));
 			var paritySetting = ParitySettings.PossibleValues.FirstOrDefault(val => val.Value.Equals(Settings.Default.Parity));
 			ParitySettings.SelectedValue = paritySetting ?? ParitySettings.SelectedValue;
 			_model.Parity = (Parity)ParitySettings.SelectedValue.Value;
@@ -117,7 +118,7 @@ namespace MxCommunicationRS.ViewModels
 			                               		Settings.Default.Parity = _model.Parity;
 			                               		Settings.Default.Save();
 			                               	};
-			StopBitSettings = new TitledComboBoxViewModel(Resources.StopBits, stopBitValues);
+			StopBitSettings = ViewModelSource.Create(() => new TitledComboBoxViewModel(Resources.StopBits, stopBitValues));
 			var stopBitSetting = StopBitSettings.PossibleValues.FirstOrDefault(val => val.Value.Equals(Settings.Default.StopBits));
 			StopBitSettings.SelectedValue = stopBitSetting ?? StopBitSettings.SelectedValue;
 			_model.StopBits = (StopBits)StopBitSettings.SelectedValue.Value;
