@@ -41,7 +41,7 @@ namespace MxCommunicationTcp
         private TcpConnection _tcpConnection;
 
         public MxTcpDeviceCommunication(string ipAddress, string ipPort, string version = "", AlgorithmParameters algorithmParameters = null)
-            : base(SlaveAddress, ipAddress + ":" + ipPort, "", version, algorithmParameters, false)
+            : base(SlaveAddress, ipAddress + ":" + ipPort, "", version, algorithmParameters)
         {
             _ipAddress = ipAddress;
             _ipPort = ipPort;

@@ -18,7 +18,6 @@ namespace MxCommunicationHdd
     using CommonMxCommunication.Factories;
     using CommonMxCommunication.Helpers;
     using CommonMxCommunication.InfrastructureLayer.Details.Services;
-    using CommonMxCommunication.InfrastructureLayer.Interfaces.Services;
     using CommonMxCommunication.Validators;
 
     using Configurer.CommonObjects.CommunicationClasses;
