@@ -16,6 +16,34 @@ namespace MxPlugins.Tests
     /// </summary>
     internal static class Host
     {
+        /// <summary>
+        /// The auto-detection folder (033's Default) is pointed at a folder of this test run before
+        /// any plug-in reads it.
+        /// </summary>
+        public static readonly string AutoDetectionFolder = Path.Combine("/tmp/issue11", Guid.NewGuid().ToString("N"), "AutoDetection");
+
+        static Host()
+        {
+            typeof(Jalmenex.Configuration.Default).GetField(nameof(Jalmenex.Configuration.Default.AutoDetectionDevicesConfigurationPath))
+                .SetValue(null, AutoDetectionFolder);
+        }
+
+        /// <summary>
+        /// A configuration package in group\model\version: line 2 names the program file beside it.
+        /// </summary>
+        public static string AddPackage(string group, string model, string version, string name, Guid id, byte[] program)
+        {
+            var folder = Path.Combine(AutoDetectionFolder, group, model, version);
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "program.bin"), program);
+            File.WriteAllLines(Path.Combine(folder, name + ".owencfg"), new[]
+            {
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>",
+                $"<Package UniqueId=\"{id}\" Name=\"{name}\" Version=\"{version}\" Path=\"program.bin\" Hash=\"hash-{name}\" />"
+            });
+            return Path.Combine(folder, "program.bin");
+        }
+
         public static string CommunicationsFolder
         {
             get
