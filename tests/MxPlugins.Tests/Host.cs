@@ -22,10 +22,16 @@ namespace MxPlugins.Tests
         /// </summary>
         public static readonly string AutoDetectionFolder = Path.Combine("/tmp/issue11", Guid.NewGuid().ToString("N"), "AutoDetection");
 
+        /// <summary>The package every plug-in finds: the image of the device stand-ins.</summary>
+        public const string PackageName = "MX-210 v1.04";
+        public static readonly Guid PackageId = Guid.NewGuid();
+        public static readonly string PackageProgram;
+
         static Host()
         {
             typeof(Jalmenex.Configuration.Default).GetField(nameof(Jalmenex.Configuration.Default.AutoDetectionDevicesConfigurationPath))
                 .SetValue(null, AutoDetectionFolder);
+            PackageProgram = AddPackage("ModulesAI", "MX-210", "1.04", PackageName, PackageId, MxDevices.Image("Device").Program(0x0301));
         }
 
         /// <summary>

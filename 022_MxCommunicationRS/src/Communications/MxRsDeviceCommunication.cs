@@ -245,12 +245,12 @@ namespace MxCommunicationRS.Communications
             // A new timer is created for each call. Its Elapsed handler sets IsPingExpired, which
             // both loops check.
             PingTimer = new Timer(PingTimeoutMSec) {AutoReset = true};
+            SerialConnection comCommunication = null;
             try
             {
                 PingTimer.Start();
                 PingTimer.Elapsed += OnTimedEvent;
                 IsPingExpired = false;
-                SerialConnection comCommunication = null;
                 do
                 {
                     try
@@ -288,6 +288,11 @@ namespace MxCommunicationRS.Communications
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                // The port is handed back to the pool like in every other operation.
+                CommunicationPool.ReleaseConnection(comCommunication);
             }
             return false;
         }
