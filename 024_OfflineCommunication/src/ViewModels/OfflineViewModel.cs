@@ -11,6 +11,7 @@ using DevExpress.Xpf.CodeView;
 using OfflineCommunication.Classes;
 using FenleLix.Brand.Properties;
 using FenleLix.Localization.Properties;
+using Jalmenex.UI.Framework.ViewModels;
 
 namespace OfflineCommunication.ViewModels
 {
@@ -181,58 +182,6 @@ namespace OfflineCommunication.ViewModels
 		private static string GetDisplayedConfigurationName(string configurationName)
 		{
 			return (configurationName.Contains(')') ? configurationName.Split(' ').FirstOrDefault() : configurationName);
-		}
-	}
-
-	[POCOViewModel]
-	public class TitledComboBoxViewModel
-	{
-		private ComboBoxValues _selectedValue;
-
-		public event EventHandler ValueChanged;
-
-		public TitledComboBoxViewModel(string title, List<ComboBoxValues> possibleValues)
-		{
-			Title = title;
-		}
-
-		public string Title { get; }
-
-		public List<ComboBoxValues> PossibleValues { get; set; }
-
-		public ComboBoxValues SelectedValue
-		{
-			get { return _selectedValue; }
-			set
-			{
-				_selectedValue = value;
-				OnValueChanged();
-				this.RaisePropertiesChanged();
-			}
-		}
-
-		private void OnValueChanged()
-		{
-			// Passes the selected value as sender; assigning null throws here.
-			ValueChanged?.Invoke(SelectedValue.Value, EventArgs.Empty);
-		}
-	}
-
-	public class ComboBoxValues
-	{
-		public ComboBoxValues(string title, object value)
-		{
-			Title = title;
-			Value = value;
-		}
-
-		public string Title { get; }
-
-		public object Value { get; }
-
-		public override string ToString()
-		{
-			return Title;
 		}
 	}
 }

@@ -5,6 +5,7 @@ using Configurer.CommonObjects.Interfaces;
 using DevExpress.Xpf.CodeView;
 using OfflineCommunication.InfrastructureLayer.Adapters.ViewModels;
 using CommunicationsUiControls.ViewModels;
+using Jalmenex.UI.Framework.ViewModels;
 
 namespace OfflineCommunication.InfrastructureLayer.Adapters.Presenters
 {

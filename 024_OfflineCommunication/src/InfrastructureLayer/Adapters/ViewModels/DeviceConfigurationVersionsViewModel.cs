@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 using FenleLix.Localization.Properties;
+using Jalmenex.UI.Framework.ViewModels;
 
 namespace OfflineCommunication.InfrastructureLayer.Adapters.ViewModels
 {
@@ -47,26 +48,6 @@ namespace OfflineCommunication.InfrastructureLayer.Adapters.ViewModels
             // Subscribers get the selected Value as the sender. While a subscriber is attached,
             // SelectedValue must not be set to null.
             ValueChanged?.Invoke(SelectedValue.Value, EventArgs.Empty);
-        }
-    }
-
-    public class ComboBoxValues
-    {
-        public ComboBoxValues(string title, object value)
-        {
-            Title = title;
-            Value = value;
-        }
-
-        public string Title { get; }
-        public object Value { get; }
-
-        /// <summary>
-        /// Lets the combo box show the Title without an item template.
-        /// </summary>
-        public override string ToString()
-        {
-            return Title;
         }
     }
 }
