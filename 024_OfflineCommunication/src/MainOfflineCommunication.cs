@@ -78,10 +78,11 @@ namespace OfflineCommunication
 
         private void InitializeByCommunications(IEnumerable<ICommunication> communications)
         {
-            // Skips the auto detection protocol and protocols without configurations. Grouping by
-            // Title first keeps ToDictionary from throwing on duplicate titles.
+            // Skips the auto detection protocol, protocols without configurations and this one
+            // (the host's list holds it). Grouping by Title first keeps ToDictionary from throwing
+            // on duplicate titles.
             _fileCommunications = new ReadOnlyDictionary<string, ICommunication>(communications
-                .Where(com => com.ProtocolName != "Auto Detection Protocol"
+                .Where(com => com != this && com.ProtocolName != "Auto Detection Protocol"
                               && com.DeviceConfigurations.Any())
                 .GroupBy(com => com.Title)
                 .Select(com => com.First())
