@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -161,12 +162,14 @@ namespace Offline.Tests
             var device = await Plugin(HddProtocol).ReadConfiguration(Plugin(HddProtocol).DeviceConfigurations.First());
             var online = device.DeviceCommunication;
 
-            var offline = _offline.UpdateCommunication(online, _offline.Channels.Single(), online.OnlineImage, online.OfflineImage, "");
+            var images = (new Bitmap(1, 1), new Bitmap(1, 1));
+
+            var offline = _offline.UpdateCommunication(online, _offline.Channels.Single(), images.Item1, images.Item2, "");
 
             var wrapped = Assert.IsType<DeviceOfflineCommunication>(offline);
             Assert.Equal((online.ProtocolName, online.Version), (wrapped.ProtocolName, wrapped.Version));
             Assert.Equal(online.GetServices().OrderBy(s => s.Key), wrapped.GetServices().OrderBy(s => s.Key));
-            Assert.Equal((online.OnlineImage, online.OfflineImage), (wrapped.OnlineImage, wrapped.OfflineImage));
+            Assert.Equal(images, (wrapped.OnlineImage, wrapped.OfflineImage));
         }
 
         [Fact]
