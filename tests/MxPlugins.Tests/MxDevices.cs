@@ -9,6 +9,7 @@ using CommonMxCommunication.Helpers;
 using Configurer.CommonObjects.CommunicationClasses;
 using ModbusDevice;
 using Mx.Tests;
+using Xunit;
 
 namespace MxPlugins.Tests
 {
@@ -19,6 +20,8 @@ namespace MxPlugins.Tests
     /// </summary>
     public sealed class MxDevices : IDisposable
     {
+        /// <summary>One set of devices for every test: the connection pool keeps links to them.</summary>
+        public const string Collection = "Mx devices";
         public const int TcpPort = 15510;
         public const byte RtuAddress = 2;
         private readonly List<Process> _pairs = new List<Process>();
@@ -98,5 +101,10 @@ namespace MxPlugins.Tests
             _devices.ForEach(d => d.Dispose());
             _pairs.ForEach(p => p.Kill());
         }
+    }
+
+    [CollectionDefinition(MxDevices.Collection)]
+    public class MxDevicesCollection : ICollectionFixture<MxDevices>
+    {
     }
 }

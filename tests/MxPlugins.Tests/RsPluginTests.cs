@@ -15,7 +15,8 @@ using Xunit;
 
 namespace MxPlugins.Tests
 {
-    public class RsPluginTests : IClassFixture<MxDevices>
+    [Collection(MxDevices.Collection)]
+    public class RsPluginTests
     {
         private readonly MxDevices _devices;
 

@@ -15,7 +15,8 @@ using Resources = FenleLix.Localization.Properties.Resources;
 
 namespace MxPlugins.Tests
 {
-    public class TcpPluginTests : IClassFixture<MxDevices>
+    [Collection(MxDevices.Collection)]
+    public class TcpPluginTests
     {
         private readonly MxDevices _devices;
 
