@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using Configurer.CommonObjects.CommunicationClasses;
 using CalibrationUtilityTool.CommonObject.Services;
 using CalibrationUtilityTool.CommonObject.Type;
@@ -10,11 +11,13 @@ namespace Adjustment.CommonMxCommunication.Services
     /// <summary>
     /// Exposes, per sensor-type key, the enum choices allowed for that sensor.
     /// </summary>
+    [DataContract]
     public class TypeSensorService:ITypeSensorService
     {
         public string Name => nameof(TypeSensorService);
 
-        public IReadOnlyDictionary<int, IReadOnlyList<Enum>> ContainerItems { get; }
+        [DataMember]
+        public IReadOnlyDictionary<int, IReadOnlyList<Enum>> ContainerItems { get; private set; }
 
         public TypeSensorService(IReadOnlyDictionary<int, IReadOnlyList<Enum>> containerItems)
         {
