@@ -11,7 +11,9 @@ using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.Exceptions;
 using MxCommunicationRS;
 using MxCommunicationRS.Communications;
+using MxCommunicationRS.ViewModels;
 using Xunit;
+using Resources = FenleLix.Localization.Properties.Resources;
 
 namespace MxPlugins.Tests
 {
@@ -56,6 +58,50 @@ namespace MxPlugins.Tests
             Assert.Equal("MX-210", (await rs.FindDeviceAsync(MxDevices.Channel(_devices.RtuPort), "", CancellationToken.None)).DeviceName);
             rs.FindAddress = 3;
             await Assert.ThrowsAsync<TimeoutException>(() => rs.FindDeviceAsync(MxDevices.Channel(_devices.RtuPort), "", CancellationToken.None));
+        }
+
+        [Fact]
+        public void ScanRangeRefusesAnEndBeforeTheStart()
+        {
+            var rs = Plugin();
+            var range = Host.ViewModel<ScanNetworkViewModel>(rs, "_scanNetworkViewModel");
+
+            range.AddressStart = "10";
+            range.AddressEnd = "5";
+            Assert.Equal(Resources.ConfigurationProtocol_RS_AddressMaxLesserThenMinError, range.Error);
+            Assert.Equal(range.Error, range[nameof(range.AddressEnd)]);
+            Assert.Equal("", range[nameof(range.AddressStart)]);
+            Assert.False(rs.CanSearchDevice);
+
+            range.AddressEnd = "20";
+            Assert.Equal("", range.Error);
+            Assert.True(rs.CanSearchDevice);
+
+            range.AddressStart = "248";
+            Assert.Equal(Resources.ModbusAddressValueError, range.Error);
+            Assert.Equal("", range.AddressStart);
+            Assert.Equal(10, rs.AddressStart);
+        }
+
+        [Fact]
+        public void PortSettingsGoToThePluginAndAreKeptForItsNextStart()
+        {
+            var rs = Plugin();
+            var main = Host.ViewModel<MainViewModel>(rs, "_mainViewModel");
+            main.ConnectionSettings.SelectedValue = main.ConnectionSettings.PossibleValues[1];
+            Assert.False(rs.IsAuto);
+            Assert.True(main.SettingsVisibility);
+            main.SpeedSettings.SelectedValue = main.SpeedSettings.PossibleValues.Single(v => (int) v.Value == 9600);
+            Assert.Equal(9600, rs.BaudRate);
+            var rs2 = Host.Get<MainCommunication>();
+            Assert.False(rs2.IsAuto);
+            Assert.Equal(9600, rs2.BaudRate);
+            main.ConnectionSettings.SelectedValue = main.ConnectionSettings.PossibleValues[0];
+            main.FindAddress = "300";
+            Assert.Equal(1, rs.FindAddress);
+            main.FindAddress = "";
+            Assert.Equal(Resources.ModbusAddressValueError, main.Error);
+            Assert.False(rs.CanSearchDevice);
         }
 
         [Fact]
