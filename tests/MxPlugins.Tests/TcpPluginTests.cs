@@ -95,6 +95,15 @@ namespace MxPlugins.Tests
         }
 
         [Fact]
+        public async Task PingAnswersWhenTheDeviceIsThereAndGivesUpWhenCancelled()
+        {
+            Assert.True(await new MxTcpDeviceCommunication("127.0.0.1", MxDevices.TcpPort.ToString()).Ping(CancellationToken.None));
+
+            var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(1));
+            Assert.False(await new MxTcpDeviceCommunication("127.0.0.1", (MxDevices.TcpPort + 1).ToString()).Ping(cancel.Token));
+        }
+
+        [Fact]
         public void ScanRangeRefusesAnEndBeforeTheStart()
         {
             var tcp = Host.Get<MainCommunication>();
