@@ -15,7 +15,8 @@ using Resources = FenleLix.Localization.Properties.Resources;
 
 namespace MxPlugins.Tests
 {
-    public class TcpPluginTests : IClassFixture<MxDevices>
+    [Collection(MxDevices.Collection)]
+    public class TcpPluginTests
     {
         private readonly MxDevices _devices;
 
@@ -91,6 +92,15 @@ namespace MxPlugins.Tests
             Host.ViewModel<PortViewModel>(tcp, "_portReplaceViewModel").IpPortString = (MxDevices.TcpPort + 1).ToString();
             offline.DeviceCommunication = tcp.UpdateCommunication(rebound, null);
             Assert.Equal(DeviceOnlineStatus.Offline, await offline.DeviceCommunication.CheckIsOnline());
+        }
+
+        [Fact]
+        public async Task PingAnswersWhenTheDeviceIsThereAndGivesUpWhenCancelled()
+        {
+            Assert.True(await new MxTcpDeviceCommunication("127.0.0.1", MxDevices.TcpPort.ToString()).Ping(CancellationToken.None));
+
+            var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(1));
+            Assert.False(await new MxTcpDeviceCommunication("127.0.0.1", (MxDevices.TcpPort + 1).ToString()).Ping(cancel.Token));
         }
 
         [Fact]
