@@ -102,7 +102,7 @@ namespace Offline.Tests
 
         private void Choose(string name) => Picker.SelectedConfiguration = Picker.DisplayedDeviceConfigs.Single(c => c.Name == name);
 
-        /// <summary>The 027 listing's versions of MX-210, newest last as a sorted folder listing gives them.</summary>
+        /// <summary>MX-210 versions in the order 027 lists its folders (sorted on Windows: newest last).</summary>
         private string[] ListedVersions => Plugin(HddProtocol).DeviceConfigurations.Where(c => c.Name == "MX-210").Select(c => c.Version).ToArray();
 
         [Fact]
