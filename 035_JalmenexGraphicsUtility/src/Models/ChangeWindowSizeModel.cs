@@ -6,13 +6,13 @@ namespace Jalmenex.GraphicsUtility.Models
     /// </summary>
     public class ChangeWindowSizeModel : GraphicsCommunicationModelBase
     {
-        public ChangeWindowSizeModel(int width, int height, int top, int left, int state,bool isExitFromFullScreen) : base(ConfigurerMessageType.WindowSize)
+        public ChangeWindowSizeModel(int width, int height, int top, int left, int windowState,bool isExitFromFullScreen) : base(ConfigurerMessageType.WindowSize)
         {
             Width = width;
             Height = height;
             Top = top;
             Left = left;
-            State = state;
+            State = windowState;
             IsExitFromFullScreen = isExitFromFullScreen;
         }
 

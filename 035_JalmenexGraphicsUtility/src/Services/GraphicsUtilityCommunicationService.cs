@@ -80,12 +80,12 @@ namespace Jalmenex.GraphicsUtility.Services
                 server.ClientConnected += ClientConnected;
                 server.MessageReceived += MessageReceived;
                 server.Disconnected += Disconnected;
+                JalmenexLogging.LogInfoMessage(_type, nameof(Start),"About to start named pipe server", DateTime.Now.ToString());
                 server.Start();
-                JalmenexLogging.LogInfoMessage(_type, nameof(SendMessage),"About to start named pipe server", DateTime.Now.ToString());
             }
             catch (Exception e)
             {
-                JalmenexLogging.LogErrorException(_type, nameof(Execute),"Error while starting named pipe server", e);
+                JalmenexLogging.LogErrorException(_type, nameof(Start),"Error while starting named pipe server", e);
             }
         }
 

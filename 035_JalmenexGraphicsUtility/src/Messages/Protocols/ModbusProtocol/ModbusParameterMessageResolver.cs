@@ -100,13 +100,13 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol
             switch (paramCommunication)
             {
                 case Adjustment.ModbusConfigurations.Communications.ModbusCoilsCommunication _:
-                    return CommonConfiguration.Communications.ModbusReadCommand.Coils;
+                    return CommonConfiguration.Communications.ModbusReadCommand.ReadCoil;
                 case Adjustment.ModbusConfigurations.Communications.ModbusDiscreteInputsCommunication _:
-                    return CommonConfiguration.Communications.ModbusReadCommand.DiscreteInput;
+                    return CommonConfiguration.Communications.ModbusReadCommand.ReadDiscreteInputs;
                 case Adjustment.ModbusConfigurations.Communications.ModbusHoldingRegistryCommunication _:
-                    return CommonConfiguration.Communications.ModbusReadCommand.Holding;
+                    return CommonConfiguration.Communications.ModbusReadCommand.ReadHoldingRegisters;
                 default:
-                    return CommonConfiguration.Communications.ModbusReadCommand.Input;
+                    return CommonConfiguration.Communications.ModbusReadCommand.ReadInputRegisters;
             }
         }
 
