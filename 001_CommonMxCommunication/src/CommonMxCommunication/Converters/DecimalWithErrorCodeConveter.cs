@@ -8,7 +8,7 @@ using Adjustment.CommonMxCommunication.Properties;
 namespace CommonMxCommunication.Converters
 {
     [DataContract]
-    public class DecimalWithErrorCodeConveter<T>: IModbusValueConverter
+    public partial class DecimalWithErrorCodeConveter<T>: IModbusValueConverter
     where T : BaseSimpleTypeConverter
     {
 

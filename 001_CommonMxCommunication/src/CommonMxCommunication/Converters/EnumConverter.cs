@@ -19,7 +19,7 @@ using CommonMxCommunication.Interfaces;
 namespace CommonMxCommunication.Converters
 {
 	[DataContract]
-	public class EnumConverter : IModbusValueConverter
+	public partial class EnumConverter : IModbusValueConverter
 	{
 		[DataMember]
 		private readonly long _minimumValue;

@@ -8,13 +8,13 @@ using CommonMxCommunication.DeviceStructs;
 namespace CommonMxCommunication.Converters
 {
     [DataContract]
-    public class FixPointConverter : IModbusValueConverter
+    public partial class FixPointConverter : IModbusValueConverter
     {
         [DataMember]
         private readonly int _dataLength;
 
         [DataMember]
-        internal readonly int PointPosition;
+        public readonly int PointPosition;
 
         public FixPointConverter(int dataLength, Node node)
         {

@@ -7,7 +7,7 @@ using CommonMxCommunication.DeviceStructs;
 namespace CommonMxCommunication.Converters
 {
     [DataContract]
-    public class FloatModbusConveter : BaseSimpleTypeConverter
+    public partial class FloatModbusConveter : BaseSimpleTypeConverter
     {
         public FloatModbusConveter(int dataLength)
         {

@@ -9,7 +9,7 @@ namespace CommonMxCommunication.Converters
     public class SignedModbusConverter : BaseSimpleTypeConverter
     {
         [DataMember]
-        protected readonly int DataLength;
+        public readonly int DataLength;
 
         public SignedModbusConverter(int dataLength)
         {

@@ -10,7 +10,7 @@ using System.Text;
 namespace CommonMxCommunication.Converters
 {
     [DataContract]
-    public class StringConverter : BaseSimpleTypeConverter
+    public partial class StringConverter : BaseSimpleTypeConverter
     {
         [DataMember]
         private readonly int _dataLength;

@@ -9,7 +9,7 @@ namespace Adjustment.CommonMxCommunication.Converters
     [DataContract]
     public class UnsignedModbusConverter : BaseSimpleTypeConverter
     {
-        [DataMember] protected readonly int DataLength;
+        [DataMember] public readonly int DataLength;
 
         public UnsignedModbusConverter(int dataLength)
         {

@@ -2,7 +2,7 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol
 {
     using AddParameterMesage.Models;
     using AddParameterMesage.Services;
-    using CommonFileConfigurationCommunication.Communications;
+    using Adjustment.CommonCommunication.Communications;
     using Configurer.CommonObjects.ProjectClasses;
     using Exceptions;
 
