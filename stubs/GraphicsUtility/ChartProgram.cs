@@ -1,10 +1,11 @@
 // Stand-in for the chart program (GraphicsUtility.App) that the configurer starts and feeds
 // through Jalmenex.GraphicsUtility. Started with the culture name as its argument, it connects as
 // client to the named pipe "fenleLix", reads every JSON message the configurer sends and appends
-// each one as a line to received.txt beside itself (the first line holds the argument), echoing it
-// on its output. It draws no chart and sends nothing back; it ends when the configurer closes the
-// pipe.
+// each one as a line to received.txt beside itself (the first line holds the argument, the second
+// its process id), echoing it on its output. It draws no chart and sends nothing back; it ends
+// when the configurer closes the pipe.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
 using System.Text;
@@ -19,6 +20,7 @@ namespace GraphicsUtility.App
         {
             var logPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "received.txt");
             Record(logPath, "culture " + string.Join(" ", args));
+            Record(logPath, "pid " + Process.GetCurrentProcess().Id);
 
             using (var pipe = new NamedPipeClientStream(".", PipeName, PipeDirection.InOut))
             {
