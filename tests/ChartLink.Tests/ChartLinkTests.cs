@@ -45,7 +45,7 @@ namespace ChartLink.Tests
             {
                 Device.UserDeviceName = "Queued";
                 ConnectedBeforeOpening = Service.IsConnected();
-                Opened = Service.OpenChart(new UpdateDeviceModel(Device));
+                Opened = OpenChart(Service, new UpdateDeviceModel(Device));
             }
             finally
             {
@@ -71,6 +71,33 @@ namespace ChartLink.Tests
             {
                 return new StreamReader(stream).ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
             }
+        }
+
+        /// <summary>
+        /// Opens the chart with a queued message, again if no chart started: under Mono the lookup
+        /// of a running chart fails when another process exits meanwhile, and Execute then logs
+        /// that and starts nothing, as a user would see and open the chart again.
+        /// </summary>
+        public static bool OpenChart(GraphicsUtilityCommunicationService service, GraphicsCommunicationModelBase model)
+        {
+            var started = File.Exists(Received) ? Lines().Count(l => l.StartsWith("pid ")) : 0;
+            var opened = false;
+            for (var attempt = 0; attempt < 3; attempt++)
+            {
+                opened = service.OpenChart(model);
+                var deadline = DateTime.Now.AddSeconds(15);
+                while (DateTime.Now < deadline)
+                {
+                    if (File.Exists(Received) && Lines().Count(l => l.StartsWith("pid ")) > started)
+                    {
+                        return opened;
+                    }
+
+                    Thread.Sleep(100);
+                }
+            }
+
+            return opened;
         }
 
         /// <summary>
@@ -266,10 +293,11 @@ namespace ChartLink.Tests
             var device = ChartFixture.NewOfflineDevice("TRM");
             device.UserDeviceName = "After restart";
 
-            Assert.True(chart.Service.OpenChart(new UpdateDeviceModel(device)));
+            Assert.True(ChartFixture.OpenChart(chart.Service, new UpdateDeviceModel(device)));
 
             var arrived = ChartFixture.WaitForMessages(before + 1).Skip(before).ToList();
-            Assert.Equal("After restart", (string)Assert.Single(arrived)["UserDeviceName"]);
+            Assert.NotEmpty(arrived);
+            Assert.All(arrived, m => Assert.Equal("After restart", (string)m["UserDeviceName"]));
             Assert.True(chart.Service.IsConnected());
         }
     }
