@@ -132,6 +132,10 @@ namespace MxPlugins.Tests
                 var conflict = await Assert.ThrowsAsync<DeviceConflictException>(() => communication.WriteParameters(new[] {setpoint}));
                 Assert.False(conflict.IsRequestSerial);
                 Assert.Equal(communication.Address, conflict.DeviceAddress);
+
+                // Nothing answers on another line.
+                var silent = new MxRsDeviceCommunication(MxDevices.RtuAddress.ToString(), 115200, Parity.None, 8, StopBits.One, _devices.Pair("silent", out _));
+                await Assert.ThrowsAsync<DeviceOfflineException>(() => silent.ReadParametersValues(new[] {setpoint}));
             }
             finally
             {

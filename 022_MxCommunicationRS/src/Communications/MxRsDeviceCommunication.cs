@@ -94,7 +94,7 @@ namespace MxCommunicationRS.Communications
                 try
                 {
                     var master = ModbusSerialMaster.CreateRtu(comCommunication.Transport);
-                    master.Transport.WriteTimeout = DeviceModbusConnection.ModbusReadTimeout;
+                    master.Transport.ReadTimeout = DeviceModbusConnection.ModbusReadTimeout;
 
                     var isOnline = await CheckIsOnline(master);
                     // isRequestSerial tells the conflict handler whether the serial number (true)
@@ -142,7 +142,7 @@ namespace MxCommunicationRS.Communications
                 try
                 {
                     var master = ModbusSerialMaster.CreateRtu(comCommunication.Transport);
-                    master.Transport.WriteTimeout = DeviceModbusConnection.ModbusReadTimeout;
+                    master.Transport.ReadTimeout = DeviceModbusConnection.ModbusReadTimeout;
                     var isOnline = await CheckIsOnline(master);
                     if (isOnline == DeviceOnlineStatus.DifferentSerialNumber)
                     {
@@ -201,7 +201,7 @@ namespace MxCommunicationRS.Communications
                 try
                 {
                     var master = ModbusSerialMaster.CreateRtu(comCommunication.Transport);
-                    master.Transport.WriteTimeout = DeviceModbusConnection.ModbusReadTimeout;
+                    master.Transport.ReadTimeout = DeviceModbusConnection.ModbusReadTimeout;
                     var isOnline = await CheckIsOnline(master);
                     if (isOnline == DeviceOnlineStatus.DifferentSerialNumber)
                     {
