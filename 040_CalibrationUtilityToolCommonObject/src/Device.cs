@@ -8,8 +8,8 @@ namespace CalibrationUtilityTool.CommonObject
     /// </summary>
     public class Device : Configurer.CommonObjects.ProjectClasses.Device
     {
-        public Device(IDeviceCommunication comDevice, IParameterConvertor parameterConvertor)
-            : base(null, comDevice, string.Empty)
+        public Device(IDeviceCommunication comDevice, IParameterConvertor parameterConvertor, string deviceName = "")
+            : base(null, comDevice, deviceName)
         {
             ParameterConvertor = parameterConvertor;
         }

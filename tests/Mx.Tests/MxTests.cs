@@ -155,7 +155,7 @@ namespace Mx.Tests
 
             var containers = communication.GetService<ICalibrationContainerService>().Containers;
             Assert.Equal(new[] {0x0301}, containers.Keys);
-            Assert.Equal("Measure", containers[0x0301].Name);
+            Assert.Equal("Measure", containers[0x0301].Caption);
             var sensorTypes = communication.GetService<ITypeSensorService>().ContainerItems[5];
             Assert.Equal(new[] {"Pt100:0", "Ni100:2"}, sensorTypes.Select(e => e.Title + ":" + e.Value));
         }

@@ -1,23 +1,23 @@
 namespace CalibrationUtilityTool.CommonObject.Services
 {
     /// <summary>
-    /// A calibration container of a device: its id and name.
+    /// A calibration container of a device: its id and caption.
     /// </summary>
     public class CalibrationContainer
     {
-        public CalibrationContainer(int id, string name)
+        public CalibrationContainer(int id, string caption)
         {
             Id = id;
-            Name = name;
+            Caption = caption;
         }
 
         public int Id { get; }
 
-        public string Name { get; }
+        public string Caption { get; }
 
         public override string ToString()
         {
-            return Name;
+            return Caption;
         }
     }
 }

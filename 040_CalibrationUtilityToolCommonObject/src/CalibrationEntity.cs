@@ -1,6 +1,6 @@
 using CalibrationUtilityTool.CommonObject.Type;
 
-namespace CalibrationUtilityTool.CommonObject.CalibrationCases
+namespace CalibrationUtilityTool.CommonObject
 {
     /// <summary>
     /// The device or container whose calibration cases are loaded.

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
+using CalibrationUtilityTool.CommonObject.CalibrationCases;
 
-namespace CalibrationUtilityTool.CommonObject.CalibrationCases
+namespace CalibrationUtilityTool.CommonObject
 {
     public interface ILoadCases
     {

@@ -1,0 +1,149 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using Calibration.Configuration;
+using Calibration.DeviceMap;
+using CalibrationUtilityTool.CommonObject;
+using CalibrationUtilityTool.CommonObject.CalibrationCases;
+using CalibrationUtilityTool.ViewModels.CalibrationSelectionViewModels;
+using CalibrationUtilityTool.ViewModels.Properties;
+using DevExpress.Mvvm.DataAnnotations;
+
+namespace CalibrationUtilityTool.ViewModels
+{
+    /// <summary>
+    /// The calibration tool's main view model: the connected device, the cases that fit it (read
+    /// from the case folder), the case chosen, and the case-editor plug-ins found by MEF.
+    /// </summary>
+    [POCOViewModel]
+    public class CalibratorViewModel : ILoadCases
+    {
+        private readonly string _caseFolder;
+        private readonly string _mapFolder;
+        private readonly IConfigurationCaseProvider _caseProvider = new ConfigurationCaseProviderJSON();
+        private readonly List<string> _caseFiles = new List<string>();
+
+        public CalibratorViewModel(Device device, string caseFolder, string mapFolder, string pluginFolder)
+        {
+            Device = device;
+            _caseFolder = caseFolder;
+            _mapFolder = mapFolder;
+
+            Directory.CreateDirectory(pluginFolder);
+            var container = new CompositionContainer(new DirectoryCatalog(pluginFolder));
+            CaseTools = container.GetExports<ICalibrationCaseToolModule, IDictionary<string, object>>()
+                .Select(e => e.Value).ToList().AsReadOnly();
+
+            Selection = FactoryCalibrationSelectionViewModel.GetInstance(this, device);
+            ((INotifyPropertyChanged) Selection).PropertyChanged += (sender, args) =>
+            {
+                if (args.PropertyName == nameof(BaseCalibrationSelectionViewModel.CaseSelected))
+                {
+                    OnCaseChosen();
+                }
+            };
+        }
+
+        public Device Device { get; }
+
+        public virtual bool UIDisabled { get; set; }
+
+        public BaseCalibrationSelectionViewModel Selection { get; }
+
+        public ReadOnlyCollection<ICalibrationCaseToolModule> CaseTools { get; }
+
+        public ReadOnlyCollection<IConfigurationCaseHeader> LoadCases(CalibrationEntity entity)
+        {
+            _caseFiles.Clear();
+            var headers = new List<IConfigurationCaseHeader>();
+            foreach (var file in Directory.Exists(_caseFolder) ? Directory.GetFiles(_caseFolder).OrderBy(f => f) : Enumerable.Empty<string>())
+            {
+                var lines = File.ReadLines(file).Take(3).ToList();
+                if (lines.Count < 3 || lines[0] != Jalmenex.Configuration.Default.CalibConfig.CaseId)
+                {
+                    continue;
+                }
+
+                var metadata = _caseProvider.ReadMetaData(lines);
+                if (metadata.Dev == entity.Identity && metadata.ProtocolType == entity.ProtocolName)
+                {
+                    headers.Add(new CaseHeader(_caseFiles.Count, metadata.Name));
+                    _caseFiles.Add(file);
+                }
+            }
+
+            return headers.AsReadOnly();
+        }
+
+        /// <summary>
+        /// The case chosen in the selection, read from its file; null with no choice.
+        /// </summary>
+        public ConfigurationCase SelectedCase =>
+            Selection.CaseSelected is int id ? _caseProvider.ReadConfiguration(_caseFiles[id]) : null;
+
+        /// <summary>
+        /// The device map of the chosen case's device and protocol from the map folder; null when
+        /// the folder has none.
+        /// </summary>
+        public ConfigurationMap LoadMap()
+        {
+            var provider = new ConfigurationMapProviderJSON();
+            var entity = Selection.CalibrationEntity;
+            foreach (var file in Directory.Exists(_mapFolder) ? Directory.GetFiles(_mapFolder).OrderBy(f => f) : Enumerable.Empty<string>())
+            {
+                var lines = File.ReadLines(file).Take(3).ToList();
+                if (lines.Count < 3 || lines[0] != provider.Identity)
+                {
+                    continue;
+                }
+
+                var metadata = provider.ReadMetaData(lines);
+                if (metadata.Dev == entity.Identity && metadata.ProtocolType == entity.ProtocolName)
+                {
+                    var map = provider.ReadConfiguration(lines);
+                    map.Dev = metadata.Dev;
+                    map.ProtocolType = metadata.ProtocolType;
+                    return map;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// The editor of the chosen case from a case plug-in, over the device's map.
+        /// </summary>
+        public ICalibrationCaseTool EditCase(ICalibrationCaseToolModule module)
+        {
+            return module.CreateCaseTool(this, SelectedCase, LoadMap());
+        }
+
+        private void OnCaseChosen()
+        {
+            var header = Selection.CaseItems?.FirstOrDefault(e => e.Id == Selection.CaseSelected);
+            if (header == null)
+            {
+                return;
+            }
+
+            Settings.Default.LastSelectedCase = header.Name;
+            Settings.Default.Save();
+        }
+
+        private class CaseHeader : IConfigurationCaseHeader
+        {
+            public CaseHeader(int id, string name)
+            {
+                Id = id;
+                Name = name;
+            }
+
+            public int? Id { get; }
+
+            public string Name { get; }
+        }
+    }
+}
