@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
 using System.IO;
 using System.Linq;
 using Calibration.Configuration;
@@ -26,14 +27,15 @@ namespace CalibrationUtilityTool.ViewModels
         private readonly IConfigurationCaseProvider _caseProvider = new ConfigurationCaseProviderJSON();
         private readonly List<string> _caseFiles = new List<string>();
 
-        public CalibratorViewModel(Device device, string caseFolder, string mapFolder, string pluginFolder)
+        /// <param name="caseTools">where the case-editor plug-ins are found: the start hands in the
+        /// plug-in folder's DirectoryCatalog</param>
+        public CalibratorViewModel(Device device, string caseFolder, string mapFolder, ComposablePartCatalog caseTools)
         {
             Device = device;
             _caseFolder = caseFolder;
             _mapFolder = mapFolder;
 
-            Directory.CreateDirectory(pluginFolder);
-            var container = new CompositionContainer(new DirectoryCatalog(pluginFolder));
+            var container = new CompositionContainer(caseTools);
             CaseTools = container.GetExports<ICalibrationCaseToolModule, IDictionary<string, object>>()
                 .Select(e => e.Value).ToList().AsReadOnly();
 

@@ -22,7 +22,7 @@ namespace CalibrationTool.Tests
                 var device = await HandOver.ConnectAsync(HandOver.Read(bench.HandOverFile));
                 Assert.Equal(Bench.DeviceName, device.DeviceName);
 
-                var tool = ViewModelSource.Create(() => new CalibratorViewModel(device, bench.CaseFolder, bench.MapFolder, bench.PluginFolder));
+                var tool = ViewModelSource.Create(() => new CalibratorViewModel(device, bench.CaseFolder, bench.MapFolder, bench.CaseTools));
                 var selection = Assert.IsAssignableFrom<DeviceCalibrationSelectionViewModel>(tool.Selection);
                 Assert.Equal(new[] {"Inputs", "Outputs"}, selection.CaseItems.Select(c => c.Name));
                 Assert.Equal("Modbus", selection.CalibrationEntity.ProtocolName);
@@ -32,7 +32,7 @@ namespace CalibrationTool.Tests
                 Assert.Equal("Outputs", CalibrationUtilityTool.ViewModels.Properties.Settings.Default.LastSelectedCase);
                 Assert.Equal(3, tool.SelectedCase.Order);
 
-                var again = ViewModelSource.Create(() => new CalibratorViewModel(device, bench.CaseFolder, bench.MapFolder, bench.PluginFolder));
+                var again = ViewModelSource.Create(() => new CalibratorViewModel(device, bench.CaseFolder, bench.MapFolder, bench.CaseTools));
                 Assert.Equal(outputs, again.Selection.CaseSelected);
                 selection.CaseSelected = selection.CaseItems[0].Id;
                 Assert.Equal(0, tool.SelectedCase.Order);

@@ -12,5 +12,9 @@ namespace Calibration.DeviceMap.DataTypes
         SignalL,
         SignalH,
         ColdJunction,
+        /// <summary>
+        /// The sensor range chosen for a calibrated parameter.
+        /// </summary>
+        EQL,
     }
 }

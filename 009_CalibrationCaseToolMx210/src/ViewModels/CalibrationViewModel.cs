@@ -11,18 +11,13 @@ using Calibration.Configuration.TreeNodes;
 using Calibration.DeviceMap;
 using Calibration.DeviceMap.DataTypes;
 using Calibration.DeviceMap.Models;
-using CalibrationCaseToolMx210.Common.Converters;
 using CalibrationCaseToolMx210.Properties;
 using CalibrationCaseToolMx210.ViewModels.Additional;
-using CalibrationCaseToolMx210.ViewModels.Additional.DynamicTree;
-using CalibrationCaseToolMx210.ViewModels.Additional.Parameter;
 using CalibrationCaseToolMx210.ViewModels.Additional.CalibrationGrid;
-using CalibrationCaseToolMx210.ViewModels.Additional.CalibrationGrid.ComboBoxRowItemsSource;
-using CalibrationCaseToolMx210.ViewModels.Additional.CalibrationGrid.LabelText;
-using CalibrationCaseToolMx210.ViewModels.Editors;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
+using Parameter = Calibration.Configuration.TreeNodes.Parameter;
 
 namespace CalibrationCaseToolMx210.ViewModels
 {
@@ -99,8 +94,9 @@ namespace CalibrationCaseToolMx210.ViewModels
 
         private void OnMessageReceived(СalibrationParameterViewModel o)
         {
-            // Скрываем строку
-            var row = Rows.FirstOrDefault(r => r.Parameter.Id == o.Id && r.ShowInUi);
+            // Скрываем строку (a parameter of the same name may stand in both directions: the
+            // parameter's devices tell which row is its own)
+            var row = Rows.FirstOrDefault(r => r.Parameter.Id == o.Id && o.NumberDevice.Contains(r.Direction.Number) && r.ShowInUi);
 
             if (row != null)
                 row.IsVisible = o.Checked;

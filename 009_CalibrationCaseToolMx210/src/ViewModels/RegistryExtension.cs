@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Calibration.Configuration.Communications;
 using Calibration.Configuration.NodeOptions;
@@ -22,9 +23,10 @@ namespace CalibrationCaseToolMx210.ViewModels
                 DefaultValue = defValue,
                 Communication = new ModbusCommunication
                 {
-                    ModbusReadCommand = reg.ModbusReadCommand,
-                    ModbusWriteCommand = reg.ModbusWriteCommand,
-                    Registry = (ushort)(reg.BaseAddress + regIdx * reg.StepAddress),
+                    // The map's command enums number the commands otherwise: mapped by name.
+                    ModbusReadCommand = (Calibration.Configuration.Communications.ModbusReadCommand)Enum.Parse(typeof(Calibration.Configuration.Communications.ModbusReadCommand), reg.ModbusReadCommand.ToString()),
+                    ModbusWriteCommand = (Calibration.Configuration.Communications.ModbusWriteCommand)Enum.Parse(typeof(Calibration.Configuration.Communications.ModbusWriteCommand), reg.ModbusWriteCommand.ToString()),
+                    Register = (ushort)(reg.BaseAddress + regIdx * reg.StepAddress),
                     Length = reg.Length
                 }
             };

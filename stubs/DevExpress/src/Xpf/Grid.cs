@@ -214,6 +214,14 @@ namespace DevExpress.Xpf.Grid
         }
 
         public IList<ColumnBase> GroupedColumns { get; } = new List<ColumnBase>();
+
+        public IEnumerable ColumnsSource { get; set; }
+
+        public DataTemplate ColumnGeneratorTemplate { get; set; }
+
+        public event EventHandler<RowFilterEventArgs> CustomRowFilter;
+
+        protected void OnCustomRowFilter(RowFilterEventArgs e) => CustomRowFilter?.Invoke(this, e);
     }
 
     public class TreeListControl : DataControlBase
