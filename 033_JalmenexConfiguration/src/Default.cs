@@ -86,6 +86,11 @@ namespace Jalmenex.Configuration
         }
 
         /// <summary>
+        /// How far, in percent of its default, a calculated slope K may lie and still pass.
+        /// </summary>
+        public static double CoefficientRangePercentMm => 10;
+
+        /// <summary>
         /// Identity lines that open the calibration tool's files.
         /// </summary>
         public static class CalibConfig

@@ -9,7 +9,7 @@ namespace CalibrationCaseCommon.Extensions
         public static readonly int ValueSignificantDigits = 4;
         public static readonly int CalibValueSignificantDigits = 4;
 
-        public static string GetResource(string name)
+        public static string GetResource(this string name)
         {
             try
             {

@@ -27,5 +27,10 @@ namespace CalibrationCaseCommon.Interface
         /// Диспетчер событий.
         /// </summary>
         IDispatcherService DispatcherService { get; }
+
+        /// <summary>
+        /// Отображает уведомление к графической форме.
+        /// </summary>
+        void ShowNotification(object viewModel);
     }
 }

@@ -4,7 +4,7 @@ namespace CalibrationCaseCommon.ViewModels.GridViewModel
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Input;
-    using CalibrationUtilityTool.Config;
+    using Jalmenex.Configuration;
     using DevExpress.Mvvm;
     using DevExpress.Mvvm.DataAnnotations;
     using DevExpress.Mvvm.Native;

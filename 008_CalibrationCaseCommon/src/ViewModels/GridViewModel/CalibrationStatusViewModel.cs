@@ -1,11 +1,11 @@
 using CalibrationCaseCommon.Converters;
 using CalibrationCaseCommon.Properties;
-using CalibrationUtilityTool.CommonResources.Converters;
+using Jalmenex.UI.Framework.Converters;
+using DevExpress.Mvvm;
 using DevExpress.Mvvm.Native;
 using DevExpress.Mvvm.POCO;
 using DevExpress.Mvvm.DataAnnotations;
 using UIThemes;
-using GridButtonViewModel = CalibrationUtilityTool.CommonResources.ViewModel.GridButtonViewModel;
 
 namespace CalibrationCaseCommon.ViewModels.GridViewModel
 {

@@ -205,7 +205,7 @@ namespace CalibrationCaseCommon.ViewModels.GridViewModel
                 });
             // Default coefficients are applied only before the first point of an uncalibrated row
             // is fixed.
-            if (((GridRowViewModel) ParentViewModel).CheckPoints.All(p => !p.Fixed) && ((GridRowViewModel)ParentViewModel).CalibrationStatus.Status == StatusNode.Uncalibrated)
+            if (((GridRowViewModel) ParentViewModel).CheckPoints.All(p => !p.Fixed) && ((GridRowViewModel)ParentViewModel).CalibrationStatus.Status == CalibrationStatus.Empty)
             {
                 await ((GridRowViewModel)ParentViewModel).SetDefCoefficient();
             }
@@ -230,7 +230,7 @@ namespace CalibrationCaseCommon.ViewModels.GridViewModel
 
                 // Output channels average several readings; any other direction fixes on the first
                 // non-null reading.
-                if (_direction == TypeDirectionIO.OutputChannel)
+                if (_direction == TypeDirectionIO.Output)
                 {
                     if (_rollingAverage.Count >= Settings.Default.RollingAverageCount)
                     {

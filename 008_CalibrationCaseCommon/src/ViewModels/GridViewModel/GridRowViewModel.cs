@@ -74,7 +74,7 @@ namespace CalibrationCaseCommon.ViewModels.GridViewModel
 							UiInteraction.ShowNotification(new CalibrationUtilityTool.CommonResources.ViewModel.NotificationViewModel(
 								Properties.Resources.NotificationFixedCheckPointErrorTitle, Properties.Resources.NotificationFixedCheckPointErrorNoSignal, false));
 						}
-						else if (h.Error == TypeFixedError.Unstable)
+						else if (h.Error == TypeFixedError.SignalUnstable)
 						{
 							JalmenexLogging.LogTraceMessage(GetType(), "CheckPoints.FixedError", "", Properties.Resources.LogCheckpointFixedErrorSignalUnstable);
 							UiInteraction.ShowNotification(new CalibrationUtilityTool.CommonResources.ViewModel.NotificationViewModel(

@@ -1,0 +1,10 @@
+namespace CalibrationCaseCommon.Logging
+{
+    /// <summary>
+    /// Level of a case message.
+    /// </summary>
+    public enum TypeCaseLogMessage
+    {
+        Trace
+    }
+}
