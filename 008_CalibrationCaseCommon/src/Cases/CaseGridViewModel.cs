@@ -1,0 +1,9 @@
+using DevExpress.Mvvm.DataAnnotations;
+
+namespace CalibrationCaseCommon.Cases
+{
+    [POCOViewModel]
+    public class CaseGridViewModel : ViewModels.GridViewModel.GridViewModel
+    {
+    }
+}
