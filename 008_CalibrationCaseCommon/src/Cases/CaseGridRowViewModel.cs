@@ -45,9 +45,12 @@ namespace CalibrationCaseCommon.Cases
 
         private IEnumerable<DeviceParameter> Coefficients => new[] {_incline, _offset}.Where(p => p != null);
 
+        /// <summary>
+        /// A point is fixed against a reference value: its own, or the one measured for the row.
+        /// </summary>
         public override bool IsMeasuringValid(bool checkpoinMeasuring)
         {
-            return checkpoinMeasuring;
+            return checkpoinMeasuring || MeasuringValue.MeasuringValue.HasValue;
         }
 
         public override async Task Polling(CancellationToken cancellationToken)

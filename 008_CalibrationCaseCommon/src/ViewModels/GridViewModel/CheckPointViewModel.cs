@@ -245,12 +245,14 @@ namespace CalibrationCaseCommon.ViewModels.GridViewModel
                         {
                             OnFixedError(new UnstableFixedErrorEventArgs(TypeFixedError.SignalUnstable, _signalDeviationPercent));
                             UiExtension.RaiseInvalidateRequerySuggested();
+                            _isFixedCompleated?.TrySetResult(false);
                             return;
                         }
                         Fixed = true;
                         DeviceValue = _rollingAverage.Average();
                         OnFixedChangedCustom();
                         JalmenexLogging.LogTraceMessage(GetType(), nameof(FillStatistics), DeviceValue.ToString(), string.Format(Resources.LogTakeAverageValueCheckPoint, Index), "");
+                        _isFixedCompleated?.TrySetResult(true);
                         return;
                     }
                 }
