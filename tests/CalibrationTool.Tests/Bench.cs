@@ -82,8 +82,11 @@ namespace CalibrationTool.Tests
 
         public void WriteCase(string file, string dev, string name, ConfigurationCase data = null)
         {
+            data = data ?? ConfigurationCase.CreateCase();
+            data.Dev = dev;
+            data.ProtocolType = "Modbus";
             new ConfigurationCaseProviderJSON().WriteConfiguration(Path.Combine(CaseFolder, file),
-                new ConfigurationCaseMetadata {Dev = dev, ProtocolType = "Modbus", Name = name}, data ?? ConfigurationCase.CreateCase());
+                new ConfigurationCaseMetadata {Dev = dev, ProtocolType = "Modbus", Name = name}, data);
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Calibration.Configuration.Communications;
 using Calibration.Configuration.TreeNodes;
 using CalibrationCaseCommon.Cases;
+using CalibrationCaseCommon.ViewModels.GridViewModel;
 using CalibrationCaseCommon.Logging;
 using CalibrationCaseToolMx210.ViewModels;
 using CalibrationUtilityTool.CommonObject;
@@ -84,6 +85,28 @@ namespace CalibrationTool.Tests
         {
             Communication = new ModbusCommunication {Register = register, Length = valueType == "Float" ? 2u : 1u}
         };
+
+        /// <summary>
+        /// The U row of the first grid selected and polled, its two points fixed at signals 2 and
+        /// 10 against references 3 and 11.4: K 1.05, B 0.9.
+        /// </summary>
+        public async Task<CaseGridRowViewModel> Calculated()
+        {
+            Calibration.Loaded();
+            var row = (CaseGridRowViewModel) Calibration.CalibrationGrid.Rows.Single();
+            Calibration.CalibrationGrid.CurrentRow = row;
+            await Calibration.PollingStart();
+            foreach (var (signal, reference, point) in new[] {(2f, 3.0, 0), (10f, 11.4, 1)})
+            {
+                await Write(100, signal);
+                await Until(() => row.Signal.Signal == signal);
+                row.MeasuringValue.MeasuringValue = reference;
+                await ((DevExpress.Mvvm.AsyncCommand) row.CheckPoints[point].PointFixed.Command).ExecuteAsync();
+                await Until(() => row.CheckPoints[point].Fixed);
+            }
+
+            return row;
+        }
 
         /// <summary>Waits up to 10 s for the polled state to arrive.</summary>
         public static async Task Until(Func<bool> condition)

@@ -67,5 +67,117 @@ namespace CalibrationTool.Tests
                 Assert.Equal(Statuses.Success, row.RowStatus);
             }
         }
+    
+
+        [Fact]
+        public async Task GettingCoefficientsFixesTheFirstPointOfEachEmptyRow()
+        {
+            using (var runtime = await Runtime.Start())
+            {
+                var calibration = runtime.Calibration;
+                calibration.Loaded();
+                var grid = calibration.CalibrationGrid;
+                var row = (CaseGridRowViewModel) grid.Rows.Single();
+                await calibration.PollingStart();
+                row.MeasuringValue.MeasuringValue = 3;
+                Assert.True(grid.GetCoefficientCommand.CanExecute(null));
+
+                await ((AsyncCommand) grid.GetCoefficientCommand).ExecuteAsync();
+
+                Assert.Same(row, grid.CurrentRow);
+                Assert.True(row.CheckPoints[0].Fixed);
+                Assert.Equal(new double?[] {2, 3}, new[] {row.CheckPoints[0].DeviceValue, row.CheckPoints[0].MeasuringValue});
+                Assert.False(row.CheckPoints[1].Fixed);
+                Assert.False(grid.GetCoefficientCommand.CanExecute(null));
+            }
+        }
+
+        [Fact]
+        public async Task WrittenCoefficientsAreHeldByTheDeviceAndAWrittenRowIsResetAlone()
+        {
+            using (var runtime = await Runtime.Start())
+            {
+                var row = await runtime.Calculated();
+                var grid = runtime.Calibration.CalibrationGrid;
+                Assert.True(grid.WriteCoefficientCommand.CanExecute(null));
+
+                await ((AsyncCommand) grid.WriteCoefficientCommand).ExecuteAsync();
+
+                Assert.Equal(1.05, await runtime.Read(200), 5);
+                Assert.Equal(0.9, await runtime.Read(300), 5);
+                Assert.Equal(CalibrationStatus.Written, row.CalibrationStatus.Status);
+                Assert.Null(grid.CurrentRow);
+                Assert.False(row.CalibrationResetCommand.CanExecute(null));
+
+                grid.CurrentRow = row;
+                row.CalibrationResetCommand.Execute(null);
+                Assert.Equal(CalibrationStatus.Empty, row.CalibrationStatus.Status);
+                Assert.All(row.CheckPoints, p => Assert.False(p.Fixed));
+                Assert.Equal(1.05, row.CalibrationParameters[0].K.Value.Value, 6);
+                Assert.Equal(1.05, await runtime.Read(200), 5);
+            }
+        }
+
+        [Fact]
+        public async Task ResettingAllRowsPutsBackTheCoefficientsTheDeviceHeld()
+        {
+            using (var runtime = await Runtime.Start())
+            {
+                var row = await runtime.Calculated();
+                var grid = runtime.Calibration.CalibrationGrid;
+                Assert.Equal(new[] {1.0, 0.0}, new[] {await runtime.Read(200), await runtime.Read(300)});
+
+                grid.ResetStatusCoefficientCommand.Execute(null);
+
+                Assert.Equal(CalibrationStatus.Empty, row.CalibrationStatus.Status);
+                Assert.All(row.CheckPoints, p => Assert.Null(p.DeviceValue));
+                Assert.Null(grid.CurrentRow);
+                Assert.Equal(1.2, await runtime.Read(200), 5);
+                Assert.Equal(0.3, await runtime.Read(300), 5);
+            }
+        }
+
+        [Fact]
+        public async Task ThePresetHoldsWhileTheRowIsSelectedAndTheDeviceValueComesBackAfter()
+        {
+            using (var runtime = await Runtime.Start())
+            {
+                var calibration = runtime.Calibration;
+                calibration.Loaded();
+                var grid = calibration.CalibrationGrid;
+                Assert.Equal(1, await runtime.Read(400, "Uinteger"));
+
+                grid.CurrentRow = grid.Rows.Single();
+                Assert.Equal(2, await runtime.Read(400, "Uinteger"));
+
+                grid.CurrentRow = null;
+                Assert.Equal(1, await runtime.Read(400, "Uinteger"));
+
+                grid.CurrentRow = grid.Rows.Single();
+                calibration.GridToolBar.Items[1].Command.Execute(null);
+                Assert.Equal("I", ((ToolCalibrationCheckedViewModel) calibration.GridToolBar.Items[1]).CalibrationParameterName);
+                Assert.Equal(1, await runtime.Read(400, "Uinteger"));
+            }
+        }
+
+        [Fact]
+        public async Task TheJournalsRecordEachStep()
+        {
+            using (var runtime = await Runtime.Start())
+            {
+                var calibration = runtime.Calibration;
+                var journal = calibration.CaseLogging;
+                calibration.Loaded();
+                var grid = calibration.CalibrationGrid;
+                grid.CurrentRow = grid.Rows.Single();
+                grid.CurrentRow = null;
+
+                Assert.Equal(new[] {"Вход: U. 3 V; 11 V"}, journal.JournalContent.Journal.Select(m => m.Message));
+                journal.IsCheckLog = true;
+                Assert.Equal(new[] {"Загружен плагин \"TRM210 (Modbus)\"."}, journal.JournalContent.Journal.Select(m => m.Message));
+                Assert.Equal(new[] {"Восстановление первоначальных настроек предустановок", "Установка новых настроек предустановок"},
+                    runtime.Journal.Messages.Where(m => m.Kind == TypeCaseLog.Journal).Select(m => m.Message));
+            }
+        }
     }
 }
