@@ -11,7 +11,10 @@ using CalibrationUtilityTool.CommonObject;
 using CalibrationUtilityTool.CommonObject.CalibrationCases;
 using CalibrationUtilityTool.ViewModels.CalibrationSelectionViewModels;
 using CalibrationUtilityTool.ViewModels.Properties;
+using CalibrationCaseCommon.Cases;
+using CalibrationCaseCommon.Logging;
 using DevExpress.Mvvm.DataAnnotations;
+using DevExpress.Mvvm.POCO;
 
 namespace CalibrationUtilityTool.ViewModels
 {
@@ -121,6 +124,24 @@ namespace CalibrationUtilityTool.ViewModels
         public ICalibrationCaseTool EditCase(ICalibrationCaseToolModule module)
         {
             return module.CreateCaseTool(this, SelectedCase, LoadMap());
+        }
+
+        /// <summary>
+        /// Keeps an edited case in the file it was read from, under its metadata.
+        /// </summary>
+        public void SaveCase(ConfigurationCase config)
+        {
+            var file = _caseFiles[Selection.CaseSelected.Value];
+            _caseProvider.WriteConfiguration(file, _caseProvider.ReadMetaData(file), config);
+        }
+
+        /// <summary>
+        /// The runtime of the chosen case over the device, with a journal of its own.
+        /// </summary>
+        public CaseCalibrationViewModel Calibrate()
+        {
+            var config = SelectedCase;
+            return ViewModelSource.Create(() => new CaseCalibrationViewModel(config, Device, new CaseLogger()));
         }
 
         private void OnCaseChosen()
