@@ -37,7 +37,7 @@ namespace CalibrationUtilityTool
         {
             _runtime?.Dispose();
             _runtime = Calibrator.Calibrate();
-            Content.Content = new MainView {DataContext = _runtime};
+            CasePanel.Content = new MainView {DataContext = _runtime};
             _runtime.Loaded();
             await _runtime.PollingStart();
         }

@@ -88,15 +88,15 @@ namespace CalibrationTool.Tests
 
         /// <summary>
         /// The U row of the first grid selected and polled, its two points fixed at signals 2 and
-        /// 10 against references 3 and 11.4: K 1.05, B 0.9.
+        /// 10 against references 3 and 11.4 (K 1.05, B 0.9), or another second reference.
         /// </summary>
-        public async Task<CaseGridRowViewModel> Calculated()
+        public async Task<CaseGridRowViewModel> Calculated(double secondReference = 11.4)
         {
             Calibration.Loaded();
             var row = (CaseGridRowViewModel) Calibration.CalibrationGrid.Rows.Single();
             Calibration.CalibrationGrid.CurrentRow = row;
             await Calibration.PollingStart();
-            foreach (var (signal, reference, point) in new[] {(2f, 3.0, 0), (10f, 11.4, 1)})
+            foreach (var (signal, reference, point) in new[] {(2f, 3.0, 0), (10f, secondReference, 1)})
             {
                 await Write(100, signal);
                 await Until(() => row.Signal.Signal == signal);

@@ -70,6 +70,22 @@ namespace CalibrationTool.Tests
     
 
         [Fact]
+        public async Task ASlopeOutsideTheAllowedRangeIsCalculatedButMarkedUnsuccessful()
+        {
+            using (var runtime = await Runtime.Start())
+            {
+                var row = await runtime.Calculated(12);
+
+                var k = row.CalibrationParameters[0].K;
+                Assert.Equal(1.125, k.Value.Value, 6);
+                Assert.Equal(CalibrationStatus.Calculated, row.CalibrationStatus.Status);
+                Assert.Equal(Statuses.Unsuccess, row.RowStatus);
+                Assert.False(k.IsValid);
+                Assert.True(row.CalibrationParameters[0].B.IsValid);
+            }
+        }
+
+        [Fact]
         public async Task GettingCoefficientsFixesTheFirstPointOfEachEmptyRow()
         {
             using (var runtime = await Runtime.Start())
