@@ -11,6 +11,7 @@ using CalibrationCaseCommon.ViewModels.GridViewModel;
 using CalibrationUtilityTool.CommonObject;
 using Configurer.CommonObjects.CommunicationClasses;
 using DevExpress.Mvvm.DataAnnotations;
+using Jalmenex.Common.Tools.Logging;
 using CaseParameter = Calibration.Configuration.TreeNodes.Parameter;
 using DeviceParameter = Configurer.CommonObjects.ConfigurationClasses.Parameter;
 
@@ -53,11 +54,16 @@ namespace CalibrationCaseCommon.Cases
             return checkpoinMeasuring || MeasuringValue.MeasuringValue.HasValue;
         }
 
+        /// <summary>
+        /// A device that does not answer gives no signal (a point being fixed then fails with
+        /// NoSignal), and polling goes on.
+        /// </summary>
         public override async Task Polling(CancellationToken cancellationToken)
         {
-            var values = await Device.DeviceCommunication.ReadParametersValues(new[] {_signal});
+            object value = null;
+            (await ReadFromDevice(new[] {_signal}))?.TryGetValue(_signal, out value);
             cancellationToken.ThrowIfCancellationRequested();
-            Signal.SetSignal(values.TryGetValue(_signal, out var value) ? value : null);
+            Signal.SetSignal(value);
         }
 
         public override async Task<bool> WriteCoefficients()
@@ -83,9 +89,9 @@ namespace CalibrationCaseCommon.Cases
                 return true;
             }
 
-            _savedPresets = await Device.DeviceCommunication.ReadParametersValues(_presets);
+            _savedPresets = await ReadFromDevice(_presets);
             Journal.PushMessage(Resources.LogSetPresets, TypeCaseLog.Journal);
-            return (await Device.DeviceCommunication.WriteParameters(_presets)).Status == ReadWriteStatus.Success;
+            return _savedPresets != null && await WriteToDevice(_presets);
         }
 
         protected override async Task<bool> RestoreGenericPreset()
@@ -103,9 +109,9 @@ namespace CalibrationCaseCommon.Cases
 
         protected override async Task<bool> SetDefCoefficientPreset()
         {
-            _savedCoefficients = await Device.DeviceCommunication.ReadParametersValues(Coefficients);
+            _savedCoefficients = await ReadFromDevice(Coefficients);
             var calibration = CalibrationParameters.First();
-            return await Write(calibration.K.DefaultValue, calibration.B.DefaultValue);
+            return _savedCoefficients != null && await Write(calibration.K.DefaultValue, calibration.B.DefaultValue);
         }
 
         protected override async Task<bool> RestoreCoefficientPreset()
@@ -125,21 +131,53 @@ namespace CalibrationCaseCommon.Cases
             Journal.PushMessage(string.Format(Resources.LogRestorePrevCalibrationParameters, Resources.Incline, Resources.Offset), TypeCaseLog.Journal);
         }
 
-        private async Task<bool> Write(double k, double b)
+        private Task<bool> Write(double k, double b)
         {
             _incline.Value = Convert.ToDecimal(k);
             _offset.Value = Convert.ToDecimal(b);
-            return (await Device.DeviceCommunication.WriteParameters(Coefficients)).Status == ReadWriteStatus.Success;
+            return WriteToDevice(Coefficients);
         }
 
-        private async Task<bool> Put(Dictionary<DeviceParameter, object> values)
+        private Task<bool> Put(Dictionary<DeviceParameter, object> values)
         {
             foreach (var pair in values)
             {
                 pair.Key.Value = pair.Value;
             }
 
-            return (await Device.DeviceCommunication.WriteParameters(values.Keys)).Status == ReadWriteStatus.Success;
+            return WriteToDevice(values.Keys);
+        }
+
+        /// <summary>
+        /// Null when the device does not answer.
+        /// </summary>
+        private async Task<Dictionary<DeviceParameter, object>> ReadFromDevice(IEnumerable<DeviceParameter> parameters)
+        {
+            try
+            {
+                return await Device.DeviceCommunication.ReadParametersValues(parameters);
+            }
+            catch (Exception e)
+            {
+                JalmenexLogging.LogErrorException(GetType(), nameof(ReadFromDevice), string.Empty, e);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// False when the device refuses the values or does not answer.
+        /// </summary>
+        private async Task<bool> WriteToDevice(IEnumerable<DeviceParameter> parameters)
+        {
+            try
+            {
+                return (await Device.DeviceCommunication.WriteParameters(parameters)).Status == ReadWriteStatus.Success;
+            }
+            catch (Exception e)
+            {
+                JalmenexLogging.LogErrorException(GetType(), nameof(WriteToDevice), string.Empty, e);
+                return false;
+            }
         }
     }
 }
