@@ -219,6 +219,8 @@ namespace DevExpress.Xpf.Grid
 
         public DataTemplate ColumnGeneratorTemplate { get; set; }
 
+        public DataTemplateSelector ColumnGeneratorTemplateSelector { get; set; }
+
         public event EventHandler<RowFilterEventArgs> CustomRowFilter;
 
         protected void OnCustomRowFilter(RowFilterEventArgs e) => CustomRowFilter?.Invoke(this, e);
