@@ -102,7 +102,8 @@ namespace CalibrationTool.Tests
                 await Until(() => row.Signal.Signal == signal);
                 row.MeasuringValue.MeasuringValue = reference;
                 await ((DevExpress.Mvvm.AsyncCommand) row.CheckPoints[point].PointFixed.Command).ExecuteAsync();
-                await Until(() => row.CheckPoints[point].Fixed);
+                // The status follows the fixed point on the polling thread.
+                await Until(() => row.CalibrationStatus.Status == (point == 0 ? CalibrationStatus.InFixation : CalibrationStatus.Calculated));
             }
 
             return row;

@@ -50,7 +50,7 @@ namespace CalibrationTool.Tests
                 row.MeasuringValue.MeasuringValue = 3;
                 Assert.True(row.CheckPoints[0].PointFixed.Command.CanExecute(null));
                 await ((AsyncCommand) row.CheckPoints[0].PointFixed.Command).ExecuteAsync();
-                await Runtime.Until(() => row.CheckPoints[0].Fixed);
+                await Runtime.Until(() => row.CalibrationStatus.Status == CalibrationStatus.InFixation);
                 Assert.Equal(2, row.CheckPoints[0].DeviceValue);
                 Assert.Equal(CalibrationStatus.InFixation, row.CalibrationStatus.Status);
                 Assert.Equal(new[] {1.0, 0.0}, new[] {await runtime.Read(200), await runtime.Read(300)});
@@ -98,7 +98,7 @@ namespace CalibrationTool.Tests
                 await Runtime.Until(() => row.Signal.Signal == 2);
                 row.MeasuringValue.MeasuringValue = 3;
                 await ((AsyncCommand) row.CheckPoints[0].PointFixed.Command).ExecuteAsync();
-                await Runtime.Until(() => row.CheckPoints[0].Fixed);
+                await Runtime.Until(() => row.CalibrationStatus.Status == CalibrationStatus.InFixation);
 
                 runtime.Bench.Device.Dispose();
                 await ((AsyncCommand) row.CheckPoints[1].PointFixed.Command).ExecuteAsync();
