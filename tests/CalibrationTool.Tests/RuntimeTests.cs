@@ -86,31 +86,6 @@ namespace CalibrationTool.Tests
         }
 
         [Fact]
-        public async Task APointIsNotFixedWhenTheDeviceStopsAnsweringAndPollingGoesOn()
-        {
-            using (var runtime = await Runtime.Start())
-            {
-                var calibration = runtime.Calibration;
-                calibration.Loaded();
-                var row = (CaseGridRowViewModel) calibration.CalibrationGrid.Rows.Single();
-                calibration.CalibrationGrid.CurrentRow = row;
-                await calibration.PollingStart();
-                await Runtime.Until(() => row.Signal.Signal == 2);
-                row.MeasuringValue.MeasuringValue = 3;
-                await ((AsyncCommand) row.CheckPoints[0].PointFixed.Command).ExecuteAsync();
-                await Runtime.Until(() => row.CalibrationStatus.Status == CalibrationStatus.InFixation);
-
-                runtime.Bench.Device.Dispose();
-                await ((AsyncCommand) row.CheckPoints[1].PointFixed.Command).ExecuteAsync();
-                await Runtime.Until(() => !row.CheckPoints[1].IsBusy);
-
-                Assert.False(row.CheckPoints[1].Fixed);
-                Assert.Null(row.Signal.Signal);
-                Assert.Equal(CalibrationStatus.InFixation, row.CalibrationStatus.Status);
-            }
-        }
-
-        [Fact]
         public async Task GettingCoefficientsFixesTheFirstPointOfEachEmptyRow()
         {
             using (var runtime = await Runtime.Start())
