@@ -11,6 +11,7 @@ using CommonMxCommunication.Converters;
 using CommonMxCommunication.Factories;
 using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.ProjectClasses;
+using Configurer.CommonObjects.Services;
 using Modbus.Device;
 
 namespace CommonMxCommunication
@@ -63,7 +64,10 @@ namespace CommonMxCommunication
             typeof(IpAddressConverter),
             typeof(DecimalWithErrorCodeConveter<FloatModbusConveter>),
             typeof(CalibrationContainerService),
-            typeof(TypeSensorService)
+            typeof(TypeSensorService),
+            typeof(Services.MxPasswordService),
+            typeof(Services.MxArchiveService),
+            typeof(Services.MxCalibrationService)
         };
 
         private readonly ModbusMaster _master;
@@ -114,6 +118,8 @@ namespace CommonMxCommunication
             communication.ProtocolVersion = protocolVersion;
 
             AnalystsFactory.GetDeviceFunctionAnalyst(protocolVersion, _addition).ServiceAnalysys(mxDevice, communication, statuses);
+            if (communication.GetService<IPasswordService>() is IPasswordService passwordService)
+                passwordService.CurrentSessionPassword = password;
             var treeOptionAnalist = AnalystsFactory.GetTreeOptionAnalist(protocolVersion);
             foreach (var node in mxDevice.AllNodesFlatten)
             {
@@ -123,7 +129,7 @@ namespace CommonMxCommunication
             return new DeviceConstructor().ConstructDevice(mxDevice, communication, statuses);
         }
 
-        private async Task<byte[]> ReadProgramAsync(CancellationToken cancellationToken)
+        internal async Task<byte[]> ReadProgramAsync(CancellationToken cancellationToken)
         {
             var lengthRegisters = await _master.ReadHoldingRegistersAsync(_slaveAddress, ProgramLengthRegister, 2);
             var length = BitConverter.ToInt32(lengthRegisters.FromModbusUshorts(), 0);
@@ -137,6 +143,20 @@ namespace CommonMxCommunication
                     (ushort) (ProgramStartRegister + registers.Count), count));
             }
             return registers.ToArray().FromModbusUshorts().Take(length).ToArray();
+        }
+
+        /// <summary>
+        /// Writes a program image and its length where ReadProgramAsync reads them.
+        /// </summary>
+        internal async Task WriteProgramAsync(byte[] program)
+        {
+            await _master.WriteMultipleRegistersAsync(_slaveAddress, ProgramLengthRegister, BitConverter.GetBytes(program.Length).ToModbusUshorts());
+            var registers = program.ToModbusUshorts();
+            for (var i = 0; i < registers.Length; i += RegistersPerRequest)
+            {
+                await _master.WriteMultipleRegistersAsync(_slaveAddress, (ushort) (ProgramStartRegister + i),
+                    registers.Skip(i).Take(RegistersPerRequest).ToArray());
+            }
         }
     }
 }

@@ -2,7 +2,8 @@
 // its encrypted program image sit in holding registers where an Mx master reads them, and its
 // parameters are the other holding registers of the register file, which it reads and writes.
 // The Mx file holds lines "<key> <text>": name, version, factory, protocol (the identification
-// strings) and program (the path of the program image file, relative to the Mx file).
+// strings) and program (the path of the program image file, relative to the Mx file), and may
+// hold archive (the path of an archive file, see MxArchive.cs).
 using System;
 using System.IO;
 using System.Linq;
@@ -30,6 +31,8 @@ namespace ModbusDevice
             SetMxString(FactoryRegister, lines["factory"]);
             SetMxString(ProtocolRegister, lines["protocol"]);
             SetMxProgram(File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(mxFile)), lines["program"])));
+            if (lines.ContainsKey("archive"))
+                LoadMxArchive(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(mxFile)), lines["archive"]));
         }
 
         /// <summary>A text of up to 32 cp1251 characters, two a register, low byte first.</summary>

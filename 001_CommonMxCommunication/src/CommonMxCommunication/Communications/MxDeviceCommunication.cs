@@ -165,7 +165,7 @@ namespace CommonMxCommunication.Communications
             }
         }
 
-        internal string Password => "";
+        internal string Password => GetService<Configurer.CommonObjects.Services.IPasswordService>()?.CurrentSessionPassword ?? "";
 
         public abstract Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters);
         public abstract Task<Dictionary<Parameter, object>> ReadParametersValues(IEnumerable<Parameter> parameters);

@@ -15,6 +15,8 @@ using Jalmenex.Common.Tools.Logging;
 using CommonMxCommunication.DeviceStructs;
 using Adjustment.CommonMxCommunication.DeviceStructs;
 using Configurer.CommonObjects.DeviceInfoClasses;
+using Configurer.CommonObjects.Services;
+using CommonMxCommunication.Services;
 using ValueTypes = CommonMxCommunication.DeviceStructs.ValueTypes;
 
 namespace Adjustment.CommonMxCommunication.Strategies
@@ -137,6 +139,16 @@ namespace Adjustment.CommonMxCommunication.Strategies
                     communication.AvailableServices.Add(nameof(ITypeSensorService), new TypeSensorService(dictBytElCount));
 
                 }
+            }
+
+            // Every Mx program is encrypted with the device password, and the calibration tool
+            // adjusts every Mx device; an archive container (0x9Fxx, as the configurer looks for
+            // it) offers the device's archive.
+            communication.AvailableServices[nameof(IPasswordService)] = new MxPasswordService(communication);
+            communication.AvailableServices[nameof(ICalibrationService)] = new MxCalibrationService();
+            if (device.AllNodesFlatten.Any(node => node.IsFolder && (node.Property.FullValue >> 8 & 0xFF) == 0x9F))
+            {
+                communication.AvailableServices[nameof(IArchiveService)] = new MxArchiveService(communication);
             }
         }
 

@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Configurer.CommonObjects.ArchiveClasses;
+using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.Exceptions;
+using Configurer.CommonObjects.Services;
+using Jalmenex.Common.Tools.Crypto;
+using Mx.Tests;
+using Xunit;
+
+namespace DeviceServices.Tests
+{
+    public class MxServicesTests
+    {
+        private static async Task<Configurer.CommonObjects.ProjectClasses.Device> Read(TcpMxCommunication communication, string password = "") =>
+            await communication.RereadDevice(password, CancellationToken.None);
+
+        [Fact]
+        public async Task J27_PasswordIsSetChangedAndResetAndAWrongOldOneIsRefused()
+        {
+            using (var standIn = new MxStandIn())
+            {
+                var communication = new TcpMxCommunication(standIn.Port);
+                var device = await Read(communication);
+                var service = communication.GetService<IPasswordService>();
+
+                await service.UpdatePassword("secret", "");
+
+                await Assert.ThrowsAsync<CryptographicException>(() => Read(new TcpMxCommunication(standIn.Port)));
+                Assert.Equal("Setpoint", (await Read(new TcpMxCommunication(standIn.Port), "secret")).AllDeviceParameters.Single().Name);
+                Assert.Equal(DeviceOnlineStatus.Online, await communication.CheckIsOnline());
+
+                await Assert.ThrowsAsync<ArgumentException>(() => service.UpdatePassword("other", "wrong"));
+                await service.UpdatePassword("other", "secret");
+                await Read(new TcpMxCommunication(standIn.Port), "other");
+
+                // The configurer's unlock: the device's key verifies the password and hands it to
+                // the session, with which the online check reads the device again.
+                device.Key = new CryptoService().GenerateHash("other");
+                service.CurrentSessionPassword = null;
+                standIn.Device.SetMxString(0xF084, "7654321");
+                Assert.Equal(DeviceOnlineStatus.Offline, await communication.CheckIsOnline());
+                Assert.True(device.VerifyPassword("other"));
+                Assert.NotEqual(DeviceOnlineStatus.Offline, await communication.CheckIsOnline());
+
+                await service.UpdatePassword("", "other");
+                await Read(new TcpMxCommunication(standIn.Port));
+            }
+        }
+
+        [Fact]
+        public async Task PasswordAndArchiveOfAnUnreachableDeviceFailAsOffline()
+        {
+            int port;
+            TcpMxCommunication communication;
+            using (var standIn = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
+            {
+                port = standIn.Port;
+                communication = new TcpMxCommunication(port);
+                await Read(communication);
+            }
+
+            var e = await Assert.ThrowsAsync<DeviceOfflineException>(() => communication.GetService<IPasswordService>().UpdatePassword("a", ""));
+            Assert.Equal("127.0.0.1:" + port, e.DeviceAddress);
+            await Assert.ThrowsAsync<DeviceOfflineException>(() => communication.GetService<IArchiveService>().ReadArchive("x"));
+        }
+
+        [Fact]
+        public async Task J35_ArchiveIsReadFromTheDeviceIntoCsv()
+        {
+            using (var standIn = new MxStandIn(new[]
+            {
+                "Temperature;Pressure",
+                "2026-12-13T10:00:00;21.5;1.25",
+                "2026-12-13T10:01:00;22;",
+                "2026-12-13T09:59:00;20.75;1.5"
+            }))
+            {
+                var communication = new TcpMxCommunication(standIn.Port);
+                await Read(communication);
+
+                var archive = await communication.GetService<IArchiveService>().ReadArchive("MX-210 127.0.0.1");
+
+                Assert.Equal("MX-210 127.0.0.1", archive.Source);
+                Assert.Equal(new[] {"Temperature", "Pressure"}, archive.AllParameters);
+                Assert.Equal(new[] {new DateTime(2026, 12, 13, 9, 59, 0), new DateTime(2026, 12, 13, 10, 0, 0), new DateTime(2026, 12, 13, 10, 1, 0)},
+                    archive.Values.Keys);
+                var last = archive.Values[new DateTime(2026, 12, 13, 10, 1, 0)].ToList();
+                Assert.Equal(new[] {22f.ToString(), ""}, last.Select(v => v.Value));
+                Assert.Equal(new[] {Archive.GeneralGood, Archive.GeneralBad}, last.Select(v => v.Commentary));
+                var csv = Encoding.UTF8.GetString(archive.SerializeArchive()).Split(new[] {Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(4, csv.Length);
+                Assert.Contains(21.5f.ToString(), csv[2]);
+            }
+        }
+
+        [Fact]
+        public async Task ServicesFollowTheDeviceProgram()
+        {
+            using (var plain = new MxStandIn())
+            using (var withArchive = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
+            {
+                var first = new TcpMxCommunication(plain.Port);
+                await Read(first);
+                var second = new TcpMxCommunication(withArchive.Port);
+                await Read(second);
+
+                Assert.Null(first.GetService<IArchiveService>());
+                Assert.NotNull(second.GetService<IArchiveService>());
+                Assert.NotNull(first.GetService<ICalibrationService>());
+                Assert.Equal(32, first.GetService<IPasswordService>().MaxPasswordLength);
+            }
+        }
+    }
+}

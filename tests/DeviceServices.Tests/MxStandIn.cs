@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Linq;
+using CommonMxCommunication.DeviceStructs;
+using CommonMxCommunication.Helpers;
+using Mx.Tests;
+using ModbusDevice;
+using Xunit;
+
+// The connection pool is static and shared by every test class.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DeviceServices.Tests
+{
+    /// <summary>
+    /// An Mx device stand-in of its own per test, loaded from an Mx file as its program does:
+    /// root "Device" with "Measure" (Setpoint) and, when asked, the archive container 0x9F01
+    /// (Period, Files, Volume) with an archive file.
+    /// </summary>
+    internal sealed class MxStandIn : IDisposable
+    {
+        private static int _nextPort = 16100;
+
+        public MxStandIn(string[] archive = null)
+        {
+            Port = _nextPort++;
+            Folder = Path.Combine("/tmp/issue18", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
+            var image = new MxImage();
+            image.Folder(0x0100, "Device", () =>
+            {
+                image.Folder(0x0301, "Measure", () => image.Parameter(ValueTypes.Float, 4, "Setpoint", 0x20));
+                if (archive != null)
+                    image.Folder(0x9F01, "Archive", () =>
+                    {
+                        image.Parameter(ValueTypes.Unsigned, 2, "Period", 0x30);
+                        image.Parameter(ValueTypes.Unsigned, 2, "Files", 0x31);
+                        image.Parameter(ValueTypes.Unsigned, 2, "Volume", 0x32);
+                    });
+            });
+            File.WriteAllBytes(Path.Combine(Folder, "program.bin"), CryptoHelper.Encrypt(image.Program(0x0301), ""));
+            File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804", "holding 48 60", "holding 49 10", "holding 50 100"});
+            var mx = new[] {"name MX-210", "version 1.04", "factory 1234567", "protocol 4", "program program.bin"};
+            if (archive != null)
+            {
+                File.WriteAllLines(Path.Combine(Folder, "archive.txt"), archive);
+                mx = mx.Concat(new[] {"archive archive.txt"}).ToArray();
+            }
+            File.WriteAllLines(Path.Combine(Folder, "device.mx"), mx);
+            Device = new ModbusDeviceStandIn(Path.Combine(Folder, "registers.txt"));
+            Device.LoadMx(Path.Combine(Folder, "device.mx"));
+            Device.StartTcp(Port);
+        }
+
+        public int Port { get; }
+
+        public string Folder { get; }
+
+        public ModbusDeviceStandIn Device { get; }
+
+        public void Dispose() => Device.Dispose();
+    }
+}
