@@ -109,6 +109,8 @@ namespace DeviceServices.Tests
                 var second = new TcpMxCommunication(withArchive.Port);
                 await Read(second);
 
+                var archiveOptions = (await Read(second)).AllDeviceParameters.Select(p => string.Join(",", p.Options.Select(o => o.Name)));
+                Assert.Equal(new[] {"", "ArchivingPeriodOption", "ArchiveFilesAmountOption", "ArchiveVolumeOption", "ArchiveOption"}, archiveOptions);
                 Assert.Null(first.GetService<IArchiveService>());
                 Assert.NotNull(second.GetService<IArchiveService>());
                 Assert.NotNull(first.GetService<ICalibrationService>());

@@ -15,7 +15,7 @@ namespace DeviceServices.Tests
     /// <summary>
     /// An Mx device stand-in of its own per test, loaded from an Mx file as its program does:
     /// root "Device" with "Measure" (Setpoint) and, when asked, the archive container 0x9F01
-    /// (Period, Files, Volume) with an archive file.
+    /// (Period, Files, Volume, Archived) with an archive file.
     /// </summary>
     internal sealed class MxStandIn : IDisposable
     {
@@ -36,10 +36,11 @@ namespace DeviceServices.Tests
                         image.Parameter(ValueTypes.Unsigned, 2, "Period", 0x30);
                         image.Parameter(ValueTypes.Unsigned, 2, "Files", 0x31);
                         image.Parameter(ValueTypes.Unsigned, 2, "Volume", 0x32);
+                        image.Parameter(ValueTypes.Float, 4, "Archived", 0x33);
                     });
             });
             File.WriteAllBytes(Path.Combine(Folder, "program.bin"), CryptoHelper.Encrypt(image.Program(0x0301), ""));
-            File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804", "holding 48 60", "holding 49 10", "holding 50 100"});
+            File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804", "holding 48 60", "holding 49 10", "holding 50 100", "holding 51 0", "holding 52 0"});
             var mx = new[] {"name MX-210", "version 1.04", "factory 1234567", "protocol 4", "program program.bin"};
             if (archive != null)
             {

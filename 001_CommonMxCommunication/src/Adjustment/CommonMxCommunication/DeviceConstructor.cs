@@ -11,6 +11,8 @@ using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.DeviceInfoClasses;
+using Configurer.CommonObjects.Interfaces;
+using Configurer.CommonObjects.Options;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
 using CommonMxCommunication.Communications;
@@ -112,7 +114,24 @@ namespace CommonMxCommunication
                 result.Parameters.Add(CreateParameter(n, index, result));
                 index++;
             }
+            foreach (var (parameter, option) in result.Parameters.Zip(ContainerOptions(node), (p, o) => (p, o)))
+            {
+                ((ICollection<IOption>) parameter.Options).Add(option);
+            }
             return result;
+        }
+
+        /// <summary>
+        /// The archive container (0x9Fxx) holds the archive period, file count and file volume, then
+        /// the archived parameters; its parameters carry, by position, the options the configurer
+        /// finds them by.
+        /// </summary>
+        private static IEnumerable<IOption> ContainerOptions(Node node)
+        {
+            if ((node.Property.FullValue >> 8 & 0xFF) != 0x9F)
+                return new IOption[0];
+            return new IOption[] {new ArchivingPeriodOption(), new ArchiveFilesAmountOption(), new ArchiveVolumeOption()}
+                .Concat(node.Children.Where(n => !n.IsFolder).Skip(3).Select(n => new ArchiveOption {ValueSize = n.Property.ValueSize}));
         }
 
         private static readonly IReadOnlyList<int> ModificatorsToAttributes = new List<int>() {6};
