@@ -117,5 +117,29 @@ namespace DeviceServices.Tests
                 Assert.Equal(32, first.GetService<IPasswordService>().MaxPasswordLength);
             }
         }
+
+        [Fact]
+        public async Task J33_GatewayModeAndRoutingTableRecordsAreWrittenAndReadBack()
+        {
+            using (var standIn = new MxStandIn(gateway: true))
+            {
+                var communication = new TcpMxCommunication(standIn.Port);
+                var device = await Read(communication);
+                var service = communication.GetService<IUniversalGatewayService>();
+                Assert.NotNull(communication.GetService<ISnifferService>());
+                Assert.Equal(2, device.AllDeviceParameters.SelectMany(p => p.Options).OfType<Configurer.CommonObjects.Options.UniversalGatewayRoutesCountOption>().Single().RoutesCount);
+
+                await service.SetMasterConfiguration(1);
+                await service.WriteRoutingTableRecord("G;01;S;1;02", 1);
+                await service.WriteRoutingTableRecord("", 2);
+
+                Assert.Equal(1, standIn.Device.Value("holding", 0x40));
+                Assert.Equal('G' | ';' << 8, standIn.Device.Value("holding", 0x58));
+                Assert.Equal("G;01;S;1;02", await service.ReadRoutingTableRecord(1));
+                Assert.Equal("", await service.ReadRoutingTableRecord(2));
+                Assert.Equal(new[] {1, 2}, new[] {service.EthernetMasterMask, service.UartMasterMask});
+                await Assert.ThrowsAsync<ArgumentException>(() => service.WriteRoutingTableRecord(new string('x', 17), 0));
+            }
+        }
     }
 }

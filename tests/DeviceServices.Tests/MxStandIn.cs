@@ -15,13 +15,14 @@ namespace DeviceServices.Tests
     /// <summary>
     /// An Mx device stand-in of its own per test, loaded from an Mx file as its program does:
     /// root "Device" with "Measure" (Setpoint) and, when asked, the archive container 0x9F01
-    /// (Period, Files, Volume, Archived) with an archive file.
+    /// (Period, Files, Volume, Archived) with an archive file, and the universal gateway
+    /// container 0xA001 (Mode, Route0..Route2).
     /// </summary>
     internal sealed class MxStandIn : IDisposable
     {
         private static int _nextPort = 16100;
 
-        public MxStandIn(string[] archive = null)
+        public MxStandIn(string[] archive = null, bool gateway = false)
         {
             Port = _nextPort++;
             Folder = Path.Combine("/tmp/issue18", Guid.NewGuid().ToString("N"));
@@ -38,9 +39,16 @@ namespace DeviceServices.Tests
                         image.Parameter(ValueTypes.Unsigned, 2, "Volume", 0x32);
                         image.Parameter(ValueTypes.Float, 4, "Archived", 0x33);
                     });
+                if (gateway)
+                    image.Folder(0xA001, "Gateway", () =>
+                    {
+                        image.Parameter(ValueTypes.Unsigned, 2, "Mode", 0x40);
+                        for (var i = 0; i < 3; i++)
+                            image.Parameter(ValueTypes.String, 16, "Route" + i, (ushort) (0x50 + i * 8));
+                    });
             });
             File.WriteAllBytes(Path.Combine(Folder, "program.bin"), CryptoHelper.Encrypt(image.Program(0x0301), ""));
-            File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804", "holding 48 60", "holding 49 10", "holding 50 100", "holding 51 0", "holding 52 0"});
+            File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804", "holding 48 60", "holding 49 10", "holding 50 100", "holding 51 0", "holding 52 0", "holding 64 0"}.Concat(Enumerable.Range(0x50, 24).Select(r => $"holding {r} 0")));
             var mx = new[] {"name MX-210", "version 1.04", "factory 1234567", "protocol 4", "program program.bin"};
             if (archive != null)
             {

@@ -67,7 +67,9 @@ namespace CommonMxCommunication
             typeof(TypeSensorService),
             typeof(Services.MxPasswordService),
             typeof(Services.MxArchiveService),
-            typeof(Services.MxCalibrationService)
+            typeof(Services.MxCalibrationService),
+            typeof(Services.MxUniversalGatewayService),
+            typeof(Services.MxSnifferService)
         };
 
         private readonly ModbusMaster _master;

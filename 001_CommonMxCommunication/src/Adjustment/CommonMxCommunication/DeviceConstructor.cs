@@ -114,24 +114,33 @@ namespace CommonMxCommunication
                 result.Parameters.Add(CreateParameter(n, index, result));
                 index++;
             }
-            foreach (var (parameter, option) in result.Parameters.Zip(ContainerOptions(node), (p, o) => (p, o)))
+            foreach (var (parameter, options) in result.Parameters.Zip(ContainerOptions(node, result.Parameters.Count), (p, o) => (p, o)))
             {
-                ((ICollection<IOption>) parameter.Options).Add(option);
+                foreach (var option in options)
+                    ((ICollection<IOption>) parameter.Options).Add(option);
             }
             return result;
         }
 
         /// <summary>
         /// The archive container (0x9Fxx) holds the archive period, file count and file volume, then
-        /// the archived parameters; its parameters carry, by position, the options the configurer
-        /// finds them by.
+        /// the archived parameters; the universal gateway container (0xA0xx) holds the gateway mode,
+        /// then the routing table records (0 to the routes count). Their parameters carry, by
+        /// position, the options the configurer finds them by.
         /// </summary>
-        private static IEnumerable<IOption> ContainerOptions(Node node)
+        private static IEnumerable<IOption[]> ContainerOptions(Node node, int count)
         {
-            if ((node.Property.FullValue >> 8 & 0xFF) != 0x9F)
-                return new IOption[0];
-            return new IOption[] {new ArchivingPeriodOption(), new ArchiveFilesAmountOption(), new ArchiveVolumeOption()}
-                .Concat(node.Children.Where(n => !n.IsFolder).Skip(3).Select(n => new ArchiveOption {ValueSize = n.Property.ValueSize}));
+            switch (node.Property.FullValue >> 8 & 0xFF)
+            {
+                case 0x9F:
+                    return new[] {new IOption[] {new ArchivingPeriodOption()}, new IOption[] {new ArchiveFilesAmountOption()}, new IOption[] {new ArchiveVolumeOption()}}
+                        .Concat(node.Children.Where(n => !n.IsFolder).Skip(3).Select(n => new IOption[] {new ArchiveOption {ValueSize = n.Property.ValueSize}}));
+                case 0xA0:
+                    return new[] {new IOption[] {new UniversalGatewayModeOption(), new UniversalGatewayRoutesCountOption {RoutesCount = count - 2}}}
+                        .Concat(Enumerable.Range(1, Math.Max(0, count - 1)).Select(i => new IOption[] {new UniversalGatewayRouteOption()}));
+                default:
+                    return new IOption[0][];
+            }
         }
 
         private static readonly IReadOnlyList<int> ModificatorsToAttributes = new List<int>() {6};
