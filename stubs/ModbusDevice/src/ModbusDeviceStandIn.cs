@@ -138,6 +138,7 @@ namespace ModbusDevice
                 var header = ReadExactly(stream, 6);
                 var request = ReadExactly(stream, (header[4] << 8) | header[5]);
                 var answer = Answer(request);
+                Intercept(stream, request, answer);
                 if (answer == null)
                     continue;
                 var reply = header.Take(4).Concat(Bytes((ushort) answer.Length)).Concat(answer).ToArray();
@@ -177,6 +178,12 @@ namespace ModbusDevice
                     continue;
                 }
 
+                if (SnifferPacket(port, frame))
+                {
+                    frame.Clear();
+                    continue;
+                }
+
                 var length = RtuRequestLength(frame);
                 if (frame.Count < length)
                     continue;
@@ -189,10 +196,12 @@ namespace ModbusDevice
         private void Reply(SerialPort port, byte[] request)
         {
             var answer = Answer(request);
+            Intercept(port, request, answer);
             if (answer == null)
                 return;
             var bytes = answer.Concat(Crc(answer)).ToArray();
-            port.Write(bytes, 0, bytes.Length);
+            lock (port)
+                port.Write(bytes, 0, bytes.Length);
         }
 
         /// <summary>Length of an RTU request with its CRC, once enough of it has arrived; int.MaxValue while unknown.</summary>
