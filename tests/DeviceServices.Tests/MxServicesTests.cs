@@ -141,5 +141,28 @@ namespace DeviceServices.Tests
                 await Assert.ThrowsAsync<ArgumentException>(() => service.WriteRoutingTableRecord(new string('x', 17), 0));
             }
         }
+
+        [Fact]
+        public async Task ServicesAreSavedWithTheProjectAndWorkAfterOpening()
+        {
+            using (var standIn = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}, true))
+            {
+                var project = new Configurer.CommonObjects.ProjectClasses.Project();
+                project.AddDevice(await Read(new TcpMxCommunication(standIn.Port)));
+                Configurer.CommonObjects.ProjectClasses.Project.AddKnownTypes(CommonMxCommunication.DeviceModbusConnection.KnownTypes.Concat(new[] {typeof(TcpMxCommunication)}));
+                var types = project.GetKnownTypes().ToArray();
+
+                var opened = (Configurer.CommonObjects.ProjectClasses.Project) Jalmenex.Common.Tools.Serialization.Serialization.Deserialize(
+                    Jalmenex.Common.Tools.Serialization.Serialization.Serialize(project, types), typeof(Configurer.CommonObjects.ProjectClasses.Project), types);
+
+                // The test link keeps its port out of the file, so the opened services are
+                // checked for the communication they are bound to.
+                var communication = opened.Devices.Single().DeviceCommunication;
+                foreach (var service in new IDeviceService[] {communication.GetService<IArchiveService>(), communication.GetService<IUniversalGatewayService>(),
+                             communication.GetService<ISnifferService>(), communication.GetService<IPasswordService>()})
+                    Assert.Same(communication, ((CommonMxCommunication.Services.ICommunicationRequiredService) service).Communication);
+                Assert.NotNull(communication.GetService<ICalibrationService>());
+            }
+        }
     }
 }

@@ -1,8 +1,11 @@
+using System.Runtime.Serialization;
+
 namespace CalibrationUtilityTool.CommonObject.Services
 {
     /// <summary>
     /// A calibration container of a device: its id and name.
     /// </summary>
+    [DataContract]
     public class CalibrationContainer
     {
         public CalibrationContainer(int id, string name)
@@ -11,9 +14,11 @@ namespace CalibrationUtilityTool.CommonObject.Services
             Name = name;
         }
 
-        public int Id { get; }
+        [DataMember]
+        public int Id { get; private set; }
 
-        public string Name { get; }
+        [DataMember]
+        public string Name { get; private set; }
 
         public override string ToString()
         {

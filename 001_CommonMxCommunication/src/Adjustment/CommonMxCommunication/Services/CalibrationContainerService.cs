@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using Configurer.CommonObjects.CommunicationClasses;
 using CalibrationUtilityTool.CommonObject.Services;
 using CommonMxCommunication.Communications;
@@ -9,9 +10,11 @@ namespace Adjustment.CommonMxCommunication.Services
     /// <summary>
     /// Holds the device's calibration containers keyed by container ID.
     /// </summary>
+    [DataContract(IsReference = true)]
     public class CalibrationContainerService : ICalibrationContainerService
     {
         public string Name =>  nameof(CalibrationContainerService);
+        [DataMember]
         public MxDeviceCommunication Communication { get; set; }
 
         public CalibrationContainerService(MxDeviceCommunication mxDeviceCommunication)
@@ -20,7 +23,8 @@ namespace Adjustment.CommonMxCommunication.Services
             Containers = new Dictionary<int, CalibrationContainer>();
         }
 
-        public Dictionary<int, CalibrationContainer> Containers { get; }
+        [DataMember]
+        public Dictionary<int, CalibrationContainer> Containers { get; private set; }
 
         /// <summary>
         /// The argument must be a Node; anything else gives a null reference. A repeated ID

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using Configurer.CommonObjects.CommunicationClasses;
 using CalibrationUtilityTool.CommonObject.Services;
 using CalibrationUtilityTool.CommonObject.Type;
@@ -8,8 +9,10 @@ namespace Adjustment.CommonMxCommunication.Services
 {
 
     /// <summary>
-    /// Exposes, per sensor-type key, the enum choices allowed for that sensor.
+    /// Exposes, per sensor-type key, the enum choices allowed for that sensor. Only the calibration
+    /// tool registers it and its choices are not saved with a project.
     /// </summary>
+    [DataContract]
     public class TypeSensorService:ITypeSensorService
     {
         public string Name => nameof(TypeSensorService);
