@@ -76,6 +76,14 @@ namespace FenleLix
         /// Location of the file that controls the update check, under the shared program data
         /// folder.
         /// </summary>
+        /// <summary>
+        /// The update list of the installed release, beside the program.
+        /// </summary>
+        public static string LowLevelConfigFilePath
+        {
+            get { return Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, Jalmenex.Updater.Constants.ConfigFileName); }
+        }
+
         public static string IsUpdateChackeEnabledFilePath
         {
             get

@@ -24,6 +24,8 @@ namespace UIThemes
 
         public static Bitmap ApplicationUpdate => Blank();
 
+        public static Bitmap Archive => Blank();
+
         public static Bitmap Blanked => Blank();
 
         public static Bitmap Clock => Blank();
@@ -31,6 +33,8 @@ namespace UIThemes
         public static Bitmap Close => Blank();
 
         public static Bitmap CloseTree => Blank();
+
+        public static Bitmap ConfigureArchive => Blank();
 
         public static Bitmap ConflictStatus => Blank();
 

@@ -12,11 +12,21 @@ namespace UIThemes
 
         public static Bitmap About => Blank();
 
+        public static Bitmap AddDevice => Blank();
+
+        public static Bitmap AddToChart => Blank();
+
         public static Bitmap Adjust => Blank();
 
         public static Bitmap ApplicationUpdate => Blank();
 
+        public static Bitmap Archive => Blank();
+
         public static Bitmap Clock => Blank();
+
+        public static Bitmap ConfigureArchive => Blank();
+
+        public static Bitmap Copy => Blank();
 
         public static Bitmap Delete => Blank();
 

@@ -1,5 +1,5 @@
 using NuGet;
-using FenleLix.Annotations;
+using JetBrains.Annotations;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

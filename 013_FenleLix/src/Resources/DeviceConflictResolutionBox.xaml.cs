@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace FenleLix.Resources
+namespace FenleLix.ResourceControls
 {
   /// <summary>
   /// Логика взаимодействия для DeviceConflictResolutionBox.xaml

@@ -1,7 +1,7 @@
 using System.Windows.Controls;
 
 
-namespace FenleLix.Resources
+namespace FenleLix.ResourceControls
 {
   /// <summary>
   /// Логика взаимодействия для DevicePasswordBox.xaml

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Jalmenex.Configuration.MxCommunication;
 
 namespace FenleLix.Views
 {

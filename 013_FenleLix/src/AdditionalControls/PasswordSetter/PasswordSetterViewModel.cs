@@ -27,7 +27,7 @@ namespace FenleLix.AdditionalControls.PasswordSetter
     /// View model for the password dialog; one instance handles create, change or reset for every
     /// device in the list it was given.
     /// </summary>
-    public class PasswordSetterViewModel : ViewModelBase, IDataErrorInfo
+    public class PasswordSetterViewModel : Jalmenex.UI.Framework.ViewModels.ViewModelBase, IDataErrorInfo
     {
         private readonly System.Windows.Window _window;
         private string _newPassword;

@@ -22,7 +22,7 @@ namespace FenleLix.AdditionalControls.TimeSync
     /// View model for the time-sync dialog: reads time and zone from every device in the lookup,
     /// ticks the shown time once a second, and writes it back to all devices.
     /// </summary>
-    public class TimeSyncViewModel : ViewModelBase
+    public class TimeSyncViewModel : Jalmenex.UI.Framework.ViewModels.ViewModelBase
     {
         /// <summary>
         /// Keyed by a name that is what the result lists show; one key may hold several services,

@@ -6,7 +6,6 @@ using Configurer.CommonObjects.CommunicationClasses;
 using DevExpress.Mvvm.DataAnnotations;
 using FenleLix.Localization.Properties;
 using Jalmenex.Common.Tools.Logging;
-using FenleLix.CommonConfigurerViewModels;
 using FenleLix.InfrastructureLayer.Adapters;
 using DevExpress.Mvvm.POCO;
 

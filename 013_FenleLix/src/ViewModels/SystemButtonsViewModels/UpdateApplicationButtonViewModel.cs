@@ -4,7 +4,6 @@ using DevExpress.Mvvm.POCO;
 using FenleLix.Localization.Properties;
 using FenleLix.Classes;
 using UIThemes;
-using Yandex.Metrica.NET;
 
 namespace FenleLix.ViewModels.SystemButtonsViewModels
 {

@@ -26,6 +26,19 @@ namespace FenleLix.ViewModels.TreeViewModelDataTypes
 
         public object ModelValue { get { return _fixPoint; } }
 
+        /// <summary>
+        /// Zero with the same point position.
+        /// </summary>
+        public ITypableValue NullValue => new FixpointViewModel(new FixPoint(0, _fixPoint.PointPosition));
+
+        /// <summary>
+        /// Fix-point values of the same point position are of one type.
+        /// </summary>
+        public bool CompareType(ITypableValue value)
+        {
+            return value is FixpointViewModel other && other._fixPoint.PointPosition == _fixPoint.PointPosition;
+        }
+
         public FixPoint FixPointModel
         {
             get

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using FenleLix.Classes;
-using FenleLix.ViewModels.DialogViewModels;
 using FenleLix.Localization.Properties;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;

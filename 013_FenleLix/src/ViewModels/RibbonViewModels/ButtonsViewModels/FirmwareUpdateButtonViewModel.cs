@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Configurer.CommandLineManaging.Tools;
 using Configurer.CommonObjects.Services;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
@@ -11,10 +10,8 @@ using FenleLix.Classes;
 using FenleLix.InfrastructureLayer.Adapters;
 using FenleLix.InfrastructureLayer.Adapters.Presenters;
 using FenleLix.ViewModels.UpdateFirmwareViewModels;
-using FenleLix.ViewModels.WatchingViewModels;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
-using UI.Framework;
 using UIThemes;
 
 namespace FenleLix.ViewModels.RibbonViewModels.ButtonsViewModels

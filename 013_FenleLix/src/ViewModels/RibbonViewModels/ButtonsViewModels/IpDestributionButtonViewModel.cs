@@ -8,7 +8,6 @@ using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 using FenleLix.Classes;
 using FenleLix.ViewModels.AddDevicesViewModels;
-using FenleLix.ViewModels.BaseViewModels;
 using FenleLix.Localization.Properties;
 using UIThemes;
 

@@ -3,14 +3,10 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
     using DevExpress.Mvvm;
     using DevExpress.Mvvm.DataAnnotations;
     using DevExpress.Mvvm.POCO;
-    using DevicesConfigurations.ModbusRtu.Devices.Controllers.TPM;
     using InfrastructureLayer.Adapters;
     using NuGet;
     using FenleLix.Localization;
-    using FenleLix.Localization.MessageBoxLocalization;
     using FenleLix.Localization.Properties;
-    using FenleLix.UI.Mvvm.Notifications;
-    using FenleLix.UI.Mvvm.ViewModels;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;

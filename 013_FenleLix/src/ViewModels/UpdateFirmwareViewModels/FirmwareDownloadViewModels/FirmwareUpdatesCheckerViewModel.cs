@@ -7,7 +7,6 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
     using Configurer.CommonObjects.CommunicationClasses;
     using Configurer.CommonObjects.Interfaces;
     using FenleLix.Localization.Properties;
-    using FenleLix.UI.Mvvm.Notifications;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -12,7 +12,6 @@ using NuGet;
 using FenleLix.Brand;
 using FenleLix.Localization.Properties;
 using FenleLix.FirmwareAutoUpdateModels;
-using FenleLix.ViewModels.TreeViewItems;
 using FirmwareAutoDownloader = CommonFileConfigurationCommunication.Services.Firmware.FirmwareAutoDownloader;
 using Resources = FenleLix.Localization.Properties.Resources;
 
