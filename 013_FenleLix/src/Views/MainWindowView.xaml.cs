@@ -1,6 +1,9 @@
+using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using DevExpress.Mvvm.POCO;
 using FenleLix.ViewModels;
 using FenleLix.Models;
@@ -46,5 +49,14 @@ namespace FenleLix.Views
         }
 
         #endregion
+
+        /// <summary>
+        /// The devices chosen in the list become the view model's selection.
+        /// </summary>
+        private void OnDeviceListSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (DataContext is MainWindowViewModel vm)
+                vm.SelectedDevices = new ObservableCollection<DeviceViewModel>(DeviceListBox.SelectedItems.Cast<DeviceViewModel>());
+        }
     }
 }
