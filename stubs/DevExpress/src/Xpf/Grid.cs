@@ -33,6 +33,7 @@ namespace DevExpress.Xpf.Grid
         public GridColumnWidth Width { get; set; }
         public double MinWidth { get; set; }
         public bool ReadOnly { get; set; }
+        public DataTemplateSelector CellTemplateSelector { get; set; }
     }
 
     public class GridColumn : ColumnBase { }
@@ -136,6 +137,15 @@ namespace DevExpress.Xpf.Grid
         {
             get => GetValue(ItemsSourceProperty);
             set => SetValue(ItemsSourceProperty, value);
+        }
+
+        public static readonly DependencyProperty CurrentItemProperty =
+            DependencyProperty.Register("CurrentItem", typeof(object), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public object CurrentItem
+        {
+            get => GetValue(CurrentItemProperty);
+            set => SetValue(CurrentItemProperty, value);
         }
 
         public ObservableCollection<ColumnBase> Columns { get; } = new ObservableCollection<ColumnBase>();
@@ -311,6 +321,9 @@ namespace DevExpress.Xpf.Grid
 
     public class TreeListView : DataViewBase
     {
+        public string KeyFieldName { get; set; }
+        public string ParentFieldName { get; set; }
+
         public TreeListNodeCollection Nodes { get; } = new TreeListNodeCollection();
 
         public void ExpandAllNodes() => SetExpanded(Nodes, true);
