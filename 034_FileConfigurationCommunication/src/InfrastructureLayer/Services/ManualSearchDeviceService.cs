@@ -4,6 +4,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Adjustment.CommonCommunication.Communications;
 using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Options;
 using CommonFileConfigurationCommunication.ViewModels;
@@ -155,7 +156,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
             }
 			else
             {
-                JalmenexLogging.LogDebugMessage(typeof(MainCommunication), nameof(FindDeviceAsync), string.Empty, "Device is offline");
+                JalmenexLogging.LogDebugMessage(typeof(ManualSearchDeviceService), nameof(FindDeviceAsync), string.Empty, "Device is offline");
 				additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Waring,
 					Resources.FileConfiguration_DeviceOfflineWarning));
 			}
