@@ -111,7 +111,7 @@ namespace FenleLix
             {
                 AnalyticsFacade.Instance.SendExceptionInfoAsync(ex);
                 JalmenexLogging.LogErrorException(typeof(App), "OnDispatcherUnhandledException", "", ex, "");
-                WPFMessageBox.Show(string.Empty, Resources.ApplicationUnknownError,
+                WPFMessageBox.Show(string.Empty, FenleLix.Localization.Properties.Resources.ApplicationUnknownError,
                     string.Format("{0} \n {1} \n {2} \n {3}", ex.Source, ex.StackTrace, ex.InnerException, ex.Message),
                     MessageBoxButton.OK, MessageBoxImage.Error);
                 // Exit code 1 tells the caller that startup failed.
@@ -151,7 +151,7 @@ namespace FenleLix
         {
             AnalyticsFacade.Instance.SendExceptionInfoAsync(e.Exception);
             JalmenexLogging.LogErrorException(typeof(App), "OnDispatcherUnhandledException", "", e.Exception, "");
-            WPFMessageBox.Show("OnDispatcherUnhandledException", Resources.ApplicationUnknownError,
+            WPFMessageBox.Show("OnDispatcherUnhandledException", FenleLix.Localization.Properties.Resources.ApplicationUnknownError,
                 string.Format("{0} \n {1} \n {2} \n {3}", e.Exception.Source, e.Exception.StackTrace,
                     e.Exception.InnerException, e.Exception.Message), MessageBoxButton.OK, MessageBoxImage.Hand);
             Shutdown(1);

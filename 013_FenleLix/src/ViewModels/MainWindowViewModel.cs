@@ -1047,7 +1047,7 @@ namespace FenleLix.ViewModels
                 var firmwareUpdaterViewModel = FirmwareUpdaterViewModel.Create(this);
                 var firmwareUpdaterWizard = new FirmwareUpdaterWizard(firmwareUpdaterViewModel, _firmwareUpdateContentFactory);
                 
-                if (mode == UpdateFirmwareMode.Download)
+                if (mode == UpdateFirmwareMode.MainMenuItem)
                 {
                     // In Download mode the wizard starts at firmware selection. Any other mode
                     // starts at conflict resolution. The wizard is prepared before the dialog is

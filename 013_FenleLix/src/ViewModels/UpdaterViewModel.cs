@@ -133,8 +133,8 @@ namespace FenleLix.ViewModels
                 // otherwise the test-update flag keeps its previous value.
                 ParserResult<ConsoleOptions> result = Parser.Default.ParseArguments<ConsoleOptions>(args);
 
-                if (!result.Errors.Any())
-                    _isTestUpdate = result.Value.IsStestUpdate;
+                if (result is Parsed<ConsoleOptions> parsed)
+                    _isTestUpdate = parsed.Value.IsStestUpdate;
 
                 // Each value is wrapped in quotes so paths and names containing spaces survive as
                 // single arguments; the process id lets the updater wait for or close this

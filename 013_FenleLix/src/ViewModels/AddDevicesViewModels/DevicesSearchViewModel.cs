@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
+using DevExpress.Mvvm.POCO;
 using DevExpress.XtraPrinting.Native;
 using Jalmenex.Common.Tools.Extensions;
 using Jalmenex.Configuration;

@@ -14,10 +14,11 @@ using Jalmenex.Common.Tools.Extensions;
 using FenleLix.Localization.Properties;
 using Jalmenex.Configuration;
 using Jalmenex.UI.Framework.ViewModels;
-using Brand = FenleLix.Brand.Properties.Resources;
 
 namespace FenleLix.ViewModels.AddDevicesViewModels
 {
+    using Brand = FenleLix.Brand.Properties.Resources;
+
     public class IpDistributionViewModel : ViewModelBase, IDataErrorInfo, ICancellableSearch
     {
         private readonly DhcpController _dhcpController;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CommonFileConfigurationCommunication.Communications;
+using Adjustment.CommonCommunication.Communications;
 using CommonFileConfigurationCommunication.Options;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;

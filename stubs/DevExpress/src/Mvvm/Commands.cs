@@ -85,7 +85,9 @@ namespace DevExpress.Mvvm
 
         public DelegateCommand(Action<T> execute, bool useCommandManager) : this(execute, null, useCommandManager) { }
 
-        public DelegateCommand(Action<T> execute, Func<T, bool> canExecute, bool? useCommandManager = null) : base(useCommandManager)
+        public DelegateCommand(Action<T> execute, Func<T, bool> canExecute) : this(execute, canExecute, null) { }
+
+        public DelegateCommand(Action<T> execute, Func<T, bool> canExecute, bool? useCommandManager) : base(useCommandManager)
         {
             _execute = execute ?? throw new ArgumentNullException(nameof(execute));
             _canExecute = canExecute;
@@ -108,7 +110,9 @@ namespace DevExpress.Mvvm
 
         public DelegateCommand(Action execute, bool useCommandManager) : this(execute, null, useCommandManager) { }
 
-        public DelegateCommand(Action execute, Func<bool> canExecute, bool? useCommandManager = null)
+        public DelegateCommand(Action execute, Func<bool> canExecute) : this(execute, canExecute, null) { }
+
+        public DelegateCommand(Action execute, Func<bool> canExecute, bool? useCommandManager)
             : base(o => execute(), canExecute == null ? (Func<object, bool>)null : o => canExecute(), useCommandManager)
         {
             if (execute == null) throw new ArgumentNullException(nameof(execute));
@@ -124,7 +128,13 @@ namespace DevExpress.Mvvm
         private readonly Func<bool> _canExecute;
         private readonly bool _allowMultipleExecution;
 
-        public AsyncCommand(Func<Task> execute, Func<bool> canExecute = null, bool allowMultipleExecution = false, bool? useCommandManager = null)
+        public AsyncCommand(Func<Task> execute) : this(execute, null, false, null) { }
+
+        public AsyncCommand(Func<Task> execute, Func<bool> canExecute) : this(execute, canExecute, false, null) { }
+
+        public AsyncCommand(Func<Task> execute, Func<bool> canExecute, bool allowMultipleExecution) : this(execute, canExecute, allowMultipleExecution, null) { }
+
+        public AsyncCommand(Func<Task> execute, Func<bool> canExecute, bool allowMultipleExecution, bool? useCommandManager)
             : base(useCommandManager)
         {
             _execute = execute ?? throw new ArgumentNullException(nameof(execute));

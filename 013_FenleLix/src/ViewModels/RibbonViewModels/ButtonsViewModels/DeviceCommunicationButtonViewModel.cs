@@ -93,7 +93,7 @@ namespace FenleLix.ViewModels.RibbonViewModels.ButtonsViewModels
                 // The notification is started without awaiting, so the handler returns while the
                 // message is still showing.
                 ParentViewModel.NotificationService.CreateCustomNotification(new NotificationViewModel(
-                    Resources.ApplicationUnknownError)).ShowAsync();
+                    Resources.ApplicationUnknownError, string.Empty, false)).ShowAsync();
             }
         }
     }

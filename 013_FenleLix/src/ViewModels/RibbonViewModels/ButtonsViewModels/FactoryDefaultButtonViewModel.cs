@@ -5,6 +5,7 @@ using FenleLix.Classes;
 using FenleLix.Localization.Properties;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
+using DevExpress.Mvvm.POCO;
 using UIThemes;
 
 namespace FenleLix.ViewModels.RibbonViewModels.ButtonsViewModels

@@ -121,7 +121,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
             {
                 FirmwareDownloaderContentControl = AvailableFirmwareViewModel.CreateWithNoContent(this,
                         _firmwareUpdateContentFactory,
-                isServerAccessible: true);
+                connectionError: false);
             }
         }
 

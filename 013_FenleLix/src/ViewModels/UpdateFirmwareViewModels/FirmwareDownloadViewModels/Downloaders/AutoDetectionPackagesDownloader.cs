@@ -4,12 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CommonMxCommunication.Services;
+using CommonFileConfigurationCommunication.Services.Firmware;
 using Configurer.CommonObjects.Firmware;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 using NuGet;
 using LocalPackage = Configurer.CommonObjects.Firmware.LocalPackage;
-using Jalmenex;
+using Configuration = Jalmenex.Configuration;
 using FenleLix.FirmwareAutoUpdateModels;
 
 namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModels.Downloaders
@@ -73,7 +74,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                             // Local folder layout is root, title, Id, then "Id.Version"; for
                             // example Id "X" version 1.2 gives root\Title\X\X.1.2.
                             var packagePath = Path.Combine(Configuration.Default.AutoDetectionFirmwareFilesPath,
-                                    firmware.Package.Metadata.Title, firmware.Package.Id,
+                                    firmware.Package.Title, firmware.Package.Id,
                                     $"{firmware.Package.Id}.{firmware.Package.Version}");
 
                             // Takes the first built-in or program file found; enumeration order
@@ -138,7 +139,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                 if (packageResult.Value == DownloadResult.Success)
                 {
                     var packagePath = Path.Combine(Configuration.Default.AutoDetectionFirmwareFilesPath,
-                        package.Metadata.Title, package.Id,
+                        package.Title, package.Id,
                         $"{package.Id}.{package.Version}");
 
                     // Only built-in firmware files are looked for here; program files are not

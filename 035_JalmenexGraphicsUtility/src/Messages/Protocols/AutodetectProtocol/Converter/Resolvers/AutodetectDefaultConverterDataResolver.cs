@@ -1,6 +1,5 @@
 using Configurer.CommonObjects.ConfigurationClasses;
 using CommonMxCommunication.Communications;
-using Adjustment.CommonMxCommunication.Converters;
 using CommonMxCommunication.Converters;
 using Jalmenex.GraphicsUtility.Messages.Protocols.AutodetectProtocol.Converter.Models;
 using ElementType = Configurer.CommonObjects.ConfigurationClasses.ElementType;
