@@ -8,7 +8,7 @@ namespace CommonMxCommunication.Converters
     [DataContract]
     public class UnsignedModbusConverter : BaseSimpleTypeConverter
     {
-        [DataMember] protected readonly int DataLength;
+        [DataMember] public readonly int DataLength;
 
         public UnsignedModbusConverter(int dataLength)
         {

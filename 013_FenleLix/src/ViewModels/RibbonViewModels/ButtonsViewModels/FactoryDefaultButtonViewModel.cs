@@ -2,10 +2,10 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using FenleLix.Classes;
-using FenleLix.ViewModels.DialogViewModels;
 using FenleLix.Localization.Properties;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
+using DevExpress.Mvvm.POCO;
 using UIThemes;
 
 namespace FenleLix.ViewModels.RibbonViewModels.ButtonsViewModels

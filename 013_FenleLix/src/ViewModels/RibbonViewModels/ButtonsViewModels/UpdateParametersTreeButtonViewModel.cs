@@ -6,7 +6,7 @@ using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 using Configurer.CommonObjects.CommunicationClasses;
 using CommonMxCommunication.Communications;
-using Common.CommonResources.GeneralResources;
+using Configurer.CommonObjects.ConfigurationClasses;
 using FenleLix.Classes;
 using FenleLix.DomainLayer.Specifications;
 using FenleLix.InfrastructureLayer.Adapters;
