@@ -9,34 +9,36 @@ using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.Services;
 using Jalmenex.Common.Tools.Crypto;
-using Mx.Tests;
+using System.Net;
+using MxCommunicationTcp.InfrastructureLayer.Details;
 using Xunit;
 
 namespace DeviceServices.Tests
 {
     public class MxServicesTests
     {
-        private static async Task<Configurer.CommonObjects.ProjectClasses.Device> Read(TcpMxCommunication communication, string password = "") =>
-            await communication.RereadDevice(password, CancellationToken.None);
+        /// <summary>The TCP plug-in's read of a device, as its search does.</summary>
+        private static Task<Configurer.CommonObjects.ProjectClasses.Device> Find(int port, string password = "") =>
+            new ReadConfigurationService().ReadConfigurationAsync(IPAddress.Loopback, port, 1, password, CancellationToken.None);
 
         [Fact]
         public async Task J27_PasswordIsSetChangedAndResetAndAWrongOldOneIsRefused()
         {
             using (var standIn = new MxStandIn())
             {
-                var communication = new TcpMxCommunication(standIn.Port);
-                var device = await Read(communication);
+                var device = await Find(standIn.Port);
+                var communication = device.DeviceCommunication;
                 var service = communication.GetService<IPasswordService>();
 
                 await service.UpdatePassword("secret", "");
 
-                await Assert.ThrowsAsync<CryptographicException>(() => Read(new TcpMxCommunication(standIn.Port)));
-                Assert.Equal("Setpoint", (await Read(new TcpMxCommunication(standIn.Port), "secret")).AllDeviceParameters.Single().Name);
+                await Assert.ThrowsAsync<CryptographicException>(() => Find(standIn.Port));
+                Assert.Equal("Setpoint", (await Find(standIn.Port, "secret")).AllDeviceParameters.Single().Name);
                 Assert.Equal(DeviceOnlineStatus.Online, await communication.CheckIsOnline());
 
                 await Assert.ThrowsAsync<ArgumentException>(() => service.UpdatePassword("other", "wrong"));
                 await service.UpdatePassword("other", "secret");
-                await Read(new TcpMxCommunication(standIn.Port), "other");
+                await Find(standIn.Port, "other");
 
                 // The configurer's unlock: the device's key verifies the password and hands it to
                 // the session, with which the online check reads the device again.
@@ -48,7 +50,7 @@ namespace DeviceServices.Tests
                 Assert.NotEqual(DeviceOnlineStatus.Offline, await communication.CheckIsOnline());
 
                 await service.UpdatePassword("", "other");
-                await Read(new TcpMxCommunication(standIn.Port));
+                await Find(standIn.Port);
             }
         }
 
@@ -56,12 +58,11 @@ namespace DeviceServices.Tests
         public async Task PasswordAndArchiveOfAnUnreachableDeviceFailAsOffline()
         {
             int port;
-            TcpMxCommunication communication;
+            IDeviceCommunication communication;
             using (var standIn = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
             {
                 port = standIn.Port;
-                communication = new TcpMxCommunication(port);
-                await Read(communication);
+                communication = (await Find(port)).DeviceCommunication;
             }
 
             var e = await Assert.ThrowsAsync<DeviceOfflineException>(() => communication.GetService<IPasswordService>().UpdatePassword("a", ""));
@@ -80,8 +81,7 @@ namespace DeviceServices.Tests
                 "2026-12-13T09:59:00;20.75;1.5"
             }))
             {
-                var communication = new TcpMxCommunication(standIn.Port);
-                await Read(communication);
+                var communication = (await Find(standIn.Port)).DeviceCommunication;
 
                 var archive = await communication.GetService<IArchiveService>().ReadArchive("MX-210 127.0.0.1");
 
@@ -104,12 +104,11 @@ namespace DeviceServices.Tests
             using (var plain = new MxStandIn())
             using (var withArchive = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
             {
-                var first = new TcpMxCommunication(plain.Port);
-                await Read(first);
-                var second = new TcpMxCommunication(withArchive.Port);
-                await Read(second);
+                var first = (await Find(plain.Port)).DeviceCommunication;
+                var withArchiveDevice = await Find(withArchive.Port);
+                var second = withArchiveDevice.DeviceCommunication;
 
-                var archiveOptions = (await Read(second)).AllDeviceParameters.Select(p => string.Join(",", p.Options.Select(o => o.Name)));
+                var archiveOptions = withArchiveDevice.AllDeviceParameters.Select(p => string.Join(",", p.Options.Select(o => o.Name)));
                 Assert.Equal(new[] {"", "ArchivingPeriodOption", "ArchiveFilesAmountOption", "ArchiveVolumeOption", "ArchiveOption"}, archiveOptions);
                 Assert.Null(first.GetService<IArchiveService>());
                 Assert.NotNull(second.GetService<IArchiveService>());
@@ -123,8 +122,8 @@ namespace DeviceServices.Tests
         {
             using (var standIn = new MxStandIn(gateway: true))
             {
-                var communication = new TcpMxCommunication(standIn.Port);
-                var device = await Read(communication);
+                var device = await Find(standIn.Port);
+                var communication = device.DeviceCommunication;
                 var service = communication.GetService<IUniversalGatewayService>();
                 Assert.NotNull(communication.GetService<ISnifferService>());
                 Assert.Equal(2, device.AllDeviceParameters.SelectMany(p => p.Options).OfType<Configurer.CommonObjects.Options.UniversalGatewayRoutesCountOption>().Single().RoutesCount);
@@ -148,19 +147,19 @@ namespace DeviceServices.Tests
             using (var standIn = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}, true))
             {
                 var project = new Configurer.CommonObjects.ProjectClasses.Project();
-                project.AddDevice(await Read(new TcpMxCommunication(standIn.Port)));
-                Configurer.CommonObjects.ProjectClasses.Project.AddKnownTypes(CommonMxCommunication.DeviceModbusConnection.KnownTypes.Concat(new[] {typeof(TcpMxCommunication)}));
+                project.AddDevice(await Find(standIn.Port));
+                Configurer.CommonObjects.ProjectClasses.Project.AddKnownTypes(CommonMxCommunication.DeviceModbusConnection.KnownTypes.Concat(new[] {typeof(MxCommunicationTcp.MxTcpDeviceCommunication)}));
                 var types = project.GetKnownTypes().ToArray();
 
                 var opened = (Configurer.CommonObjects.ProjectClasses.Project) Jalmenex.Common.Tools.Serialization.Serialization.Deserialize(
                     Jalmenex.Common.Tools.Serialization.Serialization.Serialize(project, types), typeof(Configurer.CommonObjects.ProjectClasses.Project), types);
 
-                // The test link keeps its port out of the file, so the opened services are
-                // checked for the communication they are bound to.
                 var communication = opened.Devices.Single().DeviceCommunication;
-                foreach (var service in new IDeviceService[] {communication.GetService<IArchiveService>(), communication.GetService<IUniversalGatewayService>(),
-                             communication.GetService<ISnifferService>(), communication.GetService<IPasswordService>()})
-                    Assert.Same(communication, ((CommonMxCommunication.Services.ICommunicationRequiredService) service).Communication);
+                Assert.Equal("T", (await communication.GetService<IArchiveService>().ReadArchive("s")).AllParameters.Single());
+                await communication.GetService<IUniversalGatewayService>().WriteRoutingTableRecord("R", 0);
+                Assert.Equal("R", await communication.GetService<IUniversalGatewayService>().ReadRoutingTableRecord(0));
+                await communication.GetService<IPasswordService>().UpdatePassword("p", "");
+                await Find(standIn.Port, "p");
                 Assert.NotNull(communication.GetService<ICalibrationService>());
             }
         }
