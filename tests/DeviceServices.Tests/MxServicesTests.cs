@@ -136,7 +136,7 @@ namespace DeviceServices.Tests
                 Assert.Equal('G' | ';' << 8, standIn.Device.Value("holding", 0x58));
                 Assert.Equal("G;01;S;1;02", await service.ReadRoutingTableRecord(1));
                 Assert.Equal("", await service.ReadRoutingTableRecord(2));
-                Assert.Equal(new[] {1, 2}, new[] {service.EthernetMasterMask, service.UartMasterMask});
+                Assert.Equal(new[] {2, 64}, new[] {service.EthernetMasterMask, service.UartMasterMask});
                 await Assert.ThrowsAsync<ArgumentException>(() => service.WriteRoutingTableRecord(new string('x', 17), 0));
             }
         }

@@ -4,8 +4,8 @@
 // Modbus frame does (function 0). An interception settings packet (type 2) is acknowledged with
 // its header and starts the interception, a heartbeat (1) is answered with one, a stop (3) ends it.
 // While intercepting, every exchange the device serves on another link is passed on the line as a
-// request (0x10) and a response (0x11) packet: route note (interface masks in and out, Ethernet 1
-// and RS-485 2; slave ids; protocols, 2 RTU), error code 0, device time in ms, then the frame in RTU.
+// request (0x10) and a response (0x11) packet: route note (interface masks in and out, Ethernet 2
+// and RS-485 64; slave ids; protocols, 2 RTU), error code 0, device time in ms, then the frame in RTU.
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;
@@ -42,7 +42,7 @@ namespace ModbusDevice
             var time = BitConverter.GetBytes((uint) Environment.TickCount);
             var packets = new[] {(type: (byte) 0x10, frame: request), (type: (byte) 0x11, frame: answer)}.SelectMany(p =>
             {
-                var body = BitConverter.GetBytes(1u).Concat(BitConverter.GetBytes(2u)).Concat(new[] {request[0], request[0], (byte) 2, (byte) 2, (byte) 0})
+                var body = BitConverter.GetBytes(2u).Concat(BitConverter.GetBytes(64u)).Concat(new[] {request[0], request[0], (byte) 2, (byte) 2, (byte) 0})
                     .Concat(time).Concat(p.frame).Concat(Crc(p.frame)).ToArray();
                 return new[] {p.type, (byte) 0}.Concat(BitConverter.GetBytes((ushort) (body.Length + 4))).Concat(body);
             }).ToArray();

@@ -33,11 +33,12 @@ namespace CommonMxCommunication.Services
         public MxDeviceCommunication Communication { get; set; }
 
         /// <summary>
-        /// One bit a master mode, at the position of the mode code: 0 Ethernet master, 1 RS-485.
+        /// The interface masks of the gateway's routes, as its sniffer names them: Ethernet master
+        /// 2, RS-485 64.
         /// </summary>
-        public int EthernetMasterMask => 1 << 0;
+        public int EthernetMasterMask => 2;
 
-        public int UartMasterMask => 1 << 1;
+        public int UartMasterMask => 64;
 
         public Task SetMasterConfiguration(ushort mode) =>
             WithMaster(async master => await master.WriteSingleRegisterAsync(Communication.ModbusAddress, Register<UniversalGatewayModeOption>(0), mode));
