@@ -9,6 +9,10 @@ using DevExpress.Mvvm.POCO;
 using FenleLix.ViewModels;
 using FenleLix.ViewModels.ArchiveViewModels;
 using MxCommunicationTcp.InfrastructureLayer.Details;
+using CommonMxCommunication.DeviceStructs.Gateway;
+using CommonMxCommunication.Factories.Gateway;
+using Configurer.CommonObjects.Services;
+using FenleLix.GatewayModel;
 using Xunit;
 
 namespace DeviceServices.Tests
@@ -34,6 +38,44 @@ namespace DeviceServices.Tests
 
             Assert.Same(ui, archive.FolderService);
             Assert.Empty(ui.Notifications);
+        }
+
+        /// <summary>
+        /// The gateway window's chain (UniversalGatewayViewModel, a WPF dialog's model): modes,
+        /// routes count and routes from the device's parameters, the RS-485 master mode and a
+        /// route written as its record, the other records cleared, and all read back.
+        /// </summary>
+        [Fact]
+        public async Task J33_GatewayRoutingTableIsReadEditedAndWritten()
+        {
+            using (var standIn = new MxStandIn(gateway: true))
+            {
+                var device = await Find(standIn.Port);
+                var service = device.DeviceCommunication.GetService<IUniversalGatewayService>();
+                await device.ReadParameters();
+                Assert.Equal(new[] {"Ethernet master", "RS-485 master"}, DeviceInformationManager.GetAvailableModes(device).Select(m => m.Title));
+                Assert.Equal("Ethernet master", DeviceInformationManager.GetGatewayMode(device).Title);
+                Assert.Equal(2, DeviceInformationManager.GetRoutesCount(device));
+                Assert.All(DeviceInformationManager.GetGatewayRoutes(device), route => Assert.True(Helper.IsEmpty(route)));
+
+                var record = RoutingTableRecordFactory.Create(typeof(UARTMasterRoute), RouteInterfaceFactory.Create(HexConverter.ToHexString(
+                        RouteInterfaceInFactory.Create(service, device.DeviceName, typeof(UARTMasterRoute)).ToString())), new RoutePort("0"),
+                    RouteSlaveIdFactory.Create("1"), RouteInterfaceFactory.Create("192.168.0.10"), RoutePortFactory.Create("1F6"),
+                    RouteSlaveIdFactory.Create("2"), RouteProtocolConversion.MODBUS_RTU_RTU_TCP, new RouteComment("pump"), 1, false);
+                await service.SetMasterConfiguration(1);
+                await service.WriteRoutingTableRecord(record.ToString(), 1);
+                foreach (var index in new[] {0, 2})
+                    await service.WriteRoutingTableRecord("", index);
+
+                await device.ReadParameters();
+                Assert.Equal("RS-485 master", DeviceInformationManager.GetGatewayMode(device).Title);
+                var routes = DeviceInformationManager.GetGatewayRoutes(device);
+                var read = (RoutingTableLongRecord) RoutingTableRecordFactory.Create(routes[1], 1);
+                Assert.Equal("40;0;1;192.168.0.10;1F6;2;2;pump", read.ToString());
+                Assert.IsType<RouteIpAddress>(read.InterfaceOut);
+                Assert.True(Helper.IsEmpty(routes[0]) && Helper.IsEmpty(routes[2]));
+                Assert.Throws<FormatException>(() => RoutingTableRecordFactory.Create("40;0;1", 0));
+            }
         }
     }
 }

@@ -132,12 +132,12 @@ namespace DeviceServices.Tests
                 await service.WriteRoutingTableRecord("G;01;S;1;02", 1);
                 await service.WriteRoutingTableRecord("", 2);
 
-                Assert.Equal(1, standIn.Device.Value("holding", 0x40));
-                Assert.Equal('G' | ';' << 8, standIn.Device.Value("holding", 0x58));
+                Assert.Equal(2, standIn.Device.Value("holding", 0x40));
+                Assert.Equal('G' | ';' << 8, standIn.Device.Value("holding", 0x70));
                 Assert.Equal("G;01;S;1;02", await service.ReadRoutingTableRecord(1));
                 Assert.Equal("", await service.ReadRoutingTableRecord(2));
                 Assert.Equal(new[] {2, 64}, new[] {service.EthernetMasterMask, service.UartMasterMask});
-                await Assert.ThrowsAsync<ArgumentException>(() => service.WriteRoutingTableRecord(new string('x', 17), 0));
+                await Assert.ThrowsAsync<ArgumentException>(() => service.WriteRoutingTableRecord(new string('x', 65), 0));
             }
         }
 

@@ -16,7 +16,7 @@ namespace DeviceServices.Tests
     /// An Mx device stand-in of its own per test, loaded from an Mx file as its program does:
     /// root "Device" with "Measure" (Setpoint) and, when asked, the archive container 0x9F01
     /// (Period, Files, Volume, Archived) with an archive file, and the universal gateway
-    /// container 0xA001 (Mode, Route0..Route2).
+    /// container 0xA001 (Mode: Ethernet or RS-485 master; Route0..Route2, 64 characters each).
     /// </summary>
     internal sealed class MxStandIn : IDisposable
     {
@@ -42,13 +42,15 @@ namespace DeviceServices.Tests
                 if (gateway)
                     image.Folder(0xA001, "Gateway", () =>
                     {
-                        image.Parameter(ValueTypes.Unsigned, 2, "Mode", 0x40);
+                        var modes = image.AddStrings("Ethernet master", "RS-485 master");
+                        image.Parameter(ValueTypes.Enum, 2, "Mode", 0x40, MxImage.Mod(ModificatorsValues.MinValue, 0), MxImage.Mod(ModificatorsValues.MaxValue, 1),
+                            MxImage.Mod(ModificatorsValues.StringValueNumber, BitConverter.GetBytes((ushort) modes)));
                         for (var i = 0; i < 3; i++)
-                            image.Parameter(ValueTypes.String, 16, "Route" + i, (ushort) (0x50 + i * 8));
+                            image.Parameter(ValueTypes.String, 64, "Route" + i, (ushort) (0x50 + i * 32));
                     });
             });
             File.WriteAllBytes(Path.Combine(Folder, "program.bin"), CryptoHelper.Encrypt(image.Program(0x0301), ""));
-            File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804", "holding 48 60", "holding 49 10", "holding 50 100", "holding 51 0", "holding 52 0", "holding 64 0"}.Concat(Enumerable.Range(0x50, 24).Select(r => $"holding {r} 0")));
+            File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804", "holding 48 60", "holding 49 10", "holding 50 100", "holding 51 0", "holding 52 0", "holding 64 1"}.Concat(Enumerable.Range(0x50, 96).Select(r => $"holding {r} 0")));
             var mx = new[] {"name MX-210", "version 1.04", "factory 1234567", "protocol 4", "program program.bin"};
             if (archive != null)
             {

@@ -10,12 +10,13 @@ using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.Options;
 using Configurer.CommonObjects.Services;
+using Configurer.CommonObjects.ValueTypes;
 
 namespace CommonMxCommunication.Services
 {
     /// <summary>
     /// The universal gateway of an Mx device with a gateway container (0xA0xx): the mode is the
-    /// register of its mode parameter, and routing table record i the string register block of its
+    /// register of its mode parameter (an enumeration), and routing table record i the string register block of its
     /// i-th route parameter (cp1251, two characters a register, low byte first, zero padded), as
     /// the device's program places them.
     /// </summary>
@@ -40,8 +41,16 @@ namespace CommonMxCommunication.Services
 
         public int UartMasterMask => 64;
 
-        public Task SetMasterConfiguration(ushort mode) =>
-            WithMaster(async master => await master.WriteSingleRegisterAsync(Communication.ModbusAddress, Register<UniversalGatewayModeOption>(0), mode));
+        /// <summary>
+        /// The mode is the position of the master mode among the mode parameter's values (0
+        /// Ethernet master, 1 RS-485); the register takes that value's device number.
+        /// </summary>
+        public Task SetMasterConfiguration(ushort mode)
+        {
+            var modes = (EnumValue) Parameters<UniversalGatewayModeOption>().First().Value;
+            return WithMaster(async master => await master.WriteSingleRegisterAsync(Communication.ModbusAddress,
+                Register<UniversalGatewayModeOption>(0), (ushort) modes.ElementPossibleValues[mode].Value));
+        }
 
         public Task WriteRoutingTableRecord(string record, int recordIndex)
         {
