@@ -13,6 +13,7 @@ using CommonMxCommunication.DeviceStructs.Gateway;
 using CommonMxCommunication.Factories.Gateway;
 using Configurer.CommonObjects.Services;
 using FenleLix.GatewayModel;
+using Configurer.CommonObjects.ConfigurationClasses;
 using Xunit;
 
 namespace DeviceServices.Tests
@@ -75,6 +76,46 @@ namespace DeviceServices.Tests
                 Assert.IsType<RouteIpAddress>(read.InterfaceOut);
                 Assert.True(Helper.IsEmpty(routes[0]) && Helper.IsEmpty(routes[2]));
                 Assert.Throws<FormatException>(() => RoutingTableRecordFactory.Create("40;0;1", 0));
+            }
+        }
+
+        /// <summary>
+        /// The archive configuration window's settings (ConfigureArchiveViewModel's children; the
+        /// window itself is a WPF dialog): the device's limits, a refused value, the overwrite
+        /// period from the archived parameters, and the settings written to the device.
+        /// </summary>
+        [Fact]
+        public async Task J35_ArchivePeriodFilesAndVolumeAreConfiguredWithTheirOverwritePeriod()
+        {
+            using (var standIn = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
+            {
+                var device = new DeviceViewModel(await Find(standIn.Port));
+                await device.Device.ReadParameters();
+                var period = ArchivePeriodSettingViewModel.Create(device, null);
+                var files = ArchiveFilesAmountSettingViewModel.Create(device, null);
+                var volume = ArchiveVolumeSettingViewModel.Create(device, null);
+                Assert.Equal(new ulong[] {60, 10, 100}, new[] {period.ArchivePeriod, files.ArchiveFilesAmount, volume.ArchiveVolume});
+                Assert.Equal(new ulong[] {1, 3600}, new[] {period.Min, period.Max});
+
+                period.ArchivePeriodString = "3601";
+                Assert.False(period.IsValid);
+                Assert.Equal(string.Format(FenleLix.Localization.Properties.Resources.ConfigureArchive_ErrorValidation, 1, 3600), period.Error);
+                period.ArchivePeriodString = "0120";
+                files.ArchiveFilesAmountString = "20";
+                Assert.True(period.IsValid && files.IsValid && volume.IsValid);
+                Assert.Equal("120", period.ArchivePeriodString);
+
+                var sizes = device.Device.AllDeviceParameters.SelectMany(p => p.Options).OfType<Configurer.CommonObjects.Options.ArchiveOption>()
+                    .GroupBy(o => o.ValueSize).Select(g => Tuple.Create((uint) g.Key, (uint) g.Count())).ToList();
+                Assert.Equal(TimeSpan.FromSeconds(20 * 100 * 120 / 18), ArchiveDepthCalculation.ArchiveDepthCalculationFactory.GetInstance("")
+                    .Calculate((uint) files.ArchiveFilesAmount, (uint) volume.ArchiveVolume, (uint) period.ArchivePeriod, sizes));
+
+                Parameter Option(string name) => device.Device.AllDeviceParameters.First(p => p.Options.Any(o => o.Name == name));
+                Option("ArchivingPeriodOption").Value = period.ArchivePeriod;
+                Option("ArchiveFilesAmountOption").Value = files.ArchiveFilesAmount;
+                Option("ArchiveVolumeOption").Value = volume.ArchiveVolume;
+                await device.Device.WriteParameters(new[] {Option("ArchivingPeriodOption"), Option("ArchiveFilesAmountOption"), Option("ArchiveVolumeOption")});
+                Assert.Equal(new ushort[] {120, 20, 100}, new ushort[] {0x30, 0x31, 0x32}.Select(r => standIn.Device.Value("holding", r)));
             }
         }
     }

@@ -34,9 +34,9 @@ namespace DeviceServices.Tests
                 if (archive != null)
                     image.Folder(0x9F01, "Archive", () =>
                     {
-                        image.Parameter(ValueTypes.Unsigned, 2, "Period", 0x30);
-                        image.Parameter(ValueTypes.Unsigned, 2, "Files", 0x31);
-                        image.Parameter(ValueTypes.Unsigned, 2, "Volume", 0x32);
+                        Limits(image, "Period", 0x30, 1, 3600);
+                        Limits(image, "Files", 0x31, 1, 100);
+                        Limits(image, "Volume", 0x32, 10, 1000);
                         image.Parameter(ValueTypes.Float, 4, "Archived", 0x33);
                     });
                 if (gateway)
@@ -62,6 +62,10 @@ namespace DeviceServices.Tests
             Device.LoadMx(Path.Combine(Folder, "device.mx"));
             Device.StartTcp(Port);
         }
+
+        private static void Limits(MxImage image, string name, ushort register, ushort min, ushort max) =>
+            image.Parameter(ValueTypes.Unsigned, 2, name, register, MxImage.Mod(ModificatorsValues.MinValue, BitConverter.GetBytes(min)),
+                MxImage.Mod(ModificatorsValues.MaxValue, BitConverter.GetBytes(max)));
 
         public int Port { get; }
 

@@ -29,7 +29,6 @@ using Configurer.CommonObjects.ValueTypes;
 using Jalmenex.CommonConfiguration.Communications;
 using Modbus.Device;
 using Xunit;
-using Device = Configurer.CommonObjects.ProjectClasses.Device;
 using Enum = Configurer.CommonObjects.ValueTypes.Enum;
 
 namespace Mx.Tests

@@ -41,7 +41,29 @@ namespace CommonMxCommunication.Factories
             }
 				
 			var @value = GetDefaultValue(node, conveter);
-			return new Parameter(parameterName, elementType, communication, @value, parent);
+			return new Parameter(parameterName, parameterName, new int[0], AccessRights.ReadWrite, elementType, new Configurer.CommonObjects.ConfigurationClasses.Attribute[0],
+				new Configurer.CommonObjects.Interfaces.IOption[0], communication, @value, parent, GetValidator(node, conveter));
+		}
+
+		/// <summary>
+		/// The MinValue and MaxValue modificators of a number bound its values; a string, a node
+		/// without both, or one whose limits do not convert gets no validator, as a malformed default
+		/// falls back above.
+		/// </summary>
+		private static Configurer.CommonObjects.Interfaces.IValidator GetValidator(Node node, IModbusValueConverter conveter)
+		{
+			var min = node.Modificators.FirstOrDefault(modificator => modificator.Header == ModificatorsValues.MinValue);
+			var max = node.Modificators.FirstOrDefault(modificator => modificator.Header == ModificatorsValues.MaxValue);
+			try
+			{
+				return min.Value == null || max.Value == null || node.Property.ValueType == ValueTypes.String ? null : (Configurer.CommonObjects.Interfaces.IValidator) Activator.CreateInstance(
+					typeof(Configurer.CommonObjects.DataValidators.NumericValidator<>).MakeGenericType(conveter.Convert(min.Value).GetType()),
+					conveter.Convert(min.Value), conveter.Convert(max.Value));
+			}
+			catch (Exception)
+			{
+				return null;
+			}
 		}
 
 		/// <summary>
