@@ -118,5 +118,40 @@ namespace DeviceServices.Tests
                 Assert.Equal(new ushort[] {120, 20, 100}, new ushort[] {0x30, 0x31, 0x32}.Select(r => standIn.Device.Value("holding", r)));
             }
         }
+
+        /// <summary>
+        /// The calibration button is offered for a device with a calibration service; the
+        /// hand-over the adjustment writes before starting the tool (AdjustmentViewModel.SaveInfo;
+        /// StartAdjustment itself disables the WPF main window) is read back as the tool reads it.
+        /// </summary>
+        [Fact]
+        public async Task J28_CalibrationHandOverIsWrittenForTheTool()
+        {
+            var programData = typeof(Jalmenex.Configuration.Default).GetField(nameof(Jalmenex.Configuration.Default.ProgramDataPath));
+            var saved = programData.GetValue(null);
+            using (var standIn = new MxStandIn())
+            {
+                try
+                {
+                    programData.SetValue(null, standIn.Folder);
+                    var communication = (await Find(standIn.Port)).DeviceCommunication;
+                    Assert.NotNull(communication.GetService<ICalibrationService>());
+
+                    typeof(FenleLix.ViewModels.AdjustmentViewModel).GetMethod("SaveInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(new FenleLix.ViewModels.AdjustmentViewModel(null), new object[] {communication});
+
+                    var handOver = (CalibrationUtilityTool.Interaction.AdjustmentParametersInfo) Jalmenex.Common.Tools.Serialization.Serialization.DeserializeJson(
+                        File.ReadAllText(Jalmenex.Configuration.Default.AdjustmentToolParameterFilePath),
+                        typeof(CalibrationUtilityTool.Interaction.AdjustmentParametersInfo), CalibrationUtilityTool.Interaction.AdjustmentParametersInfo.KnownType);
+                    Assert.Equal(communication.ProtocolName, handOver.ProtocolName);
+                    var tcp = Assert.IsType<CalibrationUtilityTool.Interaction.TcpCommunicationSettings>(handOver.Communication);
+                    Assert.Equal(new[] {"127.0.0.1", standIn.Port.ToString()}, new[] {tcp.IpAddress, tcp.IpPort.ToString()});
+                }
+                finally
+                {
+                    programData.SetValue(null, saved);
+                }
+            }
+        }
     }
 }
