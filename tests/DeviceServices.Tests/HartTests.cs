@@ -55,5 +55,28 @@ namespace DeviceServices.Tests
                 socat.Kill();
             }
         }
+
+        /// <summary>
+        /// The communication map of a device built from its file: the protocol's table of the
+        /// parameters, shown by DeviceCommunicationViewModel and exported where the user saves it.
+        /// </summary>
+        [Fact]
+        public void J32_CommunicationMapIsShownAndExported()
+        {
+            var folder = Path.Combine("/tmp/issue18", System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var device = FileDevices.Build(FileDevices.Jalmenex(), folder, FileDevices.JalmenexLine(Path.Combine(folder, "none")));
+            var ui = new UiServices {ResultPath = folder};
+            var map = new DeviceCommunicationViewModel(device, ui);
+            map.ServiceContainer.RegisterService(ui);
+
+            map.SaveCommunications();
+
+            Assert.Equal(device.AllDeviceParameters.Count(p => p.CommunicationParameters != null), map.ParamatersCommunications.Rows.Count);
+            var lines = File.ReadAllLines(Path.Combine(folder, ui.Name));
+            Assert.Contains(lines, l => l.Contains(device.DeviceName));
+            Assert.Contains(lines, l => l.Contains((string) map.ParamatersCommunications.Rows[0][0]));
+            Assert.Empty(ui.Notifications);
+        }
     }
 }

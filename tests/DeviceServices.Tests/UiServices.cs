@@ -6,10 +6,20 @@ namespace DeviceServices.Tests
 {
     /// <summary>
     /// What the configurer's views register for their view models (WPF does not run here): a
-    /// folder picked by the user, and notifications, recorded with their texts.
+    /// folder or file picked by the user, and notifications, recorded with their texts.
     /// </summary>
-    internal sealed class UiServices : IFolderBrowserDialogService, INotificationService
+    internal sealed class UiServices : IFolderBrowserDialogService, INotificationService, ISaveFileDialogService, IFileInfo
     {
+        public string Filter { get; set; }
+
+        public string DefaultFileName { get; set; }
+
+        public IFileInfo File => this;
+
+        public string Name => DefaultFileName + ".csv";
+
+        public string DirectoryName => ResultPath;
+
         public string ResultPath { get; set; }
 
         public bool ShowDialog() => ResultPath != null;
