@@ -153,5 +153,29 @@ namespace DeviceServices.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// Factory defaults (the ribbon's button needs the read/write service): every writable
+        /// parameter with a factory value takes it, and the device is written as any edit is.
+        /// </summary>
+        [Fact]
+        public async Task J23_FactoryDefaultsAreWritten()
+        {
+            using (var standIn = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
+            {
+                var device = new DeviceViewModel(await Find(standIn.Port));
+                Assert.NotNull(device.Device.DeviceCommunication.GetService<IReadWriteService>());
+                await device.Device.ReadParameters();
+                var period = device.Device.AllDeviceParameters.Single(p => p.Name == "Period");
+                Assert.Equal(60UL, period.Value);
+
+                FactoryDefaultViewModel.Create(new[] {device}).SetDefault();
+                await device.Device.WriteParameters(device.Device.AllDeviceParameters.Where(p => p.IsChanged).ToList());
+
+                Assert.Equal(30UL, period.Value);
+                Assert.Equal(30, standIn.Device.Value("holding", 0x30));
+                Assert.Equal(10, standIn.Device.Value("holding", 0x31));
+            }
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace DeviceServices.Tests
     /// <summary>
     /// An Mx device stand-in of its own per test, loaded from an Mx file as its program does:
     /// root "Device" with "Measure" (Setpoint) and, when asked, the archive container 0x9F01
-    /// (Period, Files, Volume, Archived) with an archive file, and the universal gateway
+    /// (Period, factory value 30; Files; Volume; Archived) with an archive file, and the universal gateway
     /// container 0xA001 (Mode: Ethernet or RS-485 master; Route0..Route2, 64 characters each).
     /// </summary>
     internal sealed class MxStandIn : IDisposable
@@ -34,7 +34,7 @@ namespace DeviceServices.Tests
                 if (archive != null)
                     image.Folder(0x9F01, "Archive", () =>
                     {
-                        Limits(image, "Period", 0x30, 1, 3600);
+                        Limits(image, "Period", 0x30, 1, 3600, MxImage.Mod(ModificatorsValues.DefaultValue, 30, 0));
                         Limits(image, "Files", 0x31, 1, 100);
                         Limits(image, "Volume", 0x32, 10, 1000);
                         image.Parameter(ValueTypes.Float, 4, "Archived", 0x33);
@@ -63,9 +63,9 @@ namespace DeviceServices.Tests
             Device.StartTcp(Port);
         }
 
-        private static void Limits(MxImage image, string name, ushort register, ushort min, ushort max) =>
-            image.Parameter(ValueTypes.Unsigned, 2, name, register, MxImage.Mod(ModificatorsValues.MinValue, BitConverter.GetBytes(min)),
-                MxImage.Mod(ModificatorsValues.MaxValue, BitConverter.GetBytes(max)));
+        private static void Limits(MxImage image, string name, ushort register, ushort min, ushort max, params byte[][] more) =>
+            image.Parameter(ValueTypes.Unsigned, 2, name, register, new[] {MxImage.Mod(ModificatorsValues.MinValue, BitConverter.GetBytes(min)),
+                MxImage.Mod(ModificatorsValues.MaxValue, BitConverter.GetBytes(max))}.Concat(more).ToArray());
 
         public int Port { get; }
 

@@ -69,7 +69,8 @@ namespace CommonMxCommunication
             typeof(Services.MxArchiveService),
             typeof(Services.MxCalibrationService),
             typeof(Services.MxUniversalGatewayService),
-            typeof(Services.MxSnifferService)
+            typeof(Services.MxSnifferService),
+            typeof(Services.MxReadWriteService)
         };
 
         private readonly ModbusMaster _master;

@@ -152,6 +152,13 @@ namespace CommonMxCommunication
             var converter = ConverterFactory.GetConverter(elementType, node);
             var parameter = ParameterFactory.GetParameter(GetName(node.Modificators, currentStep), elementType,
                 node, converter, parent);
+            // A default value modificator is kept as the parameter's read-only default attribute,
+            // the factory value the configurer restores.
+            if (node.Modificators.Any(modificator => ModificatorsToAttributes.Contains(modificator.Header)))
+            {
+                ((ICollection<Configurer.CommonObjects.ConfigurationClasses.Attribute>) parameter.Attributes).Add(new Configurer.CommonObjects.ConfigurationClasses.Attribute(
+                    Resources.ConfigurationProtocol_DefaultValueModificator, parameter.Value, AccessRights.Read, elementType));
+            }
             return parameter;
         }
 

@@ -37,13 +37,20 @@ namespace CommonMxCommunication.Factories
                 // null Value when no DefaultValue modificator exists, not a null reference.
                 var modificatorPossibleValueOfEnum = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.DefaultValue);
                 var defaultValue = ValueConverter.Convert(modificatorPossibleValueOfEnum.Value, node.Property.ValueType, node);
-                return new Parameter(parameterName, elementType, communication, defaultValue, parent);
+                return NewParameter(parameterName, elementType, communication, defaultValue, parent, null);
             }
 				
 			var @value = GetDefaultValue(node, conveter);
-			return new Parameter(parameterName, parameterName, new int[0], AccessRights.ReadWrite, elementType, new Configurer.CommonObjects.ConfigurationClasses.Attribute[0],
-				new Configurer.CommonObjects.Interfaces.IOption[0], communication, @value, parent, GetValidator(node, conveter));
+			return NewParameter(parameterName, elementType, communication, @value, parent, GetValidator(node, conveter));
 		}
+
+		/// <summary>
+		/// Attributes and options are lists, so the device constructor can add to them.
+		/// </summary>
+		private static Parameter NewParameter(string name, ElementType elementType, IParametersCommunication communication, object value,
+			ParameterCatalogue parent, Configurer.CommonObjects.Interfaces.IValidator validator) =>
+			new Parameter(name, name, new int[0], AccessRights.ReadWrite, elementType, new System.Collections.Generic.List<Configurer.CommonObjects.ConfigurationClasses.Attribute>(),
+				new Configurer.CommonObjects.Interfaces.IOption[0], communication, value, parent, validator);
 
 		/// <summary>
 		/// The MinValue and MaxValue modificators of a number bound its values; a string, a node
