@@ -177,5 +177,32 @@ namespace DeviceServices.Tests
                 Assert.Equal(10, standIn.Device.Value("holding", 0x31));
             }
         }
+
+        /// <summary>
+        /// Copy and paste of a catalogue's values in the tree (the clipboard view model's actions,
+        /// which the tree's context menu runs), then written to the other device.
+        /// </summary>
+        [Fact]
+        public async Task J22_CatalogueValuesAreCopiedAndPastedToAnotherDevice()
+        {
+            using (var first = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
+            using (var second = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
+            {
+                var source = await Find(first.Port);
+                var target = await Find(second.Port);
+                await source.ReadParameters();
+                Catalogue(source).Parameters[0].Value = 90UL;
+                await source.WriteParameters(new[] {Catalogue(source).Parameters[0]});
+                var clipboard = FenleLix.ViewModels.ClipboardViewModels.ClipboardViewModel.Create(null, new FenleLix.InfrastructureLayer.Details.Factories.DevicePasteHelperFactory());
+
+                clipboard.CopyParametersAction(Catalogue(source), source);
+                clipboard.PasteParametersAction(Catalogue(target), target);
+                await target.WriteParameters(target.AllDeviceParameters.Where(p => p.IsChanged).ToList());
+
+                Assert.Equal(new ushort[] {90, 10, 100}, new ushort[] {0x30, 0x31, 0x32}.Select(r => second.Device.Value("holding", r)));
+            }
+
+            ParameterCatalogue Catalogue(Configurer.CommonObjects.ProjectClasses.Device device) => device.RootParameterCatalogue.SubCatalogues.Single(c => c.Name == "Archive");
+        }
     }
 }

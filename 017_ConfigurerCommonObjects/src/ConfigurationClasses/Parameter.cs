@@ -236,11 +236,11 @@ namespace Configurer.CommonObjects.ConfigurationClasses
         }
 
         /// <summary>
-        /// Read and Write allow copying; any other access right does not.
+        /// ReadWrite, Read and Write allow copying; None does not.
         /// </summary>
         public bool IsCopyAvailable()
         {
-            return this.AccessRights == AccessRights.Read || this.AccessRights == AccessRights.Write;
+            return this.AccessRights == AccessRights.ReadWrite || this.AccessRights == AccessRights.Read || this.AccessRights == AccessRights.Write;
         }
 
         /// <summary>
@@ -250,7 +250,7 @@ namespace Configurer.CommonObjects.ConfigurationClasses
         public bool IsPasteAvailable(Parameter otherParameter)
         {
             if (otherParameter == null) return false;
-            var accessEquality = this.AccessRights == AccessRights.Read || this.AccessRights == AccessRights.Write;
+            var accessEquality = this.AccessRights == AccessRights.ReadWrite || this.AccessRights == AccessRights.Read || this.AccessRights == AccessRights.Write;
             var parameterTypeEquality = ParameterType == otherParameter.ParameterType;
 
             if (parameterTypeEquality && ParameterType == ElementType.Enum)
