@@ -1,6 +1,7 @@
 // Stand-in for the Yandex.Metrica package (an analytics service client): keeps the activation
-// state and sends nothing.
+// state and the events reported to it, and sends nothing.
 using System;
+using System.Collections.Generic;
 
 namespace Yandex.Metrica
 {
@@ -23,8 +24,12 @@ namespace Yandex.Metrica
             ApiKey = apiKey;
         }
 
+        public static List<KeyValuePair<string, object>> ReportedEvents { get; } = new List<KeyValuePair<string, object>>();
+
         public static void ReportEvent(string name, object value)
         {
+            lock (ReportedEvents)
+                ReportedEvents.Add(new KeyValuePair<string, object>(name, value));
         }
 
         public static void ReportUnhandledException(Exception exception)
