@@ -120,6 +120,10 @@ namespace Configurer.Tests
             viewModel.Model = new MainApplicationModel(ConstructedCommunications(container), new IOfflineCommunication[0],
                 container.GetExportedValues<ITreeViewModule>(), container.GetExportedValue<IWatchModule>());
             var closing = new CancelEventArgs();
+            // The window's attached WindowClosingHandle hands its Closing to this static event, to
+            // which the view model subscribes when it is built.
+            var subscribers = ((Delegate) typeof(EventsAttached).GetField("ApplicationClosing", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).GetInvocationList();
+            Assert.Contains(subscribers, handler => handler.Target == viewModel && handler.Method.Name == "OnWindowClosing");
 
             typeof(EventsAttached).GetMethod("OnWindowClosing", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { null, closing });
 
