@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.ReflectionModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.ProjectClasses;
-using Mono.Cecil;
+using FileConfigurationCommunication;
 using Xunit;
 
 namespace FileConfig.Tests
@@ -27,7 +30,7 @@ namespace FileConfig.Tests
         private static object ValueOf(Device device, string name) => device.AllDeviceParameters.Single(p => p.Name == name).Value;
 
         /// <summary>Manual mode with the description of the given version chosen in the settings panel.</summary>
-        private static Protocol Manual(string version, string address = "5")
+        private static MainCommunication Manual(string version, string address = "5")
         {
             var plugin = Bench.Plugin();
             plugin.CommonViewModel.IsManualSetMode = true;
@@ -37,19 +40,26 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public void J034_1_TheConfigurersCommunicationsFolderHoldsExactlyOneExportOfTheProtocol()
+        public void J034_1_MefFindsExactlyOneProtocolInTheConfigurersCommunicationsFolder()
         {
-            var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../013_FenleLix/bin/Debug/net48/Communications/FileConfigurationCommunication.dll");
+            var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../013_FenleLix/bin/Debug/net48/Communications");
+            var contract = AttributedModelServices.GetContractName(typeof(ICommunication));
 
-            // MEF's catalogue loads each exported class, and MainCommunication (its views are WPF
-            // controls) does not load under Mono: the export attributes are read from the metadata.
-            using (var module = ModuleDefinition.ReadModule(file))
+            // DirectoryCatalog takes every type of each assembly there; under Mono the views (WPF
+            // UserControls) do not load, so the catalogue is made of the types that do.
+            var assembly = Assembly.LoadFrom(Path.Combine(folder, "FileConfigurationCommunication.dll"));
+            Type[] types;
+            try
             {
-                var exports = module.Types.Where(t => t.CustomAttributes.Any(a => a.AttributeType.FullName == typeof(ExportAttribute).FullName &&
-                                                                                  ((TypeReference) a.ConstructorArguments.Single().Value).FullName == typeof(ICommunication).FullName));
-
-                Assert.Equal("FileConfigurationCommunication.MainCommunication", Assert.Single(exports).FullName);
+                types = assembly.GetTypes();
             }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            var parts = new TypeCatalog(types).Parts.Where(p => p.ExportDefinitions.Any(e => e.ContractName == contract)).ToList();
+
+            Assert.Equal(typeof(MainCommunication).FullName, ReflectionModelServices.GetPartType(Assert.Single(parts)).Value.FullName);
         }
 
         [Fact]
@@ -75,7 +85,7 @@ namespace FileConfig.Tests
             var speed = plugin.CommonViewModel.SpeedSettings;
             speed.SelectedValue = speed.PossibleValues.Single(v => Equals(v.Value, 9600));
 
-            var device = await plugin.FindDeviceAsync(_bench.Channel, CancellationToken.None);
+            var device = await plugin.FindDeviceAsync(_bench.Channel, "", CancellationToken.None);
 
             Assert.Equal("MV110", device.DeviceName);
             Assert.True(device.IsDeviceOnline);
@@ -84,7 +94,7 @@ namespace FileConfig.Tests
             Assert.Equal(9600, ((SerialCommunicationSettings) device.DeviceCommunication.GetCommunicationSettings()).BaudRate);
 
             plugin.FindViewModel.DeviceAddress = "7";
-            Assert.Null(await plugin.FindDeviceAsync(_bench.Channel, CancellationToken.None));
+            Assert.Null(await plugin.FindDeviceAsync(_bench.Channel, "", CancellationToken.None));
         }
 
         [Fact]
@@ -93,7 +103,7 @@ namespace FileConfig.Tests
             var plugin = Bench.Plugin();
             plugin.FindViewModel.DeviceAddress = "5";
 
-            var device = await plugin.FindDeviceAsync(_bench.Channel, CancellationToken.None);
+            var device = await plugin.FindDeviceAsync(_bench.Channel, "", CancellationToken.None);
 
             Assert.Equal("MV110", device.DeviceName);
             Assert.Contains("Hysteresis", Names(device));
@@ -104,10 +114,85 @@ namespace FileConfig.Tests
         {
             var plugin = Manual("1.0");
 
-            var device = await plugin.FindDeviceAsync(_bench.Channel, CancellationToken.None);
+            var device = await plugin.FindDeviceAsync(_bench.Channel, "", CancellationToken.None);
 
             Assert.Equal(new[] {"Firmware", "Device type", "Setpoint", "Hysteresis"}, Names(device));
             Assert.Equal(3UL, ValueOf(device, "Hysteresis"));
+        }
+
+        [Fact]
+        public async Task J034_5_ScansAnAddressRangeAndReportsEachDeviceFound()
+        {
+            var plugin = Manual("2.0");
+            plugin.AddressStart = 4;
+            plugin.AddressEnd = 6;
+            var reported = new List<Device>();
+
+            var devices = await plugin.ScanNetworkAsync(_bench.Channel, "", new SyncProgress(p => reported.Add(p.Device)), CancellationToken.None);
+
+            Assert.Equal("MV110", Assert.Single(devices).DeviceName);
+            Assert.Equal(devices, reported);
+        }
+
+        [Fact]
+        public async Task J034_7_OpensADeviceOfflineFromItsDescription()
+        {
+            var plugin = Bench.Plugin();
+
+            var device = await plugin.ReadConfiguration(plugin.DeviceConfigurations.Single(c => c.Name == "MV110" && c.Version == "2.0"));
+
+            Assert.Equal("MV110", device.DeviceName);
+            Assert.IsType<DeviceOfflineCommunication>(device.DeviceCommunication);
+            Assert.Equal(new[] {"Firmware", "Device type", "Setpoint", "Hysteresis"}, Names(device));
+            await Assert.ThrowsAsync<ArgumentException>(() => plugin.ReadConfiguration(new OtherConfiguration()));
+        }
+
+        [Fact]
+        public async Task J034_8_ReplacesAnOfflineDevicesCommunicationWithTheLine()
+        {
+            var plugin = Bench.Plugin();
+            var device = await plugin.ReadConfiguration(plugin.DeviceConfigurations.Single(c => c.Name == "MV110" && c.Version == "2.0"));
+            plugin.FindViewModel.DeviceAddress = "5";
+
+            var online = plugin.UpdateCommunication(device.DeviceCommunication, _bench.Channel);
+
+            Assert.Equal(DeviceOnlineStatus.Online, await online.CheckIsOnline());
+            plugin.FindViewModel.DeviceAddress = "7";
+            var moved = plugin.UpdateCommunication(online, _bench.Channel);
+            Assert.Equal(("7", _bench.MasterPort), (((SerialCommunicationSettings) moved.GetCommunicationSettings()).Address, ((SerialCommunicationSettings) moved.GetCommunicationSettings()).Port));
+            Assert.Equal(DeviceOnlineStatus.Offline, await moved.CheckIsOnline());
+        }
+
+        [Fact]
+        public async Task J034_9_ReportsTheChannelThatTheDevicesServicesUse()
+        {
+            var plugin = Bench.Plugin();
+            var device = await plugin.ReadConfiguration(Descriptions.SavedJalmenexDevice());
+            plugin.FindViewModel.DeviceAddress = "5";
+
+            var communication = plugin.UpdateCommunication(device.DeviceCommunication, _bench.Channel);
+
+            Assert.Equal(_bench.MasterPort, plugin.GetChannelName(communication));
+            // A Modbus device of a description has no service that needs the line.
+            var modbus = await plugin.ReadConfiguration(plugin.DeviceConfigurations.Single(c => c.Name == "MV110" && c.Version == "2.0"));
+            Assert.Equal(string.Empty, plugin.GetChannelName(plugin.UpdateCommunication(modbus.DeviceCommunication, _bench.Channel)));
+        }
+
+        private sealed class OtherConfiguration : Configurer.CommonObjects.Interfaces.IDeviceConfiguration
+        {
+            public string Id => "1";
+            public string Name => "Other";
+            public string Version => "1";
+            public string Category => "";
+            public string IdentityHash => "";
+            public object Bundle => null;
+        }
+
+        private sealed class SyncProgress : IProgress<ScanNetworkAsyncProgress>
+        {
+            private readonly Action<ScanNetworkAsyncProgress> _report;
+            public SyncProgress(Action<ScanNetworkAsyncProgress> report) => _report = report;
+            public void Report(ScanNetworkAsyncProgress value) => _report(value);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Adjustment.CommonMxCommunication.Services
     /// <summary>
     /// Holds the device's calibration containers keyed by container ID.
     /// </summary>
-    [DataContract(IsReference = true)]
+    [DataContract]
     public class CalibrationContainerService : ICalibrationContainerService
     {
         public string Name =>  nameof(CalibrationContainerService);

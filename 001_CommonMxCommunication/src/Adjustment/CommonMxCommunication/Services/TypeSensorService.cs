@@ -17,7 +17,8 @@ namespace Adjustment.CommonMxCommunication.Services
     {
         public string Name => nameof(TypeSensorService);
 
-        public IReadOnlyDictionary<int, IReadOnlyList<Enum>> ContainerItems { get; }
+        [DataMember]
+        public IReadOnlyDictionary<int, IReadOnlyList<Enum>> ContainerItems { get; private set; }
 
         public TypeSensorService(IReadOnlyDictionary<int, IReadOnlyList<Enum>> containerItems)
         {
