@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CommonFileConfigurationCommunication.Communications;
+using DevExpress.Mvvm.POCO;
 using FenleLix.ViewModels;
 using HartDevice;
 using JalmenexHart.Tests;
@@ -77,6 +78,49 @@ namespace DeviceServices.Tests
             Assert.Contains(lines, l => l.Contains(device.DeviceName));
             Assert.Contains(lines, l => l.Contains((string) map.ParamatersCommunications.Rows[0][0]));
             Assert.Empty(ui.Notifications);
+        }
+
+        /// <summary>
+        /// Device information of a Jalmenex device against its stand-in, as DeviceViewModel.ShowDeviceInfo
+        /// hands it to DeviceInfoViewModel (shown in a WPF dialog), refreshed by the window's command;
+        /// and the device clock read and the PC's time written through its time service.
+        /// </summary>
+        [Fact]
+        public async Task J31_J26_DeviceInfoAndClockOfAJalmenexDevice()
+        {
+            var folder = Path.Combine("/tmp/issue18", System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var line = Path.Combine(folder, "jalmenex");
+            var socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={line} pty,raw,echo=0,link={line}.device") {UseShellExecute = false});
+            try
+            {
+                for (var i = 0; i < 50 && !(File.Exists(line) && File.Exists(line + ".device")); i++)
+                    Thread.Sleep(100);
+                File.WriteAllText(Path.Combine(folder, "jalmenex.txt"), string.Join("\n", "dev 4D4B3131302D3232", "ver 56312E3035",
+                    "r.oe 00", "t.in 42C80000", "a.in:2 01F4", "clk 14061A0A1E00", "apl 00", ""));
+                var standIn = new JalmenexDevice.JalmenexDeviceStandIn(Path.Combine(folder, "jalmenex.txt"), 16);
+                standIn.StartSerial(line + ".device");
+                var device = FileDevices.Build(FileDevices.Jalmenex(), folder, FileDevices.JalmenexLine(line));
+                var service = device.DeviceCommunication.GetService<Configurer.CommonObjects.Services.IInfoService>();
+
+                var first = await service.GetDeviceInfo();
+                System.Func<Task<Configurer.CommonObjects.Services.DeviceInfo>> update = async () => await service.GetDeviceInfo();
+                var info = ViewModelSource.Create(() => new DeviceInfoViewModel(first, update, device.DeviceCommunication.Address));
+                Assert.Contains(info.MainInfo, row => row.Item2 == "MK110-22");
+                Assert.Contains(info.MainInfo, row => row.Item2 == "V1.05");
+                await ((DevExpress.Mvvm.AsyncCommand) info.UpdateCommand).ExecuteAsync();
+                Assert.Contains(info.MainInfo, row => row.Item2 == "MK110-22");
+
+                var clock = device.DeviceCommunication.GetService<Configurer.CommonObjects.Services.ITimeService>();
+                Assert.Equal(new System.DateTime(2020, 6, 26, 10, 30, 0), (await clock.GetTimeInfo()).DateTime);
+                var now = new System.DateTime(2026, 12, 13, 12, 40, 5);
+                await clock.SetTime(new Configurer.CommonObjects.Services.DeviceTimeInfo(now, System.TimeZoneInfo.Local));
+                Assert.Equal(now, (await clock.GetTimeInfo()).DateTime);
+            }
+            finally
+            {
+                socat.Kill();
+            }
         }
     }
 }
