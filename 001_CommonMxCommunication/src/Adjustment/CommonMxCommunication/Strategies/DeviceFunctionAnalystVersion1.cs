@@ -142,9 +142,9 @@ namespace Adjustment.CommonMxCommunication.Strategies
             }
 
             // Every Mx program is encrypted with the device password, the calibration tool adjusts
-            // every Mx device, and the configurer reads and writes its parameters; an archive container (0x9Fxx, as the configurer looks for
-            // it) offers the device's archive, a universal gateway container (0xA0xx) the gateway's
-            // routing table and its sniffer.
+            // every Mx device, and the configurer reads and writes its parameters; an archive
+            // container (0x9Fxx, as the configurer looks for it) offers the device's archive, a
+            // universal gateway container (0xA0xx) the gateway's routing table and its sniffer.
             communication.AvailableServices[nameof(IPasswordService)] = new MxPasswordService(communication);
             communication.AvailableServices[nameof(ICalibrationService)] = new MxCalibrationService();
             communication.AvailableServices[nameof(IReadWriteService)] = new MxReadWriteService();
