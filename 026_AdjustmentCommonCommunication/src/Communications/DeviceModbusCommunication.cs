@@ -167,7 +167,8 @@ namespace Adjustment.CommonCommunication.Communications
         public Task<DeviceOnlineStatus> CheckIsAutoDetected() => CheckIsOnline();
 
         /// <summary>
-        /// Reads the parameters from the device into their values, as Device.ReadParameters expects.
+        /// Reads the parameters' values from the device into the parameters; a parameter that could
+        /// not be read is reported as failed.
         /// </summary>
         public async Task<ReadWriteResult> UpdateParameters(IEnumerable<Parameter> parameters)
         {
@@ -175,10 +176,10 @@ namespace Adjustment.CommonCommunication.Communications
             var values = await ReadParametersValues(paramList);
             foreach (var value in values)
                 value.Key.UpdateValueFromDevice(value.Value);
-            var failed = paramList.Where(p => !values.ContainsKey(p)).ToList();
-            return failed.Any()
-                ? new ReadWriteResult(values.Keys.ToList(), failed, values.Any() ? ReadWriteStatus.PartialSuccess : ReadWriteStatus.Fail, Resources.ReadParametersError)
-                : new ReadWriteResult(values.Keys.ToList());
+            var updated = paramList.Where(values.ContainsKey).ToList();
+            var failed = paramList.Where(parameter => !values.ContainsKey(parameter)).ToList();
+            return new ReadWriteResult(updated, failed,
+                failed.Count == 0 ? ReadWriteStatus.Success : updated.Count == 0 ? ReadWriteStatus.Fail : ReadWriteStatus.PartialSuccess);
         }
 
         public async Task<bool> Ping(CancellationToken cancellationToken) => await CheckIsOnline() == DeviceOnlineStatus.Online;
