@@ -8,7 +8,7 @@ namespace Configurer.CommonObjects.Firmware
         /// Builds a NuGet package repository through NuGet's default repository factory.
         /// </summary>
         public static IPackageRepository GetInstance(string packageRepositoryAddress = "")
-            => PackageRepositoryFactory.Default.CreateRepository(string.IsNullOrEmpty(packageRepositoryAddress) ? "http://203.0.113.10:85/nuget" : packageRepositoryAddress);
+            => PackageRepositoryFactory.Default.CreateRepository(string.IsNullOrEmpty(packageRepositoryAddress) ? Jalmenex.Configuration.Default.FirmwarePackageRepositoryAddress : packageRepositoryAddress);
 
     }
 }

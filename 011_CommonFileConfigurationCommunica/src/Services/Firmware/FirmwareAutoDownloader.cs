@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Configurer.CommonObjects.Firmware;
 using Jalmenex.Configuration;
 using NuGet;
@@ -8,33 +9,36 @@ using NuGet;
 namespace CommonFileConfigurationCommunication.Services.Firmware
 {
     /// <summary>
-    /// Installs downloaded firmware packages: the package itself goes to the protocol's
-    /// configuration folder and, where the protocol has firmware files, its files to the firmware
-    /// folder, each under Title\Id.Version. Results are keyed by package Id.
+    /// Installs downloaded firmware packages: the package and its files (by their paths in it, so
+    /// that the protocol's plug-in finds its configurations there) go to the protocol's
+    /// configuration folder under Title\Id.Version and, where the protocol has firmware files,
+    /// the package and its files to the firmware folder, where the downloaders look for them
+    /// (Jalmenex: Title\Id.Version; auto-detection: Title\Id\Id.Version). Results are keyed by
+    /// package Id.
     /// </summary>
     public class FirmwareAutoDownloader
     {
         public Dictionary<string, DownloadResult> DownloadJalmenexPackages(IEnumerable<IPackage> packages)
         {
-            return Install(packages, Default.JalmenexDevicesConfigurationPath, Default.JalmenexFirmwareFilesPath);
+            return Install(packages, Default.JalmenexDevicesConfigurationPath, Default.JalmenexFirmwareFilesPath, false);
         }
 
         public Dictionary<string, DownloadResult> DownloadAutoDetectionPackages(IEnumerable<IPackage> packages)
         {
-            return Install(packages, Default.AutoDetectionDevicesConfigurationPath, Default.AutoDetectionFirmwareFilesPath);
+            return Install(packages, Default.AutoDetectionDevicesConfigurationPath, Default.AutoDetectionFirmwareFilesPath, true);
         }
 
         public Dictionary<string, DownloadResult> DownloadModbusPackages(IEnumerable<IPackage> packages)
         {
-            return Install(packages, Default.ModbusDevicesConfigurationPath, null);
+            return Install(packages, Default.ModbusDevicesConfigurationPath, null, false);
         }
 
         public Dictionary<string, DownloadResult> DownloadHartPackages(IEnumerable<IPackage> packages)
         {
-            return Install(packages, Default.HartDevicesConfigurationPath, null);
+            return Install(packages, Default.HartDevicesConfigurationPath, null, false);
         }
 
-        private static Dictionary<string, DownloadResult> Install(IEnumerable<IPackage> packages, string configurationPath, string firmwarePath)
+        private static Dictionary<string, DownloadResult> Install(IEnumerable<IPackage> packages, string configurationPath, string firmwarePath, bool firmwareUnderId)
         {
             var results = new Dictionary<string, DownloadResult>();
             foreach (var package in packages)
@@ -42,21 +46,17 @@ namespace CommonFileConfigurationCommunication.Services.Firmware
                 var folder = Path.Combine(package.Title ?? string.Empty, $"{package.Id}.{package.Version}");
                 try
                 {
-                    var configFolder = Directory.CreateDirectory(Path.Combine(configurationPath, folder)).FullName;
-                    using (var source = package.GetStream())
-                    using (var target = File.Create(Path.Combine(configFolder, $"{package.Id}.{package.Version}.nupkg")))
-                        source.CopyTo(target);
+                    var files = package.GetFiles().ToList();
+                    Save(package.GetStream, Path.Combine(configurationPath, folder, $"{package.Id}.{package.Version}.nupkg"));
+                    foreach (var file in files)
+                        Save(file.GetStream, Path.Combine(configurationPath, folder, file.Path));
 
                     if (firmwarePath != null)
                     {
-                        foreach (var file in package.GetFiles())
-                        {
-                            var filePath = Path.Combine(firmwarePath, folder, file.Path);
-                            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
-                            using (var source = file.GetStream())
-                            using (var target = File.Create(filePath))
-                                source.CopyTo(target);
-                        }
+                        var firmwareFolder = Path.Combine(firmwarePath, firmwareUnderId ? Path.Combine(package.Title ?? string.Empty, package.Id, $"{package.Id}.{package.Version}") : folder);
+                        Save(package.GetStream, Path.Combine(firmwareFolder, $"{package.Id}.{package.Version}.nupkg"));
+                        foreach (var file in files)
+                            Save(file.GetStream, Path.Combine(firmwareFolder, Path.GetFileName(file.Path)));
                     }
 
                     results[package.Id] = DownloadResult.Success;
@@ -68,6 +68,14 @@ namespace CommonFileConfigurationCommunication.Services.Firmware
             }
 
             return results;
+        }
+
+        private static void Save(Func<Stream> content, string filePath)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+            using (var source = content())
+            using (var target = File.Create(filePath))
+                source.CopyTo(target);
         }
     }
 }

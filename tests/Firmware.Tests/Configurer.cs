@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading.Tasks;
+using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.ProjectClasses;
+using DevExpress.Mvvm;
+using DevExpress.Mvvm.POCO;
+using FenleLix.Models;
+using FenleLix.ViewModels;
+using Jalmenex.Configuration;
+
+// The configuration folders are process-wide settings and the connection pool is static.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Firmware.Tests
+{
+    /// <summary>
+    /// The configurer's main view model as the program makes it, its folders and feed pointed at a
+    /// folder of this test run, and the plug-ins found by MEF in its Communications folder. What its
+    /// main window would register for it (notifications, dialogs) is recorded by <see cref="Ui"/>.
+    /// The model is the program's MainApplicationModel joined as its constructor joins it, less the
+    /// watch module (a WPF plug-in).
+    /// </summary>
+    internal sealed class Configurer
+    {
+        public static readonly string Root = Path.Combine("/tmp/issue19", Guid.NewGuid().ToString("N"));
+
+        static Configurer()
+        {
+            Point(nameof(Default.FirmwarePackageRepositoryAddress), "Feed");
+            Point(nameof(Default.AutoDetectionDevicesConfigurationPath), "Configurations/AutoDetection");
+            Point(nameof(Default.ModbusDevicesConfigurationPath), "Configurations/Modbus");
+            Point(nameof(Default.JalmenexDevicesConfigurationPath), "Configurations/Jalmenex");
+            Point(nameof(Default.HartDevicesConfigurationPath), "Configurations/Hart");
+            Point(nameof(Default.AutoDetectionFirmwareFilesPath), "Firmware/AutoDetection");
+            Point(nameof(Default.JalmenexFirmwareFilesPath), "Firmware/Jalmenex");
+        }
+
+        private static void Point(string field, string folder)
+        {
+            var path = Path.Combine(Root, folder);
+            Directory.CreateDirectory(path);
+            typeof(Default).GetField(field).SetValue(null, path);
+        }
+
+        public static string Feed => Default.FirmwarePackageRepositoryAddress;
+        public static NuGet.IPackageRepository Configurer_Repo() => global::Configurer.CommonObjects.Firmware.FirmwarePackageRepositoryFactory.GetInstance();
+
+        /// <summary>A user setting of the configurer (Properties.Settings).</summary>
+        public static void Setting(string name, object value)
+        {
+            var settings = typeof(MainWindowViewModel).Assembly.GetType("FenleLix.Properties.Settings");
+            var current = settings.GetProperty("Default").GetValue(null);
+            settings.GetProperty(name).SetValue(current, value);
+        }
+
+        public Configurer(params Device[] devices)
+        {
+            Main = ViewModelSource.Create(() => new MainWindowViewModel());
+            ((ISupportServices) Main).ServiceContainer.RegisterService(Ui);
+            foreach (var key in new[] {"FirmwareDownloadDialogService", "FirmwareUpdateDialogService"})
+                ((ISupportServices) Main).ServiceContainer.RegisterService(key, Ui);
+
+            var model = (MainApplicationModel) FormatterServices.GetUninitializedObject(typeof(MainApplicationModel));
+            Set(model, "_communications", Communications().ToList());
+            Set(model, "_project", new Project());
+            model.Project.AddDevices(devices);
+            Set(Main, "_project", model.Project);
+            Set(Main, "_model", model);
+        }
+
+        public MainWindowViewModel Main { get; }
+
+        public Ui Ui { get; } = new Ui();
+
+        public IEnumerable<ICommunication> Plugins => Main.Model.Communications;
+
+        /// <summary>
+        /// The project's devices as the main view model shows them (ConvertDevicesToViewModel, less
+        /// the device's parameter tree view, a WPF view of the tree plug-in).
+        /// </summary>
+        public void ShowDevices()
+        {
+            var viewModels = Main.Model.Project.Devices.Select(device => ViewModelSource.Create(() => new DeviceViewModel(device))).ToList();
+            foreach (var viewModel in viewModels)
+                ((ISupportParentViewModel) viewModel).ParentViewModel = Main;
+            typeof(MainWindowViewModel).GetProperty(nameof(MainWindowViewModel.DevicesWithoutGroup))
+                .SetValue(Main, new System.Collections.ObjectModel.ObservableCollection<DeviceViewModel>(viewModels));
+        }
+
+        private static IEnumerable<ICommunication> Communications()
+        {
+            var output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var folder = output;
+            while (!File.Exists(Path.Combine(folder.FullName, "FenleLix.slnx")))
+                folder = folder.Parent;
+            var communications = Path.Combine(folder.FullName, "013_FenleLix", "bin", output.Parent.Name, output.Name, Default.CommunicationFolderPath);
+            var container = new CompositionContainer(new AggregateCatalog(
+                new DirectoryCatalog(communications, "MxCommunicationTcp.dll"), new DirectoryCatalog(communications, "OfflineCommunication.dll")));
+            return container.GetExportedValues<ICommunication>().Concat(container.GetExportedValues<IOfflineCommunication>());
+        }
+
+        public static void Set(object target, string field, object value)
+        {
+            var type = target.GetType();
+            FieldInfo info;
+            while ((info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance)) == null)
+                type = type.BaseType;
+            info.SetValue(target, value);
+        }
+
+        public static async Task Until(Func<bool> condition, int seconds = 20)
+        {
+            for (var i = 0; i < seconds * 10 && !condition(); i++)
+                await Task.Delay(100);
+        }
+    }
+
+    /// <summary>
+    /// The services the main window declares for its view models: notifications (recorded, never
+    /// clicked) and the firmware dialogs (recording the view model shown).
+    /// </summary>
+    internal sealed class Ui : INotificationService, IDialogService
+    {
+        public List<NotificationViewModel> Notifications { get; } = new List<NotificationViewModel>();
+
+        public List<object> Dialogs { get; } = new List<object>();
+
+        public INotification CreateCustomNotification(object viewModel)
+        {
+            lock (Notifications)
+                Notifications.Add((NotificationViewModel) viewModel);
+            return new Notification();
+        }
+
+        public UICommand ShowDialog(IEnumerable<UICommand> dialogCommands, string title, object viewModel)
+        {
+            Dialogs.Add(viewModel);
+            return null;
+        }
+
+        private sealed class Notification : INotification
+        {
+            public Task<NotificationResult> ShowAsync() => Task.FromResult(NotificationResult.TimedOut);
+
+            public void Hide()
+            {
+            }
+        }
+    }
+}
