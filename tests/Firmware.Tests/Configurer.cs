@@ -39,6 +39,8 @@ namespace Firmware.Tests
             Point(nameof(Default.HartDevicesConfigurationPath), "Configurations/Hart");
             Point(nameof(Default.AutoDetectionFirmwareFilesPath), "Firmware/AutoDetection");
             Point(nameof(Default.JalmenexFirmwareFilesPath), "Firmware/Jalmenex");
+            // As App's start does (its analytics stand-in sends nothing).
+            FenleLix.ApplicationLayer.Analytics.AnalyticsFacade.Initialize(new FenleLix.InfrastructureLayer.Details.Analytics.YandexAnalytics());
         }
 
         private static void Point(string field, string folder)
@@ -49,7 +51,6 @@ namespace Firmware.Tests
         }
 
         public static string Feed => Default.FirmwarePackageRepositoryAddress;
-        public static NuGet.IPackageRepository Configurer_Repo() => global::Configurer.CommonObjects.Firmware.FirmwarePackageRepositoryFactory.GetInstance();
 
         /// <summary>A user setting of the configurer (Properties.Settings).</summary>
         public static void Setting(string name, object value)
@@ -64,7 +65,7 @@ namespace Firmware.Tests
             Main = ViewModelSource.Create(() => new MainWindowViewModel());
             ((ISupportServices) Main).ServiceContainer.RegisterService(Ui);
             foreach (var key in new[] {"FirmwareDownloadDialogService", "FirmwareUpdateDialogService"})
-                ((ISupportServices) Main).ServiceContainer.RegisterService(key, Ui);
+                ((ISupportServices) Main).ServiceContainer.RegisterService(key, new Dialog(Ui));
 
             var model = (MainApplicationModel) FormatterServices.GetUninitializedObject(typeof(MainApplicationModel));
             Set(model, "_communications", Communications().ToList());
@@ -72,6 +73,7 @@ namespace Firmware.Tests
             model.Project.AddDevices(devices);
             Set(Main, "_project", model.Project);
             Set(Main, "_model", model);
+            ShowDevices();
         }
 
         public MainWindowViewModel Main { get; }
@@ -84,7 +86,7 @@ namespace Firmware.Tests
         /// The project's devices as the main view model shows them (ConvertDevicesToViewModel, less
         /// the device's parameter tree view, a WPF view of the tree plug-in).
         /// </summary>
-        public void ShowDevices()
+        private void ShowDevices()
         {
             var viewModels = Main.Model.Project.Devices.Select(device => ViewModelSource.Create(() => new DeviceViewModel(device))).ToList();
             foreach (var viewModel in viewModels)
@@ -125,7 +127,7 @@ namespace Firmware.Tests
     /// The services the main window declares for its view models: notifications (recorded, never
     /// clicked) and the firmware dialogs (recording the view model shown).
     /// </summary>
-    internal sealed class Ui : INotificationService, IDialogService
+    internal sealed class Ui : INotificationService
     {
         public List<NotificationViewModel> Notifications { get; } = new List<NotificationViewModel>();
 
@@ -138,12 +140,6 @@ namespace Firmware.Tests
             return new Notification();
         }
 
-        public UICommand ShowDialog(IEnumerable<UICommand> dialogCommands, string title, object viewModel)
-        {
-            Dialogs.Add(viewModel);
-            return null;
-        }
-
         private sealed class Notification : INotification
         {
             public Task<NotificationResult> ShowAsync() => Task.FromResult(NotificationResult.TimedOut);
@@ -151,6 +147,20 @@ namespace Firmware.Tests
             public void Hide()
             {
             }
+        }
+    
+    }
+
+    internal sealed class Dialog : IDialogService
+    {
+        private readonly Ui _ui;
+
+        public Dialog(Ui ui) => _ui = ui;
+
+        public UICommand ShowDialog(IEnumerable<UICommand> dialogCommands, string title, object viewModel)
+        {
+            _ui.Dialogs.Add(viewModel);
+            return null;
         }
     }
 }
