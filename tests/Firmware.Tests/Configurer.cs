@@ -64,6 +64,7 @@ namespace Firmware.Tests
         {
             Main = ViewModelSource.Create(() => new MainWindowViewModel());
             ((ISupportServices) Main).ServiceContainer.RegisterService(Ui);
+            ((ISupportServices) Main).ServiceContainer.RegisterService(new OpenFile(Ui));
             foreach (var key in new[] {"FirmwareDownloadDialogService", "FirmwareUpdateDialogService"})
                 ((ISupportServices) Main).ServiceContainer.RegisterService(key, new Dialog(Ui));
 
@@ -84,13 +85,17 @@ namespace Firmware.Tests
 
         /// <summary>
         /// The project's devices as the main view model shows them (ConvertDevicesToViewModel, less
-        /// the device's parameter tree view, a WPF view of the tree plug-in).
+        /// the device's parameter tree view, a WPF view of the tree plug-in, and so without the context
+        /// menu built with it).
         /// </summary>
         private void ShowDevices()
         {
             var viewModels = Main.Model.Project.Devices.Select(device => ViewModelSource.Create(() => new DeviceViewModel(device))).ToList();
             foreach (var viewModel in viewModels)
+            {
                 ((ISupportParentViewModel) viewModel).ParentViewModel = Main;
+                viewModel.DeviceContextMenu = new List<List<MenuButtonViewModel>>();
+            }
             typeof(MainWindowViewModel).GetProperty(nameof(MainWindowViewModel.DevicesWithoutGroup))
                 .SetValue(Main, new System.Collections.ObjectModel.ObservableCollection<DeviceViewModel>(viewModels));
         }
@@ -133,6 +138,9 @@ namespace Firmware.Tests
 
         public List<object> Dialogs { get; } = new List<object>();
 
+        /// <summary>The file the user picks in an open-file dialog; null cancels it.</summary>
+        public string PickedFile { get; set; }
+
         public INotification CreateCustomNotification(object viewModel)
         {
             lock (Notifications)
@@ -162,5 +170,22 @@ namespace Firmware.Tests
             _ui.Dialogs.Add(viewModel);
             return null;
         }
+    }
+
+    internal sealed class OpenFile : IOpenFileDialogService, IFileInfo
+    {
+        private readonly Ui _ui;
+
+        public OpenFile(Ui ui) => _ui = ui;
+
+        public string Filter { get; set; }
+
+        public IFileInfo File => this;
+
+        public string Name => System.IO.Path.GetFileName(_ui.PickedFile);
+
+        public string DirectoryName => System.IO.Path.GetDirectoryName(_ui.PickedFile);
+
+        public bool ShowDialog() => _ui.PickedFile != null;
     }
 }

@@ -63,7 +63,9 @@ namespace CommonMxCommunication
             typeof(IpAddressConverter),
             typeof(DecimalWithErrorCodeConveter<FloatModbusConveter>),
             typeof(CalibrationContainerService),
-            typeof(TypeSensorService)
+            typeof(TypeSensorService),
+            typeof(Services.FirmwareUpdateService),
+            typeof(Services.FirmwareAutoUpdateService)
         };
 
         private readonly ModbusMaster _master;

@@ -74,6 +74,7 @@ namespace ModbusDevice
                 return null;
             byte[] fileAnswer = null;
             AnswerFile(request, ref fileAnswer);
+            AnswerFirmware(request, ref fileAnswer);
             if (fileAnswer != null)
                 return fileAnswer.Length > 0 ? fileAnswer : null;
             var function = request[1];
@@ -125,6 +126,9 @@ namespace ModbusDevice
 
         /// <summary>Lets another file of this class answer requests of its own (file transfer); an empty answer means silence.</summary>
         partial void AnswerFile(byte[] request, ref byte[] answer);
+
+        /// <summary>Lets the Mx firmware transfer (MxFirmware.cs) answer the writes to its window.</summary>
+        partial void AnswerFirmware(byte[] request, ref byte[] answer);
 
         private bool Exists(string kind, ushort start, ushort count) =>
             count > 0 && Enumerable.Range(start, count).All(a => _tables[kind].ContainsKey((ushort) a));

@@ -11,6 +11,8 @@ using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.DeviceInfoClasses;
+using Configurer.CommonObjects.Services;
+using Configurer.CommonObjects.Services.FirmwareServices;
 using CalibrationUtilityTool.CommonObject.Services;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
@@ -35,7 +37,9 @@ namespace CommonMxCommunication.Communications
             
             _availableServices = new Dictionary<string, IDeviceService>
             {
-                {typeof(ICalibrationContainerService).Name, new CalibrationContainerService(this)}
+                {typeof(ICalibrationContainerService).Name, new CalibrationContainerService(this)},
+                {typeof(IFirmwareUpdateService).Name, new Services.FirmwareUpdateService(this)},
+                {typeof(IFirmwareAutoUpdateService).Name, new Services.FirmwareAutoUpdateService(this)}
             };
         }
 
