@@ -18,12 +18,17 @@ namespace Firmware.Tests
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Configurer).TypeHandle);
         }
 
-        /// <summary>A new, empty feed folder; the setting points at it.</summary>
+        /// <summary>
+        /// A new, empty feed folder, the setting pointed at it, and new folders for the firmware
+        /// downloaded from it.
+        /// </summary>
         public static string New()
         {
             var folder = Path.Combine(Configurer.Root, "Feed", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             typeof(Default).GetField(nameof(Default.FirmwarePackageRepositoryAddress)).SetValue(null, folder);
+            typeof(Default).GetField(nameof(Default.AutoDetectionFirmwareFilesPath)).SetValue(null, Path.Combine(folder, "Firmware", "AutoDetection"));
+            typeof(Default).GetField(nameof(Default.JalmenexFirmwareFilesPath)).SetValue(null, Path.Combine(folder, "Firmware", "Jalmenex"));
             return folder;
         }
 
@@ -31,9 +36,12 @@ namespace Firmware.Tests
         /// A package as the update server offers it: owned by the configurer, tagged with the
         /// protocol, holding version\name.owencfg (and the files it names) and any firmware file.
         /// </summary>
-        public static void Add(string feed, string tag, string title, Guid id, string version, string name, IDictionary<string, byte[]> files = null)
+        public static void Add(string feed, string tag, string title, Guid id, string version, string name, IDictionary<string, byte[]> files = null) =>
+            Add(feed, tag, title, id.ToString(), version, name, files);
+
+        public static void Add(string feed, string tag, string title, string id, string version, string name, IDictionary<string, byte[]> files = null)
         {
-            var builder = new PackageBuilder {Id = id.ToString(), Version = new SemanticVersion(version), Title = title, Description = name, Summary = name};
+            var builder = new PackageBuilder {Id = id, Version = new SemanticVersion(version), Title = title, Description = name, Summary = name};
             builder.Authors.Add("Jalmenex");
             builder.Owners.Add("FenleLix");
             builder.Tags.Add(tag);
@@ -46,7 +54,7 @@ namespace Firmware.Tests
                 builder.Files.Add(new PhysicalPackageFile {SourcePath = source, TargetPath = path});
             }
 
-            File(Path.Combine(version, name + ".owencfg"), Configuration(id, name, version));
+            File(Path.Combine(version, name + ".owencfg"), Configuration(Guid.TryParse(id, out var guid) ? guid : Guid.Empty, name, version));
             foreach (var file in files ?? new Dictionary<string, byte[]>())
                 File(file.Key.Contains("/") ? file.Key : Path.Combine(version, file.Key), file.Value);
             using (var stream = System.IO.File.Create(Path.Combine(feed, $"{id}.{version}.nupkg")))

@@ -13,7 +13,7 @@ using MxCommunicationTcp.InfrastructureLayer.Details;
 namespace Firmware.Tests
 {
     /// <summary>
-    /// An Mx device stand-in of its own per test on Modbus TCP at 127.0.0.1 (MX-210, firmware 1.04,
+    /// An Mx device stand-in of its own per test on Modbus TCP at 127.0.0.1 (MX-210, firmware 1.04 unless asked,
     /// root "Device" with "Measure" (Setpoint)), and the device read from it by the TCP plug-in as a
     /// search finds it.
     /// </summary>
@@ -21,7 +21,7 @@ namespace Firmware.Tests
     {
         private static int _nextPort = 16300;
 
-        public MxStandIn()
+        public MxStandIn(string version = "1.04")
         {
             Port = _nextPort++;
             var folder = Path.Combine(Configurer.Root, "Devices", Port.ToString());
@@ -30,7 +30,7 @@ namespace Firmware.Tests
             image.Folder(0x0100, "Device", () => image.Folder(0x0301, "Measure", () => image.Parameter(ValueTypes.Float, 4, "Setpoint", 0x20)));
             File.WriteAllBytes(Path.Combine(folder, "program.bin"), CryptoHelper.Encrypt(image.Program(0x0301), ""));
             File.WriteAllLines(Path.Combine(folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804"});
-            File.WriteAllLines(Path.Combine(folder, "device.mx"), new[] {"name MX-210", "version 1.04", "factory " + (1234500 + Port), "protocol 4", "program program.bin"});
+            File.WriteAllLines(Path.Combine(folder, "device.mx"), new[] {"name MX-210", "version " + version, "factory " + (1234500 + Port), "protocol 4", "program program.bin"});
             Device = new ModbusDeviceStandIn(Path.Combine(folder, "registers.txt"));
             Device.LoadMx(Path.Combine(folder, "device.mx"));
             Device.StartTcp(Port);

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using CommonMxCommunication.Communications;
 using DevExpress.Mvvm;
@@ -16,14 +18,16 @@ namespace Firmware.Tests
     {
         /// <summary>
         /// The ribbon's update button on the selected, online devices opens the update wizard; the
-        /// wizard's steps are driven as their views drive them.
+        /// wizard's steps are driven as their views drive them (its views are not written).
         /// </summary>
         private static async Task<FirmwareUpdaterViewModel> OpenWizard(Configurer configurer)
         {
             var main = configurer.Main;
             foreach (var device in main.DevicesWithoutGroup)
                 await device.CheckIsOnline();
-            main.SelectedDevices = new ObservableCollection<DeviceViewModel>(main.DevicesWithoutGroup);
+            // The selection as the device list sets it, less the main region's view that its change
+            // handler builds for the selected devices (a WPF view of their trees).
+            Configurer.Set(main, "<SelectedDevices>k__BackingField", new ObservableCollection<DeviceViewModel>(main.DevicesWithoutGroup));
             var button = main.ServicesDeviceItems.Single(item => item.Title == Resources.UpdateDeviceTxt);
             Assert.True(button.Command.CanExecute(null));
             await ((AsyncCommand) button.Command).ExecuteAsync();
@@ -65,6 +69,77 @@ namespace Firmware.Tests
                 Assert.True(updated.IsUpdatingSuccess, updated.UpdatingResult);
                 Assert.Equal(File.ReadAllBytes(configurer.Ui.PickedFile), standIn.Device.Firmware);
                 Assert.Equal("1.05", await Version(standIn));
+            }
+        }
+    
+        /// <summary>
+        /// After the project loads (its devices checked online), the main view model asks each
+        /// device's auto-update service for a newer package on the feed.
+        /// </summary>
+        private static async Task ProjectLoaded(Configurer configurer)
+        {
+            foreach (var device in configurer.Main.DevicesWithoutGroup)
+                await device.CheckIsOnline();
+            typeof(MainWindowViewModel).GetMethod("UpdateAvailableFirmware", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null)
+                .Invoke(configurer.Main, null);
+            await Configurer.Until(() => configurer.Ui.Notifications.Any());
+        }
+
+        private static string FirmwarePackage(string version)
+        {
+            var feed = Feed.New();
+            Feed.Add(feed, "AutoDetection", "ModulesAI", "MX-210", version, "MX-210 v" + version,
+                new Dictionary<string, byte[]> {["mx210.fw"] = File.ReadAllBytes(MxStandIn.FirmwareFile(version))});
+            return feed;
+        }
+
+        /// <summary>
+        /// J37 after a project loads: the device on 1.04 is found to need the feed's 1.05 and is
+        /// notified, the device already on 1.05 is not.
+        /// </summary>
+        [Fact]
+        public async Task NewFirmwareForAProjectDeviceIsNotifiedAndNoneForACurrentOne()
+        {
+            FirmwarePackage("1.05");
+            using (var old = new MxStandIn())
+            using (var current = new MxStandIn("1.05"))
+            {
+                var configurer = new Configurer(await old.Read(), await current.Read());
+                await ProjectLoaded(configurer);
+
+                var main = configurer.Main;
+                var toDownload = Assert.Single(main.DevicesToDownload);
+                Assert.Same(main.DevicesWithoutGroup[0], toDownload);
+                Assert.Equal("1.05", toDownload.PackageToDownload.Version.ToString());
+                Assert.Null(main.DevicesWithoutGroup[1].PackageToDownload);
+                Assert.Equal(Resources.FirmwareAutoUpdate_NewDeviceText + Environment.NewLine + "- MX-210" + Environment.NewLine,
+                    Assert.Single(configurer.Ui.Notifications).Message);
+            }
+        }
+
+        /// <summary>
+        /// J20: two selected devices on 1.04 with 1.05 on the feed: the wizard offers the newest
+        /// version, downloads it and flashes both; both report 1.05.
+        /// </summary>
+        [Fact]
+        public async Task TwoSelectedDevicesAreUpdatedToTheNewestVersion()
+        {
+            FirmwarePackage("1.05");
+            using (var first = new MxStandIn())
+            using (var second = new MxStandIn())
+            {
+                var configurer = new Configurer(await first.Read(), await second.Read());
+                await ProjectLoaded(configurer);
+                var wizard = await OpenWizard(configurer);
+                var selection = (FirmwareSelectionViewModel) wizard.FirmwareUpdateContentControl;
+                Assert.True(selection.IsHighestVersion);
+
+                await selection.SelectFirmware();
+                var progress = await Flash(wizard);
+
+                Assert.All(progress.DevicesInUpdate, device => Assert.True(device.IsUpdatingSuccess, device.UpdatingResult + " " + device.TextOnError));
+                Assert.Equal("1.05", await Version(first));
+                Assert.Equal("1.05", await Version(second));
             }
         }
     }

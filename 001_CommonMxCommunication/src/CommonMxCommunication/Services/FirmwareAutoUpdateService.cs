@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -57,25 +58,29 @@ namespace CommonMxCommunication.Services
 
         public Task<IPackage> GetPackageToUpdate(Device device)
         {
-            return Task.Run<IPackage>(() =>
-            {
-                var root = Jalmenex.Configuration.Default.AutoDetectionFirmwareFilesPath;
-                if (!Directory.Exists(root))
-                    return null;
-                var newest = Directory.GetDirectories(root)
-                    .Select(title => Path.Combine(title, Communication.Dev ?? string.Empty))
-                    .Where(Directory.Exists)
-                    .SelectMany(Directory.GetDirectories)
-                    .SelectMany(folder => Directory.GetFiles(folder, "*.nupkg"))
-                    .Select(file => new LocalPackage(file)
-                    {
-                        PackagePath = Directory.GetFiles(Path.GetDirectoryName(file)).FirstOrDefault(path => path.EndsWith(FirmwareFileExtension))
-                    })
-                    .Where(package => package.PackagePath != null && IsNewer(package.Version, Communication.Ver))
-                    .OrderByDescending(package => package.Version)
-                    .FirstOrDefault();
-                return newest;
-            });
+            return Task.Run<IPackage>(() => Downloaded(Communication.Dev)
+                .Where(package => IsNewer(package.Version, Communication.Ver))
+                .OrderByDescending(package => package.Version)
+                .FirstOrDefault());
+        }
+
+        /// <summary>The packages of a device downloaded into the firmware folder, with their firmware files.</summary>
+        public static IEnumerable<LocalPackage> Downloaded(string deviceName)
+        {
+            var root = Jalmenex.Configuration.Default.AutoDetectionFirmwareFilesPath;
+            if (!Directory.Exists(root) || string.IsNullOrEmpty(deviceName))
+                return Enumerable.Empty<LocalPackage>();
+            return Directory.GetDirectories(root)
+                .Select(title => Path.Combine(title, deviceName))
+                .Where(Directory.Exists)
+                .SelectMany(Directory.GetDirectories)
+                .SelectMany(folder => Directory.GetFiles(folder, "*.nupkg"))
+                .Select(file => new LocalPackage(file)
+                {
+                    PackagePath = Directory.GetFiles(Path.GetDirectoryName(file)).FirstOrDefault(path => path.EndsWith(FirmwareFileExtension))
+                })
+                .Where(package => package.PackagePath != null)
+                .ToList();
         }
 
         public Task<DeviceInfoData> GetDeviceInfo(Device device)

@@ -46,7 +46,19 @@ namespace CommonMxCommunication.Services
 
         public IFirmwareFileUpdate FileFirmwareUpdate => _fileFirmwareUpdate ?? (_fileFirmwareUpdate = new FirmwareFileUpdate());
 
-        public IFirmwareContentUpdate ContentFirmwareUpdate => _contentFirmwareUpdate ?? (_contentFirmwareUpdate = new FirmwareContentUpdateLocal(null));
+        /// <summary>The firmware downloaded for this device, by version, as the firmware folder holds it now.</summary>
+        public IFirmwareContentUpdate ContentFirmwareUpdate
+        {
+            get
+            {
+                var content = _contentFirmwareUpdate ?? (_contentFirmwareUpdate = new FirmwareContentUpdateLocal(null));
+                foreach (var version in FirmwareAutoUpdateService.Downloaded(Communication.Dev).GroupBy(package => package.Version.ToString()))
+                    if (!content.FirmwaresDict.ContainsKey(version.Key))
+                        content.FirmwaresDict[version.Key] = version
+                            .Select(package => (IFirmwareContent) new FirmwareContentFile(package.Title ?? package.Id, package.PackagePath, true)).ToList();
+                return content;
+            }
+        }
 
         public bool IsUpdateProgressReportable => true;
 
@@ -58,7 +70,7 @@ namespace CommonMxCommunication.Services
 
         public async Task<bool> UpdateFirmware(UpdateType updateType, IProgress<int> progress = null)
         {
-            var path = updateType == UpdateType.FromFile ? FileFirmwareUpdate.FilePath : (ContentFirmwareUpdate.SelectedFirmware as IFirmwareFile)?.Path;
+            var path = updateType == UpdateType.FromFile ? FileFirmwareUpdate.FilePath : (ContentFirmwareUpdate.SelectedFirmware as FirmwareContentFile)?.Path;
             if (string.IsNullOrEmpty(path) || !File.Exists(path))
                 return false;
 
@@ -94,11 +106,5 @@ namespace CommonMxCommunication.Services
 
             public string FilePath { get; set; }
         }
-    }
-
-    /// <summary>A firmware content entry that is a file on this computer.</summary>
-    public interface IFirmwareFile : IFirmwareContent
-    {
-        string Path { get; }
     }
 }

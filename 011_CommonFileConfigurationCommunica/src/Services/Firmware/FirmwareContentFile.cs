@@ -1,23 +1,12 @@
-using Configurer.CommonObjects.Services.FirmwareServices;
-
 namespace CommonFileConfigurationCommunication.Services.Firmware
 {
     /// <summary>
-    /// Firmware file on this computer.
+    /// Firmware file on this computer, as for Mx devices.
     /// </summary>
-    public class FirmwareContentFile : IFirmwareContent
+    public class FirmwareContentFile : CommonMxCommunication.Services.FirmwareContentFile
     {
-        public FirmwareContentFile(string title, string path, bool isChecked)
+        public FirmwareContentFile(string title, string path, bool isChecked) : base(title, path, isChecked)
         {
-            Title = title;
-            Path = path;
-            IsChecked = isChecked;
         }
-
-        public string Title { get; }
-
-        public string Path { get; }
-
-        public bool IsChecked { get; }
     }
 }
