@@ -142,5 +142,38 @@ namespace Firmware.Tests
                 Assert.Equal("1.05", await Version(second));
             }
         }
+    
+        /// <summary>
+        /// J23: a device whose firmware was changed behind the project (1.04 recorded, 1.03 running)
+        /// is in conflict; the conflict popup's default choice, flashing, opens the wizard on it with
+        /// the newest firmware downloaded for it (1.04) selected; after the flash the device is
+        /// online and no longer in conflict.
+        /// </summary>
+        [Fact]
+        public async Task AConflictIsResolvedByFlashingTheDownloadedFirmware()
+        {
+            var feed = FirmwarePackage("1.04");
+            new CommonFileConfigurationCommunication.Services.Firmware.FirmwareAutoDownloader()
+                .DownloadAutoDetectionPackages(NuGet.PackageRepositoryFactory.Default.CreateRepository(feed).GetPackages().ToList());
+            using (var standIn = new MxStandIn())
+            {
+                var configurer = new Configurer(await standIn.Read());
+                standIn.Device.SetMxString(0xF010, "1.03");
+                var main = configurer.Main;
+                var device = main.DevicesWithoutGroup.Single();
+                Assert.False(await device.CheckIsOnline());
+                Assert.True(device.IsConflicted);
+                Configurer.Set(main, "<SelectedDevices>k__BackingField", new ObservableCollection<DeviceViewModel> {device});
+                main.IsConflictPopupOpen = true;
+
+                await ((AsyncCommand) main.ConflictPopupOkCommand).ExecuteAsync();
+                var progress = await Flash((FirmwareUpdaterViewModel) Assert.Single(configurer.Ui.Dialogs));
+
+                Assert.True(Assert.Single(progress.DevicesInUpdate).IsUpdatingSuccess);
+                Assert.Equal(File.ReadAllBytes(MxStandIn.FirmwareFile("1.04")), standIn.Device.Firmware);
+                Assert.True(await device.CheckIsOnline());
+                Assert.False(device.IsConflicted);
+            }
+        }
     }
 }
