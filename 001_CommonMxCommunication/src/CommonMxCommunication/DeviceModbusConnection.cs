@@ -70,7 +70,9 @@ namespace CommonMxCommunication
             typeof(Services.MxCalibrationService),
             typeof(Services.MxUniversalGatewayService),
             typeof(Services.MxSnifferService),
-            typeof(Services.MxReadWriteService)
+            typeof(Services.MxReadWriteService),
+            typeof(Services.FirmwareUpdateService),
+            typeof(Services.FirmwareAutoUpdateService)
         };
 
         private readonly ModbusMaster _master;
