@@ -28,6 +28,9 @@ using Device = Configurer.CommonObjects.ProjectClasses.Device;
 using Configurer.CommonObjects.ValueTypes;
 using Jalmenex.CommonConfiguration.Communications;
 using Modbus.Device;
+using MxCommunicationRS.Communications;
+using MxCommunicationTcp;
+using MxCommunicationTcp.InfrastructureLayer.Details;
 using Xunit;
 using Enum = Configurer.CommonObjects.ValueTypes.Enum;
 
@@ -42,16 +45,20 @@ namespace Mx.Tests
             _lines = lines;
         }
 
-        private static Task<Device> ReadDevice(TcpMxCommunication communication, string password = "") =>
-            communication.RereadDevice(password, CancellationToken.None);
+        /// <summary>The device as the TCP plug-in finds it at 127.0.0.1 (its read path), with its communication.</summary>
+        private static Task<Device> ReadDevice(string password = "") =>
+            new ReadConfigurationService().ReadConfigurationAsync(IPAddress.Loopback, MxLines.TcpPort, 1, password, CancellationToken.None);
+
+        private static async Task<MxTcpDeviceCommunication> FoundCommunication() =>
+            (MxTcpDeviceCommunication) (await ReadDevice()).DeviceCommunication;
 
         private static Parameter Find(Device device, string name) => device.AllDeviceParameters.Single(p => p.Name == name);
 
         [Fact]
         public async Task ReadsDeviceIntoTreeWithFoldersTypesAndDefaults()
         {
-            var communication = new TcpMxCommunication(MxLines.TcpPort);
-            var device = await ReadDevice(communication);
+            var device = await ReadDevice();
+            var communication = (MxTcpDeviceCommunication) device.DeviceCommunication;
 
             Assert.Equal("MX-210", device.DeviceName);
             Assert.Same(device, communication.CurrentDevice);
@@ -77,8 +84,8 @@ namespace Mx.Tests
         [Fact]
         public async Task ReadsValuesAndWritesThemToTheDeviceRegisters()
         {
-            var communication = new TcpMxCommunication(MxLines.TcpPort);
-            var device = await ReadDevice(communication);
+            var device = await ReadDevice();
+            var communication = (MxTcpDeviceCommunication) device.DeviceCommunication;
             var names = new[] {"Address", "Name", "Setpoint", "Gain", "Offset", "Sensor", "Temperature"};
 
             var read = await communication.UpdateParameters(names.Select(n => Find(device, n)));
@@ -109,7 +116,7 @@ namespace Mx.Tests
         [Fact]
         public async Task WriteToAMissingRegisterFailsOnlyThatParameter()
         {
-            var communication = new TcpMxCommunication(MxLines.TcpPort);
+            var communication = await FoundCommunication();
             Parameter Unsigned(string name, ushort register) => new Parameter(name, ElementType.Unsigned,
                 new ParameterCommunication(0, Guid.Empty, register, 2, ValueTypes.Unsigned, new UnsignedModbusConverter(2)), 5UL);
             var missing = Unsigned("Missing", 0x40);
@@ -125,8 +132,7 @@ namespace Mx.Tests
         [Fact]
         public async Task OnlineCheckKnowsTheSameDeviceAndAnswersMismatchForAnotherImage()
         {
-            var communication = new TcpMxCommunication(MxLines.TcpPort);
-            await ReadDevice(communication);
+            var communication = await FoundCommunication();
             try
             {
                 Assert.Equal(DeviceOnlineStatus.Online, await communication.CheckIsOnline());
@@ -135,7 +141,7 @@ namespace Mx.Tests
                 _lines.Device.SetMxProgram(CryptoHelper.Encrypt(MxLines.Image("Other").Program(0x0301), ""));
                 Assert.Equal(DeviceOnlineStatus.OnlineTreeMismatch, await communication.CheckIsOnline());
 
-                Assert.Equal(DeviceOnlineStatus.Offline, await new TcpMxCommunication(15011).CheckIsOnline());
+                Assert.Equal(DeviceOnlineStatus.Offline, await new MxTcpDeviceCommunication("127.0.0.1", "15011").CheckIsOnline());
             }
             finally
             {
@@ -149,9 +155,17 @@ namespace Mx.Tests
         {
             var map = new DeviceMapSerializer(new[] {0x0301, 0x0999}, null,
                 new Dictionary<int, SensRangeInf> {{5, new SensRangeInf(0x24, new[] {0, 2})}});
-            var communication = new TcpMxCommunication(MxLines.TcpPort, new DeviceCommunicationExtension(map));
-
-            await ReadDevice(communication);
+            // The device map goes to the Mx core's reader beside the TCP plug-in's communication.
+            var communication = new MxTcpDeviceCommunication("127.0.0.1", MxLines.TcpPort.ToString(), "", null);
+            try
+            {
+                await new DeviceModbusConnection(await communication.GetModbusMaster(), 1, new DeviceCommunicationExtension(map))
+                    .ReadConfigurationAsync(communication, "", CancellationToken.None);
+            }
+            finally
+            {
+                communication.ReleaseModbusMaster();
+            }
 
             var containers = communication.GetService<ICalibrationContainerService>().Containers;
             Assert.Equal(new[] {0x0301}, containers.Keys);
@@ -163,8 +177,7 @@ namespace Mx.Tests
         [Fact]
         public async Task WrongPasswordAndCorruptImageComeBackAsErrors()
         {
-            var communication = new TcpMxCommunication(MxLines.TcpPort);
-            await Assert.ThrowsAsync<CryptographicException>(() => ReadDevice(communication, "secret"));
+            await Assert.ThrowsAsync<CryptographicException>(() => ReadDevice("secret"));
 
             var program = MxLines.Image().Program(0x0301);
             program[program.Length - 1] ^= 0x55;
@@ -184,7 +197,7 @@ namespace Mx.Tests
                 var master = ModbusSerialMaster.CreateRtu(connection.Transport);
                 master.Transport.ReadTimeout = master.Transport.WriteTimeout = DeviceModbusConnection.ModbusReadTimeout;
                 var device = await new DeviceModbusConnection(master, 1)
-                    .ReadConfigurationAsync(new TcpMxCommunication(MxLines.TcpPort), "", CancellationToken.None);
+                    .ReadConfigurationAsync(new MxRsDeviceCommunication("1", 9600, Parity.None, 8, StopBits.One, _lines.MasterPort), "", CancellationToken.None);
 
                 Assert.Equal(new[] {"Network", "Measure"}, device.RootParameterCatalogue.SubCatalogues.Select(c => c.Name));
                 Assert.Equal(12.5m, Find(device, "Setpoint").Value);
@@ -283,7 +296,7 @@ namespace Mx.Tests
             Assert.Equal(2, communication.WordsLength);
             Assert.IsType<DecimalWithErrorCodeConveter<FloatModbusConveter>>(communication.Converter);
 
-            var written = await new TcpMxCommunication(MxLines.TcpPort).WriteParameters(new[] {parameter});
+            var written = await (await FoundCommunication()).WriteParameters(new[] {parameter});
             Assert.Equal(ReadWriteStatus.Success, written.Status);
             Assert.Equal(BitConverter.ToUInt16(BitConverter.GetBytes(1.5f), 2), _lines.Device.Value("holding", 0x31));
 
