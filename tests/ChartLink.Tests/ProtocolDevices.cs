@@ -19,7 +19,7 @@ using Configurer.CommonObjects.Services;
 using Jalmenex.CommonConfiguration;
 using Jalmenex.CommonConfiguration.Communications;
 using Jalmenex.CommonConfiguration.TreeNodes;
-using Modbus.Device;
+using MxCommunicationRS.Communications;
 using Node = Jalmenex.CommonConfiguration.TreeNodes.Node;
 using OwenioNet.Types;
 using Attribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
@@ -100,43 +100,7 @@ namespace ChartLink.Tests
             var converter = ModbusConverterFactory.GetConverter(ElementType.Float, 4, ElementDesiredView.FloatWithErrorCode, ErrorCodeStringCollection.Strings);
             var communication = new ParameterCommunication(0, Guid.NewGuid(), 0x30, 4, ValueTypes.Float, converter);
             root.Parameters.Add(new Parameter("Temperature", ElementType.Float, communication, 21.5m, root));
-            return new Device(root, new SerialMxLink(5, "/tmp/issue14/mx"), "MX-210");
+            return new Device(root, new MxRsDeviceCommunication("5", 115200, Parity.None, 8, StopBits.One, "/tmp/issue14/mx"), "MX-210");
         }
-    }
-
-    /// <summary>
-    /// The serial link an Mx protocol plug-in (the RS plug-in) hands to the Mx core; the chart only
-    /// asks it for its settings.
-    /// </summary>
-    internal sealed class SerialMxLink : MxDeviceCommunication
-    {
-        private readonly string _port;
-
-        public SerialMxLink(byte address, string port) : base(address, port)
-        {
-            _port = port;
-        }
-
-        public override ICommunicationSettings GetCommunicationSettings() => new SerialCommunicationSettings
-        {
-            Address = ModbusAddress.ToString(), BaudRate = 115200, DataBits = 8, Parity = Parity.None, StopBits = StopBits.One, Port = _port
-        };
-
-        public override Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters) => throw new NotSupportedException();
-        public override Task<Dictionary<Parameter, object>> ReadParametersValues(IEnumerable<Parameter> parameters) => throw new NotSupportedException();
-        public override Task<Device> RereadDevice(string password, CancellationToken cancellationToken) => throw new NotSupportedException();
-        public override Task<ReadWriteResult> UpdateParameters(IEnumerable<Parameter> parameters) => throw new NotSupportedException();
-        public override Task<ReadWriteResult> WriteAttributes(IEnumerable<Attribute> attributes, IEnumerable<Parameter> parameters) => throw new NotSupportedException();
-        public override Task<ReadWriteResult> UpdateAttributes(IEnumerable<Attribute> attributes, IEnumerable<Parameter> parameters) => throw new NotSupportedException();
-        public override Task<Dictionary<Attribute, object>> ReadAttributesValues(IEnumerable<Attribute> attributes, IEnumerable<Parameter> parameters) => throw new NotSupportedException();
-        public override Task<bool> Ping(CancellationToken cancellationToken) => throw new NotSupportedException();
-        public override Task LockConnection() => throw new NotSupportedException();
-        public override void ReleaseConnection() => throw new NotSupportedException();
-        public override Task WriteDataAsync(byte[] message) => throw new NotSupportedException();
-        public override Task<byte[]> ReadDataAsync() => throw new NotSupportedException();
-        public override Task<byte[]> ReadDataAsync(int count) => throw new NotSupportedException();
-        public override Task<ModbusMaster> GetModbusMaster() => throw new NotSupportedException();
-        public override void ReleaseModbusMaster() => throw new NotSupportedException();
-        protected override MxDeviceCommunication CopyBaseCommunication() => new SerialMxLink(ModbusAddress, _port);
     }
 }
