@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using Adjustment.CommunicationManager;
+using Adjustment.CommonCommunication.Communications;
 using Adjustment.ModbusConfigurations.Communications;
 using Adjustment.ModbusConfigurations.Converters;
 using Configurer.CommonObjects.CommunicationClasses;
@@ -19,7 +18,6 @@ using Configurer.CommonObjects.ProjectClasses;
 using FenleLix.Classes;
 using FenleLix.Factories;
 using FenleLix.ViewModels.TreeViewModels;
-using Modbus.Device;
 using ModbusDevice;
 using PluginsCommonAccessLibrary;
 using WatchCommonAccessLibrary;
@@ -33,7 +31,8 @@ namespace TreeWatch.Tests
     /// <summary>
     /// What the configurer (013, not built yet) and a Modbus protocol plug-in hand to the tree and
     /// watch plug-ins: devices of 017's model whose parameters are read and written by 002's Modbus
-    /// communications over the NModbus master, against the Modbus device stand-in on 127.0.0.1.
+    /// communications through 026's Modbus TCP device communication, against the Modbus device
+    /// stand-in on 127.0.0.1.
     /// </summary>
     internal static class Host
     {
@@ -55,7 +54,7 @@ namespace TreeWatch.Tests
             {
                 network.Parameters.Add(Holding("Extra", 13, network, null));
             }
-            return new Device(root, new ModbusTcpLink(port, standIn.UnitId), "TRM");
+            return new Device(root, new DeviceModbusTcpCommunication(IPAddress.Loopback, port, new Dictionary<string, IDeviceService>()), "TRM");
         }
 
         private static Parameter Holding(string name, ushort address, ParameterCatalogue parent, IValidator validator, params Attribute[] attributes) =>
@@ -91,90 +90,6 @@ namespace TreeWatch.Tests
             }
             return new ParameterCatalogueViewModel(catalogue, factory, children);
         }
-    }
-
-    /// <summary>
-    /// A Modbus TCP device link as a protocol plug-in hands it to a device: each parameter is read
-    /// and written through its 002 communication, over a pooled connection (030).
-    /// </summary>
-    internal sealed class ModbusTcpLink : IDeviceCommunication
-    {
-        private readonly int _port;
-        private readonly byte _unit;
-
-        public ModbusTcpLink(int port, byte unit)
-        {
-            _port = port;
-            _unit = unit;
-        }
-
-        public List<DateTime> Reads { get; } = new List<DateTime>();
-
-        public string ProtocolName => "Modbus TCP";
-        public string Address => _unit.ToString();
-        public string Version => "1";
-        public string IdentityHash => "";
-        public string AdditionalInfo => "";
-        public Device CurrentDevice { get; set; }
-        public Bitmap OnlineImage { get; set; }
-        public Bitmap OfflineImage { get; set; }
-
-        public ICommunicationSettings GetCommunicationSettings() => null;
-        public Task<DeviceOnlineStatus> CheckIsOnline() => Task.FromResult(DeviceOnlineStatus.Online);
-        public Task<DeviceOnlineStatus> CheckIsAutoDetected() => CheckIsOnline();
-
-        public async Task<ReadWriteResult> UpdateParameters(IEnumerable<Parameter> parameters)
-        {
-            lock (Reads)
-            {
-                Reads.Add(DateTime.UtcNow);
-            }
-            var list = parameters.ToList();
-            await OverMaster(async master =>
-            {
-                foreach (var parameter in list)
-                {
-                    var communication = (ModbusParameterCommunication)parameter.CommunicationParameters;
-                    parameter.UpdateValueFromDevice(await communication.ReadData(master, _unit, parameter.Value));
-                }
-            });
-            return new ReadWriteResult(list);
-        }
-
-        public async Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters)
-        {
-            var list = parameters.ToList();
-            await OverMaster(async master =>
-            {
-                foreach (var parameter in list)
-                {
-                    await ((ModbusParameterCommunication)parameter.CommunicationParameters).WriteData(master, _unit, parameter.Value);
-                }
-            });
-            return new ReadWriteResult(list);
-        }
-
-        private async Task OverMaster(Func<ModbusMaster, Task> action)
-        {
-            var connection = await CommunicationPool.GetTcpConnection(IPAddress.Loopback, _port);
-            try
-            {
-                await action(ModbusIpMaster.CreateIp(connection.Transport));
-            }
-            finally
-            {
-                CommunicationPool.ReleaseConnection(connection);
-            }
-        }
-
-        public Task<Dictionary<Parameter, object>> ReadParametersValues(IEnumerable<Parameter> parameters) => throw new NotSupportedException();
-        public Task<ReadWriteResult> WriteAttributes(IEnumerable<Attribute> attributes, IEnumerable<Parameter> parameters) => throw new NotSupportedException();
-        public Task<ReadWriteResult> UpdateAttributes(IEnumerable<Attribute> attributes, IEnumerable<Parameter> parameters) => throw new NotSupportedException();
-        public Task<Dictionary<Attribute, object>> ReadAttributesValues(IEnumerable<Attribute> attributes, IEnumerable<Parameter> parameters) => throw new NotSupportedException();
-        public Task<Device> RereadDevice(string password, CancellationToken cancellationToken) => throw new NotSupportedException();
-        public Task<bool> Ping(CancellationToken cancellationToken) => Task.FromResult(true);
-        public T GetService<T>() where T : class => null;
-        public IDictionary<string, IDeviceService> GetServices() => new Dictionary<string, IDeviceService>();
     }
 
     /// <summary>

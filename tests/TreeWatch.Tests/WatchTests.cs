@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Threading;
@@ -44,7 +45,8 @@ namespace TreeWatch.Tests
             using (standIn)
             {
                 var device = Host.NewDevice(standIn, port);
-                var link = (ModbusTcpLink)device.DeviceCommunication;
+                // Each watch cycle reads Setpoint (holding 10) once.
+                List<DateTime> Reads() => standIn.Requests.Where(request => request.Reads(10)).Select(request => request.Time).ToList();
                 var communication = new HostWatchCommunication(device);
                 var setpoint = Watch(device, "Setpoint", communication, "TRM Address: 1");
                 var mode = Watch(device, "Mode", communication, "TRM Address: 1");
@@ -53,15 +55,15 @@ namespace TreeWatch.Tests
 
                 watch.Add(new IWatchable[] { setpoint, mode, setpoint });
                 watch.StartWatch();
-                Assert.True(SpinWait.SpinUntil(() => link.Reads.Count >= 3, 10000));
+                Assert.True(SpinWait.SpinUntil(() => Reads().Count >= 3, 10000));
                 watch.PauseWatch();
                 await Task.Delay(400);
-                var reads = link.Reads.ToList();
+                var reads = Reads();
                 await Task.Delay(700);
 
                 Assert.Equal(2, watch.Rows.Count);
                 Assert.All(reads.Zip(reads.Skip(1), (a, b) => b - a), gap => Assert.True(gap.TotalMilliseconds >= 280));
-                Assert.Equal(reads.Count, link.Reads.Count);
+                Assert.Equal(reads.Count, Reads().Count);
                 Assert.Equal(120UL, setpoint.Value.ModelValue);
                 Assert.Equal(1UL, mode.Value.ModelValue);
 

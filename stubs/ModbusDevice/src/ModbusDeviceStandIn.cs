@@ -72,6 +72,7 @@ namespace ModbusDevice
         {
             if (request[0] != UnitId)
                 return null;
+            LogRequest(request);
             byte[] fileAnswer = null;
             AnswerFile(request, ref fileAnswer);
             if (fileAnswer != null)
@@ -125,6 +126,9 @@ namespace ModbusDevice
 
         /// <summary>Lets another file of this class answer requests of its own (file transfer); an empty answer means silence.</summary>
         partial void AnswerFile(byte[] request, ref byte[] answer);
+
+        /// <summary>Lets another file of this class record each request for this unit.</summary>
+        partial void LogRequest(byte[] request);
 
         private bool Exists(string kind, ushort start, ushort count) =>
             count > 0 && Enumerable.Range(start, count).All(a => _tables[kind].ContainsKey((ushort) a));
