@@ -29,10 +29,9 @@ using Attribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
 namespace TreeWatch.Tests
 {
     /// <summary>
-    /// What the configurer (013, not built yet) and a Modbus protocol plug-in hand to the tree and
-    /// watch plug-ins: devices of 017's model whose parameters are read and written by 002's Modbus
-    /// communications through 026's Modbus TCP device communication, against the Modbus device
-    /// stand-in on 127.0.0.1.
+    /// What the configurer and a Modbus protocol plug-in hand to the tree and watch plug-ins: devices
+    /// of 017's model whose parameters are read and written by 002's Modbus communications through
+    /// 026's Modbus TCP device communication, against the Modbus device stand-in on 127.0.0.1.
     /// </summary>
     internal static class Host
     {
@@ -94,8 +93,9 @@ namespace TreeWatch.Tests
 
     /// <summary>
     /// The configurer's watch communication of one device (013 WatchCommunication) as the host hands
-    /// it to the watch: its own class posts errors through the WPF dispatcher, which does not load
-    /// under Mono, so this one does the same reads and writes without it.
+    /// it to the watch. 013's own class reads under Mono, but its Write posts notifications through
+    /// Dispatcher.Invoke<T>(Func<T>), which Mono's WindowsBase lacks: Write fails with
+    /// MissingMethodException before it runs. This one does the same reads and writes without it.
     /// </summary>
     internal sealed class HostWatchCommunication : IWatchableCommunication
     {
