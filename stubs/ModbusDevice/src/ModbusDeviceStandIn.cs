@@ -74,6 +74,7 @@ namespace ModbusDevice
                 return null;
             byte[] fileAnswer = null;
             AnswerFile(request, ref fileAnswer);
+            AnswerFirmware(request, ref fileAnswer);
             if (fileAnswer != null)
                 return fileAnswer.Length > 0 ? fileAnswer : null;
             var function = request[1];
@@ -126,6 +127,9 @@ namespace ModbusDevice
         /// <summary>Lets another file of this class answer requests of its own (file transfer); an empty answer means silence.</summary>
         partial void AnswerFile(byte[] request, ref byte[] answer);
 
+        /// <summary>Lets the Mx firmware transfer (MxFirmware.cs) answer the writes to its window.</summary>
+        partial void AnswerFirmware(byte[] request, ref byte[] answer);
+
         private bool Exists(string kind, ushort start, ushort count) =>
             count > 0 && Enumerable.Range(start, count).All(a => _tables[kind].ContainsKey((ushort) a));
 
@@ -145,6 +149,7 @@ namespace ModbusDevice
                 var header = ReadExactly(stream, 6);
                 var request = ReadExactly(stream, (header[4] << 8) | header[5]);
                 var answer = Answer(request);
+                Intercept(stream, request, answer);
                 if (answer == null)
                     continue;
                 var reply = header.Take(4).Concat(Bytes((ushort) answer.Length)).Concat(answer).ToArray();
@@ -184,6 +189,12 @@ namespace ModbusDevice
                     continue;
                 }
 
+                if (SnifferPacket(port, frame))
+                {
+                    frame.Clear();
+                    continue;
+                }
+
                 var length = RtuRequestLength(frame);
                 if (frame.Count < length)
                     continue;
@@ -196,10 +207,12 @@ namespace ModbusDevice
         private void Reply(SerialPort port, byte[] request)
         {
             var answer = Answer(request);
+            Intercept(port, request, answer);
             if (answer == null)
                 return;
             var bytes = answer.Concat(Crc(answer)).ToArray();
-            port.Write(bytes, 0, bytes.Length);
+            lock (port)
+                port.Write(bytes, 0, bytes.Length);
         }
 
         /// <summary>Length of an RTU request with its CRC, once enough of it has arrived; int.MaxValue while unknown.</summary>

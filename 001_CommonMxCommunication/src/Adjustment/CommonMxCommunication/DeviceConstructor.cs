@@ -11,6 +11,8 @@ using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.DeviceInfoClasses;
+using Configurer.CommonObjects.Interfaces;
+using Configurer.CommonObjects.Options;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
 using CommonMxCommunication.Communications;
@@ -112,7 +114,33 @@ namespace CommonMxCommunication
                 result.Parameters.Add(CreateParameter(n, index, result));
                 index++;
             }
+            foreach (var (parameter, options) in result.Parameters.Zip(ContainerOptions(node, result.Parameters.Count), (p, o) => (p, o)))
+            {
+                foreach (var option in options)
+                    ((ICollection<IOption>) parameter.Options).Add(option);
+            }
             return result;
+        }
+
+        /// <summary>
+        /// The archive container (0x9Fxx) holds the archive period, file count and file volume, then
+        /// the archived parameters; the universal gateway container (0xA0xx) holds the gateway mode,
+        /// then the routing table records (0 to the routes count). Their parameters carry, by
+        /// position, the options the configurer finds them by.
+        /// </summary>
+        private static IEnumerable<IOption[]> ContainerOptions(Node node, int count)
+        {
+            switch (node.Property.FullValue >> 8 & 0xFF)
+            {
+                case 0x9F:
+                    return new[] {new IOption[] {new ArchivingPeriodOption()}, new IOption[] {new ArchiveFilesAmountOption()}, new IOption[] {new ArchiveVolumeOption()}}
+                        .Concat(node.Children.Where(n => !n.IsFolder).Skip(3).Select(n => new IOption[] {new ArchiveOption {ValueSize = n.Property.ValueSize}}));
+                case 0xA0:
+                    return new[] {new IOption[] {new UniversalGatewayModeOption(), new UniversalGatewayRoutesCountOption {RoutesCount = count - 2}}}
+                        .Concat(Enumerable.Range(1, Math.Max(0, count - 1)).Select(i => new IOption[] {new UniversalGatewayRouteOption()}));
+                default:
+                    return new IOption[0][];
+            }
         }
 
         private static readonly IReadOnlyList<int> ModificatorsToAttributes = new List<int>() {6};
@@ -124,6 +152,13 @@ namespace CommonMxCommunication
             var converter = ConverterFactory.GetConverter(elementType, node);
             var parameter = ParameterFactory.GetParameter(GetName(node.Modificators, currentStep), elementType,
                 node, converter, parent);
+            // A default value modificator is kept as the parameter's read-only default attribute,
+            // the factory value the configurer restores.
+            if (node.Modificators.Any(modificator => ModificatorsToAttributes.Contains(modificator.Header)))
+            {
+                ((ICollection<Configurer.CommonObjects.ConfigurationClasses.Attribute>) parameter.Attributes).Add(new Configurer.CommonObjects.ConfigurationClasses.Attribute(
+                    Resources.ConfigurationProtocol_DefaultValueModificator, parameter.Value, AccessRights.Read, elementType));
+            }
             return parameter;
         }
 

@@ -9,7 +9,8 @@ namespace Adjustment.CommonMxCommunication.Services
 {
 
     /// <summary>
-    /// Exposes, per sensor-type key, the enum choices allowed for that sensor.
+    /// Exposes, per sensor-type key, the enum choices allowed for that sensor. Only the calibration
+    /// tool registers it and its choices are not saved with a project.
     /// </summary>
     [DataContract]
     public class TypeSensorService:ITypeSensorService

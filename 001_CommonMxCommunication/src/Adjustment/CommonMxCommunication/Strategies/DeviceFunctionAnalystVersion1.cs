@@ -15,6 +15,8 @@ using Jalmenex.Common.Tools.Logging;
 using CommonMxCommunication.DeviceStructs;
 using Adjustment.CommonMxCommunication.DeviceStructs;
 using Configurer.CommonObjects.DeviceInfoClasses;
+using Configurer.CommonObjects.Services;
+using CommonMxCommunication.Services;
 using ValueTypes = CommonMxCommunication.DeviceStructs.ValueTypes;
 
 namespace Adjustment.CommonMxCommunication.Strategies
@@ -137,6 +139,23 @@ namespace Adjustment.CommonMxCommunication.Strategies
                     communication.AvailableServices.Add(nameof(ITypeSensorService), new TypeSensorService(dictBytElCount));
 
                 }
+            }
+
+            // Every Mx program is encrypted with the device password, the calibration tool adjusts
+            // every Mx device, and the configurer reads and writes its parameters; an archive
+            // container (0x9Fxx, as the configurer looks for it) offers the device's archive, a
+            // universal gateway container (0xA0xx) the gateway's routing table and its sniffer.
+            communication.AvailableServices[nameof(IPasswordService)] = new MxPasswordService(communication);
+            communication.AvailableServices[nameof(ICalibrationService)] = new MxCalibrationService();
+            communication.AvailableServices[nameof(IReadWriteService)] = new MxReadWriteService();
+            if (device.AllNodesFlatten.Any(node => node.IsFolder && (node.Property.FullValue >> 8 & 0xFF) == 0x9F))
+            {
+                communication.AvailableServices[nameof(IArchiveService)] = new MxArchiveService(communication);
+            }
+            if (device.AllNodesFlatten.Any(node => node.IsFolder && (node.Property.FullValue >> 8 & 0xFF) == 0xA0))
+            {
+                communication.AvailableServices[nameof(IUniversalGatewayService)] = new MxUniversalGatewayService(communication);
+                communication.AvailableServices[nameof(ISnifferService)] = new MxSnifferService(communication);
             }
         }
 
