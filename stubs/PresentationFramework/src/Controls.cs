@@ -4,7 +4,7 @@
 // classes load and their logic runs. No view is created here: these classes are empty.
 namespace System.Windows.Controls
 {
-    public class ContentControl
+    public class ContentControl : Control
     {
     }
 

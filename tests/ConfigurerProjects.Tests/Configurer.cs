@@ -1,0 +1,64 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using DevExpress.Mvvm;
+using DevExpress.Mvvm.POCO;
+using FenleLix.ApplicationLayer.Analytics;
+using FenleLix.InfrastructureLayer.Details.Analytics;
+using FenleLix.Models;
+using FenleLix.ViewModels;
+
+// The connection pool, the settings and the Messenger are process-wide: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ConfigurerProjects.Tests
+{
+    /// <summary>
+    /// The configurer as App and MainWindowView start it, less the WPF window: the Bootstrapper's
+    /// catalogue and container over the exe folder, the main view model made by ViewModelSource and
+    /// composed from that container.
+    /// </summary>
+    internal sealed class Configurer
+    {
+        private static readonly object Started = Start();
+
+        public static string ExeFolder { get; private set; }
+
+        private static object Start()
+        {
+            var output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var root = output;
+            while (!File.Exists(Path.Combine(root.FullName, "FenleLix.slnx")))
+                root = root.Parent;
+            ExeFolder = Path.Combine(root.FullName, "013_FenleLix", "bin", output.Parent.Name, output.Name);
+            // App.OnStartup: the exe folder is the current directory, analytics are set up.
+            Directory.SetCurrentDirectory(ExeFolder);
+            AnalyticsFacade.Initialize(new YandexAnalytics());
+            return null;
+        }
+
+        public Configurer()
+        {
+            // Bootstrapper.ConfigureAggregateCatalog, but for 034, whose constructor makes its views
+            // (WPF): it is joined as FileConfig.Tests' Bench joins it and handed in as its export.
+            var folder = Path.Combine(ExeFolder, Jalmenex.Configuration.Default.CommunicationFolderPath);
+            var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(MainApplicationModel).Assembly),
+                new DirectoryCatalog(Path.Combine(ExeFolder, Jalmenex.Configuration.Default.PluginFolderPath)),
+                new DirectoryCatalog(folder, "MxCommunication*.dll"), new DirectoryCatalog(folder, "OfflineCommunication.dll"));
+            Container = new CompositionContainer(catalog);
+            AttributedModelServices.ComposeExportedValue(Container, Container);
+            // MainWindowView's constructor.
+            ViewModel = ViewModelSource.Create(() => new MainWindowViewModel());
+            AttributedModelServices.ComposeParts(Container, ViewModel);
+        }
+
+        public CompositionContainer Container { get; }
+
+        public MainWindowViewModel ViewModel { get; }
+
+        public MainApplicationModel Model => ViewModel.Model;
+
+        public IServiceContainer Services => ((ISupportServices) ViewModel).ServiceContainer;
+    }
+}
