@@ -40,18 +40,25 @@ namespace ConfigurerProjects.Tests
 
         public Configurer()
         {
-            // Bootstrapper.ConfigureAggregateCatalog, but for 034, whose constructor makes its views
-            // (WPF): it is joined as FileConfig.Tests' Bench joins it and handed in as its export.
+            // Bootstrapper.ConfigureAggregateCatalog, less the serial-line plug-ins (022, 034): under
+            // Mono their Channels throw (System.Management's WMI query is not implemented there), and
+            // the add-devices dialog lists every plug-in's channels.
             var folder = Path.Combine(ExeFolder, Jalmenex.Configuration.Default.CommunicationFolderPath);
             var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(MainApplicationModel).Assembly),
                 new DirectoryCatalog(Path.Combine(ExeFolder, Jalmenex.Configuration.Default.PluginFolderPath)),
-                new DirectoryCatalog(folder, "MxCommunication*.dll"), new DirectoryCatalog(folder, "OfflineCommunication.dll"));
+                new DirectoryCatalog(folder, "MxCommunicationTcp.dll"), new DirectoryCatalog(folder, "MxCommunicationHdd.dll"),
+                new DirectoryCatalog(folder, "OfflineCommunication.dll"));
             Container = new CompositionContainer(catalog);
             AttributedModelServices.ComposeExportedValue(Container, Container);
             // MainWindowView's constructor.
             ViewModel = ViewModelSource.Create(() => new MainWindowViewModel());
             AttributedModelServices.ComposeParts(Container, ViewModel);
+            Services.RegisterService(User);
+            foreach (var name in new[] {"AutoSizeDialogService", "AddDevicesDialogService", "ReplaceComDialogService", "SettingsDialogService", "DeviceUserNameService"})
+                Services.RegisterService(name, new User.Dialog(User));
         }
+
+        public User User { get; } = new User();
 
         public CompositionContainer Container { get; }
 

@@ -9,6 +9,11 @@ namespace System.Windows
 {
     public class Application
     {
+        /// <summary>No XAML is loaded: a view stays empty.</summary>
+        public static void LoadComponent(object component, Uri resourceLocator)
+        {
+        }
+
         protected virtual void OnStartup(StartupEventArgs e)
         {
         }
@@ -20,6 +25,7 @@ namespace System.Windows
 
     public class FrameworkElement : DependencyObject
     {
+        public object DataContext { get; set; }
     }
 
     public class DataTemplate
