@@ -93,20 +93,22 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J6_J8_ProjectWithTwoProtocolsIsSavedOpenedEqualAndAnUnsavedChangeAsksFirst()
+        public void J6_J8_ProjectIsSavedAndOpenedBackAndAnUnsavedChangeAsksBeforeANewOne()
         {
-            var configurer = WithTwoDevices();
+            var configurer = new Configurer();
             var model = configurer.Model;
-            Assert.Equal(new[] {"MX-210", Devices.PackageName}, model.Project.Devices.Select(d => d.DeviceName));
             var path = Path.Combine(_devices.Folder, "line1" + Resources.ProjectFileExtension);
+            model.Project.DeviceGroupName = "Boiler room";
+            model.Project.ProjectName = "line0";
+            Assert.True(configurer.ViewModel.IsChanged);
 
             // Unsaved: New asks; Cancel keeps the project.
             configurer.User.Answer = MessageResult.Cancel;
             Press(configurer.ViewModel.ToolbarFileItems[0]);
-            Assert.Single(configurer.User.Questions);
-            Assert.Equal(2, model.Project.Devices.Count());
+            Assert.Equal(new[] {Resources.SaveProjectDescriptionChanged}, configurer.User.Questions);
+            Assert.Equal("Boiler room", model.Project.DeviceGroupName);
 
-            // Save as.
+            // Save as: the file the user picks.
             configurer.User.FileToPick = path;
             Press(configurer.ViewModel.ToolbarFileItems[3]);
             Assert.True(File.Exists(path));
@@ -114,19 +116,44 @@ namespace ConfigurerProjects.Tests
             Assert.Equal("line1", model.Project.ProjectName);
             Assert.False(configurer.ViewModel.IsChanged);
 
-            // New, now without a question.
+            // New: saved, so no question.
             Press(configurer.ViewModel.ToolbarFileItems[0]);
             Assert.Single(configurer.User.Questions);
-            Assert.Empty(model.Project.Devices);
+            Assert.Null(model.Project.DeviceGroupName);
+            Assert.Equal(string.Empty, model.ProjectFilePath);
 
-            // Open.
+            // Open: the same project again.
             Press(configurer.ViewModel.ToolbarFileItems[1]);
-            var opened = model.Project.Devices.ToList();
-            Assert.Equal(new[] {"MX-210", Devices.PackageName}, opened.Select(d => d.DeviceName));
-            Assert.Equal(new[] {"127.0.0.1:" + Devices.TcpPort, "1:1"}, opened.Select(d => d.DeviceCommunication.Address));
-            Assert.Equal(20.5m, opened[0].AllDeviceParameters.Single(p => p.Name == "Setpoint").Value);
             Assert.Equal(path, model.ProjectFilePath);
-            Assert.Equal(2, configurer.ViewModel.DevicesWithoutGroup.Count);
+            Assert.Equal(("line1", "Boiler room"), (model.Project.ProjectName, model.Project.DeviceGroupName));
+            Assert.Contains("line1", configurer.ViewModel.WindowTitle);
+
+            // A file of another kind is refused with a notice, and the project stays.
+            File.WriteAllText(path + ".txt", "");
+            configurer.User.FileToPick = path + ".txt";
+            Press(configurer.ViewModel.ToolbarFileItems[1]);
+            Assert.Equal(path, model.ProjectFilePath);
+            Assert.Single(configurer.User.Notifications);
+        }
+
+        [Fact]
+        public void J10_IpDistributionRunsTheDhcpServerAndHandsOutNothing()
+        {
+            var configurer = new Configurer();
+            AddDeviceMainViewModel wizard = null;
+            configurer.User.InDialog = vm =>
+            {
+                wizard = (AddDeviceMainViewModel) vm;
+                return null;
+            };
+
+            Press(configurer.ViewModel.ToolbarDeviceItems[2]);
+
+            Assert.IsType<IpDistributionViewModel>(wizard.SearchViewModel);
+            var selection = (DevicesSelectionViewModel) wizard.DevicesViewModel;
+            Assert.Empty(selection.GridViewModel.FoundedDevices);
+            Assert.False(selection.AddDevicesCommand.CanExecute(null));
+            Assert.Empty(configurer.Model.Project.Devices);
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for DHCPLibrary (a DHCP server that hands addresses to devices on a network): it keeps
 // the configuration it is given, reports itself started and stopped, and hands out no address on
-// any network, so none of its address events is ever raised.
+// any network, so none of its address or stop events is ever raised.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -44,12 +44,13 @@ namespace DHCPLibrary
             return true;
         }
 
+        /// <summary>
+        /// A stop on request raises nothing: ServerStoped tells of a server that stopped by itself
+        /// (its listeners show it as a conflict with another DHCP server), which never happens here.
+        /// </summary>
         public void Stop()
         {
-            if (!_isStarted)
-                return;
             _isStarted = false;
-            ServerStoped?.Invoke(this, string.Empty);
         }
     }
 }

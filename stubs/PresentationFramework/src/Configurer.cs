@@ -26,6 +26,15 @@ namespace System.Windows
     public class FrameworkElement : DependencyObject
     {
         public object DataContext { get; set; }
+
+        /// <summary>No XAML is loaded, so no resource is found.</summary>
+        public object FindResource(object resourceKey) => throw new ResourceReferenceKeyNotFoundException();
+
+        public object TryFindResource(object resourceKey) => null;
+    }
+
+    public class ResourceReferenceKeyNotFoundException : InvalidOperationException
+    {
     }
 
     public class DataTemplate
