@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using DevExpress.Mvvm;
 using FenleLix.ViewModels.AddDevicesViewModels;
+using FenleLix.ViewModels.SettingsViewModels;
 using Xunit;
 using Resources = FenleLix.Localization.Properties.Resources;
 
@@ -89,6 +90,44 @@ namespace ConfigurerProjects.Tests
             Assert.Empty(selection.GridViewModel.FoundedDevices);
             Assert.False(selection.AddDevicesCommand.CanExecute(null));
             Assert.Empty(configurer.Model.Project.Devices);
+        }
+
+        [Fact]
+        public void J4_SettingsSaveTheChosenLanguageAndTheRestartAsksAboutAnUnsavedProjectFirst()
+        {
+            var configurer = new Configurer();
+            // 013's user settings (internal, as the designer makes them).
+            var userSettings = (System.Configuration.ApplicationSettingsBase) typeof(FenleLix.Models.MainApplicationModel).Assembly
+                .GetType("FenleLix.Properties.Settings").GetProperty("Default").GetValue(null);
+            var saved = (string) userSettings["CurrentCulture"];
+            var language = saved == "de" ? "en" : "de";
+            configurer.Model.Project.DeviceGroupName = "Boiler room";
+            configurer.User.Answer = MessageResult.Cancel;
+            configurer.User.InDialog = vm =>
+            {
+                var settings = (SettingsViewModel) vm;
+                // The settings view's own window service.
+                ((ISupportServices) settings).ServiceContainer.RegisterService(configurer.User);
+                settings.Settings.OfType<LocalizationSetting>().Single().SelectedLanguage = language;
+                settings.ApplyCommand.ExecuteAsync().Wait();
+                return null;
+            };
+            try
+            {
+                Press(configurer.ViewModel.ToolbarFileItems[4]);
+
+                userSettings.Reload();
+                Assert.Equal(language, userSettings["CurrentCulture"]);
+                Assert.Equal(1, configurer.User.Closed);
+                // Cancel at the question: no restart, the project stays as it is.
+                Assert.Equal(new[] {Resources.SaveProjectDescriptionChanged}, configurer.User.Questions);
+                Assert.True(configurer.ViewModel.IsChanged);
+            }
+            finally
+            {
+                userSettings["CurrentCulture"] = saved;
+                userSettings.Save();
+            }
         }
     }
 }

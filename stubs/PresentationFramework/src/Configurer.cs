@@ -19,6 +19,11 @@ namespace System.Windows
 
         public static Application Current { get; private set; }
 
+        public static System.Reflection.Assembly ResourceAssembly { get; set; }
+
+        // There is no message loop to end.
+        public void Shutdown() { }
+
         protected virtual void OnStartup(StartupEventArgs e) { }
 
         // A view's InitializeComponent loads its markup here; there is no markup to load.
