@@ -129,5 +129,29 @@ namespace ConfigurerProjects.Tests
                 userSettings.Save();
             }
         }
+
+        [Fact]
+        public void J5_HelpWithoutItsFileTellsTheUserAndAboutNamesTheVersionAndSupport()
+        {
+            var configurer = new Configurer();
+            var culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en");
+            try
+            {
+                // JALMENEX_Configurator.en.chm is not beside the exe.
+                Press(configurer.ViewModel.ToolbarPageHeaderItems[0]);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
+            }
+            var notice = Assert.IsType<FenleLix.ViewModels.NotificationViewModel>(Assert.Single(configurer.User.Notifications));
+            Assert.Equal(Resources.HelpCantShowTitle, notice.Header);
+
+            // What the about box shows.
+            var exe = Path.Combine(Configurer.ExeFolder, "FenleLix.exe");
+            Assert.Equal(System.Diagnostics.FileVersionInfo.GetVersionInfo(exe).ProductVersion, FenleLix.AppInformation.AppVersionString);
+            Assert.Equal("Jalmenex technical support: support@jalmenex.example", FenleLix.AppInformation.TechSupportAddress);
+        }
     }
 }
