@@ -50,6 +50,9 @@ namespace ConfigurerProjects.Tests
                 new DirectoryCatalog(folder, "OfflineCommunication.dll"));
             Container = new CompositionContainer(catalog);
             AttributedModelServices.ComposeExportedValue(Container, Container);
+            // The user's choice to look for firmware of the project's devices only: the start then
+            // leaves the firmware feed (a fixed address in 017) alone; its address is the firmware job's.
+            UserSettings["IsNeedToShowProjectDevicesOnly"] = true;
             // MainWindowView's constructor.
             ViewModel = ViewModelSource.Create(() => new MainWindowViewModel());
             AttributedModelServices.ComposeParts(Container, ViewModel);
@@ -59,6 +62,11 @@ namespace ConfigurerProjects.Tests
         }
 
         public User User { get; } = new User();
+
+        /// <summary>013's user settings (internal, as the designer makes them).</summary>
+        public static System.Configuration.ApplicationSettingsBase UserSettings =>
+            (System.Configuration.ApplicationSettingsBase) typeof(MainApplicationModel).Assembly
+                .GetType("FenleLix.Properties.Settings").GetProperty("Default").GetValue(null);
 
         public CompositionContainer Container { get; }
 

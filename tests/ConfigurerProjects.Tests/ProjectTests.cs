@@ -96,9 +96,7 @@ namespace ConfigurerProjects.Tests
         public void J4_SettingsSaveTheChosenLanguageAndTheRestartAsksAboutAnUnsavedProjectFirst()
         {
             var configurer = new Configurer();
-            // 013's user settings (internal, as the designer makes them).
-            var userSettings = (System.Configuration.ApplicationSettingsBase) typeof(FenleLix.Models.MainApplicationModel).Assembly
-                .GetType("FenleLix.Properties.Settings").GetProperty("Default").GetValue(null);
+            var userSettings = Configurer.UserSettings;
             var saved = (string) userSettings["CurrentCulture"];
             var language = saved == "de" ? "en" : "de";
             configurer.Model.Project.DeviceGroupName = "Boiler room";
@@ -126,6 +124,8 @@ namespace ConfigurerProjects.Tests
             finally
             {
                 userSettings["CurrentCulture"] = saved;
+                // The language is saved with the other settings: the firmware choice the tests set goes back too.
+                userSettings["IsNeedToShowProjectDevicesOnly"] = false;
                 userSettings.Save();
             }
         }
