@@ -37,11 +37,40 @@ namespace CommonMxCommunication.Factories
                 // null Value when no DefaultValue modificator exists, not a null reference.
                 var modificatorPossibleValueOfEnum = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.DefaultValue);
                 var defaultValue = ValueConverter.Convert(modificatorPossibleValueOfEnum.Value, node.Property.ValueType, node);
-                return new Parameter(parameterName, elementType, communication, defaultValue, parent);
+                return NewParameter(parameterName, elementType, communication, defaultValue, parent, null);
             }
 				
 			var @value = GetDefaultValue(node, conveter);
-			return new Parameter(parameterName, elementType, communication, @value, parent);
+			return NewParameter(parameterName, elementType, communication, @value, parent, GetValidator(node, conveter));
+		}
+
+		/// <summary>
+		/// Attributes and options are lists, so the device constructor can add to them.
+		/// </summary>
+		private static Parameter NewParameter(string name, ElementType elementType, IParametersCommunication communication, object value,
+			ParameterCatalogue parent, Configurer.CommonObjects.Interfaces.IValidator validator) =>
+			new Parameter(name, name, new int[0], AccessRights.ReadWrite, elementType, new System.Collections.Generic.List<Configurer.CommonObjects.ConfigurationClasses.Attribute>(),
+				new Configurer.CommonObjects.Interfaces.IOption[0], communication, value, parent, validator);
+
+		/// <summary>
+		/// The MinValue and MaxValue modificators of a number bound its values; a string, a node
+		/// without both, or one whose limits do not convert gets no validator, as a malformed default
+		/// falls back above.
+		/// </summary>
+		private static Configurer.CommonObjects.Interfaces.IValidator GetValidator(Node node, IModbusValueConverter conveter)
+		{
+			var min = node.Modificators.FirstOrDefault(modificator => modificator.Header == ModificatorsValues.MinValue);
+			var max = node.Modificators.FirstOrDefault(modificator => modificator.Header == ModificatorsValues.MaxValue);
+			try
+			{
+				return min.Value == null || max.Value == null || node.Property.ValueType == ValueTypes.String ? null : (Configurer.CommonObjects.Interfaces.IValidator) Activator.CreateInstance(
+					typeof(Configurer.CommonObjects.DataValidators.NumericValidator<>).MakeGenericType(conveter.Convert(min.Value).GetType()),
+					conveter.Convert(min.Value), conveter.Convert(max.Value));
+			}
+			catch (Exception)
+			{
+				return null;
+			}
 		}
 
 		/// <summary>
