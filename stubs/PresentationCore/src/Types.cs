@@ -1,7 +1,7 @@
 // Stand-in for WPF's PresentationCore at test run time under Mono, which ships no WPF: the
 // PresentationCore types that the configurer (013), its plug-ins and the DevExpress stand-in refer
-// to, empty, so that their types load for the configurer's MEF catalogue. Nothing here is shown or
-// run; DependencyObject and Freezable come from Mono's own WindowsBase.
+// to, so that their types load for the configurer's MEF catalogue and its view models run. Nothing
+// here is shown; DependencyObject and Freezable come from Mono's own WindowsBase.
 namespace System.Windows
 {
     public static class Clipboard {}
@@ -27,12 +27,29 @@ namespace System.Windows.Input
         public static void InvalidateRequerySuggested() => RequerySuggested?.Invoke(null, EventArgs.Empty);
     }
     public class Cursor {}
-    public static class Cursors {}
+    public static class Cursors
+    {
+        public static Cursor Arrow { get; } = new Cursor();
+        public static Cursor Wait { get; } = new Cursor();
+    }
     public class KeyEventArgs {}
     public delegate void KeyEventHandler(object sender, KeyEventArgs e);
-    public class KeyGesture {}
+    public class KeyGesture
+    {
+        public KeyGesture(Key key) : this(key, ModifierKeys.None) {}
+        public KeyGesture(Key key, ModifierKeys modifiers)
+        {
+            Key = key;
+            Modifiers = modifiers;
+            DisplayString = modifiers == ModifierKeys.None ? key.ToString() : modifiers + "+" + key;
+        }
+        public Key Key { get; }
+        public ModifierKeys Modifiers { get; }
+        public string DisplayString { get; }
+    }
     public static class Keyboard {}
-    public static class Mouse {}
+    // There is no pointer to shape: setting its shape is accepted.
+    public static class Mouse { public static bool SetCursor(Cursor cursor) => true; }
     public class MouseButtonEventArgs {}
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
 }
@@ -42,13 +59,23 @@ namespace System.Windows.Media
     public class Brush {}
     public struct Color { }
     public class Colors {}
-    public class ImageSource {}
+    public abstract class ImageSource : System.Windows.Freezable {}
     public class SolidColorBrush : System.Windows.Media.Brush {}
 }
 
 namespace System.Windows.Media.Imaging
 {
     public enum BitmapCacheOption { }
-    public class BitmapImage {}
+    // Keeps the stream it is given; nothing is decoded, and there is nothing to freeze (Mono's
+    // Freezable.Freeze is not implemented).
+    public class BitmapImage : System.Windows.Media.ImageSource
+    {
+        protected override System.Windows.Freezable CreateInstanceCore() => new BitmapImage();
+        protected override bool FreezeCore(bool isChecking) => false;
+        public BitmapCacheOption CacheOption { get; set; }
+        public System.IO.Stream StreamSource { get; set; }
+        public void BeginInit() {}
+        public void EndInit() {}
+    }
 }
 

@@ -19,6 +19,11 @@ namespace System.Windows
 
         public static Application Current { get; private set; }
 
+        public static System.Reflection.Assembly ResourceAssembly { get; set; }
+
+        // There is no message loop to end.
+        public void Shutdown() { }
+
         protected virtual void OnStartup(StartupEventArgs e) { }
 
         // A view's InitializeComponent loads its markup here; there is no markup to load.
@@ -32,7 +37,11 @@ namespace System.Windows
         public object DataContext { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
+        // No markup is loaded, so no resource is found.
+        public object FindResource(object resourceKey) => throw new ResourceReferenceKeyNotFoundException();
+        public object TryFindResource(object resourceKey) => null;
     }
+    public class ResourceReferenceKeyNotFoundException : System.InvalidOperationException {}
     public class FrameworkPropertyMetadata : System.Windows.UIPropertyMetadata {}
     public enum FrameworkPropertyMetadataOptions { }
     public enum HorizontalAlignment { }
