@@ -7,4 +7,6 @@ cd "$(dirname "$0")/.."
 mkdir -p stubs/SerialLine/bin
 gcc -shared -fPIC -o stubs/SerialLine/bin/libserialline.so stubs/SerialLine/serialline.c -ldl
 dotnet build FenleLix.slnx
+# Every run starts from the programs' default user settings (the test host keeps them per user).
+rm -rf "$HOME/.local/share/Mono development team"/TestHost*
 LD_PRELOAD="$PWD/stubs/SerialLine/bin/libserialline.so" dotnet test FenleLix.slnx --no-build -m:1 "$@" -- RunConfiguration.DisableAppDomain=true

@@ -124,8 +124,9 @@ namespace ConfigurerProjects.Tests
             finally
             {
                 userSettings["CurrentCulture"] = saved;
-                // The language is saved with the other settings: the firmware choice the tests set goes back too.
-                userSettings["IsNeedToShowProjectDevicesOnly"] = false;
+                // The language is saved with the other settings: the firmware choice the tests set is its default
+                // (project devices only), so no later test's start looks at the firmware feed.
+                userSettings["IsNeedToShowProjectDevicesOnly"] = true;
                 userSettings.Save();
             }
         }
