@@ -26,6 +26,7 @@ using Jalmenex.Common.HartConfigurations.Converters;
 using Jalmenex.CommonConfiguration;
 using Jalmenex.CommonConfiguration.Communications;
 using Jalmenex.CommonConfiguration.NodeOptions;
+using FirmwarePr200Service = Jalmenex.CommonConfiguration.Services.FirmwarePr200Service;
 using FenleLix.Localization.Properties;
 using Attribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
 using Enum = Configurer.CommonObjects.ValueTypes.Enum;
@@ -70,6 +71,9 @@ namespace CommonFileConfigurationCommunication.Factories
                     if (clock?.CommunicationParameters is JalmenexParameterCommunication clockCommunication)
                         Add(new JalmenexTimeService(loader, clockCommunication.Hash, clockCommunication.ChannelIndex, clockCommunication.Index,
                             clockCommunication.Converter));
+                    var firmware = configuration.Services.OfType<FirmwarePr200Service>().FirstOrDefault();
+                    if (firmware != null)
+                        Add(new Services.Firmware.FirmwareLocalUpdateService(new Pr200Loader(serial), firmware.FirmwareCategory));
                     communication = new DeviceJalmenexCommunication(protocol, loader, services);
                     break;
                 case Protocols.Hart:

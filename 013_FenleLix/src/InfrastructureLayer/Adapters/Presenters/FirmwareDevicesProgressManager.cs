@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Jalmenex.Common.Tools.Logging;
 using CommonFileConfigurationCommunication.Services.Firmware;
-using FirmwareLocalUpdateService = Jalmenex.CommonConfiguration.Services.FirmwareLocalUpdateService;
 using CommonMxCommunication.Communications;
 using Configurer.CommonObjects.Exceptions;
 using DevExpress.Mvvm;
