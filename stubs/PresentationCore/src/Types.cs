@@ -6,15 +6,41 @@ namespace System.Windows
 {
     public static class Clipboard {}
     public class ContentElement : System.Windows.DependencyObject {}
-    public static class EventManager {}
+    public static class EventManager
+    {
+        public static RoutedEvent RegisterRoutedEvent(string name, RoutingStrategy routingStrategy, Type handlerType, Type ownerType) => new RoutedEvent();
+    }
     public class FreezableCollection<T> : System.Windows.Freezable { protected override System.Windows.Freezable CreateInstanceCore() => null; }
     public class RoutedEvent {}
-    public class RoutedEventArgs : System.EventArgs {}
+    public class RoutedEventArgs : System.EventArgs
+    {
+        public RoutedEventArgs() {}
+        public RoutedEventArgs(RoutedEvent routedEvent) => RoutedEvent = routedEvent;
+        public RoutedEventArgs(RoutedEvent routedEvent, object source) : this(routedEvent) => Source = source;
+        public RoutedEvent RoutedEvent { get; set; }
+        public object Source { get; set; }
+    }
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
     public enum RoutingStrategy { }
     public enum SizeToContent { }
-    public class UIElement : System.Windows.DependencyObject {}
-    public class UIPropertyMetadata {}
+    // Routed events reach the handlers added on the element itself: there is no element tree.
+    public class UIElement : System.Windows.DependencyObject
+    {
+        private readonly System.Collections.Generic.List<System.Tuple<RoutedEvent, Delegate>> _handlers = new System.Collections.Generic.List<System.Tuple<RoutedEvent, Delegate>>();
+        public void AddHandler(RoutedEvent routedEvent, Delegate handler) => _handlers.Add(System.Tuple.Create(routedEvent, handler));
+        public void RemoveHandler(RoutedEvent routedEvent, Delegate handler) => _handlers.Remove(System.Tuple.Create(routedEvent, handler));
+        public void RaiseEvent(RoutedEventArgs e)
+        {
+            foreach (var handler in _handlers.FindAll(h => h.Item1 == e.RoutedEvent))
+                handler.Item2.DynamicInvoke(this, e);
+        }
+    }
+    public class UIPropertyMetadata : System.Windows.PropertyMetadata
+    {
+        public UIPropertyMetadata() {}
+        public UIPropertyMetadata(object defaultValue) : base(defaultValue) {}
+        public UIPropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback) : base(defaultValue, propertyChangedCallback) {}
+    }
     public enum Visibility { }
 }
 

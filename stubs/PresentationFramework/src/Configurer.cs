@@ -26,8 +26,20 @@ namespace System.Windows
 
         protected virtual void OnStartup(StartupEventArgs e) { }
 
-        // A view's InitializeComponent loads its markup here; there is no markup to load.
-        public static void LoadComponent(object component, Uri resourceLocator) { }
+        // A view's InitializeComponent loads its markup here. No markup is read: each element the
+        // markup names (a field of an element type the generated code declares) is created empty,
+        // so the view's own code finds its named elements.
+        public static void LoadComponent(object component, Uri resourceLocator)
+        {
+            foreach (var field in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+            {
+                if (field.IsAssembly && typeof(DependencyObject).IsAssignableFrom(field.FieldType)
+                    && field.FieldType.GetConstructor(Type.EmptyTypes) != null && field.GetValue(component) == null)
+                {
+                    field.SetValue(component, Activator.CreateInstance(field.FieldType));
+                }
+            }
+        }
     }
     public class DataTemplate {}
     public class EventSetter : System.Windows.SetterBase {}
@@ -37,12 +49,14 @@ namespace System.Windows
         public object DataContext { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
-        // No markup is loaded, so no resource is found.
-        public object FindResource(object resourceKey) => throw new ResourceReferenceKeyNotFoundException();
+        // No markup is loaded, so the markup's resources are empty.
+        public object FindResource(object resourceKey) => null;
         public object TryFindResource(object resourceKey) => null;
     }
-    public class ResourceReferenceKeyNotFoundException : System.InvalidOperationException {}
-    public class FrameworkPropertyMetadata : System.Windows.UIPropertyMetadata {}
+    public class FrameworkPropertyMetadata : System.Windows.UIPropertyMetadata
+    {
+        public FrameworkPropertyMetadata(object defaultValue, FrameworkPropertyMetadataOptions flags) : base(defaultValue) {}
+    }
     public enum FrameworkPropertyMetadataOptions { }
     public enum HorizontalAlignment { }
     public class MessageBox {}
