@@ -80,13 +80,13 @@ namespace CalibrationTool.Tests
         /// </summary>
         public ComposablePartCatalog CaseTools => new TypeCatalog(typeof(CalibrationCaseToolMx210.CalibrationCaseToolModule));
 
-        public void WriteCase(string file, string dev, string name, ConfigurationCase data = null)
+        public void WriteCase(string file, string dev, string name, ConfigurationCase data = null, string protocol = "Modbus")
         {
             data = data ?? ConfigurationCase.CreateCase();
             data.Dev = dev;
-            data.ProtocolType = "Modbus";
+            data.ProtocolType = protocol;
             new ConfigurationCaseProviderJSON().WriteConfiguration(Path.Combine(CaseFolder, file),
-                new ConfigurationCaseMetadata {Dev = dev, ProtocolType = "Modbus", Name = name}, data);
+                new ConfigurationCaseMetadata {Dev = dev, ProtocolType = protocol, Name = name}, data);
         }
 
         /// <summary>
