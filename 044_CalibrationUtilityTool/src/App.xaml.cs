@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Composition.Hosting;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows;
 using CalibrationUtilityTool.ViewModels;
@@ -20,20 +21,32 @@ namespace CalibrationUtilityTool
     {
         private async void App_OnStartup(object sender, StartupEventArgs e)
         {
-            var info = HandOver.Read(e.Args.Length > 0 ? e.Args[0] : Default.AdjustmentToolParameterFilePath);
+            // The configurer starts the tool with "-e" and, for a protected device, "-p <password>".
+            var args = e.Args.ToList();
+            var p = args.IndexOf("-p");
+            var password = p >= 0 && p + 1 < args.Count ? args[p + 1] : string.Empty;
+            var file = args.Where((a, i) => !a.StartsWith("-") && (p < 0 || i != p + 1)).FirstOrDefault();
+            var info = HandOver.Read(file ?? Default.AdjustmentToolParameterFilePath);
             if (!string.IsNullOrEmpty(info.Culture))
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(info.Culture);
             }
 
-            var device = await HandOver.ConnectAsync(info);
             var data = Path.Combine(Default.ProgramDataPath, Default.AdjustmentAppDataPath);
+            var device = await HandOver.ConnectAsync(info, password, Path.Combine(data, "Maps"));
             var plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Default.PluginFolderPath);
             Directory.CreateDirectory(plugins);
             var calibrator = ViewModelSource.Create(() => new CalibratorViewModel(device, Path.Combine(data, "Cases"),
                 Path.Combine(data, "Maps"), new DirectoryCatalog(plugins)));
             MainWindow = new MainWindow {DataContext = calibrator};
             MainWindow.Show();
+            // The configurer that started the tool waits on this event twice: for the window, and
+            // for the end of the calibration.
+            if (EventWaitHandle.TryOpenExisting("Adjustment", out var adjustment))
+            {
+                adjustment.Set();
+                Exit += (s, a) => adjustment.Set();
+            }
         }
     }
 }
