@@ -70,7 +70,7 @@ namespace CalibrationUtilityTool.ViewModels
                 mx.ReleaseModbusMaster();
             }
 
-            return new Device(mx, null, mx.Dev);
+            return new Device(mx, new CommonMxCommunication.Factories.CustomParameterFactory(), mx.Dev);
         }
 
         private static List<int> MapContainers(string mapFolder, string protocolName)

@@ -4,7 +4,7 @@ using ConfigParameter = Jalmenex.CommonConfiguration.TreeNodes.Parameter;
 
 namespace CommonMxCommunication.Factories
 {
-    internal partial class CustomParameterFactory
+    public partial class CustomParameterFactory
     {
         /// <summary>
         /// An Mx device is reached over Modbus only, so a parameter with any other link, or none,

@@ -19,7 +19,7 @@ using Enum = Configurer.CommonObjects.ValueTypes.Enum;
 
 namespace CommonMxCommunication.Factories
 {
-    internal partial class CustomParameterFactory : IParameterConvertor
+    public partial class CustomParameterFactory : IParameterConvertor
     {
         public Parameter Convert(Jalmenex.CommonConfiguration.TreeNodes.Parameter parameter)
         {
