@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -32,7 +31,8 @@ namespace CalibrationUtilityTool.ViewModels
 
         /// <summary>
         /// Connects through the device factory; once the device has answered, the tool's device is
-        /// named after it, the name its cases are kept under.
+        /// named after it, the name its cases are kept under. An Mx device is read with the
+        /// password the configurer passes and the device maps of the map folder.
         /// </summary>
         public static async Task<Device> ConnectAsync(AdjustmentParametersInfo info, string password = "", string mapFolder = null)
         {
