@@ -38,7 +38,8 @@ namespace ConfigurerProjects.Tests
             return null;
         }
 
-        public Configurer()
+        /// <param name="serialPlugins">Serial-line plug-ins (files in Communications) to add after all.</param>
+        public Configurer(params string[] serialPlugins)
         {
             // Bootstrapper.ConfigureAggregateCatalog, less the serial-line plug-ins (022, 034): under
             // Mono their Channels throw (System.Management's WMI query is not implemented there), and
@@ -48,6 +49,8 @@ namespace ConfigurerProjects.Tests
                 new DirectoryCatalog(Path.Combine(ExeFolder, Jalmenex.Configuration.Default.PluginFolderPath)),
                 new DirectoryCatalog(folder, "MxCommunicationTcp.dll"), new DirectoryCatalog(folder, "MxCommunicationHdd.dll"),
                 new DirectoryCatalog(folder, "OfflineCommunication.dll"));
+            foreach (var plugin in serialPlugins)
+                catalog.Catalogs.Add(new DirectoryCatalog(folder, plugin));
             Container = new CompositionContainer(catalog);
             AttributedModelServices.ComposeExportedValue(Container, Container);
             // The user's choice to look for firmware of the project's devices only: the start then
