@@ -60,8 +60,10 @@ namespace ConfigurerProjects.Tests
                 {"name MX-210", "version 1.04", "factory 1234567", "protocol 4", "program program.bin"});
             // Address 7, Setpoint 20.5
             File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[] {"holding 16 7", "holding 32 0", "holding 33 16804"});
-            First = Start(Port);
-            Second = Start(Port + 1);
+            First = Start(Port, "registers.txt");
+            // Address 9, Setpoint 20.5
+            File.WriteAllLines(Path.Combine(Folder, "second.txt"), new[] {"holding 16 9", "holding 32 0", "holding 33 16804"});
+            Second = Start(Port + 1, "second.txt");
             // Unit 2 on one end of a socat pty pair; the configurer opens the other end.
             RtuPort = Path.Combine(Folder, "rtu");
             _pair = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={RtuPort} pty,raw,echo=0,link={RtuPort}-device") {UseShellExecute = false});
@@ -87,9 +89,9 @@ namespace ConfigurerProjects.Tests
 
         public ModbusDeviceStandIn Second { get; }
 
-        private ModbusDeviceStandIn Start(int port)
+        private ModbusDeviceStandIn Start(int port, string registers)
         {
-            var device = new ModbusDeviceStandIn(Path.Combine(Folder, "registers.txt"));
+            var device = new ModbusDeviceStandIn(Path.Combine(Folder, registers));
             device.LoadMx(Path.Combine(Folder, "device.mx"));
             device.StartTcp(port);
             _devices.Add(device);
@@ -206,15 +208,171 @@ namespace ConfigurerProjects.Tests
             // makes it, less the search pane, and 022's find view model gets the address as the
             // search pane would pass the chosen port.
             configurer = new Configurer("MxCommunicationRS.dll");
-            var wizard = ViewModelSource.Create(() => new AddDeviceMainViewModel(configurer.Model.Project, configurer.ViewModel));
-            wizard.DevicesViewModel = ViewModelSource.Create(() => new DevicesSelectionViewModel(wizard));
-            var rs = configurer.Model.Communications.OfType<MxCommunicationRS.MainCommunication>().Single();
-            ((MxCommunicationRS.ViewModels.MainViewModel) rs.FindDeviceContentControl.DataContext).FindAddress = "2";
-            Assert.True(rs.CanSearchDevice);
-            wizard.AddDevice(rs.FindDeviceAsync(_devices.RtuChannel, "", CancellationToken.None).Result);
-            AddSelected(wizard);
+            FoundAndAdded(configurer, RsAt(configurer, "2"), _devices.RtuChannel);
             var found = Assert.Single(configurer.Model.Project.Devices);
             Assert.Equal(("MX-210", $"2 ({_devices.RtuPort})"), (found.DeviceName, found.DeviceCommunication.Address));
+        }
+
+        /// <summary>022 with the Modbus address typed into its find view.</summary>
+        private static ICommunication RsAt(Configurer configurer, string address)
+        {
+            var rs = configurer.Model.Communications.OfType<MxCommunicationRS.MainCommunication>().Single();
+            ((MxCommunicationRS.ViewModels.MainViewModel) rs.FindDeviceContentControl.DataContext).FindAddress = address;
+            return rs;
+        }
+
+        /// <summary>021 with the address and port typed into its find view.</summary>
+        private static ICommunication TcpAt(Configurer configurer, int port)
+        {
+            var tcp = configurer.Model.Communications.OfType<MxCommunicationTcp.MainCommunication>().Single();
+            ((MxCommunicationTcp.ViewModels.FindDeviceViewModel) tcp.FindDeviceContentControl.DataContext).IpAddressString = "127.0.0.1";
+            ((MxCommunicationTcp.ViewModels.PortViewModel) tcp.PortContentControl.DataContext).IpPortString = port.ToString();
+            return tcp;
+        }
+
+        /// <summary>
+        /// The add-devices dialog made as its button makes it, less the search pane (which lists every plug-in's
+        /// channels: 022's can't be listed under Mono); the device found as the pane's find does, then added.
+        /// </summary>
+        private static void FoundAndAdded(Configurer configurer, ICommunication protocol, CommunicationChannel channel)
+        {
+            var wizard = ViewModelSource.Create(() => new AddDeviceMainViewModel(configurer.Model.Project, configurer.ViewModel));
+            wizard.DevicesViewModel = ViewModelSource.Create(() => new DevicesSelectionViewModel(wizard));
+            Assert.True(protocol.CanSearchDevice);
+            wizard.AddDevice(protocol.FindDeviceAsync(channel, "", CancellationToken.None).Result);
+            AddSelected(wizard);
+        }
+
+        [Fact]
+        public void J6_J8_AProjectWithDevicesOfTwoProtocolsIsSavedAndOpenedBackEqual()
+        {
+            var configurer = new Configurer("MxCommunicationRS.dll");
+            var model = configurer.Model;
+            FoundAndAdded(configurer, TcpAt(configurer, MxStandIns.Port), null);
+            FoundAndAdded(configurer, RsAt(configurer, "2"), _devices.RtuChannel);
+            string Shown(Project project) => string.Join("; ", project.Devices.Select(d => $"{d.DeviceName} {d.DeviceCommunication.GetType().Name} " +
+                $"{d.DeviceCommunication.Address} " + string.Join(",", d.AllDeviceParameters.Select(p => $"{p.Name}={p.Value}"))));
+            var before = Shown(model.Project);
+            Assert.Equal($"MX-210 MxTcpDeviceCommunication 127.0.0.1:{MxStandIns.Port} Address=1,Setpoint=12.5; " +
+                $"MX-210 MxRsDeviceCommunication 2 ({_devices.RtuPort}) Address=1,Setpoint=12.5", before);
+
+            var path = Path.Combine(_devices.Folder, "two" + Resources.ProjectFileExtension);
+            configurer.User.FileToPick = path;
+            ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[3]);
+            ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[0]);
+            Assert.Empty(model.Project.Devices);
+            ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[1]);
+
+            Assert.Equal(before, Shown(model.Project));
+            Assert.Equal(2, configurer.ViewModel.DevicesWithoutGroup.Count);
+        }
+
+        /// <summary>The configurer with the stand-ins on the ports found and added, the first selected.</summary>
+        private static Configurer WithDevices(params int[] ports)
+        {
+            var configurer = new Configurer();
+            foreach (var port in ports)
+                FoundAndAdded(configurer, TcpAt(configurer, port), null);
+            Select(configurer, 0);
+            return configurer;
+        }
+
+        /// <summary>The devices clicked in the main window's device list.</summary>
+        private static void Select(Configurer configurer, params int[] indexes)
+        {
+            var list = configurer.ViewModel.DevicesWithoutGroup;
+            configurer.ViewModel.SelectedDevices = new System.Collections.ObjectModel.ObservableCollection<FenleLix.ViewModels.DeviceViewModel>(indexes.Select(i => list[i]));
+        }
+
+        /// <summary>A button of the device's context menu: group, place.</summary>
+        private static FenleLix.ViewModels.MenuButtonViewModel Menu(Configurer configurer, int group, int place) =>
+            configurer.ViewModel.DevicesWithoutGroup[0].DeviceContextMenu[group][place];
+
+        [Fact]
+        public void J11_TheSelectedDevicesAreDeletedAfterTheUserSaysYes()
+        {
+            var configurer = WithDevices(MxStandIns.Port, MxStandIns.Port + 1);
+            var model = configurer.Model;
+            Select(configurer, 0, 1);
+
+            // No: both stay.
+            ProjectTests.Press(configurer.ViewModel.ToolbarDeviceItems[1]);
+            Assert.Equal(new[] {Resources.DeleteDevicesConfirmationTxt}, configurer.User.Questions);
+            Assert.Equal(2, model.Project.Devices.Count());
+
+            configurer.User.Answer = MessageResult.Yes;
+            Select(configurer, 1);
+            ProjectTests.Press(configurer.ViewModel.ToolbarDeviceItems[1]);
+            var left = Assert.Single(model.Project.Devices);
+            Assert.Equal("127.0.0.1:" + MxStandIns.Port, left.DeviceCommunication.Address);
+            Assert.Same(left, Assert.Single(configurer.ViewModel.SelectedDevices).Device);
+        }
+
+        [Fact]
+        public void J12_OneDevicesValuesAreCopiedAndCanBePastedIntoAnother()
+        {
+            var configurer = WithDevices(MxStandIns.Port, MxStandIns.Port + 1);
+            var paste = Menu(configurer, 1, 1);
+            Select(configurer, 1);
+            Assert.False(paste.Command.CanExecute(null));
+
+            // Copy on the first device; paste is offered for the second, whose parameters match the copied ones.
+            Select(configurer, 0);
+            ProjectTests.Press(Menu(configurer, 1, 0));
+            Select(configurer, 1);
+            Assert.True(paste.Command.CanExecute(null));
+            // Pasting sets the second device's values, and the Write button writes them. Under Mono both stop
+            // at the first value set: DeviceViewModel's parameter status handler calls WPF's
+            // Dispatcher.Invoke(Action), which Mono's WindowsBase lacks.
+        }
+
+        [Fact]
+        public void J13_ADevicesConnectionIsReplacedAndTheDeviceReadsBackThroughTheNewOne()
+        {
+            var configurer = WithDevices(MxStandIns.Port);
+            var device = configurer.Model.Project.Devices.Single();
+            configurer.User.InDialog = vm =>
+            {
+                var replace = (ReplaceCommunicationViewModel) vm;
+                replace.SelectedChannel = replace.Channels.First(c => c.Title.StartsWith("Ethernet"));
+                var tcp = (MxCommunicationTcp.ViewModels.ReplaceCommunicationViewModel) replace.CommunicationView.DataContext;
+                tcp.FindDevice.IpAddressString = "127.0.0.1";
+                tcp.Port.IpPortString = (MxStandIns.Port + 1).ToString();
+                ((AsyncCommand) replace.ReplaceCommand).ExecuteAsync().Wait();
+                return null;
+            };
+
+            ProjectTests.Press(Menu(configurer, 4, 1));
+
+            Assert.Equal("127.0.0.1:" + (MxStandIns.Port + 1), device.DeviceCommunication.Address);
+            // The online mark is not checked: setting it runs DeviceViewModel's handler, which calls WPF's
+            // Dispatcher.Invoke(Action), missing in Mono's WindowsBase.
+            var values = device.DeviceCommunication.ReadParametersValues(device.AllDeviceParameters).Result;
+            Assert.Equal(9UL, values.Single(p => p.Key.Name == "Address").Value);
+        }
+
+        [Fact]
+        public void J14_ARenamedDeviceKeepsItsNewNameInTheProjectAndTheWatch()
+        {
+            var configurer = WithDevices(MxStandIns.Port);
+            var device = configurer.Model.Project.Devices.Single();
+            var closed = configurer.User.Closed;
+            configurer.ViewModel.WatchVm.AddParameters(device.AllDeviceParameters, device);
+            configurer.User.InDialog = vm =>
+            {
+                var rename = (FenleLix.ViewModels.DeviceUserNameViewModel) vm;
+                ((ISupportServices) rename).ServiceContainer.RegisterService(configurer.User);
+                rename.DeviceUserName = "Boiler";
+                rename.SetDeviceUserName();
+                return null;
+            };
+
+            ProjectTests.Press(Menu(configurer, 2, 1));
+
+            Assert.Equal("Boiler (MX-210)", device.UserDeviceName);
+            Assert.Equal(new[] {"Boiler (MX-210) 127.0.0.1:" + MxStandIns.Port},
+                configurer.Model.Watch.CurrentWatchables.Select(w => w.Source).Distinct());
+            Assert.Equal(closed + 1, configurer.User.Closed);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace ConfigurerProjects.Tests
     /// given, and keeps what the configurer showed.
     /// </summary>
     internal sealed class User : IOpenFileDialogService, ISaveFileDialogService, ICustomMessageBoxService, IMessageBoxService,
-        INotificationService, IDialogService, IDispatcherService, ICurrentWindowService
+        INotificationService, IDialogService, IDispatcherService, ICurrentWindowService, ICurrentDialogService
     {
         public string FileToPick { get; set; }
         public MessageResult Answer { get; set; } = MessageResult.No;

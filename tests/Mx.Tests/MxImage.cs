@@ -14,6 +14,14 @@ namespace Mx.Tests
     /// </summary>
     internal sealed class MxImage
     {
+        /// <summary>Another tree: the root holds one parameter and no folders.</summary>
+        public static MxImage Flat(string root)
+        {
+            var image = new MxImage();
+            image.Folder(0x0100, root, () => image.Parameter(ValueTypes.Unsigned, 2, "Address", 0x10, Mod(ModificatorsValues.DefaultValue, 1, 0)));
+            return image;
+        }
+
         private readonly List<byte[]> _properties = new List<byte[]>();
         private readonly List<byte[]> _descriptors = new List<byte[]>();
         private readonly List<byte> _nodes = new List<byte>();

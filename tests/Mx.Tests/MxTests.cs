@@ -138,7 +138,7 @@ namespace Mx.Tests
                 Assert.Equal(DeviceOnlineStatus.Online, await communication.CheckIsOnline());
 
                 _lines.Device.SetMxString(0xF084, "7654321");
-                _lines.Device.SetMxProgram(CryptoHelper.Encrypt(MxLines.Image("Other").Program(0x0301), ""));
+                _lines.Device.SetMxProgram(CryptoHelper.Encrypt(MxImage.Flat("Other").Program(0x0301), ""));
                 Assert.Equal(DeviceOnlineStatus.OnlineTreeMismatch, await communication.CheckIsOnline());
 
                 Assert.Equal(DeviceOnlineStatus.Offline, await new MxTcpDeviceCommunication("127.0.0.1", "15011").CheckIsOnline());

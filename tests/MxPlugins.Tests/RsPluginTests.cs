@@ -128,7 +128,7 @@ namespace MxPlugins.Tests
 
                 // Another device now answers at that address.
                 _devices.Rtu.SetMxString(0xF084, "7654321");
-                _devices.Rtu.SetMxProgram(CryptoHelper.Encrypt(MxDevices.Image("Other").Program(0x0301), ""));
+                _devices.Rtu.SetMxProgram(CryptoHelper.Encrypt(Mx.Tests.MxImage.Flat("Other").Program(0x0301), ""));
                 var conflict = await Assert.ThrowsAsync<DeviceConflictException>(() => communication.WriteParameters(new[] {setpoint}));
                 Assert.False(conflict.IsRequestSerial);
                 Assert.Equal(communication.Address, conflict.DeviceAddress);
@@ -160,9 +160,10 @@ namespace MxPlugins.Tests
                 Assert.Equal(_devices.RtuPort, ((SerialCommunicationSettings) c.GetCommunicationSettings()).Port);
                 Assert.Equal(services.Keys, c.CommunicationServices.Keys);
             });
-            // The device answers on the new link and differs from the offline configuration.
+            // The device answers on the new link with the offline configuration's tree; the serial line asks for
+            // the factory number, which the offline configuration lacks: a conflict for the user to resolve.
             offline.DeviceCommunication = rebound;
-            Assert.Equal(DeviceOnlineStatus.OnlineTreeMismatch, await rebound.CheckIsOnline());
+            Assert.Equal(DeviceOnlineStatus.DifferentSerialNumber, await rebound.CheckIsOnline());
             Assert.Throws<ArgumentException>(() => rs.UpdateCommunication(rebound, new CommunicationChannel("Ethernet", "eth0")));
         }
 

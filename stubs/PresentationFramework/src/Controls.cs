@@ -6,6 +6,7 @@ namespace System.Windows.Controls
 {
     public class ContentControl : Control
     {
+        public object Content { get; set; }
     }
 
     public class UserControl : ContentControl

@@ -90,6 +90,14 @@ namespace CommonMxCommunication.Communications
 
         public string IdentityHash => Id;
 
+        /// <summary>
+        /// The same link: a communication of the same kind at the same address (the device found again, or
+        /// the copy a check reads the device through).
+        /// </summary>
+        public override bool Equals(object obj) => obj is MxDeviceCommunication other && other.GetType() == GetType() && other.Address == Address;
+
+        public override int GetHashCode() => Address?.GetHashCode() ?? 0;
+
         public string AdditionalInfo => Address;
 
         [DataMember]
