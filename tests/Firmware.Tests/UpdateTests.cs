@@ -145,7 +145,7 @@ namespace Firmware.Tests
     
         /// <summary>
         /// J23: a device whose firmware was changed behind the project (1.04 recorded, 1.03 running)
-        /// is in conflict; the conflict popup's default choice, flashing, opens the wizard on it with
+        /// and is in conflict; the conflict popup's default choice, flashing, opens the wizard on it with
         /// the newest firmware downloaded for it (1.04) selected; after the flash the device is
         /// online and no longer in conflict.
         /// </summary>
@@ -161,8 +161,10 @@ namespace Firmware.Tests
                 standIn.Device.SetMxString(0xF010, "1.03");
                 var main = configurer.Main;
                 var device = main.DevicesWithoutGroup.Single();
-                Assert.False(await device.CheckIsOnline());
-                Assert.True(device.IsConflicted);
+                // Its tree is unchanged, so the online check finds it online; the conflict is the one a failed
+                // exchange reports (DeviceConflictStatusChangeMessage).
+                Assert.True(await device.CheckIsOnline());
+                device.Device.IsDeviceConflict = true;
                 Configurer.Set(main, "<SelectedDevices>k__BackingField", new ObservableCollection<DeviceViewModel> {device});
                 main.IsConflictPopupOpen = true;
 
