@@ -293,6 +293,8 @@ namespace ConfigurerProjects.Tests
         {
             var configurer = WithDevices(MxStandIns.Port, MxStandIns.Port + 1);
             var model = configurer.Model;
+            var second = model.Project.Devices.Last();
+            configurer.ViewModel.WatchVm.AddParameters(second.AllDeviceParameters, second);
             Select(configurer, 0, 1);
 
             // No: both stay.
@@ -306,6 +308,8 @@ namespace ConfigurerProjects.Tests
             var left = Assert.Single(model.Project.Devices);
             Assert.Equal("127.0.0.1:" + MxStandIns.Port, left.DeviceCommunication.Address);
             Assert.Same(left, Assert.Single(configurer.ViewModel.SelectedDevices).Device);
+            // Its parameters left the watch.
+            Assert.Empty(model.Watch.CurrentWatchables);
         }
 
         [Fact]
@@ -331,6 +335,7 @@ namespace ConfigurerProjects.Tests
         {
             var configurer = WithDevices(MxStandIns.Port);
             var device = configurer.Model.Project.Devices.Single();
+            var closed = configurer.User.Closed;
             configurer.User.InDialog = vm =>
             {
                 var replace = (ReplaceCommunicationViewModel) vm;
@@ -345,8 +350,10 @@ namespace ConfigurerProjects.Tests
             ProjectTests.Press(Menu(configurer, 4, 1));
 
             Assert.Equal("127.0.0.1:" + (MxStandIns.Port + 1), device.DeviceCommunication.Address);
-            // The online mark is not checked: setting it runs DeviceViewModel's handler, which calls WPF's
-            // Dispatcher.Invoke(Action), missing in Mono's WindowsBase.
+            // The check on the new link finds the device: online, no notice, the dialog closed.
+            Assert.True(device.IsDeviceOnline);
+            Assert.Empty(configurer.User.Notifications);
+            Assert.Equal(closed + 1, configurer.User.Closed);
             var values = device.DeviceCommunication.ReadParametersValues(device.AllDeviceParameters).Result;
             Assert.Equal(9UL, values.Single(p => p.Key.Name == "Address").Value);
         }
