@@ -250,11 +250,12 @@ namespace ConfigurerProjects.Tests
             var model = configurer.Model;
             FoundAndAdded(configurer, TcpAt(configurer, MxStandIns.Port), null);
             FoundAndAdded(configurer, RsAt(configurer, "2"), _devices.RtuChannel);
-            string Shown(Project project) => string.Join("; ", project.Devices.Select(d => $"{d.DeviceName} {d.DeviceCommunication.GetType().Name} " +
+            model.Project.Devices.Last().UserDeviceName = "Pump (MX-210)";
+            string Shown(Project project) => string.Join("; ", project.Devices.Select(d => $"{d.UserDeviceName} {d.DeviceCommunication.GetType().Name} " +
                 $"{d.DeviceCommunication.Address} " + string.Join(",", d.AllDeviceParameters.Select(p => $"{p.Name}={p.Value}"))));
             var before = Shown(model.Project);
             Assert.Equal($"MX-210 MxTcpDeviceCommunication 127.0.0.1:{MxStandIns.Port} Address=1,Setpoint=12.5; " +
-                $"MX-210 MxRsDeviceCommunication 2 ({_devices.RtuPort}) Address=1,Setpoint=12.5", before);
+                $"Pump (MX-210) MxRsDeviceCommunication 2 ({_devices.RtuPort}) Address=1,Setpoint=12.5", before);
 
             var path = Path.Combine(_devices.Folder, "two" + Resources.ProjectFileExtension);
             configurer.User.FileToPick = path;
