@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using System.Threading.Tasks;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ProjectClasses;
@@ -74,6 +76,10 @@ namespace Firmware.Tests
             model.Project.AddDevices(devices);
             Set(Main, "_project", model.Project);
             Set(Main, "_model", model);
+            // As the Model setter joins them: the watch panel's view model (its watch module is the
+            // WPF plug-in left out) and the device list rebuilt when the project's devices change.
+            Set(Main, "_watchViewModel", ViewModelSource.Create(() => new WatchViewModel(model.Watch, null)));
+            model.Project.DevicesChanged += (sender, args) => ShowDevices();
             ShowDevices();
         }
 
@@ -126,6 +132,36 @@ namespace Firmware.Tests
             for (var i = 0; i < seconds * 10 && !condition(); i++)
                 await Task.Delay(100);
         }
+    }
+
+    /// <summary>
+    /// The program's UI thread: what a view starts there (the wizard's steps) goes on there after
+    /// each await, one piece at a time, as on WPF's dispatcher.
+    /// </summary>
+    internal sealed class UiThread : SynchronizationContext
+    {
+        private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+
+        public static Task<T> Run<T>(Func<Task<T>> job)
+        {
+            var context = new UiThread();
+            var result = new TaskCompletionSource<T>();
+            new Thread(() =>
+            {
+                SetSynchronizationContext(context);
+                context.Post(async _ =>
+                {
+                    try { result.SetResult(await job()); }
+                    catch (Exception e) { result.SetException(e); }
+                }, null);
+                while (!result.Task.IsCompleted)
+                    if (context._queue.TryTake(out var action, 100))
+                        action();
+            }) {IsBackground = true}.Start();
+            return result.Task;
+        }
+
+        public override void Post(SendOrPostCallback callback, object state) => _queue.Add(() => callback(state));
     }
 
     /// <summary>

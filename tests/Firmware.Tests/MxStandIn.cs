@@ -26,9 +26,7 @@ namespace Firmware.Tests
             Port = _nextPort++;
             var folder = Path.Combine(Configurer.Root, "Devices", Port.ToString());
             Directory.CreateDirectory(folder);
-            var image = new MxImage();
-            image.Folder(0x0100, "Device", () => image.Folder(0x0301, "Measure", () => image.Parameter(ValueTypes.Float, 4, "Setpoint", 0x20)));
-            File.WriteAllBytes(Path.Combine(folder, "program.bin"), CryptoHelper.Encrypt(image.Program(0x0301), ""));
+            File.WriteAllBytes(Path.Combine(folder, "program.bin"), Program(0x20));
             File.WriteAllLines(Path.Combine(folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804"});
             File.WriteAllLines(Path.Combine(folder, "device.mx"), new[] {"name MX-210", "version " + version, "factory " + (1234500 + Port), "protocol 4", "program program.bin"});
             Device = new ModbusDeviceStandIn(Path.Combine(folder, "registers.txt"));
@@ -42,6 +40,14 @@ namespace Firmware.Tests
 
         public Task<Device> Read() =>
             new ReadConfigurationService().ReadConfigurationAsync(IPAddress.Loopback, Port, 1, "", CancellationToken.None);
+
+        /// <summary>The device's program: root "Device", "Measure" with Setpoint at the register given.</summary>
+        public static byte[] Program(ushort setpoint)
+        {
+            var image = new MxImage();
+            image.Folder(0x0100, "Device", () => image.Folder(0x0301, "Measure", () => image.Parameter(ValueTypes.Float, 4, "Setpoint", setpoint)));
+            return CryptoHelper.Encrypt(image.Program(0x0301), "");
+        }
 
         /// <summary>A firmware file: the version text first, as the stand-in reads it.</summary>
         public static string FirmwareFile(string version)

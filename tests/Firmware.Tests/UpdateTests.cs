@@ -38,13 +38,13 @@ namespace Firmware.Tests
         private static async Task<string> Version(MxStandIn standIn) =>
             ((MxDeviceCommunication) (await standIn.Read()).DeviceCommunication).Ver;
 
-        private static async Task<FirmwareDevicesProgressViewModel> Flash(FirmwareUpdaterViewModel wizard)
+        private static Task<FirmwareDevicesProgressViewModel> Flash(FirmwareUpdaterViewModel wizard) => UiThread.Run(async () =>
         {
             ((FirmwareDevicesSelectionViewModel) wizard.FirmwareUpdateContentControl).Load();
             var progress = (FirmwareDevicesProgressViewModel) wizard.FirmwareUpdateContentControl;
             await progress.Load();
             return progress;
-        }
+        });
 
         /// <summary>
         /// J36: a manual update of one device from a file picked in the open-file dialog: the Mx
@@ -119,7 +119,8 @@ namespace Firmware.Tests
 
         /// <summary>
         /// J20: two selected devices on 1.04 with 1.05 on the feed: the wizard offers the newest
-        /// version, downloads it and flashes both; both report 1.05.
+        /// version, downloads it and flashes both; both report 1.05, and the wizard ends each with
+        /// success: the device answers as the same device and replaces the project's one, online.
         /// </summary>
         [Fact]
         public async Task TwoSelectedDevicesAreUpdatedToTheNewestVersion()
@@ -137,15 +138,21 @@ namespace Firmware.Tests
                 await selection.SelectFirmware();
                 var progress = await Flash(wizard);
 
-                Assert.All(progress.DevicesInUpdate, device => Assert.True(device.IsUpdatingSuccess, device.UpdatingResult + " " + device.TextOnError));
+                Assert.All(progress.DevicesInUpdate, device =>
+                {
+                    Assert.False(device.IsUpdatingError, device.UpdatingResult + " " + device.TextOnError);
+                    Assert.Equal(Resources.FirmwareAutoUpdate_UpdatingCompleted, device.UpdatingResult);
+                    Assert.True(device.DeviceViewModel.Device.IsDeviceOnline);
+                });
+                Assert.Equal(new[] {"1.05", "1.05"}, configurer.Main.DevicesWithoutGroup.Select(device => ((MxDeviceCommunication) device.Device.DeviceCommunication).Ver));
                 Assert.Equal("1.05", await Version(first));
                 Assert.Equal("1.05", await Version(second));
             }
         }
     
         /// <summary>
-        /// J23: a device whose firmware was changed behind the project (1.04 recorded, 1.03 running)
-        /// is in conflict; the conflict popup's default choice, flashing, opens the wizard on it with
+        /// J23: a device whose firmware was changed behind the project (1.04 recorded, 1.03 running,
+        /// whose parameters lie elsewhere) is in conflict; the conflict popup's default choice, flashing, opens the wizard on it with
         /// the newest firmware downloaded for it (1.04) selected; after the flash the device is
         /// online and no longer in conflict.
         /// </summary>
@@ -159,6 +166,7 @@ namespace Firmware.Tests
             {
                 var configurer = new Configurer(await standIn.Read());
                 standIn.Device.SetMxString(0xF010, "1.03");
+                standIn.Device.SetMxProgram(MxStandIn.Program(0x22));
                 var main = configurer.Main;
                 var device = main.DevicesWithoutGroup.Single();
                 Assert.False(await device.CheckIsOnline());
@@ -169,8 +177,9 @@ namespace Firmware.Tests
                 await ((AsyncCommand) main.ConflictPopupOkCommand).ExecuteAsync();
                 var progress = await Flash((FirmwareUpdaterViewModel) Assert.Single(configurer.Ui.Dialogs));
 
-                Assert.True(Assert.Single(progress.DevicesInUpdate).IsUpdatingSuccess);
+                Assert.Equal(Resources.FirmwareAutoUpdate_UpdatingCompleted, Assert.Single(progress.DevicesInUpdate).UpdatingResult);
                 Assert.Equal(File.ReadAllBytes(MxStandIn.FirmwareFile("1.04")), standIn.Device.Firmware);
+                device = main.DevicesWithoutGroup.Single();
                 Assert.True(await device.CheckIsOnline());
                 Assert.False(device.IsConflicted);
             }

@@ -6,6 +6,8 @@ namespace System.Windows.Controls
 {
     public class ContentControl : Control
     {
+        // The configurer's main view model puts a view of several selected devices' trees here.
+        public object Content { get; set; }
     }
 
     public class UserControl : ContentControl

@@ -171,6 +171,15 @@ namespace CommonMxCommunication.Communications
 
         internal string Password => GetService<Configurer.CommonObjects.Services.IPasswordService>()?.CurrentSessionPassword ?? "";
 
+        /// <summary>
+        /// Two communications are equal when they reach a device the same way (same kind of link,
+        /// same address), as the online check's comparison of a reread device expects.
+        /// </summary>
+        public override bool Equals(object obj) =>
+            obj is MxDeviceCommunication other && other.GetType() == GetType() && other.Address == Address && other.ModbusAddress == ModbusAddress;
+
+        public override int GetHashCode() => Address?.GetHashCode() ?? 0;
+
         public abstract Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters);
         public abstract Task<Dictionary<Parameter, object>> ReadParametersValues(IEnumerable<Parameter> parameters);
         public abstract Task<Device> RereadDevice(string password, CancellationToken cancellationToken);
