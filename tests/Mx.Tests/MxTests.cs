@@ -138,7 +138,10 @@ namespace Mx.Tests
                 Assert.Equal(DeviceOnlineStatus.Online, await communication.CheckIsOnline());
 
                 _lines.Device.SetMxString(0xF084, "7654321");
-                _lines.Device.SetMxProgram(CryptoHelper.Encrypt(MxLines.Image("Other").Program(0x0301), ""));
+                // Another parameter tree (a renamed folder alone is the same tree).
+                var other = new MxImage();
+                other.Folder(0x0100, "Other", () => other.Folder(0x0301, "Measure", () => other.Parameter(ValueTypes.Unsigned, 2, "Address", 0x10)));
+                _lines.Device.SetMxProgram(CryptoHelper.Encrypt(other.Program(0x0301), ""));
                 Assert.Equal(DeviceOnlineStatus.OnlineTreeMismatch, await communication.CheckIsOnline());
 
                 Assert.Equal(DeviceOnlineStatus.Offline, await new MxTcpDeviceCommunication("127.0.0.1", "15011").CheckIsOnline());
