@@ -126,11 +126,12 @@ namespace MxPlugins.Tests
                 setpoint.Value = 20.5m;
                 await communication.WriteParameters(new[] {setpoint});
 
-                // Another device now answers at that address.
+                // Another device (another factory number, the same parameter tree) now answers at
+                // that address: the serial line asks for the factory number, so it is a conflict.
                 _devices.Rtu.SetMxString(0xF084, "7654321");
                 _devices.Rtu.SetMxProgram(CryptoHelper.Encrypt(MxDevices.Image("Other").Program(0x0301), ""));
                 var conflict = await Assert.ThrowsAsync<DeviceConflictException>(() => communication.WriteParameters(new[] {setpoint}));
-                Assert.False(conflict.IsRequestSerial);
+                Assert.True(conflict.IsRequestSerial);
                 Assert.Equal(communication.Address, conflict.DeviceAddress);
 
                 // Nothing answers on another line.
@@ -160,9 +161,10 @@ namespace MxPlugins.Tests
                 Assert.Equal(_devices.RtuPort, ((SerialCommunicationSettings) c.GetCommunicationSettings()).Port);
                 Assert.Equal(services.Keys, c.CommunicationServices.Keys);
             });
-            // The device answers on the new link and differs from the offline configuration.
+            // The device answers on the new link with the offline configuration's tree, but the
+            // serial line asks for a factory number, which the offline configuration lacks.
             offline.DeviceCommunication = rebound;
-            Assert.Equal(DeviceOnlineStatus.OnlineTreeMismatch, await rebound.CheckIsOnline());
+            Assert.Equal(DeviceOnlineStatus.DifferentSerialNumber, await rebound.CheckIsOnline());
             Assert.Throws<ArgumentException>(() => rs.UpdateCommunication(rebound, new CommunicationChannel("Ethernet", "eth0")));
         }
 

@@ -86,9 +86,9 @@ namespace MxPlugins.Tests
             Assert.All(new[] {rebound, fromOffline}, c => Assert.Equal("127.0.0.1:" + MxDevices.TcpPort, c.Address));
             Assert.All(new[] {rebound, fromOffline}, c => Assert.Equal(services.Keys, c.CommunicationServices.Keys));
             // The configurer puts the new link on the device and checks it: the device answers
-            // there, and differs from the offline configuration (a conflict for the user to resolve).
+            // there with the offline configuration's parameter tree, so it is the same device.
             offline.DeviceCommunication = rebound;
-            Assert.Equal(DeviceOnlineStatus.OnlineTreeMismatch, await rebound.CheckIsOnline());
+            Assert.Equal(DeviceOnlineStatus.Online, await rebound.CheckIsOnline());
             Host.ViewModel<PortViewModel>(tcp, "_portReplaceViewModel").IpPortString = (MxDevices.TcpPort + 1).ToString();
             offline.DeviceCommunication = tcp.UpdateCommunication(rebound, null);
             Assert.Equal(DeviceOnlineStatus.Offline, await offline.DeviceCommunication.CheckIsOnline());
