@@ -20,7 +20,7 @@ namespace Firmware.Tests
         /// The ribbon's update button on the selected, online devices opens the update wizard; the
         /// wizard's steps are driven as their views drive them (its views are not written).
         /// </summary>
-        private static async Task<FirmwareUpdaterViewModel> OpenWizard(Configurer configurer)
+        internal static async Task<FirmwareUpdaterViewModel> OpenWizard(Configurer configurer)
         {
             var main = configurer.Main;
             foreach (var device in main.DevicesWithoutGroup)
@@ -38,7 +38,7 @@ namespace Firmware.Tests
         private static async Task<string> Version(MxStandIn standIn) =>
             ((MxDeviceCommunication) (await standIn.Read()).DeviceCommunication).Ver;
 
-        private static Task<FirmwareDevicesProgressViewModel> Flash(FirmwareUpdaterViewModel wizard) => UiThread.Run(async () =>
+        internal static Task<FirmwareDevicesProgressViewModel> Flash(FirmwareUpdaterViewModel wizard) => UiThread.Run(async () =>
         {
             ((FirmwareDevicesSelectionViewModel) wizard.FirmwareUpdateContentControl).Load();
             var progress = (FirmwareDevicesProgressViewModel) wizard.FirmwareUpdateContentControl;

@@ -5,20 +5,27 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using CommonFileConfigurationCommunication.Communications.Loaders;
+using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.Firmware;
+using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.Services;
 using Configurer.CommonObjects.Services.FirmwareServices;
 using FenleLix.Localization.Properties;
+using Jalmenex.Common.Tools.Logging;
+using NuGet;
+using LocalPackage = Configurer.CommonObjects.Firmware.LocalPackage;
 
 namespace CommonFileConfigurationCommunication.Services.Firmware
 {
     /// <summary>
     /// Firmware update of a file-configuration device whose file names a local-update firmware
     /// service (the PR200 loader for Jalmenex devices): the chosen firmware file is handed to the
-    /// device's firmware loader, which writes it and reports progress.
+    /// device's firmware loader, which writes it and reports progress. It also gives the device's
+    /// name, version and firmware category, and its packages (tagged Jalmenex, Id the device name)
+    /// on the feed and among the downloaded ones, as the update wizard asks every device for.
     /// </summary>
     [DataContract(IsReference = true)]
-    public class FirmwareLocalUpdateService : IFirmwareUpdateService
+    public class FirmwareLocalUpdateService : IFirmwareUpdateService, IFirmwareAutoUpdateService
     {
         [DataMember]
         private readonly IFirmwareLoader _loader;
@@ -58,6 +65,50 @@ namespace CommonFileConfigurationCommunication.Services.Firmware
                 return false;
             return await _loader.UpdateFirmware(path, progress);
         }
+
+        public Task<DeviceInfoData> GetDeviceInfo(Device device) =>
+            Task.FromResult(new DeviceInfoData(device.DeviceName, device.DeviceCommunication.Version, ContentFirmwareUpdate.FirmwareCategory));
+
+        public Task<IPackage> GetPackageToDownload(string deviceName, string version) => Task.Run(() =>
+        {
+            try
+            {
+                return FirmwarePackageRepositoryFactory.GetInstance().GetPackages()
+                    .Where(package => package.IsLatestVersion && package.Tags != null && package.Tags.Contains(Resources.Jalmenex))
+                    .ToList()
+                    .FirstOrDefault(package => string.Equals(package.Id, deviceName, StringComparison.CurrentCultureIgnoreCase) && IsNewer(package.Version, version));
+            }
+            catch (Exception ex)
+            {
+                JalmenexLogging.LogErrorException(typeof(FirmwareLocalUpdateService), nameof(GetPackageToDownload), deviceName, ex);
+                return null;
+            }
+        });
+
+        /// <summary>
+        /// The newest package downloaded for the device (configuration folder Title\Id.Version),
+        /// its loader program beside it in the firmware folder.
+        /// </summary>
+        public Task<IPackage> GetPackageToUpdate(Device device) => Task.Run<IPackage>(() =>
+        {
+            var root = Jalmenex.Configuration.Default.JalmenexDevicesConfigurationPath;
+            if (!Directory.Exists(root))
+                return null;
+            return Directory.GetDirectories(root)
+                .SelectMany(title => Directory.GetDirectories(title, device.DeviceName + ".*"))
+                .SelectMany(folder => Directory.GetFiles(folder, "*.nupkg"))
+                .Select(file => new LocalPackage(file)
+                {
+                    PackagePath = Directory.GetFiles(Path.Combine(Jalmenex.Configuration.Default.JalmenexFirmwareFilesPath,
+                        Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(file))), Path.GetFileName(Path.GetDirectoryName(file))), "*.exe").FirstOrDefault()
+                })
+                .Where(package => package.PackagePath != null && IsNewer(package.Version, device.DeviceCommunication.Version))
+                .OrderByDescending(package => package.Version)
+                .FirstOrDefault();
+        });
+
+        private static bool IsNewer(SemanticVersion packageVersion, string version) =>
+            string.IsNullOrEmpty(version) || !VersionChecker.IsCurrentVersionEqualOrHigher(packageVersion.Version, VersionChecker.Normalize(version));
 
         private class FirmwareFileUpdate : IFirmwareFileUpdate
         {
