@@ -73,9 +73,12 @@ namespace FileConfig.Tests
         /// directly) and the CommonProtocolControl and ReplaceView views are not created. The
         /// known-types list (a field initialiser) is not set.
         /// </summary>
-        public static MainCommunication Plugin()
+        public static MainCommunication Plugin() => Plugin(typeof(MainCommunication));
+
+        /// <summary>The plug-in as <see cref="Plugin()"/> joins it, made as the given (sub)type.</summary>
+        public static MainCommunication Plugin(Type type)
         {
-            var main = (MainCommunication) FormatterServices.GetUninitializedObject(typeof(MainCommunication));
+            var main = (MainCommunication) FormatterServices.GetUninitializedObject(type);
             var common = ViewModelSource.Create(() => new CommonProtocolViewModel(false));
             var find = ViewModelSource.Create(() => new FindViewModel(8, true));
             var scan = ViewModelSource.Create(() => new ScanNetworkViewModel(main, 8, true));

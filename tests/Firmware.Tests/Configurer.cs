@@ -16,8 +16,8 @@ using FenleLix.Models;
 using FenleLix.ViewModels;
 using Jalmenex.Configuration;
 
-// The configuration folders are process-wide settings and the connection pool is static.
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+// The configuration folders are process-wide settings and the connection pool is static: the
+// tests run one at a time (the collection behaviour is set in FileConfig.Tests' Bench.cs).
 
 namespace Firmware.Tests
 {
@@ -62,7 +62,12 @@ namespace Firmware.Tests
             settings.GetProperty(name).SetValue(current, value);
         }
 
-        public Configurer(params Device[] devices)
+        public Configurer(params Device[] devices) : this(Enumerable.Empty<ICommunication>(), devices)
+        {
+        }
+
+        /// <summary>The configurer with further plug-ins beside those MEF finds.</summary>
+        public Configurer(IEnumerable<ICommunication> plugins, params Device[] devices)
         {
             Main = ViewModelSource.Create(() => new MainWindowViewModel());
             ((ISupportServices) Main).ServiceContainer.RegisterService(Ui);
@@ -71,7 +76,7 @@ namespace Firmware.Tests
                 ((ISupportServices) Main).ServiceContainer.RegisterService(key, new Dialog(Ui));
 
             var model = (MainApplicationModel) FormatterServices.GetUninitializedObject(typeof(MainApplicationModel));
-            Set(model, "_communications", Communications().ToList());
+            Set(model, "_communications", Communications().Concat(plugins).ToList());
             Set(model, "_project", new Project());
             model.Project.AddDevices(devices);
             Set(Main, "_project", model.Project);

@@ -61,5 +61,44 @@ namespace Firmware.Tests
             Assert.Equal("1.2.0", listed.Version);
             Assert.Empty(main.FirmwareDownloader.NewPackagesToInstall);
         }
+
+        /// <summary>
+        /// J22 for file-configuration devices: a Jalmenex and a Modbus package on the feed are
+        /// downloaded by the dialog into their configuration folders; after the downloaders'
+        /// refresh the file-configuration plug-in (034) and the offline plug-in (024) list both.
+        /// </summary>
+        [Fact]
+        public async Task FileConfigurationPackagesAreListedByTheFileAndOfflinePluginsAfterTheDownload()
+        {
+            var jalmenex = Guid.NewGuid();
+            var modbus = Guid.NewGuid();
+            var feed = Feed.New();
+            Feed.Add(feed, "Jalmenex", "Controllers", jalmenex, "2.1.0", "PR200 v2.1", new Dictionary<string, byte[]> {["pr200.exe"] = new byte[] {7}});
+            Feed.Add(feed, "Modbus", "Modules", modbus, "1.1.0", "MV210 v1.1");
+            Configurer.Setting("IsNeedToShowProjectDevicesOnly", false);
+            var file = FileConfiguration.Create();
+            var configurer = new Configurer(new[] {file});
+            var main = configurer.Main;
+            var offline = configurer.Plugins.OfType<global::Configurer.CommonObjects.CommunicationClasses.IOfflineCommunication>().Single();
+            Assert.DoesNotContain(file.DeviceConfigurations, configuration => configuration.Id == jalmenex.ToString());
+            await Configurer.Until(() => configurer.Ui.Notifications.Any());
+
+            var button = main.ServicesDeviceItems.Single(item => item.Title == Resources.FirmwareAutoUpdate_BtnTxt);
+            await ((DevExpress.Mvvm.AsyncCommand) button.Command).ExecuteAsync();
+            var dialog = (AvailableFirmwareViewModel) main.FirmwareDownloader.FirmwareDownloaderContentControl;
+            ((LoadingContentViewModel) dialog.AvailableFirmwareContentControl).OnLoaded();
+            await Configurer.Until(() => main.FirmwareDownloader.FirmwareDownloaderContentControl != dialog);
+            dialog = (AvailableFirmwareViewModel) main.FirmwareDownloader.FirmwareDownloaderContentControl;
+            await dialog.Load();
+
+            Assert.True(File.Exists(Path.Combine(Default.JalmenexDevicesConfigurationPath, "Controllers", $"{jalmenex}.2.1.0", "2.1.0", "PR200 v2.1.owencfg")));
+            Assert.True(File.Exists(Path.Combine(Default.JalmenexFirmwareFilesPath, "Controllers", $"{jalmenex}.2.1.0", "pr200.exe")));
+            foreach (var (id, name, version) in new[] {(jalmenex, "PR200 v2.1", "2.1.0"), (modbus, "MV210 v1.1", "1.1.0")})
+            {
+                var listed = Assert.Single(file.DeviceConfigurations, configuration => configuration.Id == id.ToString());
+                Assert.Equal((name, version), (listed.Name, listed.Version));
+                Assert.Contains(offline.DeviceConfigurations, configuration => configuration.Id == id.ToString());
+            }
+        }
     }
 }

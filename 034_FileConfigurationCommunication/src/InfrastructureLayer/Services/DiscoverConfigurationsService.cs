@@ -19,12 +19,17 @@ internal sealed class DiscoverConfigurationsService
 {
 	private const string ConfigFileExtension = "owencfg";
 	
+	/// <summary>
+	/// The configurations of every protocol this plug-in serves (Modbus, Jalmenex, HART), each from
+	/// its own folder, where the downloaded packages of that protocol are installed.
+	/// </summary>
 	public IEnumerable<DeviceConfigurationViewModel> DiscoverConfigurations()
 	{
 		// A missing configuration root yields an empty list rather than an exception.
-		return !Directory.Exists(Jalmenex.Configuration.Default.ModbusDevicesConfigurationPath)
-			? Enumerable.Empty<DeviceConfigurationViewModel>()
-			: DiscoverConfigurationsForProtocol(Jalmenex.Configuration.Default.ModbusDevicesConfigurationPath);
+		return new[] {Default.ModbusDevicesConfigurationPath, Default.JalmenexDevicesConfigurationPath, Default.HartDevicesConfigurationPath}
+			.Where(Directory.Exists)
+			.SelectMany(DiscoverConfigurationsForProtocol)
+			.ToList();
 	}
 
 	private IEnumerable<DeviceConfigurationViewModel> DiscoverConfigurationsForProtocol(string protocolConfigurationsPath)

@@ -214,7 +214,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
         {
             try
             {
-                var modbusRtuCommunication = ParentViewModel.Model.Communications.FirstOrDefault(communication => communication.ProtocolName == Resources.ModbusRtu);
+                var modbusRtuCommunication = ParentViewModel.Model.Communications.FirstOrDefault(communication => communication.ProtocolName == FenleLix.Brand.Properties.Resources.FileConfigurationProtocolName);
                 // Only packages marked latest version are considered. GetPackages is run off the
                 // UI thread because the feed query can block.
                 var packagesFeed = await Task.Run(() => PackageRepository.GetPackages().Where(package => package.IsLatestVersion &&
@@ -278,7 +278,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
         {
             try
             {
-                var hartCommunication = ParentViewModel.Model.Communications.FirstOrDefault(communication => communication.ProtocolName == Resources.HartProtocol_Name);
+                var hartCommunication = ParentViewModel.Model.Communications.FirstOrDefault(communication => communication.ProtocolName == FenleLix.Brand.Properties.Resources.FileConfigurationProtocolName);
                 var packagesFeed = await Task.Run(() => PackageRepository.GetPackages().Where(package => package.IsLatestVersion &&
                                                                                                         package.Tags != null &&
                                                                                                         package.Tags.Contains(Resources.Hart)).ToList());

@@ -77,7 +77,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
             // Only the first HART communication is refreshed; if there is none, the call is
             // skipped.
             var configuration = ParentViewModel.Model.Communications.FirstOrDefault(communication=> 
-                communication.ProtocolName == Resources.HartProtocol_Name);
+                communication.ProtocolName == FenleLix.Brand.Properties.Resources.FileConfigurationProtocolName);
 
             configuration?.RefreshConfigurations(ParentViewModel.Model.Communications);
 

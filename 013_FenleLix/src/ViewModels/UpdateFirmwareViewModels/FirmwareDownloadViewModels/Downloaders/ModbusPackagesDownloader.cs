@@ -69,7 +69,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
         {
             // Matches on the ModbusRtu protocol name; only the first match is refreshed.
             var configuration = ParentViewModel.Model.Communications.FirstOrDefault(communication=> 
-                communication.ProtocolName == Resources.ModbusRtu);
+                communication.ProtocolName == FenleLix.Brand.Properties.Resources.FileConfigurationProtocolName);
 
             configuration?.RefreshConfigurations(ParentViewModel.Model.Communications);
 
