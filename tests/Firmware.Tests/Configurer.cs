@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using System.Threading.Tasks;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ProjectClasses;
@@ -14,8 +16,8 @@ using FenleLix.Models;
 using FenleLix.ViewModels;
 using Jalmenex.Configuration;
 
-// The configuration folders are process-wide settings and the connection pool is static.
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+// The configuration folders are process-wide settings and the connection pool is static: the
+// tests run one at a time (the collection behaviour is set in FileConfig.Tests' Bench.cs).
 
 namespace Firmware.Tests
 {
@@ -60,7 +62,12 @@ namespace Firmware.Tests
             settings.GetProperty(name).SetValue(current, value);
         }
 
-        public Configurer(params Device[] devices)
+        public Configurer(params Device[] devices) : this(Enumerable.Empty<ICommunication>(), devices)
+        {
+        }
+
+        /// <summary>The configurer with further plug-ins beside those MEF finds.</summary>
+        public Configurer(IEnumerable<ICommunication> plugins, params Device[] devices)
         {
             Main = ViewModelSource.Create(() => new MainWindowViewModel());
             ((ISupportServices) Main).ServiceContainer.RegisterService(Ui);
@@ -69,11 +76,15 @@ namespace Firmware.Tests
                 ((ISupportServices) Main).ServiceContainer.RegisterService(key, new Dialog(Ui));
 
             var model = (MainApplicationModel) FormatterServices.GetUninitializedObject(typeof(MainApplicationModel));
-            Set(model, "_communications", Communications().ToList());
+            Set(model, "_communications", Communications().Concat(plugins).ToList());
             Set(model, "_project", new Project());
             model.Project.AddDevices(devices);
             Set(Main, "_project", model.Project);
             Set(Main, "_model", model);
+            // As the Model setter joins them: the watch panel's view model (its watch module is the
+            // WPF plug-in left out) and the device list rebuilt when the project's devices change.
+            Set(Main, "_watchViewModel", ViewModelSource.Create(() => new WatchViewModel(model.Watch, null)));
+            model.Project.DevicesChanged += (sender, args) => ShowDevices();
             ShowDevices();
         }
 
@@ -126,6 +137,36 @@ namespace Firmware.Tests
             for (var i = 0; i < seconds * 10 && !condition(); i++)
                 await Task.Delay(100);
         }
+    }
+
+    /// <summary>
+    /// The program's UI thread: what a view starts there (the wizard's steps) goes on there after
+    /// each await, one piece at a time, as on WPF's dispatcher.
+    /// </summary>
+    internal sealed class UiThread : SynchronizationContext
+    {
+        private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+
+        public static Task<T> Run<T>(Func<Task<T>> job)
+        {
+            var context = new UiThread();
+            var result = new TaskCompletionSource<T>();
+            new Thread(() =>
+            {
+                SetSynchronizationContext(context);
+                context.Post(async _ =>
+                {
+                    try { result.SetResult(await job()); }
+                    catch (Exception e) { result.SetException(e); }
+                }, null);
+                while (!result.Task.IsCompleted)
+                    if (context._queue.TryTake(out var action, 100))
+                        action();
+            }) {IsBackground = true}.Start();
+            return result.Task;
+        }
+
+        public override void Post(SendOrPostCallback callback, object state) => _queue.Add(() => callback(state));
     }
 
     /// <summary>

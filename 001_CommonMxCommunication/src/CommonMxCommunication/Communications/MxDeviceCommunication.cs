@@ -90,14 +90,6 @@ namespace CommonMxCommunication.Communications
 
         public string IdentityHash => Id;
 
-        /// <summary>
-        /// The same link: a communication of the same kind at the same address (the device found again, or
-        /// the copy a check reads the device through).
-        /// </summary>
-        public override bool Equals(object obj) => obj is MxDeviceCommunication other && other.GetType() == GetType() && other.Address == Address;
-
-        public override int GetHashCode() => Address?.GetHashCode() ?? 0;
-
         public string AdditionalInfo => Address;
 
         [DataMember]
@@ -178,6 +170,15 @@ namespace CommonMxCommunication.Communications
         }
 
         internal string Password => GetService<Configurer.CommonObjects.Services.IPasswordService>()?.CurrentSessionPassword ?? "";
+
+        /// <summary>
+        /// Two communications are equal when they reach a device the same way (same kind of link,
+        /// same address), as the online check's comparison of a reread device expects.
+        /// </summary>
+        public override bool Equals(object obj) =>
+            obj is MxDeviceCommunication other && other.GetType() == GetType() && other.Address == Address && other.ModbusAddress == ModbusAddress;
+
+        public override int GetHashCode() => Address?.GetHashCode() ?? 0;
 
         public abstract Task<ReadWriteResult> WriteParameters(IEnumerable<Parameter> parameters);
         public abstract Task<Dictionary<Parameter, object>> ReadParametersValues(IEnumerable<Parameter> parameters);
