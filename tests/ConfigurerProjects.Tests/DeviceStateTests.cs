@@ -1,0 +1,141 @@
+using System;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Controls;
+using CommonMxCommunication.DeviceStructs;
+using CommonMxCommunication.Helpers;
+using Configurer.CommonObjects.ProjectClasses;
+using DevExpress.Mvvm;
+using FenleLix.ViewModels;
+using FenleLix.ViewModels.AddDevicesViewModels;
+using ModbusDevice;
+using Mx.Tests;
+using PluginsCommonAccessLibrary;
+using Xunit;
+using Resources = FenleLix.Localization.Properties.Resources;
+
+namespace ConfigurerProjects.Tests
+{
+    /// <summary>
+    /// An Mx device stand-in of its own per test on Modbus TCP at 127.0.0.1: root "Device" with
+    /// "Measure" (Setpoint), its program encrypted with the password given.
+    /// </summary>
+    internal sealed class StandIn : IDisposable
+    {
+        private static int _nextPort = 16250;
+        private readonly string _folder = Path.Combine("/tmp/s17b", Guid.NewGuid().ToString("N"));
+        private readonly string _password;
+
+        public StandIn(string password = "")
+        {
+            _password = password;
+            Port = _nextPort++;
+            Directory.CreateDirectory(_folder);
+            File.WriteAllBytes(Path.Combine(_folder, "program.bin"), CryptoHelper.Encrypt(Program(false), password));
+            File.WriteAllLines(Path.Combine(_folder, "device.mx"), new[] {"name MX-210", "version 1.04", "factory 1234567", "protocol 4", "program program.bin"});
+            // Setpoint 20.5, Limit 0
+            File.WriteAllLines(Path.Combine(_folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804", "holding 34 0", "holding 35 0"});
+            Start();
+        }
+
+        public int Port { get; }
+
+        public ModbusDeviceStandIn Device { get; private set; }
+
+        /// <summary>The program; the changed one has a second parameter, Limit.</summary>
+        private static byte[] Program(bool changed)
+        {
+            var image = new MxImage();
+            image.Folder(0x0100, "Device", () => image.Folder(0x0301, "Measure", () =>
+            {
+                image.Parameter(ValueTypes.Float, 4, "Setpoint", 0x20);
+                if (changed)
+                    image.Parameter(ValueTypes.Float, 4, "Limit", 0x22);
+            }));
+            return image.Program(0x0301);
+        }
+
+        /// <summary>Another program is loaded into the device, which then reports a new version.</summary>
+        public void ChangeProgram()
+        {
+            Device.SetMxProgram(CryptoHelper.Encrypt(Program(true), _password));
+            Device.SetMxString(0xF010, "1.05");
+        }
+
+        public void Start()
+        {
+            Device = new ModbusDeviceStandIn(Path.Combine(_folder, "registers.txt"));
+            Device.LoadMx(Path.Combine(_folder, "device.mx"));
+            Device.StartTcp(Port);
+        }
+
+        public void Dispose() => Device.Dispose();
+    }
+
+    public class DeviceStateTests
+    {
+        private readonly string _folder = Path.Combine("/tmp/s17b", Guid.NewGuid().ToString("N"));
+
+        public DeviceStateTests()
+        {
+            Directory.CreateDirectory(_folder);
+        }
+
+        /// <summary>
+        /// The add-devices dialog (ribbon button) finds the device at 127.0.0.1 on the TCP plug-in;
+        /// inGrid is what the user does with the found devices before pressing Add.
+        /// </summary>
+        internal static void Add(Configurer configurer, int port, Action<DeviceGridViewModel> inGrid = null)
+        {
+            configurer.User.InDialog = vm =>
+            {
+                var wizard = (AddDeviceMainViewModel) vm;
+                var search = (DevicesSearchViewModel) wizard.SearchViewModel;
+                search.SelectedChannel = search.Channels.First(c => c.Title.StartsWith("Ethernet"));
+                search.SelectedProtocol = search.Protocols.Single(p => p is MxCommunicationTcp.MainCommunication);
+                search.IsFindGroupSelected = true;
+                ((MxCommunicationTcp.ViewModels.FindDeviceViewModel) search.SelectedProtocol.FindDeviceContentControl.DataContext).IpAddressString = "127.0.0.1";
+                ((MxCommunicationTcp.ViewModels.PortViewModel) search.SelectedProtocol.PortContentControl.DataContext).IpPortString = port.ToString();
+                ((AsyncCommand) search.SearchCommand).ExecuteAsync().Wait();
+                var selection = (DevicesSelectionViewModel) wizard.DevicesViewModel;
+                inGrid?.Invoke(selection.GridViewModel);
+                ((AsyncCommand) selection.AddDevicesCommand).ExecuteAsync().Wait();
+                return null;
+            };
+            ProjectTests.Press(configurer.ViewModel.ToolbarDeviceItems[0]);
+        }
+
+        /// <summary>The rows of a tree view the main region shows: name and how many devices' nodes each merges.</summary>
+        private static string[] Rows(ContentControl region)
+        {
+            var treeView = (ITreeView) (region as ITreeView ?? region.Content);
+            var rows = (IEnumerable) treeView.ViewModel.GetType().GetProperty("Nodes").GetValue(treeView.ViewModel);
+            return rows.Cast<object>().Select(row => row.GetType().GetProperty("Name").GetValue(row) + ":" +
+                                                      ((ICollection) row.GetType().GetProperty("Nodes").GetValue(row)).Count).ToArray();
+        }
+
+        [Fact]
+        public void J19_TheTreeShowsTheSelectedDeviceOrTheMergedTreeOfSeveral()
+        {
+            using (var first = new StandIn())
+            using (var second = new StandIn())
+            {
+                var configurer = new Configurer();
+                Add(configurer, first.Port);
+                Add(configurer, second.Port);
+                var devices = configurer.ViewModel.DevicesWithoutGroup;
+                Assert.Equal(2, devices.Count);
+
+                configurer.ViewModel.SelectedDevices = new ObservableCollection<DeviceViewModel> {devices[0]};
+                Assert.Same(devices[0].PluginContentControl, configurer.ViewModel.MainRegionContentControl);
+                Assert.Equal(new[] {"Measure:1", "Setpoint:1"}, Rows(configurer.ViewModel.MainRegionContentControl));
+
+                configurer.ViewModel.SelectedDevices = new ObservableCollection<DeviceViewModel>(devices);
+                Assert.Equal(new[] {"Measure:2", "Setpoint:2"}, Rows(configurer.ViewModel.MainRegionContentControl));
+            }
+        }
+    }
+}
