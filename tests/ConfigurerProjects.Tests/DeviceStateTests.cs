@@ -58,12 +58,8 @@ namespace ConfigurerProjects.Tests
             return image.Program(0x0301);
         }
 
-        /// <summary>Another program is loaded into the device, which then reports a new version.</summary>
-        public void ChangeProgram()
-        {
-            Device.SetMxProgram(CryptoHelper.Encrypt(Program(true), _password));
-            Device.SetMxString(0xF010, "1.05");
-        }
+        /// <summary>Another program is loaded into the device.</summary>
+        public void ChangeProgram() => Device.SetMxProgram(CryptoHelper.Encrypt(Program(true), _password));
 
         public void Start()
         {
@@ -135,6 +131,27 @@ namespace ConfigurerProjects.Tests
 
                 configurer.ViewModel.SelectedDevices = new ObservableCollection<DeviceViewModel>(devices);
                 Assert.Equal(new[] {"Measure:2", "Setpoint:2"}, Rows(configurer.ViewModel.MainRegionContentControl));
+            }
+        }
+    
+        [Fact]
+        public void J17_RebuildingTheTreeRereadsTheDevicesProgram()
+        {
+            using (var standIn = new StandIn())
+            {
+                var configurer = new Configurer();
+                Add(configurer, standIn.Port);
+                standIn.ChangeProgram();
+                var device = Assert.Single(configurer.ViewModel.DevicesWithoutGroup);
+                Assert.Equal(new[] {"Setpoint"}, device.Device.AllDeviceParameters.Select(p => p.Name));
+
+                // F4, the context menu's "update the parameters tree".
+                ProjectTests.Press(device.DeviceContextMenu.SelectMany(group => group).Single(button => button.KeyGesture == "F4"));
+
+                var reread = Assert.Single(configurer.Model.Project.Devices);
+                Assert.Equal(new[] {"Setpoint", "Limit"}, reread.AllDeviceParameters.Select(p => p.Name));
+                Assert.Equal(20.5, Convert.ToDouble(reread.AllDeviceParameters.First().Value));
+                Assert.Equal(new[] {"Measure:1", "Setpoint:1", "Limit:1"}, Rows(configurer.ViewModel.MainRegionContentControl));
             }
         }
     }
