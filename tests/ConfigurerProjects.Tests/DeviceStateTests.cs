@@ -154,5 +154,45 @@ namespace ConfigurerProjects.Tests
                 Assert.Equal(new[] {"Measure:1", "Setpoint:1", "Limit:1"}, Rows(configurer.ViewModel.MainRegionContentControl));
             }
         }
+    
+        /// <summary>Waits for what the configurer does after a command returns (its project-open handler runs on).</summary>
+        private static void Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(100);
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void J18_TheOnlineCheckMarksAStoppedDeviceOfflineAndARestartedOneOnline()
+        {
+            using (var first = new StandIn())
+            using (var second = new StandIn())
+            {
+                var configurer = new Configurer();
+                Add(configurer, first.Port);
+                Add(configurer, second.Port);
+                configurer.User.FileToPick = Path.Combine(_folder, "line" + Resources.ProjectFileExtension);
+                ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[3]);
+
+                // Opened with the first device stopped: the devices are checked in turn, the first
+                // one is marked offline, the second one online.
+                first.Dispose();
+                ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[1]);
+                var devices = configurer.ViewModel.DevicesWithoutGroup;
+                Until(() => devices[1].Device.IsDeviceOnline);
+                Assert.True(devices[0].IsOffline);
+
+                // Restarted: the first check after it may still meet the link the connection pool
+                // kept to the stopped device (030 drops it then), so the project is opened again.
+                first.Start();
+                Until(() =>
+                {
+                    ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[1]);
+                    Thread.Sleep(500);
+                    return !configurer.ViewModel.DevicesWithoutGroup[0].IsOffline;
+                });
+            }
+        }
     }
 }
