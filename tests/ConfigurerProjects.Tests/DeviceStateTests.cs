@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Controls;
 using CommonMxCommunication.DeviceStructs;
 using CommonMxCommunication.Helpers;
+using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.ProjectClasses;
 using DevExpress.Mvvm;
 using FenleLix.ViewModels;
@@ -192,6 +193,43 @@ namespace ConfigurerProjects.Tests
                     Thread.Sleep(500);
                     return !configurer.ViewModel.DevicesWithoutGroup[0].IsOffline;
                 });
+            }
+        }
+    
+        [Fact]
+        public void J16_ADeviceWhoseProgramChangedIsShownInConflictAndResolvingItRereadsIt()
+        {
+            using (var standIn = new StandIn())
+            {
+                var configurer = new Configurer();
+                Add(configurer, standIn.Port);
+                configurer.User.FileToPick = Path.Combine(_folder, "line" + Resources.ProjectFileExtension);
+                ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[3]);
+
+                // Another program, and with it another version, is loaded into the device; the
+                // project is opened again and its online check finds the difference.
+                standIn.ChangeProgram();
+                standIn.Device.SetMxString(0xF010, "1.05");
+                ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[1]);
+                var device = Assert.Single(configurer.ViewModel.DevicesWithoutGroup);
+                Until(() => device.IsConflicted);
+                Assert.IsType<ConflictStatus>(device.TopStatus);
+                Assert.Null(device.PluginContentControl);
+
+                // A click on the device opens the conflict popup; the user replaces the device by
+                // the one it is now and confirms.
+                device.MousePressCommand.Execute(null);
+                Assert.True(configurer.ViewModel.IsConflictPopupOpen);
+                configurer.ViewModel.IsConflictResolutionByFlashing = false;
+                configurer.ViewModel.IsConflictResolutionByReplace = true;
+                configurer.User.Answer = MessageResult.Yes;
+                ((AsyncCommand) configurer.ViewModel.ConflictPopupOkCommand).ExecuteAsync().Wait();
+
+                var reread = Assert.Single(configurer.Model.Project.Devices);
+                Assert.NotSame(device.Device, reread);
+                Assert.Equal(new[] {"Setpoint", "Limit"}, reread.AllDeviceParameters.Select(p => p.Name));
+                Assert.False(reread.IsDeviceConflict);
+                Assert.False(configurer.ViewModel.IsConflictPopupOpen);
             }
         }
     }
