@@ -122,7 +122,7 @@ namespace MxCommunicationTcp
         public override Task<Device> RereadDevice(string password, CancellationToken cancellationToken)
         {
             return OnCheckedDevice(master => new DeviceModbusConnection(master, ModbusAddress)
-                .ReadConfigurationAsync(this, password, new List<AdditionalStatus>(), cancellationToken));
+                .FindConfigurationAsync(this, password, new List<AdditionalStatus>(), cancellationToken));
         }
 
         public override Task<ReadWriteResult> WriteAttributes(IEnumerable<Attribute> attributes, IEnumerable<Parameter> parametersWithAttributes)

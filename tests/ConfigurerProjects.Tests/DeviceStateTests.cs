@@ -232,5 +232,39 @@ namespace ConfigurerProjects.Tests
                 Assert.False(configurer.ViewModel.IsConflictPopupOpen);
             }
         }
+    
+        [Fact]
+        public void J15_AProtectedDeviceIsUnlockedWithTheRightPasswordAndAWrongOneIsRefused()
+        {
+            using (var standIn = new StandIn("secret"))
+            {
+                var configurer = new Configurer();
+                Add(configurer, standIn.Port, grid =>
+                {
+                    // Found without its tree; selecting it opens the password popup.
+                    Assert.Empty(Assert.Single(grid.FoundedDevices).Device.AllDeviceParameters);
+                    foreach (var password in new[] {"wrong", "secret"})
+                    {
+                        grid.SelectedDevice = grid.FoundedDevices.Single();
+                        grid.DataGridSelectionChangedCommand.Execute(null);
+                        Assert.True(grid.IsPasswordPopupOpen);
+                        grid.DevicePassword = password;
+                        ((AsyncCommand) grid.PopupOkCommand).ExecuteAsync().Wait();
+                        Assert.False(grid.IsPasswordPopupOpen);
+                        if (password == "wrong")
+                        {
+                            var refused = Assert.IsType<NotificationViewModel>(Assert.Single(configurer.User.Notifications));
+                            Assert.Equal(Resources.IncorrectPasswordInputTxt, refused.Message);
+                            Assert.Empty(Assert.Single(grid.FoundedDevices).Device.AllDeviceParameters);
+                        }
+                    }
+                });
+
+                Assert.Single(configurer.User.Notifications);
+                var device = Assert.Single(configurer.Model.Project.Devices);
+                Assert.Equal(new[] {"Setpoint"}, device.AllDeviceParameters.Select(p => p.Name));
+                Assert.Empty(device.Statuses);
+            }
+        }
     }
 }

@@ -32,7 +32,8 @@ namespace DeviceServices.Tests
 
                 await service.UpdatePassword("secret", "");
 
-                await Assert.ThrowsAsync<CryptographicException>(() => Find(standIn.Port));
+                // Found without its tree, asking for the password.
+                Assert.Equal(Configurer.CommonObjects.DeviceInfoClasses.ErrorLevel.AuthenticationRequired, Assert.Single((await Find(standIn.Port)).Statuses).ErrorLevel);
                 Assert.Equal("Setpoint", (await Find(standIn.Port, "secret")).AllDeviceParameters.Single().Name);
                 Assert.Equal(DeviceOnlineStatus.Online, await communication.CheckIsOnline());
 

@@ -177,7 +177,9 @@ namespace Mx.Tests
         [Fact]
         public async Task WrongPasswordAndCorruptImageComeBackAsErrors()
         {
-            await Assert.ThrowsAsync<CryptographicException>(() => ReadDevice("secret"));
+            var locked = await ReadDevice("secret");
+            Assert.Equal(ErrorLevel.AuthenticationRequired, Assert.Single(locked.Statuses).ErrorLevel);
+            Assert.Empty(locked.AllDeviceParameters);
 
             var program = MxLines.Image().Program(0x0301);
             program[program.Length - 1] ^= 0x55;

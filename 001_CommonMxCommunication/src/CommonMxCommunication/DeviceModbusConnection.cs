@@ -114,13 +114,13 @@ namespace CommonMxCommunication
             var protocolVersion = await GetStringFromRegister(_master, _slaveAddress, ProtocolVersionRegister, StringLength);
             cancellationToken.ThrowIfCancellationRequested();
 
-            var program = await ReadProgramAsync(cancellationToken);
-            var mxDevice = new DeviceSerializer(program, deviceName, protocolVersion, statuses).ReadConfiguration(password);
-
             communication.Dev = deviceName;
             communication.Ver = firmwareVersion;
             communication.Id = factoryNumber;
             communication.ProtocolVersion = protocolVersion;
+
+            var program = await ReadProgramAsync(cancellationToken);
+            var mxDevice = new DeviceSerializer(program, deviceName, protocolVersion, statuses).ReadConfiguration(password);
 
             AnalystsFactory.GetDeviceFunctionAnalyst(protocolVersion, _addition).ServiceAnalysys(mxDevice, communication, statuses);
             if (communication.GetService<IPasswordService>() is IPasswordService passwordService)
@@ -132,6 +132,26 @@ namespace CommonMxCommunication
             }
 
             return new DeviceConstructor().ConstructDevice(mxDevice, communication, statuses);
+        }
+
+        /// <summary>
+        /// As ReadConfigurationAsync, for a search: a device whose program the password does not
+        /// open is found all the same, without its tree, with the status that asks for the password
+        /// (the add-devices grid takes one and reads the device again with it).
+        /// </summary>
+        public async Task<Device> FindConfigurationAsync(MxDeviceCommunication communication, string password,
+            List<AdditionalStatus> statuses, CancellationToken cancellationToken)
+        {
+            try
+            {
+                return await ReadConfigurationAsync(communication, password, statuses, cancellationToken);
+            }
+            catch (System.Security.Cryptography.CryptographicException)
+            {
+                statuses.Add(new AdditionalStatus(ErrorLevel.AuthenticationRequired,
+                    FenleLix.Localization.Properties.Resources.ConfigurationProtocol_AdditionalInfoPasswordRequired));
+                return new Device(null, communication, communication.Dev, statuses);
+            }
         }
 
         internal async Task<byte[]> ReadProgramAsync(CancellationToken cancellationToken)

@@ -40,7 +40,7 @@ namespace MxCommunicationTcp.InfrastructureLayer.Details
                         new MxTcpDeviceCommunication(ip.ToString(), ipPort.ToString(), "", null);
                     var deviceModbusConnection =
                         new DeviceModbusConnection(tcpMaster, slaveAddress);
-                    return await deviceModbusConnection.ReadConfigurationAsync(
+                    return await deviceModbusConnection.FindConfigurationAsync(
                         mxCommunication, password, listAdditionalStatuses, cancellationToken);
                 }
                 finally
