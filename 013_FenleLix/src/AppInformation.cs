@@ -38,7 +38,7 @@ namespace FenleLix
 
         public static string UpdateUrl
         {
-            get { return "http://updates.example"; }
+            get { return Properties.Settings.Default.UpdateUrl; }
         }
 
         /// <summary>

@@ -42,6 +42,9 @@ namespace UpdateServer
                 var path = Path.GetFullPath(Path.Combine(_root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
                 using (var response = context.Response)
                 {
+                    // A folder, the site's root among them, answers with an empty page.
+                    if (Directory.Exists(path) && path.StartsWith(_root))
+                        continue;
                     if (!path.StartsWith(_root) || !File.Exists(path))
                     {
                         response.StatusCode = 404;
