@@ -199,7 +199,16 @@ namespace ConfigurerProjects.Tests
         [Fact]
         public void J16_ADeviceWhoseProgramChangedIsShownInConflictAndResolvingItRereadsIt()
         {
+            // The Mx configurations the plug-ins offer (group\model\version\package): the device's
+            // new one, named by its factory number.
+            var packages = typeof(Jalmenex.Configuration.Default).GetField(nameof(Jalmenex.Configuration.Default.AutoDetectionDevicesConfigurationPath));
+            var installed = packages.GetValue(null);
+            var package = Directory.CreateDirectory(Path.Combine(_folder, "AutoDetection", "ModulesAI", "MX-210", "1.05")).FullName;
+            File.WriteAllLines(Path.Combine(package, "MX-210 v1.05.owencfg"), new[]
+                {"<?xml version=\"1.0\" encoding=\"utf-8\"?>", "<Package Name=\"MX-210\" Version=\"1.05\" Path=\"program.bin\" Hash=\"1234567\" />"});
+            packages.SetValue(null, Path.Combine(_folder, "AutoDetection"));
             using (var standIn = new StandIn())
+            try
             {
                 var configurer = new Configurer();
                 Add(configurer, standIn.Port);
@@ -220,6 +229,8 @@ namespace ConfigurerProjects.Tests
                 // the one it is now and confirms.
                 device.MousePressCommand.Execute(null);
                 Assert.True(configurer.ViewModel.IsConflictPopupOpen);
+                Assert.True(configurer.ViewModel.IsConflictDeviceCfgFound);
+                Assert.Equal("MX-210, " + Resources.VersionTxt + ": 1.05", configurer.ViewModel.ConflictDeviceName);
                 configurer.ViewModel.IsConflictResolutionByFlashing = false;
                 configurer.ViewModel.IsConflictResolutionByReplace = true;
                 configurer.User.Answer = MessageResult.Yes;
@@ -230,6 +241,10 @@ namespace ConfigurerProjects.Tests
                 Assert.Equal(new[] {"Setpoint", "Limit"}, reread.AllDeviceParameters.Select(p => p.Name));
                 Assert.False(reread.IsDeviceConflict);
                 Assert.False(configurer.ViewModel.IsConflictPopupOpen);
+            }
+            finally
+            {
+                packages.SetValue(null, installed);
             }
         }
     
