@@ -217,7 +217,7 @@ namespace MxCommunicationRS.Communications
                     }
 
                     var dmc = new DeviceModbusConnection(master, ModbusAddress);
-                    return await dmc.ReadConfigurationAsync(this, password, new List<AdditionalStatus>(), cancellationToken);
+                    return await dmc.FindConfigurationAsync(this, password, new List<AdditionalStatus>(), cancellationToken);
                 }
                 finally
                 {

@@ -37,7 +37,7 @@ namespace MxCommunicationRS.InfrastructureLayer.Details.Services
 					master.Transport.WriteTimeout = DeviceModbusConnection.ModbusWriteTimeout;
 					var communication = new MxRsDeviceCommunication(slaveAddress.ToString(), settings.BaudRate, settings.Parity,
 						settings.DataBits, settings.StopBits, portName);
-					return await new DeviceModbusConnection(master, slaveAddress).ReadConfigurationAsync(communication, password,
+					return await new DeviceModbusConnection(master, slaveAddress).FindConfigurationAsync(communication, password,
 						new List<AdditionalStatus>(), cancellationToken);
 				}
 				finally
