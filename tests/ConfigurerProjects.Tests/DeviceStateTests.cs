@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Windows.Controls;
 using CommonMxCommunication.DeviceStructs;
 using CommonMxCommunication.Helpers;
 using Configurer.CommonObjects.ConfigurationClasses;
@@ -106,9 +105,9 @@ namespace ConfigurerProjects.Tests
         }
 
         /// <summary>The rows of a tree view the main region shows: name and how many devices' nodes each merges.</summary>
-        private static string[] Rows(ContentControl region)
+        private static string[] Rows(object region)
         {
-            var treeView = (ITreeView) (region as ITreeView ?? region.Content);
+            var treeView = region as ITreeView ?? (ITreeView) region.GetType().GetProperty("Content").GetValue(region);
             var rows = (IEnumerable) treeView.ViewModel.GetType().GetProperty("Nodes").GetValue(treeView.ViewModel);
             return rows.Cast<object>().Select(row => row.GetType().GetProperty("Name").GetValue(row) + ":" +
                                                       ((ICollection) row.GetType().GetProperty("Nodes").GetValue(row)).Count).ToArray();

@@ -6,7 +6,6 @@ namespace System.Windows.Controls
 {
     public class ContentControl : Control
     {
-        // The configurer puts the merged tree of several devices in one (013 SetViewForMultipleDevices).
         public object Content { get; set; }
     }
 
