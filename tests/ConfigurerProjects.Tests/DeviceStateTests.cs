@@ -7,7 +7,6 @@ using System.Threading;
 using CommonMxCommunication.DeviceStructs;
 using CommonMxCommunication.Helpers;
 using Configurer.CommonObjects.ConfigurationClasses;
-using Configurer.CommonObjects.ProjectClasses;
 using DevExpress.Mvvm;
 using FenleLix.ViewModels;
 using FenleLix.ViewModels.AddDevicesViewModels;
@@ -133,7 +132,7 @@ namespace ConfigurerProjects.Tests
                 Assert.Equal(new[] {"Measure:2", "Setpoint:2"}, Rows(configurer.ViewModel.MainRegionContentControl));
             }
         }
-    
+
         [Fact]
         public void J17_RebuildingTheTreeRereadsTheDevicesProgram()
         {
@@ -194,7 +193,7 @@ namespace ConfigurerProjects.Tests
                 });
             }
         }
-    
+
         [Fact]
         public void J16_ADeviceWhoseProgramChangedIsShownInConflictAndResolvingItRereadsIt()
         {
@@ -246,7 +245,7 @@ namespace ConfigurerProjects.Tests
                 packages.SetValue(null, installed);
             }
         }
-    
+
         [Fact]
         public void J15_AProtectedDeviceIsUnlockedWithTheRightPasswordAndAWrongOneIsRefused()
         {
