@@ -153,7 +153,7 @@ namespace ConfigurerProjects.Tests
                 Assert.Equal(new[] {"Measure:1", "Setpoint:1", "Limit:1"}, Rows(configurer.ViewModel.MainRegionContentControl));
             }
         }
-    
+
         /// <summary>Waits for what the configurer does after a command returns (its project-open handler runs on).</summary>
         private static void Until(Func<bool> condition)
         {
