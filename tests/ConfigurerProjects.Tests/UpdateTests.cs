@@ -4,7 +4,9 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using FenleLix;
+using FenleLix.Classes;
 using FenleLix.ViewModels;
+using Jalmenex.Common.Tools.Serialization;
 using Jalmenex.Updater;
 using UpdateServer;
 using Xunit;
@@ -13,31 +15,34 @@ namespace ConfigurerProjects.Tests
 {
     public class UpdateTests
     {
+        private static readonly Version Version = AppInformation.AppVersion;
+        private static readonly string Line = $"{Version.Major}.{Version.Minor}";
+
         private static object Field<T>(T owner, string name) =>
             typeof(T).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
         /// <summary>
         /// The check the main window starts when it is shown (MainWindowView -> MainWindowViewModel.StartUpdateRoutine
-        /// -> its UpdaterViewModel), against the update server stand-in that the setting points at. Its
-        /// notice is built on the WPF dispatcher (Dispatcher.Invoke(Action), which Mono's WindowsBase
-        /// lacks), so the versions are read from the check's two loaders, which the notice lists.
+        /// -> its UpdaterViewModel), against the update server stand-in that the setting points at, with
+        /// the updater's on/off switch given. The server offers 9.9.0.0 as the new release and
+        /// &lt;line&gt;.99.0 in the running major.minor line. Returns the check's two loaders, whose
+        /// versions the notice lists: the notice is built on the WPF dispatcher
+        /// (Dispatcher.Invoke(Action), which Mono's WindowsBase lacks).
         /// </summary>
-        [Fact]
-        public async Task J3_TheUpdateCheckFindsTheVersionsTheUpdateServerOffers()
+        private static async Task<LoaderOfUpdates[]> Check(bool enabled)
         {
             var folder = Path.Combine("/tmp/s17b", Guid.NewGuid().ToString("N"));
-            var version = AppInformation.AppVersion;
-            var line = $"{version.Major}.{version.Minor}";
-            // The server's folders: the new release and the running major.minor line, each with its config.cfg.
-            foreach (var (release, offered) in new[] {("NewRelease", "9.9.0.0"), (line, line + ".99.0")})
+            foreach (var (release, offered) in new[] {("NewRelease", "9.9.0.0"), (Line, Line + ".99.0")})
             {
                 var dir = Directory.CreateDirectory(Path.Combine(folder, AppInformation.AppUpdatePath, release)).FullName;
                 File.WriteAllText(Path.Combine(dir, "FenleLix.exe"), offered);
                 File.WriteAllText(Path.Combine(dir, Constants.ConfigFileName),
                     $"File: FenleLix.exe {Hash.ComputeMD5Checksum(Path.Combine(dir, "FenleLix.exe"))} PostExecutable; Version: {offered}" + Environment.NewLine);
             }
-            // The folder the installer makes for the program's data, where the check keeps its on/off switch.
+            // The folder the installer makes for the program's data, where the updater keeps the switch.
             Directory.CreateDirectory(Path.GetDirectoryName(AppInformation.IsUpdateChackeEnabledFilePath));
+            File.WriteAllText(AppInformation.IsUpdateChackeEnabledFilePath,
+                Serialization.SerializeJson(new UpdateInfo {IsAutoCheckEnabled = enabled}, typeof(UpdateInfo)));
 
             using (var server = new UpdateFileServer(folder, 16290))
             {
@@ -47,15 +52,30 @@ namespace ConfigurerProjects.Tests
                 {
                     var updater = (UpdaterViewModel) Field<MainWindowViewModel>(configurer.ViewModel, "_updaterVm");
                     await updater.StartUpdateRoutine();
-
-                    Assert.Equal("9.9.0.0", ((LoaderOfUpdates) Field(updater, "_updater")).GetExecutableParameters().Single().Version);
-                    Assert.Equal(line + ".99.0", ((LoaderOfUpdates) Field(updater, "_updaterCurrentVersion")).GetExecutableParameters().Single().Version);
+                    return new[] {(LoaderOfUpdates) Field(updater, "_updater"), (LoaderOfUpdates) Field(updater, "_updaterCurrentVersion")};
                 }
                 finally
                 {
                     Configurer.UserSettings["UpdateUrl"] = "http://updates.example";
+                    File.Delete(AppInformation.IsUpdateChackeEnabledFilePath);
                 }
             }
+        }
+
+        [Fact]
+        public async Task J3_TheUpdateCheckFindsTheVersionsTheUpdateServerOffers()
+        {
+            var loaders = await Check(true);
+
+            Assert.Equal(new[] {"9.9.0.0", Line + ".99.0"}, loaders.Select(loader => loader.GetExecutableParameters().Single().Version));
+        }
+
+        [Fact]
+        public async Task TheUpdateCheckTurnedOffInTheUpdaterAsksTheServerForNoVersions()
+        {
+            var loaders = await Check(false);
+
+            Assert.All(loaders, loader => Assert.Empty(loader.GetExecutableParameters()));
         }
     }
 }
