@@ -222,6 +222,8 @@ namespace ConfigurerProjects.Tests
                 Until(() => device.IsConflicted);
                 Assert.IsType<ConflictStatus>(device.TopStatus);
                 Assert.Null(device.PluginContentControl);
+                // Its tree is not rebuilt (F4) while it is in conflict.
+                Assert.False(device.DeviceContextMenu.SelectMany(group => group).Single(button => button.KeyGesture == "F4").Command.CanExecute(null));
 
                 // A click on the device opens the conflict popup; the user replaces the device by
                 // the one it is now and confirms.
