@@ -64,27 +64,6 @@ namespace Configurer.Tests
             container.GetExports(new ImportDefinition(definition => definition.ContractName == AttributedModelServices.GetContractName(typeof(T)), null, ImportCardinality.ZeroOrMore, false, false))
                 .Select(export => ((ICompositionElement) export.Definition).DisplayName.Split(' ')[0]).OrderBy(name => name);
 
-        /// <summary>
-        /// Plug-ins whose constructor Mono can run: the file-configuration plug-in fills its list
-        /// through WPF's Dispatcher.Invoke(Action), which Mono's WindowsBase lacks, and the offline
-        /// plug-in imports every protocol plug-in, that one included.
-        /// </summary>
-        private static List<ICommunication> ConstructedCommunications(CompositionContainer container)
-        {
-            var communications = new List<ICommunication>();
-            foreach (var export in container.GetExports<ICommunication>())
-            {
-                try
-                {
-                    communications.Add(export.Value);
-                }
-                catch (CompositionException e) when (e.Message.Contains("System.Windows.Threading.Dispatcher.Invoke(System.Action)"))
-                {
-                }
-            }
-            return communications;
-        }
-
         [Fact]
         public void ComposesEveryPluginFromTheOutputFolderAsTheBootstrapperDoes()
         {
@@ -102,10 +81,9 @@ namespace Configurer.Tests
             // exactly, the protocol, offline and tree plug-ins.
             Assert.Single(container.GetExports<MainApplicationModel>());
 
-            var model = new MainApplicationModel(ConstructedCommunications(container), new IOfflineCommunication[0],
-                container.GetExportedValues<ITreeViewModule>(), container.GetExportedValue<IWatchModule>());
+            var model = container.GetExportedValue<MainApplicationModel>();
 
-            Assert.Equal(new[] { "MxCommunicationHdd", "MxCommunicationRS", "MxCommunicationTcp" },
+            Assert.Equal(new[] { "FileConfigurationCommunication", "MxCommunicationHdd", "MxCommunicationRS", "MxCommunicationTcp", "OfflineCommunication" },
                 model.Communications.Select(communication => communication.GetType().Namespace).OrderBy(name => name));
             Assert.NotNull(model.Watch);
             Assert.NotNull(model.PluginsFactories.Single());
@@ -117,8 +95,7 @@ namespace Configurer.Tests
         {
             var container = Container();
             var viewModel = ViewModelSource.Create(() => new MainWindowViewModel());
-            viewModel.Model = new MainApplicationModel(ConstructedCommunications(container), new IOfflineCommunication[0],
-                container.GetExportedValues<ITreeViewModule>(), container.GetExportedValue<IWatchModule>());
+            viewModel.Model = container.GetExportedValue<MainApplicationModel>();
             var closing = new CancelEventArgs();
             // The window's attached WindowClosingHandle hands its Closing to this static event, to
             // which the view model subscribes when it is built.
