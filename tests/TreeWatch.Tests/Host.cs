@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
-using System.Threading.Tasks;
 using Adjustment.CommonCommunication.Communications;
 using Adjustment.ModbusConfigurations.Communications;
 using Adjustment.ModbusConfigurations.Converters;
@@ -15,12 +13,7 @@ using Configurer.CommonObjects.DataValidators;
 using Configurer.CommonObjects.Interfaces;
 using Configurer.CommonObjects.Options;
 using Configurer.CommonObjects.ProjectClasses;
-using FenleLix.Classes;
-using FenleLix.Factories;
-using FenleLix.ViewModels.TreeViewModels;
 using ModbusDevice;
-using PluginsCommonAccessLibrary;
-using WatchCommonAccessLibrary;
 using Attribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
 
 // The connection pool and the messenger are static.
@@ -71,69 +64,5 @@ namespace TreeWatch.Tests
             var port = standIn.StartTcp(Interlocked.Increment(ref _nextPort));
             return (standIn, port);
         }
-
-        /// <summary>
-        /// The device's tree as the configurer's TreeViewModelsFactory.ConstructTree builds it
-        /// (folders first, then parameters), without its context commands.
-        /// </summary>
-        public static ParameterCatalogueViewModel ConstructTree(ParameterCatalogue catalogue, ITypableValueFactory factory)
-        {
-            var children = new ObservableCollection<ITreeNode>();
-            foreach (var subCatalogue in catalogue.SubCatalogues)
-            {
-                children.Add(ConstructTree(subCatalogue, factory));
-            }
-            foreach (var parameter in catalogue.Parameters)
-            {
-                children.Add(new ParameterViewModel(parameter, factory));
-            }
-            return new ParameterCatalogueViewModel(catalogue, factory, children);
-        }
-    }
-
-    /// <summary>
-    /// The configurer's watch communication of one device (013 WatchCommunication) as the host hands
-    /// it to the watch. 013's own class reads under Mono, but its Write posts notifications through
-    /// Dispatcher.Invoke<T>(Func<T>), which Mono's WindowsBase lacks: Write fails with
-    /// MissingMethodException before it runs. This one does the same reads and writes without it.
-    /// </summary>
-    internal sealed class HostWatchCommunication : IWatchableCommunication
-    {
-        private readonly Device _device;
-
-        public HostWatchCommunication(Device device)
-        {
-            _device = device;
-        }
-
-        public async Task Read(IEnumerable<IWatchable> watchables)
-        {
-            var map = watchables.OfType<Watchable>().ToDictionary(watch => watch.Parameter);
-            var result = await _device.DeviceCommunication.UpdateParameters(map.Keys.Where(parameter => parameter.CommunicationParameters != null));
-            foreach (var parameter in result.FailedParameters)
-            {
-                map[parameter].ErrorMessage = "read failed";
-            }
-        }
-
-        public async Task Write(IEnumerable<IWatchable> watchables)
-        {
-            var parameters = watchables.OfType<Watchable>().Select(watch =>
-            {
-                var parameter = (Parameter)watch.Parameter.Clone();
-                parameter.Value = watch.ValueToWrite.ModelValue;
-                return parameter;
-            }).Where(parameter => !parameter.IsValueError).ToList();
-            if (parameters.Any())
-            {
-                await _device.DeviceCommunication.WriteParameters(parameters);
-            }
-        }
-
-        public bool Equals(IWatchableCommunication other) => _device.Id.Equals((other as HostWatchCommunication)?._device.Id);
-
-        public override bool Equals(object obj) => Equals(obj as IWatchableCommunication);
-
-        public override int GetHashCode() => _device.Id.GetHashCode();
     }
 }

@@ -12,6 +12,13 @@ using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.ProjectClasses;
 using DevExpress.Mvvm;
 using FenleLix.Factories;
+using FenleLix.InfrastructureLayer.Details.Factories;
+using FenleLix.Messages;
+using FenleLix.ViewModels;
+using FenleLix.ViewModels.ClipboardViewModels;
+using FenleLix.ViewModels.ExpandCollapseTreeNodesViewModels;
+using FenleLix.ViewModels.ReadWriteTreeNodesViewModels;
+using Jalmenex.GraphicsUtility.Services;
 using PluginsCommonAccessLibrary;
 using PluginsCommonAccessLibrary.BaseValueTypes;
 using PluginsCommonAccessLibrary.Messages;
@@ -31,7 +38,19 @@ namespace TreeWatch.Tests
         /// </summary>
         private static TreeViewModel NewTreeViewModel() => new TreeViewModel(new TreeMerger(), new TreeViewModelFactory());
 
-        private static ITreeNode Tree(Device device) => Host.ConstructTree(device.RootParameterCatalogue, new TypableValueFactory());
+        /// <summary>
+        /// The configurer's tree factory as MainWindowViewModel's Model setter makes it (its parent
+        /// view model, the main window's, is left out).
+        /// </summary>
+        private static readonly TreeViewModelsFactory Factory = new TreeViewModelsFactory(new TypableValueFactory(), null,
+            ClipboardViewModel.Create(null, new DevicePasteHelperFactory()), ReadWriteTreeNodesViewModel.Create(null),
+            ExpandCollapseTreeNodesViewModel.Create(null), null, new GraphicsUtilityCommunicationService());
+
+        // Its read/write view model, registered for the tree's key gestures, acts on the main
+        // window's selection of devices, which is empty here (the test's host reads and writes).
+        static TreeTests() => Messenger.Default.Send(new DeviceSelectionChangedMessage(new DeviceViewModel[0]));
+
+        private static ITreeNode Tree(Device device) => Factory.ConstructTree(device.RootParameterCatalogue, device);
 
         private static string Parent(IEnumerable<TreeNodeViewModel> rows, TreeNodeViewModel row) =>
             rows.FirstOrDefault(other => other.Id == row.ParentId)?.Name;

@@ -47,7 +47,7 @@ namespace TreeWatch.Tests
                 var device = Host.NewDevice(standIn, port);
                 // Each watch cycle reads Setpoint (holding 10) once.
                 List<DateTime> Reads() => standIn.Requests.Where(request => request.Reads(10)).Select(request => request.Time).ToList();
-                var communication = new HostWatchCommunication(device);
+                var communication = new WatchCommunication(device, null);
                 var setpoint = Watch(device, "Setpoint", communication, "TRM Address: 1");
                 var mode = Watch(device, "Mode", communication, "TRM Address: 1");
                 var watch = NewWatchList();
@@ -85,7 +85,7 @@ namespace TreeWatch.Tests
             using (standIn)
             {
                 var device = Host.NewDevice(standIn, port);
-                var communication = new HostWatchCommunication(device);
+                var communication = new WatchCommunication(device, null);
                 var renamed = Watch(device, "Setpoint", communication, "TRM Address: 1");
                 var other = Watch(device, "Mode", communication, "TRM Address: 2");
                 var watch = NewWatchList();
