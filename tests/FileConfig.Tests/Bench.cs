@@ -1,19 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Reflection;
-using System.Reflection.Emit;
-using System.Runtime.Serialization;
 using System.Threading;
-using CommonFileConfigurationCommunication.ViewModels;
 using Configurer.CommonObjects.CommunicationClasses;
-using DevExpress.Mvvm.POCO;
 using FileConfigurationCommunication;
-using FileConfigurationCommunication.ApplicationLayer.Services;
-using FileConfigurationCommunication.InfrastructureLayer.Repositories;
-using FileConfigurationCommunication.InfrastructureLayer.Services;
-using FileConfigurationCommunication.InfrastructureLayer.ViewModels;
 using Jalmenex.Configuration;
 using ModbusDevice;
 using Xunit;
@@ -35,7 +26,9 @@ namespace FileConfig.Tests
 
         static Bench()
         {
-            AppDomain.CurrentDomain.AssemblyResolve += ContentControlStandIn;
+            // The configurer's application: the plug-in's constructor hands its list to its
+            // dispatcher (stubs/WindowsBase's, which runs the call on the caller's thread).
+            new System.Windows.Application();
             Root = Path.Combine(Path.GetTempPath(), "fileconfig-" + Guid.NewGuid().ToString("N"), "ModbusConfigurations");
             typeof(Default).GetField(nameof(Default.ModbusDevicesConfigurationPath)).SetValue(null, Root);
             Descriptions.Write(Root);
@@ -67,59 +60,8 @@ namespace FileConfig.Tests
         public SerialPortChannel Channel => (SerialPortChannel) Activator.CreateInstance(typeof(SerialPortChannel),
             BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] {MasterPort, MasterPort, MasterPort, (byte) 255}, null);
 
-        /// <summary>
-        /// MainCommunication joined as its constructor joins it, less the steps that need WPF:
-        /// FindDevices hands each description to Application.Current's dispatcher (here they are added
-        /// directly) and the CommonProtocolControl and ReplaceView views are not created. The
-        /// known-types list (a field initialiser) is not set.
-        /// </summary>
-        public static MainCommunication Plugin() => Plugin(typeof(MainCommunication));
-
-        /// <summary>The plug-in as <see cref="Plugin()"/> joins it, made as the given (sub)type.</summary>
-        public static MainCommunication Plugin(Type type)
-        {
-            var main = (MainCommunication) FormatterServices.GetUninitializedObject(type);
-            var common = ViewModelSource.Create(() => new CommonProtocolViewModel(false));
-            var find = ViewModelSource.Create(() => new FindViewModel(8, true));
-            var scan = ViewModelSource.Create(() => new ScanNetworkViewModel(main, 8, true));
-            var discover = new DiscoverConfigurationsService();
-            var load = new LoadDeviceConfigurationServiceProxy(new LoadDeviceConfigurationService(), new DeviceConfigurationRepository());
-            var construct = new ConstructDeviceService();
-            var read = new ReadDeviceService();
-            var valid = new DiscoverValidVersionDeviceService(common, load, construct);
-            Set(main, "_commonViewModel", common);
-            Set(main, "_findViewModel", find);
-            Set(main, "_scanNetworkViewModel", scan);
-            Set(main, "_discoverConfigurationsService", discover);
-            Set(main, "_displayDeviceConfigurationsService", new DisplayDeviceConfigurationsService());
-            Set(main, "_manualSearchDeviceService", new ManualSearchDeviceService(common, load, construct, read, valid));
-            Set(main, "_autoSearchDeviceService", new AutoSearchDeviceService(common, new AutoDiscoverDeviceService(common, load), read, valid));
-            foreach (var configuration in discover.DiscoverConfigurations())
-                common.DeviceConfigs.Add(configuration);
-            typeof(MainCommunication).GetProperty(nameof(MainCommunication.DeviceConfigurations))
-                .SetValue(main, common.DeviceConfigs.Select(config => config.Configuration).ToList());
-            main.AddressStart = scan.MinAddress;
-            main.AddressEnd = scan.MaxAddress;
-            return main;
-        }
-
-        private static void Set(MainCommunication main, string field, object value) =>
-            typeof(MainCommunication).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(main, value);
-
-        /// <summary>
-        /// WPF does not load under Mono, and MainCommunication keeps its views in ContentControl
-        /// properties, so the class cannot be laid out without that type: an empty ContentControl
-        /// stands in for WPF's (no view is created in these tests).
-        /// </summary>
-        private static Assembly ContentControlStandIn(object sender, ResolveEventArgs args) =>
-            args.Name.StartsWith("PresentationFramework,") ? PresentationFramework.Value : null;
-
-        private static readonly Lazy<Assembly> PresentationFramework = new Lazy<Assembly>(() =>
-        {
-            var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
-            assembly.DefineDynamicModule("PresentationFramework").DefineType("System.Windows.Controls.ContentControl", TypeAttributes.Public).CreateType();
-            return assembly;
-        });
+        /// <summary>The plug-in as the configurer's catalogue makes it: its constructor.</summary>
+        public static MainCommunication Plugin() => new MainCommunication();
 
         public void Dispose()
         {

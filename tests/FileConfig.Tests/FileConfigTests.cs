@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
-using System.ComponentModel.Composition.ReflectionModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -43,23 +41,9 @@ namespace FileConfig.Tests
         public void J034_1_MefFindsExactlyOneProtocolInTheConfigurersCommunicationsFolder()
         {
             var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../013_FenleLix/bin/Debug/net48/Communications");
-            var contract = AttributedModelServices.GetContractName(typeof(ICommunication));
+            var container = new CompositionContainer(new DirectoryCatalog(folder, "FileConfigurationCommunication.dll"));
 
-            // DirectoryCatalog takes every type of each assembly there; under Mono the views (WPF
-            // UserControls) do not load, so the catalogue is made of the types that do.
-            var assembly = Assembly.LoadFrom(Path.Combine(folder, "FileConfigurationCommunication.dll"));
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types.Where(t => t != null).ToArray();
-            }
-            var parts = new TypeCatalog(types).Parts.Where(p => p.ExportDefinitions.Any(e => e.ContractName == contract)).ToList();
-
-            Assert.Equal(typeof(MainCommunication).FullName, ReflectionModelServices.GetPartType(Assert.Single(parts)).Value.FullName);
+            Assert.IsType<MainCommunication>(container.GetExportedValues<ICommunication>().Single());
         }
 
         [Fact]

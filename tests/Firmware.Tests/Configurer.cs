@@ -16,8 +16,8 @@ using FenleLix.Models;
 using FenleLix.ViewModels;
 using Jalmenex.Configuration;
 
-// The configuration folders are process-wide settings and the connection pool is static: the
-// tests run one at a time (the collection behaviour is set in FileConfig.Tests' Bench.cs).
+// The configuration folders are process-wide settings and the connection pool is static.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Firmware.Tests
 {
@@ -26,7 +26,8 @@ namespace Firmware.Tests
     /// folder of this test run, and the plug-ins found by MEF in its Communications folder. What its
     /// main window would register for it (notifications, dialogs) is recorded by <see cref="Ui"/>.
     /// The model is the program's MainApplicationModel joined as its constructor joins it, less the
-    /// watch module (a WPF plug-in).
+    /// watch module (a WPF plug-in); the protocol plug-ins are the Mx TCP, file-configuration and
+    /// offline ones.
     /// </summary>
     internal sealed class Configurer
     {
@@ -42,6 +43,7 @@ namespace Firmware.Tests
             Point(nameof(Default.AutoDetectionFirmwareFilesPath), "Firmware/AutoDetection");
             Point(nameof(Default.JalmenexFirmwareFilesPath), "Firmware/Jalmenex");
             // As App's start does (its analytics stand-in sends nothing).
+            new FenleLix.App();
             FenleLix.ApplicationLayer.Analytics.AnalyticsFacade.Initialize(new FenleLix.InfrastructureLayer.Details.Analytics.YandexAnalytics());
         }
 
@@ -119,7 +121,8 @@ namespace Firmware.Tests
                 folder = folder.Parent;
             var communications = Path.Combine(folder.FullName, "013_FenleLix", "bin", output.Parent.Name, output.Name, Default.CommunicationFolderPath);
             var container = new CompositionContainer(new AggregateCatalog(
-                new DirectoryCatalog(communications, "MxCommunicationTcp.dll"), new DirectoryCatalog(communications, "OfflineCommunication.dll")));
+                new DirectoryCatalog(communications, "MxCommunicationTcp.dll"), new DirectoryCatalog(communications, "FileConfigurationCommunication.dll"),
+                new DirectoryCatalog(communications, "OfflineCommunication.dll")));
             return container.GetExportedValues<ICommunication>().Concat(container.GetExportedValues<IOfflineCommunication>());
         }
 

@@ -76,9 +76,9 @@ namespace Firmware.Tests
             Feed.Add(feed, "Jalmenex", "Controllers", jalmenex, "2.1.0", "PR200 v2.1", new Dictionary<string, byte[]> {["pr200.exe"] = new byte[] {7}});
             Feed.Add(feed, "Modbus", "Modules", modbus, "1.1.0", "MV210 v1.1");
             Configurer.Setting("IsNeedToShowProjectDevicesOnly", false);
-            var file = FileConfiguration.Create();
-            var configurer = new Configurer(new[] {file});
+            var configurer = new Configurer();
             var main = configurer.Main;
+            var file = configurer.Plugins.OfType<FileConfigurationCommunication.MainCommunication>().Single();
             var offline = configurer.Plugins.OfType<global::Configurer.CommonObjects.CommunicationClasses.IOfflineCommunication>().Single();
             Assert.DoesNotContain(file.DeviceConfigurations, configuration => configuration.Id == jalmenex.ToString());
             await Configurer.Until(() => configurer.Ui.Notifications.Any());

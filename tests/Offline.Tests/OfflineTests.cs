@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Configurer.CommonObjects.CommunicationClasses;
@@ -23,9 +22,8 @@ namespace Offline.Tests
 {
     /// <summary>
     /// The offline plug-in as the configurer composes it: MEF over the Communications folder, where
-    /// the build puts it beside the Mx plug-ins (021, 022, 027). The file-configuration plug-in
-    /// (034) builds its views and fills its list through WPF's dispatcher in its constructor, which
-    /// Mono cannot run; it joins the container as its own tests join it (Bench.Plugin). Mx packages
+    /// the build puts it beside the Mx plug-ins (021, 022, 027) and the file-configuration one (034,
+    /// over the descriptions of FileConfig.Tests' Bench). Mx packages
     /// (MX-210 1.03 and 1.04) are written to the auto-detection folder, descriptions (MV110, PD100)
     /// to the Modbus configurations folder.
     /// </summary>
@@ -37,7 +35,7 @@ namespace Offline.Tests
 
         static OfflineTests()
         {
-            AppDomain.CurrentDomain.AssemblyResolve += VisibilityStandIn;
+            RuntimeHelpers.RunClassConstructor(typeof(Bench).TypeHandle);
             typeof(Jalmenex.Configuration.Default).GetField(nameof(Jalmenex.Configuration.Default.AutoDetectionDevicesConfigurationPath))
                 .SetValue(null, AutoDetection);
             foreach (var version in new[] {"1.03", "1.04"})
@@ -53,19 +51,6 @@ namespace Offline.Tests
             }
         }
 
-        /// <summary>
-        /// MEF reads every member of the offline assembly; the legacy OfflineViewModel returns WPF's
-        /// Visibility (PresentationCore), which Mono lacks: an enum of that name stands in for it.
-        /// </summary>
-        private static Assembly VisibilityStandIn(object sender, ResolveEventArgs args)
-        {
-            if (!args.Name.StartsWith("PresentationCore,"))
-                return null;
-            var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
-            assembly.DefineDynamicModule("PresentationCore").DefineEnum("System.Windows.Visibility", TypeAttributes.Public, typeof(byte)).CreateType();
-            return assembly;
-        }
-
         private readonly CompositionContainer _container;
         private readonly MainOfflineCommunication _offline;
 
@@ -73,10 +58,8 @@ namespace Offline.Tests
         {
             _container = new CompositionContainer(new AggregateCatalog(
                 new DirectoryCatalog(CommunicationsFolder, "MxCommunication*.dll"),
+                new DirectoryCatalog(CommunicationsFolder, "FileConfigurationCommunication.dll"),
                 new DirectoryCatalog(CommunicationsFolder, "OfflineCommunication.dll")));
-            var batch = new CompositionBatch();
-            batch.AddExportedValue<ICommunication>(Bench.Plugin());
-            _container.Compose(batch);
             // 013's MainApplicationModel imports the offline plug-ins under this contract.
             _offline = (MainOfflineCommunication) _container.GetExportedValues<IOfflineCommunication>().Single();
         }
@@ -184,11 +167,10 @@ namespace Offline.Tests
                 {
                     UniqueId = Guid.NewGuid(), Name = "TRM201", Version = "1.0", Hash = "TRM201", Protocol = new Protocol {Name = "Modbus RTU"}
                 }, Path.Combine(folder, "TRM201.owencfg"));
-                // The downloaders hand over the configurer's whole list: the protocol plug-ins, the
-                // file-configuration one rescanned, and the offline plug-in itself.
-                var communications = new List<ICommunication> {Bench.Plugin()};
-                communications.AddRange(_container.GetExportedValues<ICommunication>().Where(c => c.Title != FileProtocol));
-                communications.Add(_offline);
+                // The downloaders refresh the file-configuration plug-in, then the offline one, with
+                // the configurer's whole list: the protocol plug-ins and the offline plug-in itself.
+                var communications = _container.GetExportedValues<ICommunication>().Append(_offline).ToList();
+                Plugin(FileProtocol).RefreshConfigurations(communications);
 
                 _offline.RefreshConfigurations(communications);
             }

@@ -15,7 +15,8 @@ namespace System.Windows
 {
     public class Application : System.Windows.Threading.DispatcherObject
     {
-        public Application() { Current = this; }
+        // As in WPF, the application's thread gets its dispatcher (Mono's DispatcherObject makes none).
+        public Application() { Current = this; System.Windows.Threading.Dispatcher.CurrentDispatcher.GetHashCode(); }
 
         public static Application Current { get; private set; }
 
