@@ -64,12 +64,7 @@ namespace Firmware.Tests
             settings.GetProperty(name).SetValue(current, value);
         }
 
-        public Configurer(params Device[] devices) : this(Enumerable.Empty<ICommunication>(), devices)
-        {
-        }
-
-        /// <summary>The configurer with further plug-ins beside those MEF finds.</summary>
-        public Configurer(IEnumerable<ICommunication> plugins, params Device[] devices)
+        public Configurer(params Device[] devices)
         {
             Main = ViewModelSource.Create(() => new MainWindowViewModel());
             ((ISupportServices) Main).ServiceContainer.RegisterService(Ui);
@@ -78,7 +73,7 @@ namespace Firmware.Tests
                 ((ISupportServices) Main).ServiceContainer.RegisterService(key, new Dialog(Ui));
 
             var model = (MainApplicationModel) FormatterServices.GetUninitializedObject(typeof(MainApplicationModel));
-            Set(model, "_communications", Communications().Concat(plugins).ToList());
+            Set(model, "_communications", Communications().ToList());
             Set(model, "_project", new Project());
             model.Project.AddDevices(devices);
             Set(Main, "_project", model.Project);
