@@ -32,6 +32,8 @@ namespace ConfigurerProjects.Tests
             while (!File.Exists(Path.Combine(root.FullName, "FenleLix.slnx")))
                 root = root.Parent;
             ExeFolder = Path.Combine(root.FullName, "013_FenleLix", "bin", output.Parent.Name, output.Name);
+            // App.Main makes the App, which is Application.Current (its dispatcher the UI thread's).
+            new FenleLix.App();
             // App.OnStartup: the exe folder is the current directory, analytics are set up.
             Directory.SetCurrentDirectory(ExeFolder);
             AnalyticsFacade.Initialize(new YandexAnalytics());

@@ -313,22 +313,41 @@ namespace ConfigurerProjects.Tests
             Assert.Empty(model.Watch.CurrentWatchables);
         }
 
-        [Fact]
-        public void J12_OneDevicesValuesAreCopiedAndCanBePastedIntoAnother()
-        {
-            var configurer = WithDevices(MxStandIns.Port, MxStandIns.Port + 1);
-            var paste = Menu(configurer, 1, 1);
-            Select(configurer, 1);
-            Assert.False(paste.Command.CanExecute(null));
+        /// <summary>A ribbon button of the communication group: 0 Read, 1 Write.</summary>
+        private static FenleLix.ViewModels.MenuButtonViewModel Communication(Configurer configurer, int place) =>
+            configurer.ViewModel.ToolbarCommunicationItems[place];
 
-            // Copy on the first device; paste is offered for the second, whose parameters match the copied ones.
-            Select(configurer, 0);
-            ProjectTests.Press(Menu(configurer, 1, 0));
-            Select(configurer, 1);
-            Assert.True(paste.Command.CanExecute(null));
-            // Pasting sets the second device's values, and the Write button writes them. Under Mono both stop
-            // at the first value set: DeviceViewModel's parameter status handler calls WPF's
-            // Dispatcher.Invoke(Action), which Mono's WindowsBase lacks.
+        /// <summary>The Setpoint float a stand-in holds (registers 32, 33: low word first).</summary>
+        internal static float Setpoint(ModbusDeviceStandIn device) =>
+            BitConverter.ToSingle(BitConverter.GetBytes(device.Value("holding", 32) | (uint) device.Value("holding", 33) << 16), 0);
+
+        [Fact]
+        public void J12_OneDevicesValuesAreCopiedPastedIntoAnotherAndWrittenToIt()
+        {
+            // The second device: a stand-in of its own (Address 3, Setpoint 1.0), as the write changes it.
+            File.WriteAllLines(Path.Combine(_devices.Folder, "target.txt"), new[] {"holding 16 3", "holding 32 0", "holding 33 16256"});
+            using (var target = new ModbusDeviceStandIn(Path.Combine(_devices.Folder, "target.txt")))
+            {
+                target.LoadMx(Path.Combine(_devices.Folder, "device.mx"));
+                target.StartTcp(16500);
+                var configurer = WithDevices(MxStandIns.Port, 16500);
+                var paste = Menu(configurer, 1, 1);
+                Select(configurer, 1);
+                Assert.False(paste.Command.CanExecute(null));
+
+                // The first device read (Address 7, Setpoint 20.5) and copied; paste is offered for the
+                // second, whose parameters match the copied ones.
+                Select(configurer, 0);
+                ProjectTests.Press(Communication(configurer, 0));
+                ProjectTests.Press(Menu(configurer, 1, 0));
+                Select(configurer, 1);
+                ProjectTests.Press(paste);
+                var second = configurer.Model.Project.Devices.Last();
+                Assert.Equal("Address=7,Setpoint=20.5", string.Join(",", second.AllDeviceParameters.Select(p => $"{p.Name}={p.Value}")));
+
+                ProjectTests.Press(Communication(configurer, 1));
+                Assert.Equal((7, 20.5f), (target.Value("holding", 16), Setpoint(target)));
+            }
         }
 
         [Fact]

@@ -92,21 +92,22 @@ namespace CommonMxCommunication.Factories
 
 		/// <summary>
 		/// A node without a ModbusRegister modificator gets a communication object with no register
-		/// and no converter.
+		/// and no converter. The node's index (its place in the program's tree) is the communication id,
+		/// the same in every device of one program (paste finds a copied value by it).
 		/// </summary>
 		private static IParametersCommunication GetParametersCommunication(int index, System.Collections.Generic.IEnumerable<NodeModificator> modificators, int valueLength, ValueTypes type, IModbusValueConverter conveter)
 		{
 			var mod = modificators.FirstOrDefault(modificator => modificator.Header == ModificatorsValues.ModbusRegister);
 			if (mod.Value == null)
 			{
-				return new ParameterCommunication(index, Guid.Empty, null, valueLength, type, null);
+				return new ParameterCommunication(index, index, null, valueLength, type, null);
 			}
 
 			// The register number is decoded with an unsigned converter of the modificator's own
 			// size and then narrowed to 16 bits.
 			var register = Convert.ToUInt16(new UnsignedModbusConverter(mod.Size).Convert(mod.Value));
 
-			return new ParameterCommunication(index, Guid.Empty, register, valueLength, type, conveter);
+			return new ParameterCommunication(index, index, register, valueLength, type, conveter);
 		}
 	}
 }
