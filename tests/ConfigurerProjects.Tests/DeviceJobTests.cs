@@ -266,6 +266,11 @@ namespace ConfigurerProjects.Tests
 
             Assert.Equal(before, Shown(model.Project));
             Assert.Equal(2, configurer.ViewModel.DevicesWithoutGroup.Count);
+
+            // The reopened devices read their values from the stand-ins (Address 7, Setpoint 20.5).
+            Select(configurer, 0, 1);
+            ProjectTests.Press(Communication(configurer, 0));
+            Assert.Equal(before.Replace("Address=1,Setpoint=12.5", "Address=7,Setpoint=20.5"), Shown(model.Project));
         }
 
         /// <summary>The configurer with the stand-ins on the ports found and added, the first selected.</summary>

@@ -18,18 +18,13 @@ namespace ConfigurerProjects.Tests
         private static readonly Version Version = AppInformation.AppVersion;
         private static readonly string Line = $"{Version.Major}.{Version.Minor}";
 
-        private static object Field<T>(T owner, string name) =>
-            typeof(T).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-
         /// <summary>
         /// The check the main window starts when it is shown (MainWindowView -> MainWindowViewModel.StartUpdateRoutine
         /// -> its UpdaterViewModel), against the update server stand-in that the setting points at, with
         /// the updater's on/off switch given. The server offers 9.9.0.0 as the new release and
-        /// &lt;line&gt;.99.0 in the running major.minor line. Returns the check's two loaders, whose
-        /// versions the notice lists: the notice is built on the WPF dispatcher
-        /// (Dispatcher.Invoke(Action), which Mono's WindowsBase lacks).
+        /// &lt;line&gt;.99.0 in the running major.minor line. Returns the notices shown to the user.
         /// </summary>
-        private static async Task<LoaderOfUpdates[]> Check(bool enabled)
+        private static async Task<NotificationViewModel[]> Check(bool enabled)
         {
             var folder = Path.Combine("/tmp/s17b", Guid.NewGuid().ToString("N"));
             foreach (var (release, offered) in new[] {("NewRelease", "9.9.0.0"), (Line, Line + ".99.0")})
@@ -50,9 +45,10 @@ namespace ConfigurerProjects.Tests
                 Configurer.UserSettings["UpdateUrl"] = server.BaseAddress.TrimEnd('/');
                 try
                 {
-                    var updater = (UpdaterViewModel) Field<MainWindowViewModel>(configurer.ViewModel, "_updaterVm");
+                    // MainWindowViewModel.StartUpdateRoutine starts its updater's routine without awaiting it.
+                    var updater = (UpdaterViewModel) typeof(MainWindowViewModel).GetField("_updaterVm", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(configurer.ViewModel);
                     await updater.StartUpdateRoutine();
-                    return new[] {(LoaderOfUpdates) Field(updater, "_updater"), (LoaderOfUpdates) Field(updater, "_updaterCurrentVersion")};
+                    return configurer.User.Notifications.Cast<NotificationViewModel>().ToArray();
                 }
                 finally
                 {
@@ -63,19 +59,18 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public async Task J3_TheUpdateCheckFindsTheVersionsTheUpdateServerOffers()
+        public async Task J3_TheUpdateCheckOffersTheVersionsTheUpdateServerServes()
         {
-            var loaders = await Check(true);
+            var notice = Assert.Single(await Check(true));
 
-            Assert.Equal(new[] {"9.9.0.0", Line + ".99.0"}, loaders.Select(loader => loader.GetExecutableParameters().Single().Version));
+            Assert.Equal(FenleLix.Localization.Properties.Resources.UpdateAvailableTitle, notice.Header);
+            Assert.Equal(new[] {"- 9.9.0.0", $"- {Line}.99.0"}, notice.Message.Split(new[] {Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries).Skip(1));
         }
 
         [Fact]
-        public async Task TheUpdateCheckTurnedOffInTheUpdaterAsksTheServerForNoVersions()
+        public async Task TheUpdateCheckTurnedOffInTheUpdaterOffersNothing()
         {
-            var loaders = await Check(false);
-
-            Assert.All(loaders, loader => Assert.Empty(loader.GetExecutableParameters()));
+            Assert.Empty(await Check(false));
         }
     }
 }
