@@ -279,6 +279,22 @@ namespace ConfigurerProjects.Tests
                 var device = Assert.Single(configurer.Model.Project.Devices);
                 Assert.Equal(new[] {"Setpoint"}, device.AllDeviceParameters.Select(p => p.Name));
                 Assert.Empty(device.Statuses);
+
+                // Saved and opened again, it is locked: selecting it opens the main window's password popup.
+                configurer.User.FileToPick = Path.Combine(_folder, "locked" + Resources.ProjectFileExtension);
+                ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[3]);
+                ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[1]);
+                var view = Assert.Single(configurer.ViewModel.DevicesWithoutGroup);
+                Assert.True(view.IsLocked);
+                configurer.ViewModel.SelectedDevices = new System.Collections.ObjectModel.ObservableCollection<DeviceViewModel>(new[] {view});
+                Assert.True(configurer.ViewModel.IsPasswordPopupOpen);
+                configurer.ViewModel.DevicePassword = "wrong";
+                configurer.ViewModel.PopupOkCommand.Execute(null);
+                Assert.True(configurer.ViewModel.IsPasswordPopupOpen && configurer.ViewModel.IsLastPasswordIncorrect && view.IsLocked);
+                configurer.ViewModel.DevicePassword = "secret";
+                configurer.ViewModel.PopupOkCommand.Execute(null);
+                Assert.False(configurer.ViewModel.IsPasswordPopupOpen || configurer.ViewModel.IsLastPasswordIncorrect || view.IsLocked);
+                Assert.NotNull(view.PluginContentControl);
             }
         }
     }

@@ -131,7 +131,12 @@ namespace CommonMxCommunication
                 treeOptionAnalist.SetNodeOptions(node, statuses);
             }
 
-            return new DeviceConstructor().ConstructDevice(mxDevice, communication, statuses);
+            var device = new DeviceConstructor().ConstructDevice(mxDevice, communication, statuses);
+            // A program the password opens is protected: the device keeps the password's hash, as the
+            // password setter gives it, so a project locks it when opened.
+            if (!string.IsNullOrEmpty(password))
+                device.Key = new Jalmenex.Common.Tools.Crypto.CryptoService().GenerateHash(password);
+            return device;
         }
 
         /// <summary>
