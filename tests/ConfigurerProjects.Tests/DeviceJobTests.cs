@@ -251,11 +251,12 @@ namespace ConfigurerProjects.Tests
             FoundAndAdded(configurer, TcpAt(configurer, MxStandIns.Port), null);
             FoundAndAdded(configurer, RsAt(configurer, "2"), _devices.RtuChannel);
             model.Project.Devices.Last().UserDeviceName = "Pump (MX-210)";
+            // Each parameter with its communication id (which paste matches values by).
             string Shown(Project project) => string.Join("; ", project.Devices.Select(d => $"{d.UserDeviceName} {d.DeviceCommunication.GetType().Name} " +
-                $"{d.DeviceCommunication.Address} " + string.Join(",", d.AllDeviceParameters.Select(p => $"{p.Name}={p.Value}"))));
+                $"{d.DeviceCommunication.Address} " + string.Join(",", d.AllDeviceParameters.Select(p => $"{p.Name}#{p.GetCommunicationId()}={p.Value}"))));
             var before = Shown(model.Project);
-            Assert.Equal($"MX-210 MxTcpDeviceCommunication 127.0.0.1:{MxStandIns.Port} Address=1,Setpoint=12.5; " +
-                $"Pump (MX-210) MxRsDeviceCommunication 2 ({_devices.RtuPort}) Address=1,Setpoint=12.5", before);
+            Assert.Equal($"MX-210 MxTcpDeviceCommunication 127.0.0.1:{MxStandIns.Port} Address#6=1,Setpoint#14=12.5; " +
+                $"Pump (MX-210) MxRsDeviceCommunication 2 ({_devices.RtuPort}) Address#6=1,Setpoint#14=12.5", before);
 
             var path = Path.Combine(_devices.Folder, "two" + Resources.ProjectFileExtension);
             configurer.User.FileToPick = path;
@@ -270,7 +271,7 @@ namespace ConfigurerProjects.Tests
             // The reopened devices read their values from the stand-ins (Address 7, Setpoint 20.5).
             Select(configurer, 0, 1);
             ProjectTests.Press(Communication(configurer, 0));
-            Assert.Equal(before.Replace("Address=1,Setpoint=12.5", "Address=7,Setpoint=20.5"), Shown(model.Project));
+            Assert.Equal(before.Replace("=1,Setpoint#14=12.5", "=7,Setpoint#14=20.5"), Shown(model.Project));
         }
 
         /// <summary>The configurer with the stand-ins on the ports found and added, the first selected.</summary>

@@ -19,6 +19,7 @@ namespace CommonMxCommunication.Communications
         [DataMember] private readonly IModbusValueConverter _converter;
         [DataMember] private readonly int _index;
 
+        [DataMember]
         public object Id { get; private set; }
 
         public List<Type> KnownTypes => DeviceModbusConnection.KnownTypes.ToList();
