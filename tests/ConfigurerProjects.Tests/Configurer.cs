@@ -43,9 +43,9 @@ namespace ConfigurerProjects.Tests
         /// <param name="serialPlugins">Serial-line plug-ins (files in Communications) to add after all.</param>
         public Configurer(params string[] serialPlugins)
         {
-            // Bootstrapper.ConfigureAggregateCatalog, less the serial-line plug-ins (022, 034): under
-            // Mono their Channels throw (System.Management's WMI query is not implemented there), and
-            // the add-devices dialog lists every plug-in's channels.
+            // Bootstrapper.ConfigureAggregateCatalog, less the serial-line plug-ins (022, 034), which
+            // a test adds where it needs them: the add-devices dialog lists every plug-in's channels,
+            // theirs this machine's serial ports (through the System.Management stand-in beside the tests).
             var folder = Path.Combine(ExeFolder, Jalmenex.Configuration.Default.CommunicationFolderPath);
             var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(MainApplicationModel).Assembly),
                 new DirectoryCatalog(Path.Combine(ExeFolder, Jalmenex.Configuration.Default.PluginFolderPath)),

@@ -203,14 +203,30 @@ namespace ConfigurerProjects.Tests
             Assert.Equal("MxHddDeviceCommunication", added.DeviceCommunication.GetType().Name);
             Assert.Equal(2, configurer.ViewModel.DevicesWithoutGroup.Count);
 
-            // Find at address 2 on a serial port (022). Under Mono the dialog can't list the serial
-            // ports (022's Channels asks WMI, which Mono lacks), so the dialog is made as its button
-            // makes it, less the search pane, and 022's find view model gets the address as the
-            // search pane would pass the chosen port.
-            configurer = new Configurer("MxCommunicationRS.dll");
-            FoundAndAdded(configurer, RsAt(configurer, "2"), _devices.RtuChannel);
+            // Find at address 2 on a serial port (022) chosen in the dialog among the ports 022 lists
+            // (its WMI query answered by the System.Management stand-in beside the tests). Mono lists
+            // only /dev/ttyS*, /dev/ttyUSB* and /dev/ttyACM*, so the pty is linked there for this find.
+            var listed = "/dev/ttyUSB-fenle-" + MxStandIns.Port;
+            File.Delete(listed);
+            Process.Start("ln", $"-s {_devices.RtuPort} {listed}").WaitForExit();
+            try
+            {
+                configurer = new Configurer("MxCommunicationRS.dll");
+                AddDevices(configurer, (wizard, search) =>
+                {
+                    var rs = Choose(search, c => c.Title == listed, typeof(MxCommunicationRS.MainCommunication));
+                    search.IsFindGroupSelected = true;
+                    ((MxCommunicationRS.ViewModels.MainViewModel) rs.FindDeviceContentControl.DataContext).FindAddress = "2";
+                    Search(search);
+                    AddSelected(wizard);
+                });
+            }
+            finally
+            {
+                File.Delete(listed);
+            }
             var found = Assert.Single(configurer.Model.Project.Devices);
-            Assert.Equal(("MX-210", $"2 ({_devices.RtuPort})"), (found.DeviceName, found.DeviceCommunication.Address));
+            Assert.Equal(("MX-210", $"2 ({listed})"), (found.DeviceName, found.DeviceCommunication.Address));
         }
 
         /// <summary>022 with the Modbus address typed into its find view.</summary>
@@ -231,8 +247,8 @@ namespace ConfigurerProjects.Tests
         }
 
         /// <summary>
-        /// The add-devices dialog made as its button makes it, less the search pane (which lists every plug-in's
-        /// channels: 022's can't be listed under Mono); the device found as the pane's find does, then added.
+        /// The add-devices dialog made as its button makes it, less the search pane (the pty is not among the
+        /// ports it lists); the device found as the pane's find does, then added.
         /// </summary>
         private static void FoundAndAdded(Configurer configurer, ICommunication protocol, CommunicationChannel channel)
         {
