@@ -39,12 +39,21 @@ namespace CommonMxCommunication.Services
 
         public Task<IPackage> GetPackageToDownload(string deviceName, string version)
         {
+            return FindLatestPackage(Resources.AutoDetection, deviceName, version);
+        }
+
+        /// <summary>
+        /// The feed's latest package with this tag whose Id is the device's name, when it is newer
+        /// than the device's version; null when there is none or the feed cannot be read.
+        /// </summary>
+        public static Task<IPackage> FindLatestPackage(string tag, string deviceName, string version)
+        {
             return Task.Run(() =>
             {
                 try
                 {
                     return FirmwarePackageRepositoryFactory.GetInstance().GetPackages()
-                        .Where(package => package.IsLatestVersion && package.Tags != null && package.Tags.Contains(Resources.AutoDetection))
+                        .Where(package => package.IsLatestVersion && package.Tags != null && package.Tags.Contains(tag))
                         .ToList()
                         .FirstOrDefault(package => string.Equals(package.Id, deviceName, StringComparison.CurrentCultureIgnoreCase) && IsNewer(package.Version, version));
                 }
@@ -88,7 +97,7 @@ namespace CommonMxCommunication.Services
             return Task.FromResult(new DeviceInfoData(Communication.Dev ?? device.DeviceName, Communication.Ver, Communication.AlgorithmGroup ?? Communication.Dev));
         }
 
-        private static bool IsNewer(SemanticVersion packageVersion, string version)
+        public static bool IsNewer(SemanticVersion packageVersion, string version)
         {
             return string.IsNullOrEmpty(version) ||
                    !VersionChecker.IsCurrentVersionEqualOrHigher(packageVersion.Version, VersionChecker.Normalize(version));

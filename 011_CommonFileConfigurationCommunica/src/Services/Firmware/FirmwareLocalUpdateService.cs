@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using CommonFileConfigurationCommunication.Communications.Loaders;
+using CommonMxCommunication.Services;
 using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.Firmware;
 using Configurer.CommonObjects.ProjectClasses;
@@ -69,21 +70,8 @@ namespace CommonFileConfigurationCommunication.Services.Firmware
         public Task<DeviceInfoData> GetDeviceInfo(Device device) =>
             Task.FromResult(new DeviceInfoData(device.DeviceName, device.DeviceCommunication.Version, ContentFirmwareUpdate.FirmwareCategory));
 
-        public Task<IPackage> GetPackageToDownload(string deviceName, string version) => Task.Run(() =>
-        {
-            try
-            {
-                return FirmwarePackageRepositoryFactory.GetInstance().GetPackages()
-                    .Where(package => package.IsLatestVersion && package.Tags != null && package.Tags.Contains(Resources.Jalmenex))
-                    .ToList()
-                    .FirstOrDefault(package => string.Equals(package.Id, deviceName, StringComparison.CurrentCultureIgnoreCase) && IsNewer(package.Version, version));
-            }
-            catch (Exception ex)
-            {
-                JalmenexLogging.LogErrorException(typeof(FirmwareLocalUpdateService), nameof(GetPackageToDownload), deviceName, ex);
-                return null;
-            }
-        });
+        public Task<IPackage> GetPackageToDownload(string deviceName, string version) =>
+            FirmwareAutoUpdateService.FindLatestPackage(Resources.Jalmenex, deviceName, version);
 
         /// <summary>
         /// The newest package downloaded for the device (configuration folder Title\Id.Version),
@@ -102,13 +90,10 @@ namespace CommonFileConfigurationCommunication.Services.Firmware
                     PackagePath = Directory.GetFiles(Path.Combine(Jalmenex.Configuration.Default.JalmenexFirmwareFilesPath,
                         Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(file))), Path.GetFileName(Path.GetDirectoryName(file))), "*.exe").FirstOrDefault()
                 })
-                .Where(package => package.PackagePath != null && IsNewer(package.Version, device.DeviceCommunication.Version))
+                .Where(package => package.PackagePath != null && FirmwareAutoUpdateService.IsNewer(package.Version, device.DeviceCommunication.Version))
                 .OrderByDescending(package => package.Version)
                 .FirstOrDefault();
         });
-
-        private static bool IsNewer(SemanticVersion packageVersion, string version) =>
-            string.IsNullOrEmpty(version) || !VersionChecker.IsCurrentVersionEqualOrHigher(packageVersion.Version, VersionChecker.Normalize(version));
 
         private class FirmwareFileUpdate : IFirmwareFileUpdate
         {
