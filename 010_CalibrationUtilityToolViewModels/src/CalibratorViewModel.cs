@@ -97,25 +97,35 @@ namespace CalibrationUtilityTool.ViewModels
         {
             var provider = new ConfigurationMapProviderJSON();
             var entity = Selection.CalibrationEntity;
-            foreach (var file in Directory.Exists(_mapFolder) ? Directory.GetFiles(_mapFolder).OrderBy(f => f) : Enumerable.Empty<string>())
+            foreach (var map in ReadMaps(_mapFolder))
             {
-                var lines = File.ReadLines(file).Take(3).ToList();
-                if (lines.Count < 3 || lines[0] != provider.Identity)
+                if (map.Key.Dev == entity.Identity && map.Key.ProtocolType == entity.ProtocolName)
                 {
-                    continue;
-                }
-
-                var metadata = provider.ReadMetaData(lines);
-                if (metadata.Dev == entity.Identity && metadata.ProtocolType == entity.ProtocolName)
-                {
-                    var map = provider.ReadConfiguration(lines);
-                    map.Dev = metadata.Dev;
-                    map.ProtocolType = metadata.ProtocolType;
-                    return map;
+                    var configuration = provider.ReadConfiguration(map.Value);
+                    configuration.Dev = map.Key.Dev;
+                    configuration.ProtocolType = map.Key.ProtocolType;
+                    return configuration;
                 }
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// The device maps of the map folder, in file-name order: each map's metadata with its
+        /// file's first three lines (files that are not maps are passed over).
+        /// </summary>
+        internal static IEnumerable<KeyValuePair<ConfigurationMapMetadata, List<string>>> ReadMaps(string mapFolder)
+        {
+            var provider = new ConfigurationMapProviderJSON();
+            foreach (var file in Directory.Exists(mapFolder) ? Directory.GetFiles(mapFolder).OrderBy(f => f) : Enumerable.Empty<string>())
+            {
+                var lines = File.ReadLines(file).Take(3).ToList();
+                if (lines.Count == 3 && lines[0] == provider.Identity)
+                {
+                    yield return new KeyValuePair<ConfigurationMapMetadata, List<string>>(provider.ReadMetaData(lines), lines);
+                }
+            }
         }
 
         /// <summary>

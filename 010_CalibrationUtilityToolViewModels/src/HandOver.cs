@@ -75,11 +75,8 @@ namespace CalibrationUtilityTool.ViewModels
 
         private static List<int> MapContainers(string mapFolder, string protocolName)
         {
-            var provider = new ConfigurationMapProviderJSON();
-            return (Directory.Exists(mapFolder ?? string.Empty) ? Directory.GetFiles(mapFolder) : new string[0])
-                .Select(file => File.ReadLines(file).Take(3).ToList())
-                .Where(lines => lines.Count == 3 && lines[0] == provider.Identity)
-                .Select(lines => provider.ReadMetaData(lines))
+            return CalibratorViewModel.ReadMaps(mapFolder ?? string.Empty)
+                .Select(map => map.Key)
                 .Where(metadata => metadata.ProtocolType == protocolName && metadata.Dev.StartsWith("0x"))
                 .Select(metadata => System.Convert.ToInt32(metadata.Dev, 16)).ToList();
         }
