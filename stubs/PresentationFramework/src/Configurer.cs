@@ -16,7 +16,7 @@ namespace System.Windows
     public class Application : System.Windows.Threading.DispatcherObject
     {
         // As in WPF, the application's thread gets its dispatcher (Mono's DispatcherObject makes none).
-        public Application() { Current = this; System.Windows.Threading.Dispatcher.CurrentDispatcher.GetHashCode(); }
+        public Application() { Current = this; _ = System.Windows.Threading.Dispatcher.CurrentDispatcher; }
 
         public static Application Current { get; private set; }
 
