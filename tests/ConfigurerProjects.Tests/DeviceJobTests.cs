@@ -121,7 +121,7 @@ namespace ConfigurerProjects.Tests
         }
 
         /// <summary>The add-devices dialog opened by its ribbon button, with what the user does in it.</summary>
-        private static void AddDevices(Configurer configurer, Action<AddDeviceMainViewModel, DevicesSearchViewModel> inDialog)
+        internal static void AddDevices(Configurer configurer, Action<AddDeviceMainViewModel, DevicesSearchViewModel> inDialog)
         {
             configurer.User.InDialog = vm =>
             {
@@ -132,13 +132,13 @@ namespace ConfigurerProjects.Tests
             ProjectTests.Press(configurer.ViewModel.ToolbarDeviceItems[0]);
         }
 
-        private static void Search(DevicesSearchViewModel search)
+        internal static void Search(DevicesSearchViewModel search)
         {
             Assert.True(search.SearchCommand.CanExecute(null));
             ((AsyncCommand) search.SearchCommand).ExecuteAsync().Wait();
         }
 
-        private static void AddSelected(AddDeviceMainViewModel wizard)
+        internal static void AddSelected(AddDeviceMainViewModel wizard)
         {
             var selection = (DevicesSelectionViewModel) wizard.DevicesViewModel;
             // Scanned devices arrive through the scan's progress reports.
@@ -148,7 +148,7 @@ namespace ConfigurerProjects.Tests
         }
 
         /// <summary>The channel (network card, serial port, offline) and the protocol chosen in the dialog.</summary>
-        private static ICommunication Choose(DevicesSearchViewModel search, Func<CommunicationChannel, bool> channel, Type protocol)
+        internal static ICommunication Choose(DevicesSearchViewModel search, Func<CommunicationChannel, bool> channel, Type protocol)
         {
             search.SelectedChannel = search.Channels.First(channel);
             search.SelectedProtocol = search.Protocols.Single(p => p.GetType() == protocol);
@@ -238,7 +238,7 @@ namespace ConfigurerProjects.Tests
         }
 
         /// <summary>021 with the address and port typed into its find view.</summary>
-        private static ICommunication TcpAt(Configurer configurer, int port)
+        internal static ICommunication TcpAt(Configurer configurer, int port)
         {
             var tcp = configurer.Model.Communications.OfType<MxCommunicationTcp.MainCommunication>().Single();
             ((MxCommunicationTcp.ViewModels.FindDeviceViewModel) tcp.FindDeviceContentControl.DataContext).IpAddressString = "127.0.0.1";

@@ -83,25 +83,16 @@ namespace ConfigurerProjects.Tests
         /// The add-devices dialog (ribbon button) finds the device at 127.0.0.1 on the TCP plug-in;
         /// inGrid is what the user does with the found devices before pressing Add.
         /// </summary>
-        internal static void Add(Configurer configurer, int port, Action<DeviceGridViewModel> inGrid = null)
-        {
-            configurer.User.InDialog = vm =>
+        internal static void Add(Configurer configurer, int port, Action<DeviceGridViewModel> inGrid = null) =>
+            DeviceJobTests.AddDevices(configurer, (wizard, search) =>
             {
-                var wizard = (AddDeviceMainViewModel) vm;
-                var search = (DevicesSearchViewModel) wizard.SearchViewModel;
-                search.SelectedChannel = search.Channels.First(c => c.Title.StartsWith("Ethernet"));
-                search.SelectedProtocol = search.Protocols.Single(p => p is MxCommunicationTcp.MainCommunication);
+                DeviceJobTests.Choose(search, c => c.Title.StartsWith("Ethernet"), typeof(MxCommunicationTcp.MainCommunication));
                 search.IsFindGroupSelected = true;
-                ((MxCommunicationTcp.ViewModels.FindDeviceViewModel) search.SelectedProtocol.FindDeviceContentControl.DataContext).IpAddressString = "127.0.0.1";
-                ((MxCommunicationTcp.ViewModels.PortViewModel) search.SelectedProtocol.PortContentControl.DataContext).IpPortString = port.ToString();
-                ((AsyncCommand) search.SearchCommand).ExecuteAsync().Wait();
-                var selection = (DevicesSelectionViewModel) wizard.DevicesViewModel;
-                inGrid?.Invoke(selection.GridViewModel);
-                ((AsyncCommand) selection.AddDevicesCommand).ExecuteAsync().Wait();
-                return null;
-            };
-            ProjectTests.Press(configurer.ViewModel.ToolbarDeviceItems[0]);
-        }
+                DeviceJobTests.TcpAt(configurer, port);
+                DeviceJobTests.Search(search);
+                inGrid?.Invoke(((DevicesSelectionViewModel) wizard.DevicesViewModel).GridViewModel);
+                DeviceJobTests.AddSelected(wizard);
+            });
 
         /// <summary>The rows of a tree view the main region shows: name and how many devices' nodes each merges.</summary>
         private static string[] Rows(object region)
