@@ -170,9 +170,11 @@ namespace CalibrationTool.Tests
                 Assert.Equal(1, await runtime.Read(400, "Uinteger"));
 
                 grid.CurrentRow = grid.Rows.Single();
+                Assert.Equal(2, await runtime.Read(400, "Uinteger"));
                 calibration.GridToolBar.Items[1].Command.Execute(null);
                 Assert.Equal("I", ((ToolCalibrationCheckedViewModel) calibration.GridToolBar.Items[1]).CalibrationParameterName);
-                Assert.Equal(1, await runtime.Read(400, "Uinteger"));
+                Assert.Same(grid, calibration.CalibrationGrid);
+                Assert.Equal(2, await runtime.Read(400, "Uinteger"));
             }
         }
 

@@ -28,7 +28,7 @@ namespace CalibrationCaseCommon.Cases
         private readonly DeviceParameter _signal;
         private readonly DeviceParameter _incline;
         private readonly DeviceParameter _offset;
-        private readonly List<DeviceParameter> _presets;
+        private readonly Dictionary<DeviceParameter, object> _presets;
         private Dictionary<DeviceParameter, object> _savedPresets;
         private Dictionary<DeviceParameter, object> _savedCoefficients;
 
@@ -39,7 +39,7 @@ namespace CalibrationCaseCommon.Cases
             _signal = valueParameters.FirstOrDefault(p => p.Name == "Signal")?.ToDeviceParameter(device);
             _incline = valueParameters.FirstOrDefault(p => p.Name == "Incline")?.ToDeviceParameter(device);
             _offset = valueParameters.FirstOrDefault(p => p.Name == "Offset")?.ToDeviceParameter(device);
-            _presets = genericParameters.Select(p => p.ToDeviceParameter(device)).ToList();
+            _presets = genericParameters.Select(p => p.ToDeviceParameter(device)).ToDictionary(p => p, p => p.Value);
         }
 
         private ICaseLogger Journal => UiInteraction.CaseLogger;
@@ -89,9 +89,9 @@ namespace CalibrationCaseCommon.Cases
                 return true;
             }
 
-            _savedPresets = await ReadFromDevice(_presets);
+            _savedPresets = await ReadFromDevice(_presets.Keys);
             Journal.PushMessage(Resources.LogSetPresets, TypeCaseLog.Journal);
-            return _savedPresets != null && await WriteToDevice(_presets);
+            return _savedPresets != null && await Put(_presets);
         }
 
         protected override async Task<bool> RestoreGenericPreset()
