@@ -19,7 +19,7 @@ namespace CommonMxCommunication.DeviceStructs.Gateway
     }
 
     /// <summary>
-    /// Editable field of a route; Error holds the text of what is wrong with Value, or null.
+    /// Editable field of a route; Error holds the text of what is wrong with Value, or is empty.
     /// </summary>
     [DataContract]
     public abstract class RouteItem : IRouteItem
@@ -45,7 +45,7 @@ namespace CommonMxCommunication.DeviceStructs.Gateway
             }
         }
 
-        public string Error => _error;
+        public string Error => _error ?? string.Empty;
 
         [DataMember]
         public string DataTemplate { get; set; }

@@ -70,13 +70,15 @@ namespace CommonMxCommunication.DeviceStructs.Gateway
 
         public int GetEmptyIndexByPosition(int position) => _emptyIndexes.OrderBy(i => i).ElementAt(position);
 
+        /// <summary>The index selected last is no longer free.</summary>
         public void DeleteEmptyIndex()
         {
-            if (_emptyIndexes.Count > 0)
-                _emptyIndexes.RemoveAt(0);
+            if (_selection.Count > 0)
+                _emptyIndexes.Remove(_selection[_selection.Count - 1]);
         }
 
-        public void InitEmptyIndexes(int count) => _emptyIndexes = Enumerable.Range(0, count).ToList();
+        /// <summary>Records 0 to the routes count are free.</summary>
+        public void InitEmptyIndexes(int count) => _emptyIndexes = Enumerable.Range(0, count + 1).ToList();
     }
 
     /// <summary>
@@ -104,7 +106,7 @@ namespace CommonMxCommunication.DeviceStructs.Gateway
             set { _isDuplicateError = value; OnPropertyChanged(nameof(IsDuplicateError)); OnPropertyChanged(nameof(IsError)); }
         }
 
-        public bool IsError => IsDuplicateError || new[] { SlaveAddressIn, IpAddress, Port, SlaveAddressOut }.Any(item => item?.Error != null);
+        public bool IsError => IsDuplicateError || new[] { SlaveAddressIn, IpAddress, Port, SlaveAddressOut }.Any(item => !string.IsNullOrEmpty(item?.Error));
 
         private void Set<T>(ref T field, T value, string name) where T : class, IRouteItem
         {
