@@ -606,7 +606,7 @@ namespace FenleLix.Factories
                 //Доступность на чтение параметра таргета можно считать условием возможности вставки
                 if (catalog2.Parameters[i].IsCopyAvailable())
                 {
-                    areEqual |= catalog1.Parameters[i].IsPasteAvailable(catalog2.Parameters[i]);
+                    areEqual &= catalog1.Parameters[i].IsPasteAvailable(catalog2.Parameters[i]);
                 }
             }
 
