@@ -116,12 +116,12 @@ namespace Configurer.Tests
             Assert.Equal("192.168.1.0", AddressesGenerator.GetNextIpAddress(route));
 
             route.Port.Value = "10000";
-            Assert.NotNull(route.Port.Error);
+            Assert.NotEmpty(route.Port.Error);
             Assert.True(route.IsError);
             route.Port.Value = "FFFF";
             route.SlaveAddressOut.Value = "F8";
             Assert.True(route.IsError);
-            Assert.NotNull(new RouteIpAddress("192.168.0").Error);
+            Assert.NotEmpty(new RouteIpAddress("192.168.0").Error);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -9,19 +10,31 @@ using DevExpress.Mvvm.POCO;
 using FenleLix.ViewModels;
 using FenleLix.ViewModels.ArchiveViewModels;
 using MxCommunicationTcp.InfrastructureLayer.Details;
-using CommonMxCommunication.DeviceStructs.Gateway;
-using CommonMxCommunication.Factories.Gateway;
 using Configurer.CommonObjects.Services;
-using FenleLix.GatewayModel;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Xunit;
+using Resources = FenleLix.Localization.Properties.Resources;
 
 namespace DeviceServices.Tests
 {
     public class ConfigurerTests
     {
+        // App.OnStartup sets up the analytics that the windows' buttons report to.
+        static ConfigurerTests() => FenleLix.ApplicationLayer.Analytics.AnalyticsFacade.Initialize(new FenleLix.InfrastructureLayer.Details.Analytics.YandexAnalytics());
+
         private static Task<Configurer.CommonObjects.ProjectClasses.Device> Find(int port, string password = "") =>
             new ReadConfigurationService().ReadConfigurationAsync(IPAddress.Loopback, port, 1, password, CancellationToken.None);
+
+        /// <summary>The configurer's tree factory as MainWindowViewModel's Model setter makes it (no watch).</summary>
+        private static readonly FenleLix.Factories.TreeViewModelsFactory Trees = new FenleLix.Factories.TreeViewModelsFactory(new FenleLix.Factories.TypableValueFactory(), null,
+            FenleLix.ViewModels.ClipboardViewModels.ClipboardViewModel.Create(null, new FenleLix.InfrastructureLayer.Details.Factories.DevicePasteHelperFactory()),
+            FenleLix.ViewModels.ReadWriteTreeNodesViewModels.ReadWriteTreeNodesViewModel.Create(null),
+            FenleLix.ViewModels.ExpandCollapseTreeNodesViewModels.ExpandCollapseTreeNodesViewModel.Create(null), null,
+            new Jalmenex.GraphicsUtility.Services.GraphicsUtilityCommunicationService());
+
+        /// <summary>A device in the project as MainWindowViewModel makes it, with the tree plug-in's view.</summary>
+        private static DeviceViewModel InProject(Configurer.CommonObjects.ProjectClasses.Device device) => ViewModelSource.Create(() =>
+            new DeviceViewModel(device, new TreeViewModule.DevExpressControls.TreeModule().CreateView(), Trees, new List<List<MenuButtonViewModel>>(), new List<MenuButtonViewModel>()));
 
         /// <summary>
         /// The archive button's view model asks the folder through the service its view registers;
@@ -42,40 +55,41 @@ namespace DeviceServices.Tests
         }
 
         /// <summary>
-        /// The gateway window's chain (UniversalGatewayViewModel, a WPF dialog's model): modes,
-        /// routes count and routes from the device's parameters, the RS-485 master mode and a
-        /// route written as its record, the other records cleared, and all read back.
+        /// The gateway window's model as its ribbon button makes it (UniversalGatewayViewModel, a
+        /// WPF dialog's model), on a device holding old records that the grid does not show: in
+        /// RS-485 master mode each route is written at its position and every other record cleared,
+        /// with two routes and after one is deleted; an invalid address disables Apply.
         /// </summary>
         [Fact]
-        public async Task J33_GatewayRoutingTableIsReadEditedAndWritten()
+        public async Task J33_GatewayRoutesAreWrittenAtTheirPositionsAndTheOtherRecordsCleared()
         {
             using (var standIn = new MxStandIn(gateway: true))
             {
-                var device = await Find(standIn.Port);
-                var service = device.DeviceCommunication.GetService<IUniversalGatewayService>();
-                await device.ReadParameters();
-                Assert.Equal(new[] {"Ethernet master", "RS-485 master"}, DeviceInformationManager.GetAvailableModes(device).Select(m => m.Title));
-                Assert.Equal("Ethernet master", DeviceInformationManager.GetGatewayMode(device).Title);
-                Assert.Equal(2, DeviceInformationManager.GetRoutesCount(device));
-                Assert.All(DeviceInformationManager.GetGatewayRoutes(device), route => Assert.True(Helper.IsEmpty(route)));
-
-                var record = RoutingTableRecordFactory.Create(typeof(UARTMasterRoute), RouteInterfaceFactory.Create(HexConverter.ToHexString(
-                        RouteInterfaceInFactory.Create(service, device.DeviceName, typeof(UARTMasterRoute)).ToString())), new RoutePort("0"),
-                    RouteSlaveIdFactory.Create("1"), RouteInterfaceFactory.Create("192.168.0.10"), RoutePortFactory.Create("1F6"),
-                    RouteSlaveIdFactory.Create("2"), RouteProtocolConversion.MODBUS_RTU_RTU_TCP, new RouteComment("pump"), 1, false);
-                await service.SetMasterConfiguration(1);
-                await service.WriteRoutingTableRecord(record.ToString(), 1);
+                var found = await Find(standIn.Port);
+                var service = found.DeviceCommunication.GetService<IUniversalGatewayService>();
                 foreach (var index in new[] {0, 2})
-                    await service.WriteRoutingTableRecord("", index);
+                    await service.WriteRoutingTableRecord("2;0;G;40;0;S;0;", index);
+                await found.ReadParameters();
+                var device = InProject(found);
+                var ui = new UiServices();
+                var gateway = ViewModelSource.Create(() => new UniversalGatewayViewModel(device, ui, new Configurer.CommonObjects.ProjectClasses.Project()));
+                Assert.Equal(Resources.UniversalGateway_MasterEthernet, gateway.SelectedMode);
+                async Task<string[]> Records() => new[] {await service.ReadRoutingTableRecord(0), await service.ReadRoutingTableRecord(1), await service.ReadRoutingTableRecord(2)};
 
-                await device.ReadParameters();
-                Assert.Equal("RS-485 master", DeviceInformationManager.GetGatewayMode(device).Title);
-                var routes = DeviceInformationManager.GetGatewayRoutes(device);
-                var read = (RoutingTableLongRecord) RoutingTableRecordFactory.Create(routes[1], 1);
-                Assert.Equal("40;0;1;192.168.0.10;1F6;2;2;pump", read.ToString());
-                Assert.IsType<RouteIpAddress>(read.InterfaceOut);
-                Assert.True(Helper.IsEmpty(routes[0]) && Helper.IsEmpty(routes[2]));
-                Assert.Throws<FormatException>(() => RoutingTableRecordFactory.Create("40;0;1", 0));
+                gateway.SelectedMode = Resources.UniversalGateway_MasterRS485;
+                gateway.AddRoute();
+                Assert.True(gateway.AcceptSettingsButtonIsEnabled);
+                await gateway.AcceptSettings();
+                Assert.Equal(new[] {"", "40;0;1;0.0.0.1;1F6;1;2;", "40;0;2;0.0.0.2;1F6;1;2;"}, await Records());
+                Assert.Equal(2, standIn.Device.Value("holding", 0x40));
+
+                gateway.DeleteRoute(gateway.Routes[1]);
+                await gateway.AcceptSettings();
+                Assert.Equal(new[] {"", "40;0;1;0.0.0.1;1F6;1;2;", ""}, await Records());
+                Assert.True(ui.Notifications.All(n => n.IsPositive));
+
+                gateway.Routes[0].IpAddress.Value = "300.1.1.1";
+                Assert.False(gateway.AcceptSettingsButtonIsEnabled);
             }
         }
 
@@ -179,11 +193,12 @@ namespace DeviceServices.Tests
         }
 
         /// <summary>
-        /// Copy and paste of a catalogue's values in the tree (the clipboard view model's actions,
-        /// which the tree's context menu runs), then written to the other device.
+        /// Copy and paste of a catalogue's values through the tree's context commands, as the
+        /// configurer's tree factory builds them: paste is offered for a catalogue of the same
+        /// shape only, and the pasted values are written to the other device.
         /// </summary>
         [Fact]
-        public async Task J22_CatalogueValuesAreCopiedAndPastedToAnotherDevice()
+        public async Task J22_CatalogueValuesArePastedIntoACatalogueOfTheSameShapeAndWritten()
         {
             using (var first = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
             using (var second = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
@@ -191,18 +206,25 @@ namespace DeviceServices.Tests
                 var source = await Find(first.Port);
                 var target = await Find(second.Port);
                 await source.ReadParameters();
-                Catalogue(source).Parameters[0].Value = 90UL;
-                await source.WriteParameters(new[] {Catalogue(source).Parameters[0]});
-                var clipboard = FenleLix.ViewModels.ClipboardViewModels.ClipboardViewModel.Create(null, new FenleLix.InfrastructureLayer.Details.Factories.DevicePasteHelperFactory());
+                Catalogue(source, "Archive").Parameters[0].Value = 90UL;
+                await source.WriteParameters(new[] {Catalogue(source, "Archive").Parameters[0]});
+                var sourceTree = Trees.ConstructTree(source.RootParameterCatalogue, source);
+                var targetTree = Trees.ConstructTree(target.RootParameterCatalogue, target);
 
-                clipboard.CopyParametersAction(Catalogue(source), source);
-                clipboard.PasteParametersAction(Catalogue(target), target);
+                Command(sourceTree, "Archive", Resources.CopyValuesTxt).Execute(null);
+                Assert.False(Command(targetTree, "Measure", Resources.PasteValuesTxt).CanExecute(null));
+                var paste = Command(targetTree, "Archive", Resources.PasteValuesTxt);
+                Assert.True(paste.CanExecute(null));
+                paste.Execute(null);
                 await target.WriteParameters(target.AllDeviceParameters.Where(p => p.IsChanged).ToList());
 
                 Assert.Equal(new ushort[] {90, 10, 100}, new ushort[] {0x30, 0x31, 0x32}.Select(r => second.Device.Value("holding", r)));
             }
 
-            ParameterCatalogue Catalogue(Configurer.CommonObjects.ProjectClasses.Device device) => device.RootParameterCatalogue.SubCatalogues.Single(c => c.Name == "Archive");
+            ParameterCatalogue Catalogue(Configurer.CommonObjects.ProjectClasses.Device device, string name) => device.RootParameterCatalogue.SubCatalogues.Single(c => c.Name == name);
+            System.Windows.Input.ICommand Command(FenleLix.ViewModels.TreeViewModels.ParameterCatalogueViewModel tree, string catalogue, string title) =>
+                tree.Children.OfType<FenleLix.ViewModels.TreeViewModels.ParameterCatalogueViewModel>().Single(c => c.Name == catalogue)
+                    .ContextCommand.OfType<FenleLix.Frameworks.ViewModels.TreeContextCommand>().Single(c => c.Title == title).Command;
         }
     }
 }

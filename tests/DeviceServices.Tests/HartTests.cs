@@ -59,7 +59,9 @@ namespace DeviceServices.Tests
 
         /// <summary>
         /// The communication map of a device built from its file: the protocol's table of the
-        /// parameters, shown by DeviceCommunicationViewModel and exported where the user saves it.
+        /// parameters, shown by DeviceCommunicationViewModel as its ribbon button makes it and
+        /// exported where the user saves it, the save dialog registered as its view registers it;
+        /// a cancelled dialog writes nothing.
         /// </summary>
         [Fact]
         public void J32_CommunicationMapIsShownAndExported()
@@ -67,15 +69,19 @@ namespace DeviceServices.Tests
             var folder = Path.Combine("/tmp/issue18", System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             var device = FileDevices.Build(FileDevices.Jalmenex(), folder, FileDevices.JalmenexLine(Path.Combine(folder, "none")));
-            var ui = new UiServices {ResultPath = folder};
-            var map = new DeviceCommunicationViewModel(device, ui);
-            map.ServiceContainer.RegisterService(ui);
+            var ui = new UiServices();
+            var map = ViewModelSource.Create(() => new DeviceCommunicationViewModel(device, ui));
+            ((DevExpress.Mvvm.ISupportServices) map).ServiceContainer.RegisterService(ui);
 
+            map.SaveCommunications();
+            Assert.False(File.Exists(Path.Combine(folder, ui.Name)));
+            ui.ResultPath = folder;
             map.SaveCommunications();
 
             Assert.Equal(device.AllDeviceParameters.Count(p => p.CommunicationParameters != null), map.ParamatersCommunications.Rows.Count);
             var lines = File.ReadAllLines(Path.Combine(folder, ui.Name));
             Assert.Contains(lines, l => l.Contains(device.DeviceName));
+            Assert.Contains(lines, l => l.Contains(map.DeviceProtocolInformation.Last().Item1));
             Assert.Contains(lines, l => l.Contains((string) map.ParamatersCommunications.Rows[0][0]));
             Assert.Empty(ui.Notifications);
         }
