@@ -90,6 +90,7 @@ namespace System.Windows.Controls
     public class ComboBox : System.Windows.Controls.Primitives.Selector {}
     public class ContentPresenter : System.Windows.FrameworkElement {}
     public class Control : System.Windows.FrameworkElement {}
+    public class DataGrid : System.Windows.Controls.Primitives.Selector {}
     public class DataTemplateSelector { public virtual DataTemplate SelectTemplate(object item, DependencyObject container) => null; }
     public enum Dock { }
     public class DockPanel : System.Windows.Controls.Panel {}
