@@ -1,5 +1,4 @@
-// Stand-in for DevExpress.Mvvm.UI.EventToCommand: a behavior that runs a command when its element raises
-// an event.
+// Stand-in for DevExpress.Mvvm.UI.EventToCommand: runs a command when the element raises the named event.
 using System;
 using System.Reflection;
 using System.Windows;
@@ -8,10 +7,6 @@ using DevExpress.Mvvm.UI.Interactivity;
 
 namespace DevExpress.Mvvm.UI
 {
-    /// <summary>
-    /// Runs Command when the element raises the event named EventName (Loaded by default), with
-    /// CommandParameter, or the event's arguments when PassEventArgsToCommand is set and no parameter is.
-    /// </summary>
     public class EventToCommand : Behavior<FrameworkElement>
     {
         public static readonly DependencyProperty CommandProperty =
@@ -22,6 +17,11 @@ namespace DevExpress.Mvvm.UI
 
         private EventInfo _event;
         private Delegate _handler;
+
+        public string EventName { get; set; }
+
+        /// <summary>With no CommandParameter, the event's arguments are the command's parameter.</summary>
+        public bool PassEventArgsToCommand { get; set; }
 
         public ICommand Command
         {
@@ -34,10 +34,6 @@ namespace DevExpress.Mvvm.UI
             get => GetValue(CommandParameterProperty);
             set => SetValue(CommandParameterProperty, value);
         }
-
-        public string EventName { get; set; } = "Loaded";
-
-        public bool PassEventArgsToCommand { get; set; }
 
         protected override void OnAttached()
         {
