@@ -252,15 +252,6 @@ namespace Mx.Tests
             var fixPointNode = Node(ValueTypes.FixPointFloat, 2, new NodeModificator(1, ModificatorsValues.FixPointPosition, new byte[] {2}));
             RoundTrip(new FixPointConverter(2, fixPointNode), new byte[] {0x39, 0x30}, new FixPoint(12345, 2));
 
-            var enumNode = Node(ValueTypes.Enum, 2, new NodeModificator(1, ModificatorsValues.MinValue, new byte[] {1}));
-            var enumConverter = new EnumConverter(enumNode, new List<string>());
-            var enumValue = (EnumValue) enumConverter.Convert(new byte[] {3});
-            Assert.Equal(3, enumValue.ElementPossibleValues.Count);
-            Assert.Equal(3, enumValue.SelectedValue.Value);
-            Assert.Equal(new byte[] {3}, enumConverter.ConvertBack(enumValue));
-            Assert.Equal(2, ((EnumValue) enumConverter.Update(new byte[] {2, 0}, enumValue)).SelectedValue.Value);
-            Assert.Throws<ConvertingToConfigFormatException>(() => enumConverter.Update(new byte[] {7, 0}, enumValue));
-
             Assert.Equal("Wrong address", ErrorCodeStringCollection.Strings[247]);
             Assert.Equal("Command not allowed in loader mode", ErrorCodeStringCollection.Strings[240]);
             Assert.False(ErrorCodeStringCollection.Strings.ContainsKey(241));
@@ -268,6 +259,29 @@ namespace Mx.Tests
             Assert.Equal("Chip verification error", withErrors.Convert(new byte[] {0, 0, 0, 0xFC}));
             Assert.Equal("Unknown command type (241)", withErrors.Convert(new byte[] {0, 0, 0, 0xF1}));
             Assert.Equal(2.5m, withErrors.Convert(BitConverter.GetBytes(2.5f)));
+        }
+
+        [Fact]
+        public void EnumerationEntriesStandForTheRawNumbersWhateverTheMinimum()
+        {
+            EnumValue Chosen(EnumValue value, int index) => new EnumValue(value.ElementPossibleValues, value.ElementPossibleValues[index]);
+
+            // No minimum (0), 2 bits: raw 2 is read and written back as 2, the first entry ("Off") writes 0.
+            var noMinimum = new EnumConverter(Node(ValueTypes.Enum, 2), new List<string>());
+            var read = (EnumValue) noMinimum.Convert(new byte[] {2});
+            Assert.Equal(new[] {0, 1, 2, 3}, read.ElementPossibleValues.Select(e => e.Value));
+            Assert.Equal(new byte[] {2}, noMinimum.ConvertBack(read));
+            Assert.Equal(new byte[] {0}, noMinimum.ConvertBack(Chosen(read, 0)));
+
+            // Minimum 2, 3 bits (2..7): raw 4 is read, raw 5 read again over it, each written back as it was;
+            // the first entry writes 2, and a raw number below the minimum has no entry.
+            var fromTwo = new EnumConverter(Node(ValueTypes.Enum, 3, new NodeModificator(1, ModificatorsValues.MinValue, new byte[] {2})), new List<string>());
+            read = (EnumValue) fromTwo.Convert(new byte[] {4});
+            Assert.Equal(4, read.SelectedValue.Value);
+            Assert.Equal(new byte[] {4}, fromTwo.ConvertBack(read));
+            Assert.Equal(new byte[] {5}, fromTwo.ConvertBack(fromTwo.Update(new byte[] {5, 0}, read)));
+            Assert.Equal(new byte[] {2}, fromTwo.ConvertBack(Chosen(read, 0)));
+            Assert.Throws<ConvertingToConfigFormatException>(() => fromTwo.Update(new byte[] {1, 0}, read));
         }
 
         private static Node Node(ValueTypes type, int size, params NodeModificator[] modificators)

@@ -77,11 +77,11 @@ namespace CommonMxCommunication.Converters
 		public object Convert(byte[] rawValue)
 		{
             var possibleValues= new List<Configurer.CommonObjects.ValueTypes.Enum>();
-			// Builds max-min+1 entries, at least one, with values numbered from 1. Out-of-range raw
-			// values fall back to the first entry.
+			// Builds max-min+1 entries, at least one, each valued with the raw number it stands for
+			// (min + i). Out-of-range raw values fall back to the first entry.
 			for (int i = 0; i < Math.Max(_maximumValue-_minimumValue+1,(int) 1); i++)
 			{
-                possibleValues.Add(new Configurer.CommonObjects.ValueTypes.Enum(_strings==null?i.ToString(): _strings[i],i+1));
+                possibleValues.Add(new Configurer.CommonObjects.ValueTypes.Enum(_strings==null?i.ToString(): _strings[i],(int)(_minimumValue + i)));
 				
 			}
             var unsignedConverter = new UnsignedModbusConverter(rawValue.Length);
