@@ -284,8 +284,18 @@ namespace FileConfigurationCommunication
                     }
                 }
 
-                // The address must parse as a byte, from 0 to 255; anything else makes byte.Parse
-                // throw.
+                // A Jalmenex or HART device gets the communication of its own protocol, as a search
+                // builds it.
+                var ownProtocol = DeviceFactory.CreateCommunication(offlineCommunication, settings);
+                if (ownProtocol != null)
+                {
+                    ownProtocol.OnlineImage = onlineImage;
+                    ownProtocol.OfflineImage = offlineImage;
+                    return ownProtocol;
+                }
+
+                // A Modbus device: the address must parse as a byte, from 0 to 255; anything else
+                // makes byte.Parse throw.
                 return new DeviceModbusSerialCommunication(byte.Parse(settings.Address), offlineCommunication.Version,
                                                            onlineImage, offlineImage,
                                                            offlineCommunication.AdditionalInfo, settings.BaudRate,

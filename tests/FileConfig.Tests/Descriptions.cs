@@ -31,14 +31,18 @@ namespace FileConfig.Tests
 
         /// <summary>
         /// A Jalmenex-protocol description saved outside the catalogues, as a project refers to it;
-        /// its "Hardware" parameter asks for the device-information service.
+        /// its "Name" is checked to tell the device online, its "Hardware" parameter asks for the
+        /// device-information service.
         /// </summary>
         public static FileDeviceConfiguration SavedJalmenexDevice()
         {
             var config = Device("TC100", "1.0");
-            var hardware = DeviceConfiguration.CreateJalmenexParameter("Hardware", "hard", new U(2, false), 1);
+            config.Protocol = new Jalmenex.CommonConfiguration.Protocol {Name = "Jalmenex"};
+            var name = DeviceConfiguration.CreateJalmenexParameter("Name", "dev", new Ascii(5), 1);
+            name.Options.Add(new OnlineCheckOption());
+            var hardware = DeviceConfiguration.CreateJalmenexParameter("Hardware", "hard", new U(2, false), 2);
             hardware.Options.Add(new DeviceInfoOption());
-            config.Nodes.Add(hardware);
+            config.Nodes.AddRange(new Node[] {name, hardware});
             var file = Path.Combine(Path.GetDirectoryName(Bench.Root), "TC100.owencfg");
             DeviceConfiguration.Serialize(config, file);
             return new FileDeviceConfiguration(config.UniqueId, "TC100", "TC100", "Saved", "1.0", config.Hash, file);

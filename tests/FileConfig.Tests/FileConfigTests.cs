@@ -148,15 +148,18 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public async Task J034_9_ReportsTheChannelThatTheDevicesServicesUse()
+        public async Task J034_9_BringsAnOfflineJalmenexDeviceOnlineOnItsLineAndReportsTheChannelItsServicesUse()
         {
             var plugin = Bench.Plugin();
             var device = await plugin.ReadConfiguration(Descriptions.SavedJalmenexDevice());
             plugin.FindViewModel.DeviceAddress = "5";
 
-            var communication = plugin.UpdateCommunication(device.DeviceCommunication, _bench.Channel);
+            device.DeviceCommunication = plugin.UpdateCommunication(device.DeviceCommunication, Bench.ChannelOf(_bench.JalmenexPort));
 
-            Assert.Equal(_bench.MasterPort, plugin.GetChannelName(communication));
+            Assert.Equal(DeviceOnlineStatus.Online, await device.DeviceCommunication.CheckIsOnline());
+            Assert.Equal(ReadWriteStatus.Success, (await device.ReadParameters()).Status);
+            Assert.Equal(("TC100", 258UL), (ValueOf(device, "Name"), ValueOf(device, "Hardware")));
+            Assert.Equal(_bench.JalmenexPort, plugin.GetChannelName(device.DeviceCommunication));
             // A Modbus device of a description has no service that needs the line.
             var modbus = await plugin.ReadConfiguration(plugin.DeviceConfigurations.Single(c => c.Name == "MV110" && c.Version == "2.0"));
             Assert.Equal(string.Empty, plugin.GetChannelName(plugin.UpdateCommunication(modbus.DeviceCommunication, _bench.Channel)));

@@ -109,6 +109,22 @@ namespace CommonFileConfigurationCommunication.Factories
         }
 
         /// <summary>
+        /// The communication of an offline device's own protocol on a serial line, with the
+        /// services it kept, as CreateDevice makes it on the line; null for a Modbus device.
+        /// </summary>
+        public static DeviceFileCommunication CreateCommunication(DeviceOfflineCommunication offline, SerialPortDeviceCommunicationSettings settings)
+        {
+            var first = offline.CurrentDevice?.AllDeviceParameters.Select(p => p.CommunicationParameters).FirstOrDefault(c => c != null);
+            var protocol = offline.PossibleDeviceServices.Values.OfType<JalmenexProtocolInfo>().FirstOrDefault()?.Name ?? offline.ProtocolName;
+            var communication = first is JalmenexParameterCommunication
+                ? new DeviceJalmenexCommunication(protocol, new JalmenexMasterLoader {CommunicationSettings = settings}, offline.PossibleDeviceServices)
+                : first is HartParameterCommunication ? new DeviceHartCommunication(protocol, settings, offline.PossibleDeviceServices) : (DeviceFileCommunication) null;
+            if (communication != null)
+                communication.AdditionalInfo = offline.Version;
+            return communication;
+        }
+
+        /// <summary>
         /// A Modbus RTU device; its communication looks services up by the name of the type asked
         /// for, so they are keyed that way.
         /// </summary>
