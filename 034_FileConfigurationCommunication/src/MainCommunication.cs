@@ -19,6 +19,7 @@ using Jalmenex.CommonConfiguration;
 using System.ComponentModel.Composition;
 using CommonFileConfigurationCommunication;
 using CommonFileConfigurationCommunication.Communications;
+using CommonFileConfigurationCommunication.Communications.Timeouts;
 using CommonFileConfigurationCommunication.Factories;
 using CommonFileConfigurationCommunication.Services;
 using CommonFileConfigurationCommunication.ViewModels;
@@ -301,7 +302,8 @@ namespace FileConfigurationCommunication
                                                            offlineCommunication.AdditionalInfo, settings.BaudRate,
                                                            settings.Parity, settings.DataBits,
                                                            settings.StopBits, settings.SerialPort,
-                                                           offlineCommunication.PossibleDeviceServices);
+                                                           offlineCommunication.PossibleDeviceServices)
+                       {ReadWriteTimeout = new ModbusReadWriteTimeout().Value};
             }
 
             var oldDeviceCommunication = communication as DeviceModbusSerialCommunication;

@@ -6,11 +6,13 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading.Tasks;
+using Adjustment.CommonCommunication.Communications;
 using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Communications.Loaders;
 using CommonFileConfigurationCommunication.Communications.Timeouts;
 using CommonFileConfigurationCommunication.Factories;
 using Configurer.CommonObjects.CommunicationClasses;
+using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.Services;
 using Jalmenex.CommonConfiguration;
 using Jalmenex.CommonConfiguration.Communications;
@@ -133,7 +135,7 @@ namespace JalmenexHart.Tests
         }
 
         // J011-9: a timeout out of range is refused with the range in the message, a good one is
-        // kept and the loader uses it.
+        // kept and the Jalmenex loader and the Modbus devices of the factory use it.
         [Fact]
         public void TimeoutsRefuseValuesOutOfRangeAndPersistGoodOnes()
         {
@@ -149,14 +151,19 @@ namespace JalmenexHart.Tests
             Assert.Equal(500, new JalmenexReadWriteTimeout().Value);
             Assert.Equal(500, JalmenexMasterLoader.JalmenexReadTimeout);
 
+            var previousModbus = new ModbusReadWriteTimeout().Value;
             var modbus = new ModbusReadWriteTimeout {Value = 300001};
             Assert.False(modbus.IsValid);
-            modbus.Value = 150;
+            modbus.Value = 400;
             Assert.True(modbus.IsValid);
             modbus.SaveChanges();
-            Assert.Equal(150, new ModbusReadWriteTimeout().Value);
+            Assert.Equal(400, new ModbusReadWriteTimeout().Value);
+            var device = DeviceFactory.CreateDevice(new DeviceConfiguration {Name = "MU110"},
+                new SerialPortDeviceCommunicationSettings("3", 9600, Parity.None, 8, StopBits.One, _lines.ModbusPort), new List<AdditionalStatus>(), "Test");
+            Assert.Equal(400, ((DeviceModbusSerialCommunication) device.DeviceCommunication).ReadWriteTimeout);
 
             new JalmenexReadWriteTimeout {Value = previous}.SaveChanges();
+            new ModbusReadWriteTimeout {Value = previousModbus}.SaveChanges();
         }
     }
 }

@@ -9,6 +9,7 @@ using ModbusConverters = Adjustment.ModbusConfigurations.Converters;
 using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Communications.JalmenexConverters;
 using CommonFileConfigurationCommunication.Communications.Loaders;
+using CommonFileConfigurationCommunication.Communications.Timeouts;
 using CommonFileConfigurationCommunication.Services;
 using CommonFileConfigurationCommunication.Services.HartProtocol;
 using CommonFileConfigurationCommunication.Services.JalmenexProtocol;
@@ -139,7 +140,8 @@ namespace CommonFileConfigurationCommunication.Factories
             if (reboot.Any())
                 services[nameof(IRebootService)] = new ModbusProtocolRebootService(reboot);
             var communication = new DeviceModbusSerialCommunication(byte.Parse(settings.Address), configuration.Version, null, null, configuration.Version,
-                settings.BaudRate, settings.Parity, settings.DataBits, settings.StopBits, settings.SerialPort, services);
+                settings.BaudRate, settings.Parity, settings.DataBits, settings.StopBits, settings.SerialPort, services)
+                {ReadWriteTimeout = new ModbusReadWriteTimeout().Value};
             return new Device(root, communication, configuration.Name, additionalStatuses);
         }
 

@@ -29,11 +29,11 @@ namespace Adjustment.CommonCommunication.Communications
         private readonly StopBits _stopBits;
         private readonly string _serialPort;
         /// <summary>
-        /// Short 150 ms timeouts suit a point-to-point serial line. Only the direction used by each
-        /// operation is set on the shared transport.
+        /// The read and write timeout in milliseconds, 150 unless the maker hands over another (011
+        /// the saved Modbus timeout). Only the direction used by each operation is set on the shared
+        /// transport.
         /// </summary>
-        private const int ModbusReadTimeout = 150;
-        private const int ModbusWriteTimeout = 150;
+        public int ReadWriteTimeout { get; set; } = 150;
 
         public DeviceModbusSerialCommunication(byte address, int baudRate, Parity parity, int dataBits, StopBits stopBits, string serialPort, IReadOnlyDictionary<string, IDeviceService> services)
             : base($"{address} ({serialPort})", address, services)
@@ -62,6 +62,7 @@ namespace Adjustment.CommonCommunication.Communications
             : this(byte.Parse(settings.Address), old.Version, old.OnlineImage, old.OfflineImage, old.AdditionalInfo, settings.BaudRate,
                 settings.Parity, settings.DataBits, settings.StopBits, settings.Port, old.AvailableServices)
         {
+            ReadWriteTimeout = old.ReadWriteTimeout;
         }
 
         public override ICommunicationSettings GetCommunicationSettings()
@@ -88,7 +89,7 @@ namespace Adjustment.CommonCommunication.Communications
             try
             {
                 ModbusSerialMaster rtuMaster = ModbusSerialMaster.CreateRtu(comCommunication.Transport);
-                rtuMaster.Transport.WriteTimeout = ModbusWriteTimeout;
+                rtuMaster.Transport.WriteTimeout = ReadWriteTimeout;
 
                 return await WriteModbusParameters(rtuMaster, ModbusAddress, paramList);
             }
@@ -107,7 +108,7 @@ namespace Adjustment.CommonCommunication.Communications
             try
             {
                 ModbusSerialMaster rtuMaster = ModbusSerialMaster.CreateRtu(comCommunication.Transport);
-                rtuMaster.Transport.ReadTimeout = ModbusReadTimeout;
+                rtuMaster.Transport.ReadTimeout = ReadWriteTimeout;
 
                 return await ReadModbusParametersValues(rtuMaster, ModbusAddress, paramList);
             }
@@ -128,7 +129,7 @@ namespace Adjustment.CommonCommunication.Communications
                     //Создаем мастера
                     var master = ModbusSerialMaster.CreateRtu(comCommunication.Transport);
                     // Only the read timeout is set, because the check performs reads only.
-                    master.Transport.ReadTimeout = ModbusReadTimeout;
+                    master.Transport.ReadTimeout = ReadWriteTimeout;
                     //Проверяем наличие доступного сервиса проверки устрйоства в сети
                     try
                     {
