@@ -112,8 +112,9 @@ namespace Firmware.Tests
                 Assert.Same(main.DevicesWithoutGroup[0], toDownload);
                 Assert.Equal("1.05", toDownload.PackageToDownload.Version.ToString());
                 Assert.Null(main.DevicesWithoutGroup[1].PackageToDownload);
-                Assert.Equal(Resources.FirmwareAutoUpdate_NewDeviceText + Environment.NewLine + "- MX-210" + Environment.NewLine,
-                    Assert.Single(configurer.Ui.Notifications).Message);
+                var notice = Assert.Single(configurer.Ui.Notifications);
+                Assert.Equal(("New firmware available", "New firmware is available for these devices:" + Environment.NewLine + "- MX-210" + Environment.NewLine),
+                    (notice.Header, notice.Message));
             }
         }
 
