@@ -133,7 +133,7 @@ namespace DeviceServices.Tests
                 await service.WriteRoutingTableRecord("G;01;S;1;02", 1);
                 await service.WriteRoutingTableRecord("", 2);
 
-                Assert.Equal(2, standIn.Device.Value("holding", 0x40));
+                Assert.Equal(1, standIn.Device.Value("holding", 0x40));
                 Assert.Equal('G' | ';' << 8, standIn.Device.Value("holding", 0x70));
                 Assert.Equal("G;01;S;1;02", await service.ReadRoutingTableRecord(1));
                 Assert.Equal("", await service.ReadRoutingTableRecord(2));

@@ -50,7 +50,7 @@ namespace DeviceServices.Tests
                     });
             });
             File.WriteAllBytes(Path.Combine(Folder, "program.bin"), CryptoHelper.Encrypt(image.Program(0x0301), ""));
-            File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804", "holding 48 60", "holding 49 10", "holding 50 100", "holding 51 0", "holding 52 0", "holding 64 1"}.Concat(Enumerable.Range(0x50, 96).Select(r => $"holding {r} 0")));
+            File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[] {"holding 32 0", "holding 33 16804", "holding 48 60", "holding 49 10", "holding 50 100", "holding 51 0", "holding 52 0", "holding 64 0"}.Concat(Enumerable.Range(0x50, 96).Select(r => $"holding {r} 0")));
             var mx = new[] {"name MX-210", "version 1.04", "factory 1234567", "protocol 4", "program program.bin"};
             if (archive != null)
             {

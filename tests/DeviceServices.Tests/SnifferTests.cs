@@ -50,7 +50,7 @@ namespace DeviceServices.Tests
                     await sniffer.SendPacket(new InterceptionSettingsSnifferPacket {InterceptionMask = 0xff}.GetBytes());
                     Assert.Equal(new byte[] {2, 0, 4, 0}, await sniffer.ReadPacket(4));
                     using (var client = new System.Net.Sockets.TcpClient("127.0.0.1", standIn.Port))
-                        Assert.Equal(new ushort[] {1}, await Modbus.Device.ModbusIpMaster.CreateIp(client).ReadHoldingRegistersAsync(1, 0x40, 1));
+                        Assert.Equal(new ushort[] {0}, await Modbus.Device.ModbusIpMaster.CreateIp(client).ReadHoldingRegistersAsync(1, 0x40, 1));
 
                     var description = DescriptionViewModel.Create();
                     var notes = new[] {0, 1}.Select(i =>
@@ -77,7 +77,7 @@ namespace DeviceServices.Tests
                     var journal = File.ReadAllLines(Directory.GetFiles(Path.Combine(logs, "sniffer", "Log")).Single());
                     Assert.StartsWith("0\t", journal[0]);
                     Assert.Contains("01 03 00 40 00 01", journal[0]);
-                    Assert.Contains(journal, l => l.StartsWith("1\t") && l.Contains("01 03 02 00 01"));
+                    Assert.Contains(journal, l => l.StartsWith("1\t") && l.Contains("01 03 02 00 00"));
                 }
                 finally
                 {
