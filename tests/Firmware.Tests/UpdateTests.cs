@@ -101,6 +101,8 @@ namespace Firmware.Tests
         public async Task NewFirmwareForAProjectDeviceIsNotifiedAndNoneForACurrentOne()
         {
             FirmwarePackage("1.05");
+            // The start check notifies the project's devices only (the default, which the start tests turn off).
+            Configurer.Setting("IsNeedToShowProjectDevicesOnly", true);
             using (var old = new MxStandIn())
             using (var current = new MxStandIn("1.05"))
             {

@@ -266,7 +266,7 @@ namespace Mx.Tests
         {
             EnumValue Chosen(EnumValue value, int index) => new EnumValue(value.ElementPossibleValues, value.ElementPossibleValues[index]);
 
-            // No minimum (0), 2 bits: raw 2 is read and written back as 2, the first entry ("Off") writes 0.
+            // No minimum (0), 2 bits: raw 2 is read and written back as 2, the first entry (raw 0) writes 0.
             var noMinimum = new EnumConverter(Node(ValueTypes.Enum, 2), new List<string>());
             var read = (EnumValue) noMinimum.Convert(new byte[] {2});
             Assert.Equal(new[] {0, 1, 2, 3}, read.ElementPossibleValues.Select(e => e.Value));
