@@ -19,6 +19,7 @@ using Jalmenex.CommonConfiguration;
 using System.ComponentModel.Composition;
 using CommonFileConfigurationCommunication;
 using CommonFileConfigurationCommunication.Communications;
+using CommonFileConfigurationCommunication.Communications.Timeouts;
 using CommonFileConfigurationCommunication.Factories;
 using CommonFileConfigurationCommunication.Services;
 using CommonFileConfigurationCommunication.ViewModels;
@@ -284,14 +285,25 @@ namespace FileConfigurationCommunication
                     }
                 }
 
-                // The address must parse as a byte, from 0 to 255; anything else makes byte.Parse
-                // throw.
+                // A Jalmenex or HART device gets the communication of its own protocol, as a search
+                // builds it.
+                var ownProtocol = DeviceFactory.CreateCommunication(offlineCommunication, settings);
+                if (ownProtocol != null)
+                {
+                    ownProtocol.OnlineImage = onlineImage;
+                    ownProtocol.OfflineImage = offlineImage;
+                    return ownProtocol;
+                }
+
+                // A Modbus device: the address must parse as a byte, from 0 to 255; anything else
+                // makes byte.Parse throw.
                 return new DeviceModbusSerialCommunication(byte.Parse(settings.Address), offlineCommunication.Version,
                                                            onlineImage, offlineImage,
                                                            offlineCommunication.AdditionalInfo, settings.BaudRate,
                                                            settings.Parity, settings.DataBits,
                                                            settings.StopBits, settings.SerialPort,
-                                                           offlineCommunication.PossibleDeviceServices);
+                                                           offlineCommunication.PossibleDeviceServices)
+                       {ReadWriteTimeout = new ModbusReadWriteTimeout().Value};
             }
 
             var oldDeviceCommunication = communication as DeviceModbusSerialCommunication;
