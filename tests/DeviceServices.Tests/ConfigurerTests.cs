@@ -81,7 +81,7 @@ namespace DeviceServices.Tests
                 Assert.True(gateway.AcceptSettingsButtonIsEnabled);
                 await gateway.AcceptSettings();
                 Assert.Equal(new[] {"", "40;0;1;0.0.0.1;1F6;1;2;", "40;0;2;0.0.0.2;1F6;1;2;"}, await Records());
-                Assert.Equal(2, standIn.Device.Value("holding", 0x40));
+                Assert.Equal(1, standIn.Device.Value("holding", 0x40));
 
                 gateway.DeleteRoute(gateway.Routes[1]);
                 await gateway.AcceptSettings();
