@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace DevExpress.Xpf.Editors
 {
@@ -16,11 +17,24 @@ namespace DevExpress.Xpf.Editors
             get => GetValue(EditValueProperty);
             set => SetValue(EditValueProperty, value);
         }
+
+        public System.Type EditValueType { get; set; }
+
+        public IValueConverter DisplayTextConverter { get; set; }
     }
 
     public class TextEdit : BaseEdit
     {
+        public static readonly DependencyProperty MaxLengthProperty =
+            DependencyProperty.Register("MaxLength", typeof(int), typeof(TextEdit), new PropertyMetadata(0));
+
         public string SelectedText { get; set; }
+
+        public int MaxLength
+        {
+            get => (int)GetValue(MaxLengthProperty);
+            set => SetValue(MaxLengthProperty, value);
+        }
     }
 
     public class PasswordBoxEdit : TextEdit { }
