@@ -56,5 +56,13 @@ namespace FenleLix.ViewModels.TreeViewModelDataTypes
         {
             return _fixPoint.GetHashCode();
         }
+
+        /// <summary>
+        /// The raw scaled value, the text FixPointConverter shows and parses back.
+        /// </summary>
+        public override string ToString()
+        {
+            return _fixPoint.Value.ToString();
+        }
     }
 }
