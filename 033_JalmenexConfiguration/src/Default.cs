@@ -58,9 +58,9 @@ namespace Jalmenex.Configuration
         public static readonly string JalmenexFirmwareLocalConfigsPath = Path.Combine(ProgramDataPath, AppDataPath, "FirmwarePath", "Jalmenex");
         public static readonly string AutoDetectionFirmwareLocalConfigsPath = Path.Combine(ProgramDataPath, AppDataPath, "FirmwarePath", "AutoDetection");
         /// <summary>
-        /// The firmware package feed: a NuGet server's address or a folder of packages.
+        /// The firmware package feed: a NuGet server's address or a folder of packages (a user setting).
         /// </summary>
-        public static readonly string FirmwarePackageRepositoryAddress = "http://203.0.113.10:85/nuget";
+        public static string FirmwarePackageRepositoryAddress => Properties.Settings.Default.FirmwarePackageRepositoryAddress;
         public static readonly string AdjustmentAppDataPath = @"Jalmenex\CalibrationUtility";
 
         public static string AdjustmentToolName

@@ -37,11 +37,11 @@ namespace ConfigurerProjects.Tests
             // App.OnStartup: the exe folder is the current directory, analytics are set up.
             Directory.SetCurrentDirectory(ExeFolder);
             AnalyticsFacade.Initialize(new YandexAnalytics());
-            // The firmware check after a project loads asks the feed (033's Default, a fixed address)
-            // about the project's devices: here it is an empty folder of this machine.
+            // The firmware check after a project loads asks the feed (033's setting, a fixed address by
+            // default) about the project's devices: here it is an empty folder of this machine.
             var feed = Path.Combine(Path.GetTempPath(), "ConfigurerProjects.Feed");
             Directory.CreateDirectory(feed);
-            typeof(Jalmenex.Configuration.Default).GetField(nameof(Jalmenex.Configuration.Default.FirmwarePackageRepositoryAddress)).SetValue(null, feed);
+            Jalmenex.Configuration.Properties.Settings.Default.FirmwarePackageRepositoryAddress = feed;
             return null;
         }
 

@@ -35,7 +35,8 @@ namespace Firmware.Tests
 
         static Configurer()
         {
-            Point(nameof(Default.FirmwarePackageRepositoryAddress), "Feed");
+            Directory.CreateDirectory(Path.Combine(Root, "Feed"));
+            Jalmenex.Configuration.Properties.Settings.Default.FirmwarePackageRepositoryAddress = Path.Combine(Root, "Feed");
             Point(nameof(Default.AutoDetectionDevicesConfigurationPath), "Configurations/AutoDetection");
             Point(nameof(Default.ModbusDevicesConfigurationPath), "Configurations/Modbus");
             Point(nameof(Default.JalmenexDevicesConfigurationPath), "Configurations/Jalmenex");

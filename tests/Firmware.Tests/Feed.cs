@@ -8,7 +8,7 @@ namespace Firmware.Tests
 {
     /// <summary>
     /// The firmware feed of a test: a NuGet package folder that the feed setting
-    /// (Default.FirmwarePackageRepositoryAddress) points at, and the configurations already
+    /// (033 Settings.FirmwarePackageRepositoryAddress) points at, and the configurations already
     /// installed on this computer.
     /// </summary>
     internal static class Feed
@@ -26,7 +26,7 @@ namespace Firmware.Tests
         {
             var folder = Path.Combine(Configurer.Root, "Feed", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            typeof(Default).GetField(nameof(Default.FirmwarePackageRepositoryAddress)).SetValue(null, folder);
+            Jalmenex.Configuration.Properties.Settings.Default.FirmwarePackageRepositoryAddress = folder;
             typeof(Default).GetField(nameof(Default.AutoDetectionFirmwareFilesPath)).SetValue(null, Path.Combine(folder, "Firmware", "AutoDetection"));
             typeof(Default).GetField(nameof(Default.JalmenexFirmwareFilesPath)).SetValue(null, Path.Combine(folder, "Firmware", "Jalmenex"));
             return folder;
