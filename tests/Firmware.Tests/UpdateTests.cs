@@ -100,6 +100,9 @@ namespace Firmware.Tests
         [Fact]
         public async Task NewFirmwareForAProjectDeviceIsNotifiedAndNoneForACurrentOne()
         {
+            // The user's choice of the project's devices only: the other one, which the download and
+            // start tests leave set, makes the start's check of the whole feed notify the package too.
+            Configurer.Setting("IsNeedToShowProjectDevicesOnly", true);
             FirmwarePackage("1.05");
             using (var old = new MxStandIn())
             using (var current = new MxStandIn("1.05"))
