@@ -104,8 +104,6 @@ namespace Firmware.Tests
             // start tests leave set, makes the start's check of the whole feed notify the package too.
             Configurer.Setting("IsNeedToShowProjectDevicesOnly", true);
             FirmwarePackage("1.05");
-            // The start check notifies the project's devices only (the default, which the start tests turn off).
-            Configurer.Setting("IsNeedToShowProjectDevicesOnly", true);
             using (var old = new MxStandIn())
             using (var current = new MxStandIn("1.05"))
             {
