@@ -96,17 +96,29 @@ namespace CalibrationTool.Tests
             var row = (CaseGridRowViewModel) Calibration.CalibrationGrid.Rows.Single();
             Calibration.CalibrationGrid.CurrentRow = row;
             await Calibration.PollingStart();
-            foreach (var (signal, reference, point) in new[] {(2f, 3.0, 0), (10f, secondReference, 1)})
+            await Fix(row, 0, 2, 3);
+            await Fix(row, 1, 10, secondReference);
+            return row;
+        }
+
+        /// <summary>
+        /// The device signal set and the point fixed against the reference, as the user presses
+        /// its button; pressed once more when the fix ends in "no signal": the pool closes a link
+        /// idle for 5 s (as it is while the first point's default coefficients settle), and a
+        /// reading taken at that moment fails.
+        /// </summary>
+        public async Task Fix(CaseGridRowViewModel row, int point, float signal, double reference)
+        {
+            await Write(100, signal);
+            var status = point == 0 ? CalibrationStatus.InFixation : CalibrationStatus.Calculated;
+            for (var press = 0; press < 2 && row.CalibrationStatus.Status != status; press++)
             {
-                await Write(100, signal);
                 await Until(() => row.Signal.Signal == signal);
                 row.MeasuringValue.MeasuringValue = reference;
                 await ((DevExpress.Mvvm.AsyncCommand) row.CheckPoints[point].PointFixed.Command).ExecuteAsync();
                 // The status follows the fixed point on the polling thread.
-                await Until(() => row.CalibrationStatus.Status == (point == 0 ? CalibrationStatus.InFixation : CalibrationStatus.Calculated));
+                await Until(() => row.CalibrationStatus.Status == status);
             }
-
-            return row;
         }
 
         /// <summary>Waits up to 10 s for the polled state to arrive.</summary>

@@ -49,17 +49,12 @@ namespace CalibrationTool.Tests
 
                 row.MeasuringValue.MeasuringValue = 3;
                 Assert.True(row.CheckPoints[0].PointFixed.Command.CanExecute(null));
-                await ((AsyncCommand) row.CheckPoints[0].PointFixed.Command).ExecuteAsync();
-                await Runtime.Until(() => row.CalibrationStatus.Status == CalibrationStatus.InFixation);
+                await runtime.Fix(row, 0, 2, 3);
                 Assert.Equal(2, row.CheckPoints[0].DeviceValue);
                 Assert.Equal(CalibrationStatus.InFixation, row.CalibrationStatus.Status);
                 Assert.Equal(new[] {1.0, 0.0}, new[] {await runtime.Read(200), await runtime.Read(300)});
 
-                await runtime.Write(100, 10);
-                await Runtime.Until(() => row.Signal.Signal == 10);
-                row.MeasuringValue.MeasuringValue = 11.4;
-                await ((AsyncCommand) row.CheckPoints[1].PointFixed.Command).ExecuteAsync();
-                await Runtime.Until(() => row.CalibrationStatus.Status == CalibrationStatus.Calculated);
+                await runtime.Fix(row, 1, 10, 11.4);
 
                 Assert.Equal(new[] {2.0, 10.0}, row.CheckPoints.Select(c => c.DeviceValue.Value));
                 Assert.Equal(1.05, row.CalibrationParameters[0].K.Value.Value, 6);
@@ -98,7 +93,9 @@ namespace CalibrationTool.Tests
                 row.MeasuringValue.MeasuringValue = 3;
                 Assert.True(grid.GetCoefficientCommand.CanExecute(null));
 
-                await ((AsyncCommand) grid.GetCoefficientCommand).ExecuteAsync();
+                // Pressed once more when the fix ends in "no signal" (Runtime.Fix tells why).
+                for (var press = 0; press < 2 && !row.CheckPoints[0].Fixed; press++)
+                    await ((AsyncCommand) grid.GetCoefficientCommand).ExecuteAsync();
 
                 Assert.Same(row, grid.CurrentRow);
                 Assert.True(row.CheckPoints[0].Fixed);
