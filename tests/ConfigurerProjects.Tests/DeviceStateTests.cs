@@ -210,8 +210,8 @@ namespace ConfigurerProjects.Tests
                 standIn.Device.SetMxString(0xF010, "1.05");
                 ProjectTests.Press(configurer.ViewModel.ToolbarFileItems[1]);
                 var device = Assert.Single(configurer.ViewModel.DevicesWithoutGroup);
-                Until(() => device.IsConflicted);
-                Assert.IsType<ConflictStatus>(device.TopStatus);
+                // The conflict status follows the device's flag on the check's thread.
+                Until(() => device.IsConflicted && device.TopStatus is ConflictStatus);
                 Assert.Null(device.PluginContentControl);
                 // Its tree is not rebuilt (F4) while it is in conflict.
                 Assert.False(device.DeviceContextMenu.SelectMany(group => group).Single(button => button.KeyGesture == "F4").Command.CanExecute(null));
