@@ -41,9 +41,9 @@ namespace CommonMxCommunication.DeviceStructs
 		{
 			get
 			{
-				// Packed is true only when bits 3..7 of byte 1 equal exactly 1, so any higher bit
-				// makes it false.
-				var ret = (byte) (_sizePackedAndEmpty >> 3);
+				// Packed is true when bit 3 of byte 1 is set; higher bits
+				// do not affect it.
+				var ret = (byte) ((_sizePackedAndEmpty >> 3) & 1);
 				return ret == 1;
 			}
 		}
