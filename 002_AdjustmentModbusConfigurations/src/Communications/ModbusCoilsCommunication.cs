@@ -7,7 +7,7 @@ using Modbus.Device;
 
 namespace Adjustment.ModbusConfigurations.Communications {
    /// <summary>
-   /// Coil parameter; each bit of the converted bytes maps to one coil starting at the configured
+   /// Coil parameter; each converted byte maps to one coil starting at the configured
    /// address.
    /// </summary>
    [DataContract]
@@ -40,13 +40,17 @@ namespace Adjustment.ModbusConfigurations.Communications {
          }
 
          
-         // BitArray takes bits least significant first within each byte, so the coil count is
-         // eight times the byte count.
-         var bitArray = new BitArray(Converter.ConvertBack(value));
+         // Each converted byte maps to one coil, nonzero meaning on, matching the read path; at
+         // most DataLength coils are written.
+         var bitArray = Converter.ConvertBack(value).Take(DataLength);
          var valuesToWrite = new List<bool>();
 
          foreach (var item in bitArray) {
-            valuesToWrite.Add((bool)item);
+            valuesToWrite.Add(item != 0);
+         }
+
+         if (!IsLittleEndianWords) {
+            valuesToWrite.Reverse();
          }
 
          if (_canWriteMultiple) {
