@@ -21,17 +21,25 @@ namespace Adjustment.ModbusConfigurations.Converters {
          switch (_dataLength) {
             case 2: {
                var convArr = new byte[] {0, 0, rawValue[0], rawValue[1]};
-               return (decimal) BitConverter.ToSingle(convArr, 0);
+               var single = BitConverter.ToSingle(convArr, 0);
+               if (float.IsNaN(single) || float.IsInfinity(single)) return single;
+               return (decimal) single;
             }
             case 3: {
                var convArr = new byte[] {0, rawValue[0], rawValue[1], rawValue[2]};
-               return (decimal) BitConverter.ToSingle(convArr, 0);
+               var single = BitConverter.ToSingle(convArr, 0);
+               if (float.IsNaN(single) || float.IsInfinity(single)) return single;
+               return (decimal) single;
             }
             case 4: {
-               return (decimal) BitConverter.ToSingle(rawValue, 0);
+               var single = BitConverter.ToSingle(rawValue, 0);
+               if (float.IsNaN(single) || float.IsInfinity(single)) return single;
+               return (decimal) single;
             }
             case 8: {
-               return (decimal) BitConverter.ToDouble(rawValue, 0);
+               var dbl = BitConverter.ToDouble(rawValue, 0);
+               if (double.IsNaN(dbl) || double.IsInfinity(dbl)) return dbl;
+               return (decimal) dbl;
             }
             default:
                throw new ArgumentOutOfRangeException("Float");
@@ -42,10 +50,10 @@ namespace Adjustment.ModbusConfigurations.Converters {
          if (_dataLength < 5) {
             // Drops the low-order bytes, the inverse of the zero padding in Convert, so precision
             // is lost for lengths under 4.
-            return BitConverter.GetBytes((float) (decimal) value).Skip(4 - _dataLength).ToArray();
+            return BitConverter.GetBytes(System.Convert.ToSingle(value)).Skip(4 - _dataLength).ToArray();
          }
 
-         return BitConverter.GetBytes((double) (decimal) value).ToArray();
+         return BitConverter.GetBytes(System.Convert.ToDouble(value)).ToArray();
       }
 
       public override string ValueType => $"Float {_dataLength * 8}";

@@ -26,27 +26,31 @@ namespace CommonMxCommunication.Converters
             switch (_dataLength)
             {
                 case 2:
-                    return (decimal) BitConverter.ToSingle(new byte[] {0, 0, rawValue[0], rawValue[1]}, 0);
+                    return ToValue(BitConverter.ToSingle(new byte[] {0, 0, rawValue[0], rawValue[1]}, 0));
                 case 3:
-                    return (decimal) BitConverter.ToSingle(new byte[] {0, rawValue[0], rawValue[1], rawValue[2]}, 0);
+                    return ToValue(BitConverter.ToSingle(new byte[] {0, rawValue[0], rawValue[1], rawValue[2]}, 0));
                 case 4:
-                    // Casting to decimal throws OverflowException for NaN, infinity, or values
-                    // beyond the decimal range.
-                    return (decimal) BitConverter.ToSingle(rawValue, 0);
+                    return ToValue(BitConverter.ToSingle(rawValue, 0));
                 case 8:
-                    return (decimal) BitConverter.ToDouble(rawValue, 0);
+                    return ToValue(BitConverter.ToDouble(rawValue, 0));
                 default:
                     throw new ArgumentOutOfRangeException(ValueTypes.Float.ToString());
             }
         }
+
+        // NaN and infinity are returned as float or double, since casting them to decimal throws
+        // OverflowException; finite values beyond the decimal range still throw.
+        private static object ToValue(float single) => float.IsNaN(single) || float.IsInfinity(single) ? (object) single : (decimal) single;
+
+        private static object ToValue(double dbl) => double.IsNaN(dbl) || double.IsInfinity(dbl) ? (object) dbl : (decimal) dbl;
 
         public override byte[] ConvertBack(object value)
         {
             // For 2 and 3 bytes this drops the low bytes, which mirrors Convert; any precision
             // held in them is lost.
             if (_dataLength < 5)
-                return BitConverter.GetBytes((float) (decimal) value).Skip(4 - _dataLength).ToArray();
-            return BitConverter.GetBytes((double) (decimal) value).ToArray();
+                return BitConverter.GetBytes(System.Convert.ToSingle(value)).Skip(4 - _dataLength).ToArray();
+            return BitConverter.GetBytes(System.Convert.ToDouble(value)).ToArray();
         }
 
         public override string ValueType => string.Format("{0} {1}", Resources.ConfigurationProtocol_FloatValueType,
