@@ -28,12 +28,12 @@ namespace ArchiveDepthCalculation
         {
             try
             {
-                // All arithmetic is uint and unchecked, so a large product wraps silently; the
-                // division is integer, truncating to whole seconds. Example: 10 files, volume 100,
+                // The product is computed in decimal, so it cannot wrap; the quotient is
+                // truncated to whole seconds. Example: 10 files, volume 100,
                 // period 60, one pair (2,5): 60000 / ((14+2)*5) = 750 seconds.
-                return TimeSpan.FromSeconds(archiveFilesCount * archiveVolume * archivationPeriod /
+                return TimeSpan.FromSeconds((double)decimal.Truncate((decimal)archiveFilesCount * archiveVolume * archivationPeriod /
                                             parametersInfo.Aggregate<Tuple<uint, uint>, uint>(0, (current, tuple) => 
-                                                current + (14 + tuple.Item1) * tuple.Item2));
+                                                current + (14 + tuple.Item1) * tuple.Item2)));
             }
             catch (Exception)
             {
