@@ -33,11 +33,11 @@ namespace Calibration.Configuration.Communications
         public uint Length { get; set; } = 1;
 
         /// <summary>
-        /// Defaults to true, and EmitDefaultValue = false omits false values on write. Because it
-        /// is also required, a written false cannot be read back by a data contract reader.
+        /// Defaults to true. It is always written, and because it is required, a data contract
+        /// reader rejects input that lacks it.
         /// </summary>
         [XmlAttribute]
-        [DataMember(Name = "isLittleEndianWords", IsRequired = true, EmitDefaultValue = false)]
+        [DataMember(Name = "isLittleEndianWords", IsRequired = true)]
         public bool IsLittleEndianWords { get; set; } = true;
 
         /// <summary>
