@@ -89,8 +89,9 @@ namespace CommonFileConfigurationCommunication.Communications
 
         protected bool Equals(JalmenexParameterCommunication other)
         {
-            // Equality looks only at Id, while GetHashCode also mixes in Hash.
-            return object.Equals(Id, other.Id);
+            // Equality looks at Hash, ChannelIndex, Index and Id; GetHashCode mixes Hash and Id.
+            return string.Equals(Hash, other.Hash) && ChannelIndex == other.ChannelIndex &&
+                Index == other.Index && object.Equals(Id, other.Id);
         }
 
         public override int GetHashCode()
