@@ -142,8 +142,7 @@ namespace OfflineCommunication.ViewModels
 			this.DeviceVersions.PossibleValues = versions.Select(version => new ComboBoxValues(version, version)).ToList();
 			var enumValue = this.DeviceVersions.PossibleValues.FirstOrDefault();
 			// Setting SelectedValue raises ValueChanged, which sets SelectedConfigurationToAdd for
-			// the first version. With no versions the old value is reassigned, and a null there
-			// throws in OnValueChanged.
+			// the first version. With no versions the old value is reassigned.
 			this.DeviceVersions.SelectedValue = enumValue ?? this.DeviceVersions.SelectedValue;
 		}
 

@@ -52,7 +52,7 @@ namespace Jalmenex.UI.Framework.ViewModels
             set
             {
                 // ValueChanged fires with the selected Value as sender. If the selection is set to
-                // null, reading .Value in OnValueChanged throws.
+                // null, the sender is null.
                 _selectedValue = value;
                 OnValueChanged();
                 this.RaisePropertiesChanged();
@@ -63,7 +63,7 @@ namespace Jalmenex.UI.Framework.ViewModels
 
         private void OnValueChanged()
         {
-            ValueChanged?.Invoke(SelectedValue.Value, EventArgs.Empty);
+            ValueChanged?.Invoke(SelectedValue?.Value, EventArgs.Empty);
         }
     }
 }

@@ -45,9 +45,8 @@ namespace OfflineCommunication.InfrastructureLayer.Adapters.ViewModels
 
         private void OnValueChanged()
         {
-            // Subscribers get the selected Value as the sender. While a subscriber is attached,
-            // SelectedValue must not be set to null.
-            ValueChanged?.Invoke(SelectedValue.Value, EventArgs.Empty);
+            // Subscribers get the selected Value as the sender, null when the selection is cleared.
+            ValueChanged?.Invoke(SelectedValue?.Value, EventArgs.Empty);
         }
     }
 }
