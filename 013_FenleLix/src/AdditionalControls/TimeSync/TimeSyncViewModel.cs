@@ -112,6 +112,7 @@ namespace FenleLix.AdditionalControls.TimeSync
                         {
                             setTimeInfo = true;
 
+                            _wasReset = true;
                             SyncDateTime = info.DateTime;
                             // Set through the field, not the property, because the property setter
                             // would convert the displayed time from the old zone to the new one,
@@ -239,8 +240,8 @@ namespace FenleLix.AdditionalControls.TimeSync
         /// <summary>
         /// After the first assignment, setting a value on a different day keeps the old date and
         /// takes only the time of day, so ticking past midnight does not change the date; e.g.
-        /// 23:59:59 on the 5th plus one second shows 00:00:00 on the 5th. A preceding Sync with PC
-        /// (_wasReset) lets the date change once.
+        /// 23:59:59 on the 5th plus one second shows 00:00:00 on the 5th. A preceding Sync with PC,
+        /// device read or zone change (_wasReset) lets the date change once.
         /// </summary>
         public DateTime SyncDateTime
         {
@@ -469,6 +470,7 @@ namespace FenleLix.AdditionalControls.TimeSync
                 // Converts the shown time from the old zone to the new one before storing the
                 // zone, so the same instant is kept; the order matters because the conversion
                 // reads _selectedTimeZone.
+                _wasReset = true;
                 SyncDateTime = TimeZoneInfo.ConvertTime(SyncDateTime, _selectedTimeZone, value);
                 _selectedTimeZone = value;
                 RaisePropertyChanged(() => SelectedTimeZone);
