@@ -30,7 +30,7 @@ namespace FenleLix.Classes
             {
                 // Parameter.Value must be a boxed ulong. Any other boxed type throws
                 // InvalidCastException, which sets both properties to 0.
-                ModelValue = (int)(ulong)parameter.Value;
+                ModelValue = (ulong)parameter.Value;
                 var maxValueAttribute = parameter.Attributes
                                                     .FirstOrDefault(atr => atr.Name == FenleLix.Localization.Properties.Resources.MaxValue);
 
@@ -38,16 +38,15 @@ namespace FenleLix.Classes
             }
             catch (InvalidCastException cast)
             {
-                ModelValue = 0;
+                ModelValue = 0UL;
                 MaxLength = 0;
             }
         }
 
-        public WatchValueBitMask(int value, int length)
+        public WatchValueBitMask(long value, int length)
         {
-            // Going through uint keeps the 32-bit pattern of a negative int, so -1 is stored as
-            // 4294967295.
-            ModelValue = (ulong)(uint)value;
+            // A negative value keeps its 32-bit pattern, so -1 is stored as 4294967295.
+            ModelValue = value < 0 ? (ulong)(uint)value : (ulong)value;
             MaxLength = length;
         }
 

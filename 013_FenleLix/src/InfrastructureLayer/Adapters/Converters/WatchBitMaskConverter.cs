@@ -32,9 +32,9 @@ namespace FenleLix.InfrastructureLayer.Adapters.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // The value is converted to Int32, and the maximum length comes from SourceValue, so
+            // The value is converted to Int64, and the maximum length comes from SourceValue, so
             // SourceValue must be set before ConvertBack runs.
-            return new WatchValueBitMask(System.Convert.ToInt32(value), SourceValue.MaxLength);
+            return new WatchValueBitMask(System.Convert.ToInt64(value), SourceValue.MaxLength);
         }
         #endregion
     }
