@@ -42,11 +42,14 @@ namespace FenleLix.InfrastructureLayer.Adapters.Converters
                 return decimal.Zero;
 
             var fixpointViewModel = (FixpointViewModel)value;
-            // Raw value times 10^PointPosition, formatted with -PointPosition decimals and
-            // trailing zeros removed. For example, 1200 at -2 gives 12.00, then "12.", and 1234 at
+            // Raw value times 10^PointPosition, formatted in the binding culture with
+            // -PointPosition decimals (none at zero or positive positions), trailing zeros removed
+            // only from decimals. For example, 1200 at -2 gives 12.00, then "12.", and 1234 at
             // -2 gives "12.34".
             var result = (((double)fixpointViewModel.FixPointModel.Value) *
-                           Math.Pow(10, fixpointViewModel.FixPointModel.PointPosition)).ToString(string.Format("F{0}", -fixpointViewModel.FixPointModel.PointPosition)).TrimEnd('0');
+                           Math.Pow(10, fixpointViewModel.FixPointModel.PointPosition)).ToString(string.Format("F{0}", Math.Max(0, -fixpointViewModel.FixPointModel.PointPosition)), culture);
+            if (fixpointViewModel.FixPointModel.PointPosition < 0)
+                result = result.TrimEnd('0');
             // A separator is appended when the text has none, so whole numbers always end with the
             // separator.
             if (result.IndexOf(culture.NumberFormat.NumberDecimalSeparator, StringComparison.Ordinal) == -1)
