@@ -116,7 +116,14 @@ namespace FenleLix.InfrastructureLayer.Adapters.Presenters
         public async Task SelectFirmwareFromHighestVersion(MainWindowViewModel mainWindowViewModel, IEnumerable<DeviceViewModel> devices)
         {
             var deviceViewModels = devices.ToList();
-            await DownloadLastVersionFirmware(mainWindowViewModel, deviceViewModels);
+            try
+            {
+                await DownloadLastVersionFirmware(mainWindowViewModel, deviceViewModels);
+            }
+            catch (OperationCanceledException)
+            {
+                return;
+            }
 
             if (deviceViewModels.Count > 1)
             {
@@ -159,6 +166,7 @@ namespace FenleLix.InfrastructureLayer.Adapters.Presenters
                 if (result != DownloadResult.Success)
                 {
                     CloseWithNotification(mainWindowViewModel.NotificationService, mainWindowViewModel.GetService<ICurrentDialogService>());
+                    throw new OperationCanceledException();
                 }
             } 
             else if (device.PackageToDownload.Tags.Contains(Resources.AutoDetection))
@@ -168,6 +176,7 @@ namespace FenleLix.InfrastructureLayer.Adapters.Presenters
                 if (result != DownloadResult.Success)
                 {
                     CloseWithNotification(mainWindowViewModel.NotificationService, mainWindowViewModel.GetService<ICurrentDialogService>());
+                    throw new OperationCanceledException();
                 }
             }
         }
