@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
@@ -12,10 +13,10 @@ namespace FenleLix.InfrastructureLayer.Details.Converters
             var contentControl = value as ContentControl;
             if (contentControl == null)
             {
-                return 0;
+                return new Thickness(0);
             }
 
-            return contentControl.HasContent ? 1 : 0;
+            return new Thickness(contentControl.HasContent ? 1 : 0);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
