@@ -35,6 +35,7 @@ namespace FenleLix.InfrastructureLayer.Details.Services
                 {
                     await ButtonsClickingProcessor.SendAnalytics(ButtonsGroups.Project, Resources.SaveTxt);
                     await _mainWindowViewModel.Model.SaveProjectAsync(_mainWindowViewModel.Model.ProjectFilePath);
+                    _projectModificationTracker.LastProjectChangesTime = _mainWindowViewModel.Model.Project.LastChagnesTime;
                 }
                 catch (Exception)
                 {
@@ -46,9 +47,6 @@ namespace FenleLix.InfrastructureLayer.Details.Services
                 }
             }
 
-            // Runs even after a failed save, so the project may count as unchanged even though it
-            // was not written.
-            _projectModificationTracker.LastProjectChangesTime = _mainWindowViewModel.Model.Project.LastChagnesTime;
         }
 
         public async Task SaveProjectAsAsync()
@@ -61,6 +59,7 @@ namespace FenleLix.InfrastructureLayer.Details.Services
                 {
                     await _mainWindowViewModel.Model.SaveProjectAsync(Path.Combine(_mainWindowViewModel.SaveFileDialogService.File.DirectoryName,
                         _mainWindowViewModel.SaveFileDialogService.File.Name));
+                    _projectModificationTracker.LastProjectChangesTime = _mainWindowViewModel.Model.Project.LastChagnesTime;
 
                     // The window title is refreshed only after a successful save, because the
                     // project name and path changed.
@@ -73,9 +72,6 @@ namespace FenleLix.InfrastructureLayer.Details.Services
                         MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
             }
-            // Also runs when the dialog is cancelled, which marks the current state as the
-            // baseline.
-            _projectModificationTracker.LastProjectChangesTime = _mainWindowViewModel.Model.Project.LastChagnesTime;
         }
     }
 }
