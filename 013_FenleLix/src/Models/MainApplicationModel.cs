@@ -74,10 +74,11 @@ namespace FenleLix.Models
         {
             if (File.Exists(filePath))
             {
-                // The path is set before deserializing, so a failed read still leaves
-                // ProjectFilePath pointing at the new file.
+                // The path is set only after deserializing, so a failed read leaves
+                // ProjectFilePath pointing at the current file.
+                var project = DeSerializeProject(File.ReadAllBytes(filePath));
                 ProjectFilePath = filePath;
-                Project = DeSerializeProject(File.ReadAllBytes(filePath));
+                Project = project;
                 var deviceAnalyticsProcessor = new DeviceAnalyticsProcessor();
                 // Runs synchronously because OpenProject is not async. It blocks until the
                 // analytics finish.
@@ -154,9 +155,11 @@ namespace FenleLix.Models
 
         private Project DeSerializeProject(byte[] archive)
         {
-            // Returns null if the payload is not a Project. The setter would then throw inside
-            // LockCryptedDevice.
-            return Serialization.Deserialize(FileZipping.Unzip(archive), typeof(Project), Project.GetKnownTypes().ToArray()) as Project;
+            // Throws if the payload is not a Project, so the current project stays assigned.
+            var project = Serialization.Deserialize(FileZipping.Unzip(archive), typeof(Project), Project.GetKnownTypes().ToArray()) as Project;
+            if (project == null)
+                throw new InvalidDataException("The file does not contain a project.");
+            return project;
         }
 
         private void OnProjectChanged()
