@@ -402,17 +402,21 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
         {
             try
             {
-                // Any exception from the protocol, cancellation included, is turned into false
-                // here, so a cancelled scan sets the search error text instead of reaching the
-                // cancellation catches in FindNetwork.
+                // Cancellation is passed on to the cancellation catches in FindNetwork; any other
+                // exception from the protocol is logged and turned into false here.
                 if ((await SelectedProtocol.ScanNetworkAsync(SelectedChannel, password, _progressSearch, _cancellationTokenSource.Token)).Any())
                 {
                     return true;
                 }
                 return false;
             }
-            catch (Exception)
+            catch (OperationCanceledException)
             {
+                throw;
+            }
+            catch (Exception exception)
+            {
+                JalmenexLogging.LogErrorException(GetType(), nameof(ScanDevices), exception.Message, exception);
                 return false;
             }
         }
@@ -431,8 +435,13 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
                 }
                 return false;
             }
-            catch (Exception)
+            catch (OperationCanceledException)
             {
+                throw;
+            }
+            catch (Exception exception)
+            {
+                JalmenexLogging.LogErrorException(GetType(), nameof(FindDevice), exception.Message, exception);
                 return false;
             }
         }
