@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using Microsoft.Win32.SafeHandles;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.Services;
 using DevExpress.Mvvm;
@@ -73,6 +74,17 @@ namespace FenleLix.ViewModels
 
 		[DllImport("user32")]
 		private static extern bool SetWindowPos(IntPtr hwnd, IntPtr hwndInsertAfter, int x, int y, int cx, int cy, int flags);
+
+		/// <summary>
+		/// Wraps a process handle so its exit can be waited on together with other handles.
+		/// </summary>
+		private sealed class ProcessExitWaitHandle : WaitHandle
+		{
+			public ProcessExitWaitHandle(Process process)
+			{
+				SafeWaitHandle = new SafeWaitHandle(process.Handle, false);
+			}
+		}
 
 		private IServiceContainer _serviceContainer;
 
@@ -142,16 +154,19 @@ namespace FenleLix.ViewModels
 				await Task.Run(() =>
 				{
 					using (var adjust = Process.Start(Jalmenex.Configuration.Default.AdjustmentToolName, arguments))
+					using (var exited = new ProcessExitWaitHandle(adjust))
 					{
+						var handles = new WaitHandle[] { hSync, exited };
+
 						// The first signal means the tool's window exists, so it can be brought to
 						// the top.
-						hSync.WaitOne();
-						SetWindowPos(adjust.MainWindowHandle, HWND_TOP, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW);
-					}
+						if (WaitHandle.WaitAny(handles) == 0)
+							SetWindowPos(adjust.MainWindowHandle, HWND_TOP, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW);
 
-					// The second signal marks the end of the adjustment; waiting happens off the
-					// UI thread.
-					hSync.WaitOne();
+						// The second signal, or the tool's exit, marks the end of the adjustment;
+						// waiting happens off the UI thread.
+						WaitHandle.WaitAny(handles);
+					}
 				});
 			}
 			catch (Exception)
