@@ -155,6 +155,12 @@ namespace FenleLix.ViewModels.ClipboardViewModels
                             .TakeWhile(parameter => parameter.Id != (Guid)Clipboard.Head.GetId())
                             .Count();
 
+            if (currentParameterIndex >= catalog.Parameters.Count
+                || !catalog.Parameters[currentParameterIndex].IsPasteAvailable(Clipboard.Head as Parameter))
+            {
+                return;
+            }
+
             catalog.Parameters[currentParameterIndex].Value = Clipboard.Head?.GetValue();
         }
 
