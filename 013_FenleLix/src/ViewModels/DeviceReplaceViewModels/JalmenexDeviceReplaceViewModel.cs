@@ -56,7 +56,7 @@ namespace FenleLix.ViewModels.DeviceReplaceViewModels
                     // Keeps the user's custom name, substituting only the device-name part. For
                     // example, "Pump A - X100" with old name "X100" and new name "X200" becomes
                     // "Pump A - X200".
-                    device.UserDeviceName = deviceViewModel.Device.UserDeviceName.Replace(deviceViewModel.Device.DeviceName, device.DeviceName);
+                    device.UserDeviceName = deviceViewModel.Device.UserDeviceName?.Replace(deviceViewModel.Device.DeviceName, device.DeviceName);
 
                     var onlineStatus = await device.DeviceCommunication.CheckIsOnline();
                     // A device answering with another password still counts as online, but it is
@@ -81,8 +81,8 @@ namespace FenleLix.ViewModels.DeviceReplaceViewModels
                     // removed; when the list is empty an empty collection is assigned.
                     ParentViewModel.SelectedDevices = ParentViewModel.DevicesWithoutGroup.Any() ? new System.Collections.ObjectModel.ObservableCollection<DeviceViewModel>
                         { ParentViewModel.DevicesWithoutGroup.First() } : new System.Collections.ObjectModel.ObservableCollection<DeviceViewModel>();
-                    // First() throws on an empty selection; that exception is swallowed by the
-                    // catch below and the method returns null.
+                    // First() throws on an empty selection; that exception is caught and logged
+                    // by the catch below and the method returns null.
                     ParentViewModel.SelectedDevices.First().RaisePropertyChanged(vm => vm.Address);
                     ParentViewModel.SelectedDevices.First().RaisePropertyChanged(vm => vm.AdditionalInfo);
 
@@ -93,7 +93,10 @@ namespace FenleLix.ViewModels.DeviceReplaceViewModels
 
                 JalmenexLogging.LogWarnMessage(typeof(JalmenexDeviceReplaceViewModel), "Replace", "", Resources.ConflictConfigurationNotFoundText);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                JalmenexLogging.LogWarnMessage(typeof(JalmenexDeviceReplaceViewModel), "Replace", "", ex.ToString());
+            }
 
             // Reached when no matching device was found or any step failed.
             return null;
