@@ -123,6 +123,7 @@ namespace FenleLix.ViewModels
                 }
 
                 this.RaisePropertyChanged(vm => vm.IsLocked);
+                this.RaisePropertyChanged(vm => vm.TopStatus);
                 this.RaisePropertyChanged(vm => vm.PluginContentControl);
             }
         }
