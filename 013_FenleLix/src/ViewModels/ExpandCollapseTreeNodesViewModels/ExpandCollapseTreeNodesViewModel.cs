@@ -17,7 +17,7 @@ namespace FenleLix.ViewModels.ExpandCollapseTreeNodesViewModels
         public MainWindowViewModel ParentViewModel { get; set; }
         /// <summary>
         /// Null until the first selection message, and then CollapseAllNodes and ExpandAllNodes
-        /// throw on FirstOrDefault.
+        /// do nothing.
         /// </summary>
         private IEnumerable<DeviceViewModel> SelectedDevices { get; set; }
         
@@ -42,12 +42,12 @@ namespace FenleLix.ViewModels.ExpandCollapseTreeNodesViewModels
         private void CollapseAllNodes()
         {
             // An empty selection makes this a no-op through the null-conditional operator.
-            SelectedDevices.FirstOrDefault()?.ExpandCollapseService.CollapseAllNodes(); 
+            SelectedDevices?.FirstOrDefault()?.ExpandCollapseService.CollapseAllNodes(); 
         }
 
         private void ExpandAllNodes()
         {
-            SelectedDevices.FirstOrDefault()?.ExpandCollapseService.ExpandAllNodes(); 
+            SelectedDevices?.FirstOrDefault()?.ExpandCollapseService.ExpandAllNodes(); 
         }
     }
 }
