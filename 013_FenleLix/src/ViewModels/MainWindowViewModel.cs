@@ -594,11 +594,14 @@ namespace FenleLix.ViewModels
                     .Where(par => par.IsOperative && par.CommunicationParameters != null).ToList();
                 if (!parameters.Any())
                 {
-                    return;
+                    continue;
                 }
                 _watchViewModel.AddParameters(parameters, device.Device);
             }
-            ShowWatchWindow();
+            if (Model.Watch.CurrentWatchables.Any())
+            {
+                ShowWatchWindow();
+            }
         }
 
         /// <summary>
@@ -1104,6 +1107,8 @@ namespace FenleLix.ViewModels
                 var devViewModel = SelectedDevices.First();
                 var deviceReplaceVm = JalmenexDeviceReplaceViewModel.Create(this, _searchDeviceConfigurationService);
                 await deviceReplaceVm.Replace(devViewModel, "");
+                // Replace sets IsBusy and returns null without clearing it when nothing is found or a step fails.
+                devViewModel.IsBusy = false;
 
             }
             finally
@@ -1114,11 +1119,12 @@ namespace FenleLix.ViewModels
 
         private async Task ConflictResolutionByAdd()
         {
+            DeviceViewModel deviceVm = null;
             try
             {
                 Mouse.SetCursor(Cursors.Wait);
-                var deviceVm = SelectedDevices.First();
-                // IsBusy is set back to false only on the success path below.
+                deviceVm = SelectedDevices.First();
+                // IsBusy is set back to false on the success path below and again when the method ends.
                 deviceVm.IsBusy = true;
                 var deviceCommunicationData = await _searchDeviceConfigurationService.SearchDeviceConfiguration(deviceVm, _model);
                 var dev = deviceCommunicationData.Device;
@@ -1220,6 +1226,10 @@ namespace FenleLix.ViewModels
             }
             finally
             {
+                if (deviceVm != null)
+                {
+                    deviceVm.IsBusy = false;
+                }
                 Mouse.SetCursor(Cursors.Arrow);
             }
         }
