@@ -38,7 +38,7 @@ namespace FenleLix.ViewModels.ClipboardViewModels
 
         public Clipboard Clipboard { get; }
 
-        private IEnumerable<DeviceViewModel> SelectedDevices { get; set; }
+        private IEnumerable<DeviceViewModel> SelectedDevices { get; set; } = Enumerable.Empty<DeviceViewModel>();
 
         public object ParentViewModel { get; set; }
 
@@ -52,8 +52,8 @@ namespace FenleLix.ViewModels.ClipboardViewModels
         {
             _devicePasteHelperFactory = devicePasteHelperFactory ?? throw new ArgumentNullException(nameof(devicePasteHelperFactory));
             ParentViewModel = parentViewModel;
-            // Registration uses this instance as recipient; copy and paste by key gesture depend
-            // on SelectedDevices having been set by a selection message first.
+            // Registration uses this instance as recipient; copy and paste by key gesture act on
+            // SelectedDevices, which is empty until a selection message arrives.
             Messenger.Default.Register<DeviceSelectionChangedMessage>(this, OnDeviceSelectionChangedMessage);
             Messenger.Default.Register<CopyTreeNodeParametersMessage>(this, CopyParametersByKeyGesture);
             Messenger.Default.Register<PasteTreeNodeParametersMessage>(this, PasteParametersByKeyGesture);

@@ -21,10 +21,10 @@ namespace FenleLix.ViewModels.ReadWriteTreeNodesViewModels
     {
         public Object ParentViewModel { get; set; }
         /// <summary>
-        /// Null until the first DeviceSelectionChangedMessage arrives, so any action or message
-        /// before that throws when the loop enumerates it.
+        /// Empty until the first DeviceSelectionChangedMessage arrives, so any action or message
+        /// before that sends nothing.
         /// </summary>
-        private IEnumerable<DeviceViewModel> SelectedDevices { get; set; }
+        private IEnumerable<DeviceViewModel> SelectedDevices { get; set; } = Enumerable.Empty<DeviceViewModel>();
 
         public IDispatcherService DispatcherService => ParentViewModel.GetService<IDispatcherService>();
 
