@@ -66,14 +66,13 @@ namespace FenleLix.ViewModels.RibbonViewModels.ButtonsViewModels
                         .Where(par => par.IsOperative && par.CommunicationParameters != null)
                         .ToList();
 
-                // This return leaves the whole method, not just this device. Devices later in the
-                // selection are not processed, and the watch window is not shown.
-                if (!operativeParameters.Any()) return;
+                // A device with no such parameters is skipped; later devices are still processed.
+                if (!operativeParameters.Any()) continue;
 
                 ParentViewModel.WatchVm.AddParameters(operativeParameters, device.Device);
             }
 
-            // Reached only when no selected device had an empty operative list.
+            // Reached after every selected device has been processed.
             ParentViewModel.ShowWatchWindow();
         }
     }
