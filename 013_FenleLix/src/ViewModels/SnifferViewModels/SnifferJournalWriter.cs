@@ -80,8 +80,10 @@ namespace FenleLix.ViewModels.SnifferViewModels
             }
             catch (Exception exception)
             {
-                // Write failures are only logged to the console; the user gets no message.
+                // Write failures are logged to the console and shown to the user.
                 Console.WriteLine(exception);
+                System.Windows.MessageBox.Show(exception.Message, string.Empty,
+                    System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
             }
         }
     }
