@@ -336,7 +336,8 @@ namespace FenleLix.ViewModels.SnifferViewModels
         }
 
         /// <summary>
-        /// async void: an exception thrown by SendPacket is not observed by any caller.
+        /// async void: no caller observes its exceptions, so a failed SendPacket is caught and
+        /// written to the console here.
         /// </summary>
         private async void OnTimedEvent(object source, ElapsedEventArgs e)
         {
@@ -348,7 +349,14 @@ namespace FenleLix.ViewModels.SnifferViewModels
                 return;
             }
 
-            await snifferService.SendPacket(heartBeatPacket.GetBytes());
+            try
+            {
+                await snifferService.SendPacket(heartBeatPacket.GetBytes());
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+            }
         }
 
         private void OnUploadTimerTimedEvent(object source, ElapsedEventArgs e)
@@ -418,12 +426,14 @@ namespace FenleLix.ViewModels.SnifferViewModels
                 UnLockUi();
                 ChangeUi();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // If stopping fails, both flags are flipped back, so the session is still regarded
-                // as running.
-                IsInSnifferMode = !IsInSnifferMode;
-                CouldSnifferReconnect = !CouldSnifferReconnect;
+                // If stopping fails, the session is still regarded as stopped and the error is logged.
+                // Both flags are cleared here because WindowClosing calls this without clearing them.
+                IsInSnifferMode = false;
+                CouldSnifferReconnect = false;
+                JalmenexLogging.LogErrorException(typeof(SnifferViewModel), "StopSnifferAsync", string.Empty, ex.Message, ex);
+                ParentViewModel.DispatcherService.BeginInvoke(ChangeUi);
             }
         }
 
