@@ -92,7 +92,10 @@ namespace FenleLix.ViewModels.SnifferViewModels
         public void Clear()
         {
             Messages?.Clear();
-            MessagesBuffer?.Clear();
+            lock (MessagesBuffer)
+            {
+                MessagesBuffer.Clear();
+            }
         }
 
         public void SelectionChanged()
@@ -119,8 +122,8 @@ namespace FenleLix.ViewModels.SnifferViewModels
                 if (Math.Abs(e.VerticalOffset + e.ViewportHeight - e.ExtentHeight) < 1)
                 {
                     IsFocusedToBottom = true;
-                    // Throws if Messages is empty, because Last() has no element to return.
-                    CurrentItem = Messages?.Last();
+                    // Sets CurrentItem to null if Messages is empty.
+                    CurrentItem = Messages?.LastOrDefault();
                 }
                 else
                 {
@@ -131,47 +134,50 @@ namespace FenleLix.ViewModels.SnifferViewModels
 
         public void UploadNotes()
         {
-            if (MessagesBuffer.Count == 0)
+            lock (MessagesBuffer)
             {
-                return;
-            }
-            if (Messages.Count + MessagesBuffer.Count <= MaxNotesCount)
-            {
-                Messages.AddRange(MessagesBuffer);
-            }
-            else if (Messages.Count == MaxNotesCount)
-            {
-                // Full table: each buffered note moves the oldest row to the end and overwrites it
-                // there, so the count stays at 20000.
-                var cnt = MessagesBuffer.Count;
-                for (int i = 0; i < cnt; i++)
+                if (MessagesBuffer.Count == 0)
                 {
-                    Messages.Move(0, Messages.Count - 1);
-                    Messages[Messages.Count - 1] = MessagesBuffer[i];
+                    return;
                 }
-            }
-            else if (Messages.Count + MessagesBuffer.Count > MaxNotesCount)
-            {
-                // Example: 19990 rows and 15 buffered. 10 rows fill the table, leaving 5 in the
-                // buffer; cnt is 20000 + 5 - 20000 = 5, and each of those 5 replaces one of the
-                // oldest rows.
-                var countInterval = MaxNotesCount - Messages.Count;
-                Messages.AddRange(MessagesBuffer.GetRange(0, countInterval));
-                MessagesBuffer.RemoveRange(0, countInterval);
-                var cnt = Messages.Count + MessagesBuffer.Count - MaxNotesCount;
-                for (int i = 0; i < cnt; i++)
+                if (Messages.Count + MessagesBuffer.Count <= MaxNotesCount)
                 {
-                    Messages.Move(0, Messages.Count - 1);
-                    Messages[Messages.Count - 1] = MessagesBuffer[i];
+                    Messages.AddRange(MessagesBuffer);
                 }
-            }
+                else if (Messages.Count == MaxNotesCount)
+                {
+                    // Full table: each buffered note moves the oldest row to the end and overwrites it
+                    // there, so the count stays at 20000.
+                    var cnt = MessagesBuffer.Count;
+                    for (int i = 0; i < cnt; i++)
+                    {
+                        Messages.Move(0, Messages.Count - 1);
+                        Messages[Messages.Count - 1] = MessagesBuffer[i];
+                    }
+                }
+                else if (Messages.Count + MessagesBuffer.Count > MaxNotesCount)
+                {
+                    // Example: 19990 rows and 15 buffered. 10 rows fill the table, leaving 5 in the
+                    // buffer; cnt is 20000 + 5 - 20000 = 5, and each of those 5 replaces one of the
+                    // oldest rows.
+                    var countInterval = MaxNotesCount - Messages.Count;
+                    Messages.AddRange(MessagesBuffer.GetRange(0, countInterval));
+                    MessagesBuffer.RemoveRange(0, countInterval);
+                    var cnt = Messages.Count + MessagesBuffer.Count - MaxNotesCount;
+                    for (int i = 0; i < cnt; i++)
+                    {
+                        Messages.Move(0, Messages.Count - 1);
+                        Messages[Messages.Count - 1] = MessagesBuffer[i];
+                    }
+                }
 
-            if (IsFocusedToBottom)
-            {
-                CurrentItem = Messages?.Last();
+                if (IsFocusedToBottom)
+                {
+                    CurrentItem = Messages?.Last();
+                }
+                // The buffer is emptied on every path, so each note is shown at most once.
+                MessagesBuffer.Clear();
             }
-            // The buffer is emptied on every path, so each note is shown at most once.
-            MessagesBuffer.Clear();
         }
 
         /// <summary>
@@ -190,7 +196,10 @@ namespace FenleLix.ViewModels.SnifferViewModels
                     JalmenexLogging.LogSnifferPacket(serviceNote.Index, serviceNote.Time, string.Empty,
                         string.Empty, string.Empty, string.Empty, serviceNote.MessageType, serviceNote.Information, string.Empty, string.Empty);
                 }
-                MessagesBuffer.AddRange(serviceNotes);
+                lock (MessagesBuffer)
+                {
+                    MessagesBuffer.AddRange(serviceNotes);
+                }
                 return;
             }
 
@@ -205,7 +214,10 @@ namespace FenleLix.ViewModels.SnifferViewModels
                 // A note with no raw data is logged as the bytes of a 1-byte zero array rather
                 // than left empty; the bytes are written space-separated.
                 JalmenexLogging.LogSnifferPacket(note.Index, note.Time, note.SourceInterface, note.ReceiverInterface, note.Protocol, note.MessageLength, note.MessageType, note.Information, BitConverter.ToString(note.RawData ?? new byte[1]).Replace("-", " "), description);
-                MessagesBuffer.Add(note);
+                lock (MessagesBuffer)
+                {
+                    MessagesBuffer.Add(note);
+                }
             }
         }
 
