@@ -75,7 +75,8 @@ namespace FenleLix.ViewModels.TreeViewModelDataTypes
 
         public object Clone()
         {
-            return new BitMaskViewModel(this);
+            // Only Clone copies the null flag; a mask built from an int and a null mask is not null.
+            return new BitMaskViewModel(this) { IsNull = IsNull };
         }
 
         public bool CompareType(ITypableValue value)
