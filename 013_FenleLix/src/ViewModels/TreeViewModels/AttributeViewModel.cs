@@ -102,6 +102,7 @@ namespace FenleLix.ViewModels.TreeViewModels
                 }
                 _isChanged = value;
                 OnPropertyChanged(() => IsChanged);
+                OnPropertyChanged(() => Status);
             }
         }
 
