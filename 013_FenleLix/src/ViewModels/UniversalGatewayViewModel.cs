@@ -950,6 +950,7 @@ namespace FenleLix.ViewModels
             AllowNewItemRow = true;
             AddDeviceButtonIsEnabled = true;
             DeleteDeviceButtonIsEnabled = Routes.Count > 0;
+            ClearResolvedDuplicates();
             AcceptSettingsButtonIsEnabled = !IsThereAnyError();
             if (Routes.Count > 0)
             {
@@ -1060,8 +1061,31 @@ namespace FenleLix.ViewModels
                     currentRoute.IsDuplicateError = false;
                     DuplicateRoutes.Remove(currentRoute);
                 }
+                // The route it matched before may be flagged even when this one was not.
+                ClearResolvedDuplicates();
             }
             AcceptSettingsButtonIsEnabled = !IsThereAnyError();
+        }
+
+        /// <summary>
+        /// Снимает признак дублирования с маршрутов, у которых больше нет совпадающей пары
+        /// </summary>
+        private void ClearResolvedDuplicates()
+        {
+            foreach (var route in Routes.Where(item => item.IsDuplicateError).ToList())
+            {
+                if (!Routes.Any(other => !ReferenceEquals(other, route)
+                    && object.Equals(other.IpAddress.Value, route.IpAddress.Value)
+                    && object.Equals(other.Port.Value, route.Port.Value)
+                    && object.Equals(other.SlaveAddressIn.Value, route.SlaveAddressIn.Value)
+                    && object.Equals(other.SlaveAddressOut.Value, route.SlaveAddressOut.Value)))
+                {
+                    _wasMessageSetted = true;
+                    route.IpAddress.SetErrorMessage(string.Empty);
+                    route.IsDuplicateError = false;
+                    DuplicateRoutes.Remove(route);
+                }
+            }
         }
 
         private void CheckCollectionForDuplicates(object sender)
