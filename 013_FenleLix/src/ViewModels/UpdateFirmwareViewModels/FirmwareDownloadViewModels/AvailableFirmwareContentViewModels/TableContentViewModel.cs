@@ -162,12 +162,11 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                     string packageCategory = Resources.ResourceManager.GetString(Path.GetFileName("GroupName" + Path.GetFileName(package.Title))) ?? Path.GetFileName(package.Title);
                     string packageLocalizedName = package.Tags.Contains(Resources.Jalmenex) ? string.Empty : !string.IsNullOrEmpty(package.Summary) ? package.Summary : package.Id;
 
-                    // Rows are matched on Category and LocalizedName, not on the package. Two
-                    // Jalmenex packages in the same category both have an empty name, so the first
-                    // matching row is removed, even if it came from DevicesPackages.
-                    if (Firmwares.Any(firmware => firmware.Category == packageCategory && firmware.LocalizedName == packageLocalizedName))
+                    // Rows are matched on Category, LocalizedName and the package itself, so a row
+                    // from DevicesPackages with the same category and name is left in place.
+                    if (Firmwares.Any(firmware => firmware.Category == packageCategory && firmware.LocalizedName == packageLocalizedName && firmware.Package == package))
                     {
-                        Firmwares.Remove(Firmwares.FirstOrDefault(firmware => firmware.Category == packageCategory && firmware.LocalizedName == packageLocalizedName));
+                        Firmwares.Remove(Firmwares.FirstOrDefault(firmware => firmware.Category == packageCategory && firmware.LocalizedName == packageLocalizedName && firmware.Package == package));
                     }
                 }
             }
