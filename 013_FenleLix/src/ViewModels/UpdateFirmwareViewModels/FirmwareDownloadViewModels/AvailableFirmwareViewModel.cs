@@ -209,12 +209,17 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
             }
             catch (Exception e)
             {
-                // Only failures whose inner exception is exactly a WebException change the view.
-                // Every other exception is swallowed and the dialog stays open.
-                if (e.InnerException?.GetType() == typeof(WebException))
+                // A WebException, direct or as the inner exception, changes the view.
+                // Every other exception is shown to the user in a notification.
+                if (e is WebException || e.InnerException?.GetType() == typeof(WebException))
                 {
                     // Swaps in the connection-error view in place of the package table.
                     AvailableFirmwareContentControl = NoContentViewModel.Create(ParentViewModel, true);
+                }
+                else
+                {
+                    ParentViewModel.ParentViewModel.NotificationService.CreateCustomNotification(new NotificationViewModel(
+                        Resources.UploadFirmwareFullTitle, e.Message, false)).ShowAsync();
                 }
             }
 
@@ -223,8 +228,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
             IsNotDownloading = true;
         }
         /// <summary>
-        /// Downloads the packages without opening the wizard. A connection loss raises a
-        /// notification here; the content is left as it was.
+        /// Downloads the packages without opening the wizard. A connection loss or any other
+        /// failure raises a notification here; the content is left as it was.
         /// </summary>
         public async Task Load()
         {
@@ -235,11 +240,16 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
             }
             catch (Exception e)
             {
-                if (e.InnerException?.GetType() == typeof(WebException))
+                if (e is WebException || e.InnerException?.GetType() == typeof(WebException))
                 {
                     ParentViewModel.ParentViewModel.NotificationService.CreateCustomNotification(new NotificationViewModel(
                         Resources.FirmwareAutoUpdate_InternetConnectionLostTitle,
                         Resources.FirmwareAutoUpdate_InternetConnectionLostDescription, false)).ShowAsync();
+                }
+                else
+                {
+                    ParentViewModel.ParentViewModel.NotificationService.CreateCustomNotification(new NotificationViewModel(
+                        Resources.FirmwareDownloadingTitle, e.Message, false)).ShowAsync();
                 }
             }
 
