@@ -142,11 +142,11 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
                         package.Title, package.Id,
                         $"{package.Id}.{package.Version}");
 
-                    // Only built-in firmware files are looked for here; program files are not
-                    // considered.
+                    // Takes the first built-in or program file found, as the batch method does.
                     string redistributablePackagePath =
                         Directory.EnumerateFiles(packagePath).FirstOrDefault(file =>
-                            file.Contains("." + BuildInFirmwareFileExtension));
+                            file.Contains("." + BuildInFirmwareFileExtension) ||
+                            file.Contains("." + FirmwareProgramFileExtension));
 
                     string redistributablePackageName =
                         Directory.EnumerateFiles(packagePath).FirstOrDefault(file =>
