@@ -100,8 +100,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
             CloneLists(_devicesToUpdate1, _packagesToUpdate1);
             await SelectPackagesToDownload();
 
-            // When the server cannot be reached, the content is built with isServerAccessible set
-            // to true. This is the reverse of the flag in this method.
+            // When the server cannot be reached, the content shows the connection error.
             if (_isServerAccessible)
             {
                 if (DevicesToUpdate.Any() || PackagesToInstall.Any() || NewPackagesToInstall.Any())
@@ -121,7 +120,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
             {
                 FirmwareDownloaderContentControl = AvailableFirmwareViewModel.CreateWithNoContent(this,
                         _firmwareUpdateContentFactory,
-                connectionError: false);
+                connectionError: true);
             }
         }
 
@@ -150,8 +149,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
 
             try
             {
-                await CheckForFirmwareUpdates();
                 _isServerAccessible = true;
+                await CheckForFirmwareUpdates();
                 if (NewPackagesToInstall.Any())
                 {
                     // _newPackagesToInstall is changed inside this loop, but the loop walks over
@@ -229,6 +228,10 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                if (ex is WebException || ex.InnerException is WebException)
+                {
+                    _isServerAccessible = false;
+                }
                 return;
             }
         }
