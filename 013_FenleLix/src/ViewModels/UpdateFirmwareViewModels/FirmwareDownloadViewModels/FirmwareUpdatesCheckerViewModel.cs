@@ -127,9 +127,9 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels.FirmwareDownloadViewModel
         {
             if (result.Result == DevExpress.Mvvm.NotificationResult.Activated)
             {
-                // NewPackagesToInstall is passed by reference as the packages list.
-                // ShowFirmwareToUpdate later clears that same list when it recomputes.
-                ParentViewModel.FirmwareDownloader.SetData(new List<DeviceViewModel>(), ParentViewModel.FirmwareDownloader.NewPackagesToInstall);
+                // A copy of NewPackagesToInstall is passed as the packages list, so
+                // ShowFirmwareToUpdate clearing that list when it recomputes does not affect it.
+                ParentViewModel.FirmwareDownloader.SetData(new List<DeviceViewModel>(), new List<IPackage>(ParentViewModel.FirmwareDownloader.NewPackagesToInstall));
                 // ContinueWith runs off the UI thread, so the dialog is marshalled through the
                 // dispatcher.
                 ParentViewModel.DispatcherService.BeginInvoke(() =>
