@@ -24,6 +24,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
     {
         private readonly FirmwareUpdaterWizard _firmwareUpdaterWizard;
 
+        private bool _downloadFailed;
+
         public virtual ObservableCollection<VersionInfo> Versions { get; set; }
 
         private DeviceViewModel Device { get; set; }
@@ -75,10 +77,14 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
             // PackageToUpdate goes straight to selection.
             if (Device.PackageToDownload != null)
             {
+                _downloadFailed = false;
                 await DownloadPackage();
+                if (_downloadFailed)
+                {
+                    return;
+                }
             }
-            // Runs after DownloadPackage even when a download failed and the dialog was closed,
-            // because a failure does not stop this method.
+            // Runs after DownloadPackage only when no download failed.
             _firmwareUpdaterWizard.MoveToFirmwareDevicesSelectionStep(new List<DeviceViewModel> { Device },
                 new FirmwareHighestVersionData());
         }
@@ -121,6 +127,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
                         Resources.FirmwareAutoUpdate_InternetConnectionLostDescription,
                         false))
                 .ShowAsync();
+            _downloadFailed = true;
             Cancel();
         }
 
