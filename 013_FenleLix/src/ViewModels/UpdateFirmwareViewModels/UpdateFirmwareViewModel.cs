@@ -230,8 +230,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
             catch (DeviceConflictException ex)
             {
                 // An offline device is first reported online, and only a device already online
-                // gets the conflict message. The current page is left unchanged here, unlike the
-                // other failure paths, so no retry page appears.
+                // gets the conflict message. As on the other failure paths, the error page with
+                // retry and cancel is shown.
                 if (!_device.IsDeviceOnline) 
                 {
                     Messenger.Default.Send(new DeviceOnlineStatusChangeMessage(_device.DeviceCommunication.Address, true));
@@ -240,6 +240,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
                 {
                     Messenger.Default.Send(new DeviceConflictStatusChangeMessage(ex.DeviceAddress, ex.DeviceId));
                 }
+
+                CurrentPage = new FirmwareErrorViewModel(new AsyncCommand(UploadFirmwareRetry), new DelegateCommand(CancelUpdate));
 
                 DevexpressNotificationHelpers.CreateCustomJalmenexNotification(NotificationService, 
                     FenleLix.Localization.Properties.Resources.UpdateFirmwareErrorTitle,
