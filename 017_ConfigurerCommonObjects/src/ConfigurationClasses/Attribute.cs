@@ -94,12 +94,12 @@ namespace Configurer.CommonObjects.ConfigurationClasses
         }
 
         /// <summary>
-        /// Device values clear IsChanged and never touch the parent status; this throws
-        /// NullReferenceException if the current value is null.
+        /// Device values clear IsChanged and never touch the parent status; a null current
+        /// value simply takes the new one.
         /// </summary>
         public void UpdateValueFromDevice(object value)
         {
-            bool isNotifyNeeded = !_value.Equals(value);
+            bool isNotifyNeeded = !Equals(_value, value);
             _value = value;
             IsChanged = false;
             if (isNotifyNeeded)
