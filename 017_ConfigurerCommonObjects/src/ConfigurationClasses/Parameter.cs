@@ -75,7 +75,7 @@ namespace Configurer.CommonObjects.ConfigurationClasses
             set
             {
                 // if a new value matches the old value do not rise events and do not sign as "edited"
-                if (_value.Equals(value))
+                if (object.Equals(_value, value))
                     return;
 
                 _value = value;
@@ -162,8 +162,8 @@ namespace Configurer.CommonObjects.ConfigurationClasses
         {
             var result = ParameterUpdateResult.Success;
             var prevErrorText = ErrorText;
-            // Throws NullReferenceException if the current value is null.
-            bool isNotifyNeeded = !_value.Equals(value);
+            // A null current value counts as a change unless the new value is null too.
+            bool isNotifyNeeded = !object.Equals(_value, value);
             _value = value;
             IStatus newStatus = null;
             IsChanged = false;
