@@ -364,12 +364,11 @@ namespace Configurer.CommonObjects.ProjectClasses
                 }
 
                 // Attributes are taken from every selected parameter, even one with no
-                // communication data. Attributes is assumed to be non-null here, although the
-                // filter below checks for null.
+                // communication data; a parameter without attributes adds none.
                 var atts = new List<Attribute>();
                 foreach (var group in parametersToUpdate)
                 {
-                    atts.AddRange(group.Attributes);
+                    atts.AddRange(group.Attributes ?? Enumerable.Empty<Attribute>());
                 }
 
                 var attsWithCommunication = atts.FindAll(att =>
@@ -490,7 +489,7 @@ namespace Configurer.CommonObjects.ProjectClasses
                 var atts = new List<Attribute>();
                 foreach (var group in parametersToWrite)
                 {
-                    atts.AddRange(group.Attributes);
+                    atts.AddRange(group.Attributes ?? Enumerable.Empty<Attribute>());
                 }
 
                 var attsWithCommunication = atts.FindAll(att =>
@@ -637,7 +636,7 @@ namespace Configurer.CommonObjects.ProjectClasses
         /// <summary>
         /// Building the map throws if two parameters share a communication id. Every duplicate is
         /// logged first, and only then is a single ArgumentException raised, so one run reports
-        /// every clash. A parameter with null CommunicationParameters throws here as well.
+        /// every clash. A parameter with null CommunicationParameters is skipped.
         /// </summary>
         private Dictionary<object,IParametersCommunication> IdToComminicationInitilize()
         {
@@ -646,7 +645,7 @@ namespace Configurer.CommonObjects.ProjectClasses
             var allDeviceParametersList = AllDeviceParameters.ToList();
             var isThereIdError = false;
 
-            foreach (var param in AllDeviceParameters)
+            foreach (var param in AllDeviceParameters.Where(p => p.CommunicationParameters != null))
             {
                 try
                 {
@@ -657,7 +656,7 @@ namespace Configurer.CommonObjects.ProjectClasses
                     isThereIdError = true;
                     // The first match in the flattened list is the parameter already in the map,
                     // because the list keeps the same order as the loop.
-                    var existedParam = allDeviceParametersList.First(p => p.CommunicationParameters.Id.Equals(param.CommunicationParameters.Id));
+                    var existedParam = allDeviceParametersList.First(p => p.CommunicationParameters != null && p.CommunicationParameters.Id.Equals(param.CommunicationParameters.Id));
 
                     JalmenexLogging.LogErrorMessage(typeof(Device), "IdToComminicationInitilize", param.CommunicationParameters.Id.ToString()
                         , $"Same id {param.FullName} - {param.CommunicationParameters.Id} with {existedParam.FullName}");
@@ -695,7 +694,7 @@ namespace Configurer.CommonObjects.ProjectClasses
             var result = new Dictionary<object,Parameter>();
 
             var isThereIdError = false;
-            foreach (var p in AllDeviceParameters)
+            foreach (var p in AllDeviceParameters.Where(q => q.CommunicationParameters != null))
             {
                 try
                 {
@@ -754,12 +753,12 @@ namespace Configurer.CommonObjects.ProjectClasses
         }
 
         /// <summary>
-        /// The hash uses only Id, while Equals never looks at Id, so two equal devices can have
-        /// different hashes. Dictionaries and sets keyed by Device should keep this in mind.
+        /// The hash uses only the runtime type of the communication object (0 without one), which
+        /// Equals also requires to match, so two equal devices always have the same hash.
         /// </summary>
         public override int GetHashCode()
         {
-            return Id.GetHashCode();
+            return DeviceCommunication?.GetType().GetHashCode() ?? 0;
         }
         #endregion
 
