@@ -75,6 +75,7 @@ namespace ReplicationUtilite.ApplicationLayer.ContainersVer2
                     catch (Exception)
                     {
                         identified = false;
+                        master.Dispose();
                     }
 
                     if (identified)
