@@ -50,7 +50,7 @@ namespace ReplicationUtilite.DomainLayer.Jalmenex.General
         /// <typeparam name="T">Тип сигнала</typeparam>
         public static void Raise<T>(T @event) where T : DomainEvent
         {
-            foreach (HandleDelegate<T> action in _actions.OfType<HandleDelegate<T>>())
+            foreach (HandleDelegate<T> action in _actions.OfType<HandleDelegate<T>>().ToList())
             {
                 action(@event);
             }
