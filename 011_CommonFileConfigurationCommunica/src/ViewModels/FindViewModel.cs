@@ -54,9 +54,8 @@ namespace CommonFileConfigurationCommunication.ViewModels
                     return;
                 }
 
-                // An out-of-range value is not stored and raises no change notification, so the
-                // previous address stays in the field. A non-numeric string makes Convert.ToInt32
-                // throw here.
+                // An out-of-range or non-numeric value is not stored and raises no change
+                // notification, so the previous address stays in the field.
                 if (ValidateAddressRange(value) == false)
                 {
                     _lastError = string.Format(Resources.WrongAddress, MinAddress, MaxAddress);
@@ -122,6 +121,9 @@ namespace CommonFileConfigurationCommunication.ViewModels
         /// </summary>
         private bool ValidateAddressRange(string value)
         {
+            if (!int.TryParse(value, out _))
+                return false;
+
             if (Convert.ToInt32(value) < MinAddress)
                 return false;
 

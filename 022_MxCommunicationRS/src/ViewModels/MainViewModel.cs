@@ -178,7 +178,9 @@ namespace MxCommunicationRS.ViewModels
 		/// </summary>
 		private static bool ValidateAddressRange(string value)
 		{
-			var number = Convert.ToInt32(value);
+			int number;
+			if (!int.TryParse(value, out number))
+				return false;
 			if (number < MainCommunication.MinAddress)
 				return false;
 			if (number > MainCommunication.MaxAddress)

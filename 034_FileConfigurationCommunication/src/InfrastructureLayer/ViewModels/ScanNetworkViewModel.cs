@@ -130,11 +130,15 @@ public class ScanNetworkViewModel : System.ComponentModel.IDataErrorInfo
 	}
 
 	/// <summary>
-	/// Non-numeric text makes Convert.ToInt32 throw a FormatException here; there is no
-	/// parse-failure branch.
+	/// Non-numeric text is out of range.
 	/// </summary>
 	private bool ValidateAddressRange(string value)
 	{
+		if (!int.TryParse(value, out _))
+		{
+			return false;
+		}
+
 		if (Convert.ToInt32(value) < MinAddress)
 		{
 			return false;
