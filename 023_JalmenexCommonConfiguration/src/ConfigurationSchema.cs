@@ -183,7 +183,7 @@ namespace Jalmenex.CommonConfiguration
             {
                 ["Integer".ToUpper()] = () => 0,
                 ["Uinteger".ToUpper()] = () => (uint)0,
-                ["Float".ToUpper()] = () => new decimal(),
+                ["Float".ToUpper()] = () => 0f,
                 ["DateTime".ToUpper()] = () => DateTime.Today,
                 ["Date".ToUpper()] = () => DateTime.Today,
                 ["TimeSpan".ToUpper()] = () => TimeSpan.Zero,
