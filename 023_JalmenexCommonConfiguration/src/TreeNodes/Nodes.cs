@@ -330,7 +330,7 @@ namespace Jalmenex.CommonConfiguration.TreeNodes
                 Name = Name,
                 ConfigurationSettings = ConfigurationSettings,
                 Options = new List<NodeOption>(Options),
-                Attributes = new List<NodeAttribute>(Attributes
+                Attributes = new List<NodeAttribute>((Attributes ?? new List<NodeAttribute>())
                     .Select((attribute) => (NodeAttribute)attribute.Clone())
                     .ToList())
             };
