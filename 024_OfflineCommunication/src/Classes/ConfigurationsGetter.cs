@@ -30,7 +30,7 @@ namespace OfflineCommunication.Classes
             }
             return configEnumirable
                 .Select(
-                    groupItem => configurations[protocolName].Last(conf => conf.Name == groupItem.Key))
+                    groupItem => configurations[protocolName].LastOrDefault(conf => conf.Name == groupItem.Key) ?? groupItem.Last())
                     .Select(t => new DeviceConfigurationViewModel(t, protocolName, t.Bundle.ToString()))
                     .ToList();
         }
