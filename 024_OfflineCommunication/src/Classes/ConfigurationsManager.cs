@@ -27,7 +27,7 @@ namespace OfflineCommunication.Classes
 
 			if (string.Equals(protocolName, FenleLix.Brand.Properties.Resources.FileConfigurationProtocolName, StringComparison.CurrentCultureIgnoreCase))
 			{
-				// File configuration and Modbus RTU match by Contains, so a grouped name like
+				// File configuration matches by Contains, so a grouped name like
 				// "ABC" can also match "ABCD" if that comes later.
 				return groups.Select(groupItem => configurations[protocolName].Last(conf => conf.Name.Contains(groupItem.Key))).Select(
 					t => new DeviceConfigurationViewModel(t, protocolName, t.Bundle.ToString()));
@@ -35,12 +35,12 @@ namespace OfflineCommunication.Classes
 
 			if (string.Equals(protocolName, FenleLix.Localization.Properties.Resources.ModbusRtu, StringComparison.CurrentCultureIgnoreCase))
 			{
-				return groups.Select(groupItem => configurations[protocolName].Last(conf => conf.Name.Contains(groupItem.Key))).Select(t => new DeviceConfigurationViewModel(t, protocolName, t.Bundle.ToString()));
+				return groups.Select(groupItem => groupItem.Last()).Select(t => new DeviceConfigurationViewModel(t, protocolName, t.Bundle.ToString()));
 			}
 
-			// Other protocols need an exact name match; a group keyed by a cut name finds none, so
-			// Last throws.
-			return groups.Select(groupItem => configurations[protocolName].Last(conf => string.Equals(conf.Name, groupItem.Key))).Select(
+			// Other protocols take the last configuration named exactly as the key, or, for a group
+			// keyed by a cut name with no such configuration, the last of the group.
+			return groups.Select(groupItem => configurations[protocolName].LastOrDefault(conf => string.Equals(conf.Name, groupItem.Key)) ?? groupItem.Last()).Select(
 				t => new DeviceConfigurationViewModel(t, protocolName, t.Bundle.ToString()));
 		}
 	}
