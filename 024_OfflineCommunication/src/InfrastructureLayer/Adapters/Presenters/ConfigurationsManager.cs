@@ -62,11 +62,11 @@ namespace OfflineCommunication.InfrastructureLayer.Adapters.Presenters
                     });
             }
 
-            // Only names equal to the key match. If none does, Last throws
-            // InvalidOperationException.
+            // The last name equal to the key is used; a group keyed by a cut name with no such
+            // name uses its own last member.
             return groups
                 .Select(groupItem => configurations[protocolName]
-                    .Last(conf => string.Equals(conf.Name, groupItem.Key)))
+                    .LastOrDefault(conf => string.Equals(conf.Name, groupItem.Key)) ?? groupItem.Last())
                 .Select(t => new DeviceConfigurationViewModel(t, protocolName, t.Bundle.ToString()));
         }
     }
