@@ -73,9 +73,9 @@ namespace OfflineCommunication.InfrastructureLayer.Adapters.Presenters
 
             foreach (var configuration in _configurations)
             {
-                // Unlike the version list, this uses Contains on both name and version, so "1.1"
-                // also matches "1.10". The first hit across the dictionary is taken.
-                var matchingConfiguration = configuration.Value.FirstOrDefault(conf => conf.Name.Contains(selectedConfigurationName) && conf.Version.Contains(selectedConfigurationVersion));
+                // Like the version list, this compares the displayed name and the exact version.
+                // The first hit across the dictionary is taken.
+                var matchingConfiguration = configuration.Value.FirstOrDefault(conf => string.Equals(selectedConfigurationName, GetDisplayedConfigurationName(conf.Name), StringComparison.InvariantCulture) && string.Equals(selectedConfigurationVersion, conf.Version, StringComparison.InvariantCulture));
                 if (matchingConfiguration == null)
                 {
                     continue;
