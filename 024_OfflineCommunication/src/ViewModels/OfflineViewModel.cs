@@ -105,13 +105,13 @@ namespace OfflineCommunication.ViewModels
 		private void DeviceVersions_ValueChanged(object sender, EventArgs e)
 		{
 			var selectedConfigurationVersion = (string)sender;
-			// Matching uses Contains on both name and version, so the first configuration across
-			// protocols whose name and version contain these strings wins.
+			// Matching compares display name and version exactly, so the first configuration across
+			// protocols with that display name and version wins.
 			var selectedConfigurationName = GetDisplayedConfigurationName(_selectedConfiguration.Name);
 			foreach (var configurationContainer in _configurations)
 			{
-				var type = configurationContainer.Value.FirstOrDefault(conf => conf.Name.Contains(selectedConfigurationName)
-																			  && conf.Version.Contains(selectedConfigurationVersion));
+				var type = configurationContainer.Value.FirstOrDefault(conf => string.Equals(selectedConfigurationName, GetDisplayedConfigurationName(conf.Name), StringComparison.InvariantCulture)
+																			  && string.Equals(conf.Version, selectedConfigurationVersion, StringComparison.InvariantCulture));
 
 				if (type != null)
 				{
