@@ -29,16 +29,43 @@ namespace TreeViewModule.DevExpressControls.AttachedPropertiesAndBehaviours
         {
             if ((bool)e.NewValue)
             {
-                // The descriptor keeps the view referenced until the property is set back to
-                // false, which removes both handlers.
+                // The descriptor keeps the view referenced while both handlers are attached, so
+                // they are removed when the view unloads and added again when it loads, which also
+                // recomputes the widths for changes missed while unloaded.
                 DependencyPropertyDescriptor.FromProperty(GridViewBase.VisibleColumnsProperty, typeof(TableView)).AddValueChanged(sender, VisibleColumnsChanged);
                 DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(TableView)).AddValueChanged(sender, ActualWidthChanged);
+                var element = sender as FrameworkElement;
+                if (element != null)
+                {
+                    element.Unloaded += View_Unloaded;
+                    element.Loaded += View_Loaded;
+                }
             }
             else
             {
                 DependencyPropertyDescriptor.FromProperty(GridViewBase.VisibleColumnsProperty, typeof(TableView)).RemoveValueChanged(sender, VisibleColumnsChanged);
                 DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(TableView)).RemoveValueChanged(sender, ActualWidthChanged);
+                var element = sender as FrameworkElement;
+                if (element != null)
+                {
+                    element.Unloaded -= View_Unloaded;
+                    element.Loaded -= View_Loaded;
+                }
             }
+        }
+
+        private static void View_Unloaded(object sender, RoutedEventArgs e)
+        {
+            DependencyPropertyDescriptor.FromProperty(GridViewBase.VisibleColumnsProperty, typeof(TableView)).RemoveValueChanged(sender, VisibleColumnsChanged);
+            DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(TableView)).RemoveValueChanged(sender, ActualWidthChanged);
+        }
+
+        private static void View_Loaded(object sender, RoutedEventArgs e)
+        {
+            View_Unloaded(sender, e);
+            DependencyPropertyDescriptor.FromProperty(GridViewBase.VisibleColumnsProperty, typeof(TableView)).AddValueChanged(sender, VisibleColumnsChanged);
+            DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(TableView)).AddValueChanged(sender, ActualWidthChanged);
+            AdjustColumnsWidth((TreeListView)sender);
         }
 
         private static void VisibleColumnsChanged(object sender, EventArgs e)
