@@ -70,9 +70,17 @@ namespace TreeViewModule.DevExpressControls.Converters
             try
             {
                 // Builds a new value of the current attribute value's runtime type, passing the
-                // edited value to its constructor. On any failure the dictionary is returned
-                // untouched.
-                var typableValue = (ITypableValue)Activator.CreateInstance(SourceValue.Attributes[ColumnName].Value.GetType(), value);
+                // edited value to its constructor; hex text is first parsed and converted to the
+                // type of the current model value, e.g. ulong or string. On any failure the
+                // dictionary is returned untouched.
+                var currentValue = SourceValue.Attributes[ColumnName].Value;
+                object newValue = value;
+                ulong parsedHex;
+                if (value is string && ulong.TryParse((string)value, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out parsedHex))
+                {
+                    newValue = System.Convert.ChangeType(parsedHex, currentValue.ModelValue.GetType(), CultureInfo.InvariantCulture);
+                }
+                var typableValue = (ITypableValue)Activator.CreateInstance(currentValue.GetType(), newValue);
                 SourceValue.Attributes[ColumnName].Value = typableValue;                
                 return SourceValue.Attributes;
 
