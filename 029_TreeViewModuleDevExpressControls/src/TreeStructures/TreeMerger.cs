@@ -18,7 +18,7 @@ namespace TreeViewModule.DevExpressControls.TreeStructures
         /// </summary>
         private int _currentNodeId = 1;
         /// <summary>
-        /// Counts repeats of a path plus name, shared across all trees and calls, so a duplicate
+        /// Counts repeats of a path plus name within one tree, reset for each tree, so a duplicate
         /// sibling gets a suffix of 1, 2 and so on and still lines up with its counterpart in
         /// another tree only if both trees repeat it in the same order.
         /// </summary>
@@ -33,6 +33,7 @@ namespace TreeViewModule.DevExpressControls.TreeStructures
 
         private Dictionary<int, FlatTreeNode> ToHashList(ITreeNode treeRoot)
         {
+            _repeatOccurences.Clear();
             Dictionary<int, FlatTreeNode> flatTreeMergeList =
                 new Dictionary<int, FlatTreeNode>()
                 {
