@@ -151,11 +151,12 @@ namespace Adjustment.CommunicationManager
                 ConnectionsInUse[newSerialConnection.Name] = newSerialConnection;
                 return newSerialConnection;
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 // Failures before any pooled link was found, such as opening a new port, propagate
-                // unchanged.
-                if (currentConnection == null)
+                // unchanged, and so does a timed-out Activate, whose semaphore was never taken and
+                // whose link still belongs to its holder.
+                if (currentConnection == null || e is TimeoutException)
                     throw;
                 if (AvailableOpenConnections.ContainsKey(currentConnection.Name))
                     AvailableOpenConnections.Remove(currentConnection.Name);

@@ -31,12 +31,16 @@ namespace Adjustment.CommunicationManager
         {
             try
             {
-                // The wait result is ignored, so after 15 seconds the caller proceeds without
-                // holding the lock; only an exception from the wait raises Corrupted.
-                Semaphore.WaitOne(TimeSpan.FromSeconds(15));
+                // If the lock is not acquired within 15 seconds, the caller gets a TimeoutException
+                // and the link stays with its holder; only an exception from the wait raises
+                // Corrupted.
+                if (!Semaphore.WaitOne(TimeSpan.FromSeconds(15)))
+                {
+                    throw new TimeoutException($"Connection {Name} could not be acquired.");
+                }
                 CloseConnectionTimer.Stop();
             }
-            catch (Exception)
+            catch (Exception e) when (!(e is TimeoutException))
             {
                 OnCorrupted();
             }
@@ -44,8 +48,8 @@ namespace Adjustment.CommunicationManager
 
         internal void Release()
         {
-            Semaphore.Release();
             CloseConnectionTimer.Start();
+            Semaphore.Release();
         }
 
         internal event EventHandler Closed;
