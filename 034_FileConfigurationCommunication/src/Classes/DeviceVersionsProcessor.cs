@@ -44,12 +44,14 @@ namespace FileConfigurationCommunication.Classes
 
 
         /// <summary>
-        /// Needs Process to have loaded a table first, because DeviceVersions stays null when the
+        /// Returns baseVersion when Process has not loaded a table, because DeviceVersions stays null when the
         /// file is missing or fails to load.
         /// </summary>
         public string GetConfigurationVersion(string baseVersion, string firmwareVersion)
         {
             var result = baseVersion;
+            if (DeviceVersions?.VersionsMappings == null)
+                return result;
             foreach (var versionsMapping in DeviceVersions.VersionsMappings)
             {
                 var current = Normalize(firmwareVersion);
