@@ -73,6 +73,10 @@ namespace FileConfigurationCommunication.Communications
 
             List<AdditionalStatus> additionalStatuses = new List<AdditionalStatus>();
             var selectedDevice = await CreateDeviceFromConfiguration(channel, password, cancellationToken, additionalStatuses);
+            if (selectedDevice.DeviceCommunication == null)
+            {
+                return selectedDevice;
+            }
 
             var deviceStatus = await selectedDevice.DeviceCommunication.CheckIsOnline();
             if (deviceStatus == DeviceOnlineStatus.Offline)
@@ -147,13 +151,17 @@ namespace FileConfigurationCommunication.Communications
                                         conf =>
                                             conf.Name.Contains(_commonViewModel.SelectedConfigurationToAdd.Name) &&
                                             conf.Version.Contains(finalVersion));
-                                _commonViewModel.SelectedConfigurationToAdd = selectedConfig;
+                                _commonViewModel.SelectedConfigurationToAdd = selectedConfig ?? _commonViewModel.SelectedConfigurationToAdd;
 
                                 // Warnings from the discarded device must not carry over, so the
                                 // list is emptied before the device is rebuilt from the new
                                 // description.
                                 additionalStatuses.Clear();
                                 selectedDevice = await CreateDeviceFromConfiguration(channel, password, cancellationToken, additionalStatuses);
+                                if (selectedDevice.DeviceCommunication == null)
+                                {
+                                    return selectedDevice;
+                                }
 
                                 deviceStatus = await selectedDevice.DeviceCommunication.CheckIsOnline();
                                 selectedDevice.IsDeviceOnline = deviceStatus != DeviceOnlineStatus.Offline &&
@@ -197,7 +205,7 @@ namespace FileConfigurationCommunication.Communications
                     var atributes = new List<Configurer.CommonObjects.ConfigurationClasses.Attribute>();
                     foreach (var par in selectedDevice.AllDeviceParameters)
                     {
-                        atributes.AddRange(par.Attributes);
+                        atributes.AddRange(par.Attributes ?? Enumerable.Empty<Configurer.CommonObjects.ConfigurationClasses.Attribute>());
                     }
 
                     var readWriteAttributes = atributes.FindAll(att => att.CommunicationParameters != null
@@ -568,9 +576,8 @@ namespace FileConfigurationCommunication.Communications
                     config.Name.Contains(')') ? config.Name.Split(' ').FirstOrDefault() : config.Name);
 
                 // For each group, the last description in scan order whose name equals the key is
-                // displayed. If any group has none, Last throws, the catch logs it and nothing is
-                // added.
-                var res = groups.Select(group => _commonViewModel.DeviceConfigs.Last(config => config.Name == group.Key)).ToList();
+                // displayed. If a group has none, the last description of that group is displayed.
+                var res = groups.Select(group => _commonViewModel.DeviceConfigs.LastOrDefault(config => config.Name == group.Key) ?? group.Last()).ToList();
                 Application.Current.Dispatcher.Invoke(() => _commonViewModel.DisplayedDeviceConfigs.AddRange(res));
             }
             catch (Exception ex)
