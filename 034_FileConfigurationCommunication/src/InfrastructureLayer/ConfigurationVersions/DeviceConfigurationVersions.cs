@@ -77,6 +77,10 @@ namespace FileConfigurationCommunication.InfrastructureLayer.ConfigurationVersio
 		{
 			// If the device is below the first mapping, the base version is returned unchanged.
 			string result = baseVersion;
+			if (Versions?.VersionsMappings == null)
+			{
+				return result;
+			}
 
 			foreach (var mapping in Versions.VersionsMappings)
 			{
