@@ -39,7 +39,8 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 
 		/// <summary>
 		/// Returns the same device when the mapped version equals the selected one, a newly built
-		/// device otherwise, and null when no version parameter was read.
+		/// device otherwise, and null when no version parameter was read or no configuration matches
+		/// or loads.
 		/// </summary>
 		public async Task<Device> DiscoverDevice(Device deviceWithInvalidVersion, DeviceConfigurationViewModel configuration,
 			SerialPortDeviceCommunicationSettings communicationSettings, DeviceVersionsProcessor deviceVersionsProcessor,
@@ -73,9 +74,17 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 					// Unlike the exact lookup above, name and version are matched by substring, so
 					// the first configuration whose strings contain them wins.
 					var config = _commonProtocolViewModel.DeviceConfigs
-						.FirstOrDefault(conf => conf.Name.Contains(configuration.Name) && conf.Version.Contains(normalizedVersion));
+						.FirstOrDefault(conf => normalizedVersion != null && conf.Name.Contains(configuration.Name) && conf.Version.Contains(normalizedVersion));
+					if (config == null)
+					{
+						return discoveredDevice;
+					}
 					var deviceConfiguration =
 						await _loadDeviceConfigurationService.LoadConfigurationAsync(config, cancellationToken);
+					if (deviceConfiguration == null)
+					{
+						return null;
+					}
 					discoveredDevice = _constructDeviceService.ConstructDeviceFromConfiguration(
 						deviceConfiguration, config.Category, config.Name, communicationSettings, additionalStatuses);
 					var onlineStatus = await discoveredDevice.DeviceCommunication.CheckIsOnline();
