@@ -115,6 +115,10 @@ internal class AutoSearchDeviceService
 				if (hasVersionInfoParameter)
 				{
 					discoveredDevice = await _discoverValidVersionDeviceService.DiscoverDevice(discoveredDevice, deviceConfiguration, settings, deviceVersionsProcessor, cancellationToken);
+					if (discoveredDevice == null)
+					{
+						return null;
+					}
 				}
 			}
 
@@ -132,20 +136,20 @@ internal class AutoSearchDeviceService
 					Resources.FileConfiguration_PartialReadFailOnSearch));
 			}
 			
-			if (discoveredDevice.DeviceCommunication is DeviceModbusCommunication && deviceVersionsProcessor.Versions != null && discoveredDevice.DeviceName!.IsTrmDeviceName())
+			if (discoveredDevice.DeviceCommunication is DeviceModbusCommunication && deviceVersionsProcessor.Versions != null && discoveredDevice.DeviceName!.IsTrmDeviceName() &&
+				discoveredDevice.AllDeviceParameters.Any(p => p.Options.Any(o => o is CommonFileConfigurationCommunication.Options.VersionInfoOption)))
 			{
-				// First throws if no parameter carries the version info option, so this branch
-				// relies on such a parameter existing.
+				// The condition above ensures a parameter carrying the version info option exists.
 				var firmwareVersion = discoveredDevice.AllDeviceParameters.First(p => 
 					p.Options.Any(o => o is CommonFileConfigurationCommunication.Options.VersionInfoOption))
 					.Value;
 				
 				var realDeviceMajorVersion = firmwareVersion!.ToString()!.NormalizeFirmwareVersion().Major;
 
-				// Every mapped firmware version must share the device's major version; one
-				// mismatch rejects this configuration. For example, device 2.x against mappings
-				// 2.1 and 3.0 gives null.
-				var isLoadedConfigurationMajorAndMinorVersionValid = deviceVersionsProcessor.Versions.VersionsMappings.All(vm =>
+				// At least one mapped firmware version must share the device's major version,
+				// otherwise this configuration is rejected. For example, device 2.x against mappings
+				// 3.0 and 4.1 gives null.
+				var isLoadedConfigurationMajorAndMinorVersionValid = deviceVersionsProcessor.Versions.VersionsMappings.Any(vm =>
 				{
 					var loadedConfigurationMajorVersion = vm.FirmwareVersion.NormalizeFirmwareVersion().Major;
 					return realDeviceMajorVersion == loadedConfigurationMajorVersion;

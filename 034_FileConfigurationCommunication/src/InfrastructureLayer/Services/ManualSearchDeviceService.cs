@@ -65,6 +65,10 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 			
 			var deviceConfiguration = await _loadDeviceConfigurationService.LoadConfigurationAsync(
 				_commonProtocolViewModel.SelectedConfigurationToAdd, cancellationToken);
+			if (deviceConfiguration == null)
+			{
+				return null;
+			}
 			var selectedDevice = _constructDeviceService.ConstructDeviceFromConfiguration(deviceConfiguration,
 				_commonProtocolViewModel.SelectedConfigurationToAdd.Category,
 				_commonProtocolViewModel.SelectedConfigurationToAdd.Name, communicationSettings, additionalStatuses);
@@ -102,11 +106,15 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
                                                                           par.Options.Any(option =>
                                                                               option is VersionInfoOption)))
                         {
-                            // May return null when the version read yields nothing, and the read
-                            // calls below would then fail on it.
+                            // May return null when the version read yields nothing or no
+                            // matching configuration loads; the search then returns null.
                             selectedDevice = await _discoverValidVersionDeviceService.DiscoverDevice(selectedDevice,
                                 _commonProtocolViewModel.SelectedConfigurationToAdd,
                                 communicationSettings, deviceVersionsProcessor, cancellationToken);
+                            if (selectedDevice == null)
+                            {
+                                return null;
+                            }
                         }
                     }
 
@@ -130,18 +138,19 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
                     if (selectedDevice.DeviceCommunication is DeviceModbusCommunication &&
                         deviceVersionsProcessor.Versions != null)
                     {
-                        if (selectedDevice.DeviceName.IsTrmDeviceName())
+                        if (selectedDevice.DeviceName.IsTrmDeviceName() &&
+                            selectedDevice.AllDeviceParameters.Any(p => p.Options.Any(o => o is VersionInfoOption)))
                         {
-                            // First throws if the device has no parameter with a
-                            // VersionInfoOption.
+                            // The condition above ensures a parameter with a
+                            // VersionInfoOption exists.
                             var fwVersion = selectedDevice.AllDeviceParameters.First(p =>
                                     p.Options.Any(o => o is VersionInfoOption))
                                 .Value;
                             int deviceMajorVersion = fwVersion.ToString().NormalizeFirmwareVersion().Major;
-                            // All, not Any: every mapping must share the device firmware's major
+                            // Any: at least one mapping must share the device firmware's major
                             // version, otherwise the device is rejected with null.
                             bool isCurrentFirmwareVersionPresent =
-                                deviceVersionsProcessor.Versions.VersionsMappings.All(vm =>
+                                deviceVersionsProcessor.Versions.VersionsMappings.Any(vm =>
                                 {
                                     int versionMajor = vm.FirmwareVersion.NormalizeFirmwareVersion().Major;
                                     return deviceMajorVersion == versionMajor;
