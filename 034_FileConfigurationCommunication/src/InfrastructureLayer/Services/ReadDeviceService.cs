@@ -25,7 +25,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 
 		public async Task<ReadWriteResult> ReadAttributes(Device device)
 		{
-			// Throws if any parameter has null Attributes, though the lookup below filters out
+			// Parameters with null Attributes are skipped, as the lookup below also filters out
 			// null lists.
 			var attributes = SelectAttributesFromDevice(device).ToList();
 			var readableAttributes = SelectReadableAttributes(attributes);
@@ -38,7 +38,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 			var attributes = new List<Attribute>();
 			foreach (var parameter in device.AllDeviceParameters)
 			{
-				attributes.AddRange(parameter.Attributes);
+				attributes.AddRange(parameter.Attributes ?? Enumerable.Empty<Attribute>());
 			}
 			return attributes;
 		}
