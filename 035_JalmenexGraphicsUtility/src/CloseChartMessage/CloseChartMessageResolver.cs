@@ -18,9 +18,8 @@ namespace Jalmenex.GraphicsUtility.CloseChartMessage
             }
 
             var closeChartMessage = new CloseChartMessage(closeChartData.ConfirmationRequired);
-            // The model itself is serialized, not closeChartMessage, so the JSON carries the
-            // model's fields.
-            return JsonConvert.SerializeObject(closeChartData);
+            // The message is serialized, so the JSON carries the message wire format.
+            return JsonConvert.SerializeObject(closeChartMessage);
         }
 
         /// <summary>
