@@ -14,16 +14,15 @@ namespace Jalmenex.GraphicsUtility.Messages.Protocols.ModbusProtocol.Converter.R
         };
 
         /// <summary>
-        /// Unlike the other resolvers, a missing or non-string converter is not tolerated.
-        /// GetDataLength and GetTable throw on null, so the null check on ValueType never helps.
+        /// A missing or non-string converter yields empty converter data.
         /// </summary>
         public ModbusConverterDataBase GetConverterData(Parameter parameter)
         {
             var converter = GetTypedConverter(parameter);
 
-            var dataLength = converter.GetDataLength();
+            var dataLength = converter?.GetDataLength() ?? 0;
             var valType = converter?.ValueType ?? string.Empty;
-            var table = converter.GetTable();
+            var table = converter?.GetTable() ?? 0;
 
             return new ModbusStringConverterData(valType, dataLength, table);
         }
