@@ -109,10 +109,17 @@ namespace Jalmenex.GraphicsUtility.Services
 
             foreach (var initialMessage in initialMessages)
             {
-                await SendMessage(initialMessage);
+                try
+                {
+                    await SendMessage(initialMessage);
+                }
+                catch (Exception ex)
+                {
+                    JalmenexLogging.LogErrorException(_type, caller, "Error while sending queued message to chart", ex);
+                }
             }
 
-            // The queue is emptied only after every queued message has been sent.
+            // The queue is emptied only after every queued message has been attempted.
             initialMessages = new List<GraphicsCommunicationModelBase>();
         }
         
