@@ -13,6 +13,9 @@ namespace Calibration.Tests
             var calculation = ArchiveDepthCalculationFactory.GetInstance("");
             var period = calculation.Calculate(10, 100, 60, new List<Tuple<uint, uint>> { Tuple.Create(2u, 5u) });
             Assert.Equal(TimeSpan.FromSeconds(750), period);
+            // 100000 files of 1000 values every 60 s: the product is past the 32-bit range.
+            Assert.Equal(TimeSpan.FromSeconds(75000000),
+                calculation.Calculate(100000, 1000, 60, new List<Tuple<uint, uint>> { Tuple.Create(2u, 5u) }));
         }
 
         [Fact]

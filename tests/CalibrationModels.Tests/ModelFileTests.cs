@@ -71,6 +71,11 @@ namespace CalibrationModels.Tests
             Assert.Equal(TypeDirectionIO.Input, incline.GetParentNodeByType<CatalogDevice>(read.Nodes).CalibrationDevice.Direction);
             Assert.Null(read.Nodes[0].GetParentNodeByType<CatalogDevice>(read.Nodes));
             Assert.Equal(300f, read.Services.Single().Devices.Single().Parameters.Single().CheckPoints[1].Value);
+
+            // The high word first is written too, and read back.
+            var bigEndian = new Calibration.Configuration.Communications.ModbusCommunication {Register = 0x1000, Length = 2, IsLittleEndianWords = false};
+            var json = Serialization.SerializeJson(bigEndian);
+            Assert.False(((Calibration.Configuration.Communications.ModbusCommunication) Serialization.DeserializeJson(json, bigEndian.GetType())).IsLittleEndianWords);
         }
 
         private static ConfigurationMap Map() => new ConfigurationMap

@@ -110,6 +110,24 @@ namespace CommonObjects.Tests
         }
 
         [Fact]
+        public void AValueNeverLoadedTakesTheDeviceValueOrAnEdit()
+        {
+            var parameter = NewParameter("Offset", ElementType.Signed, null, null, null);
+            var attribute = new Attribute("Unit", null, AccessRights.ReadWrite, ElementType.String);
+            var edited = NewParameter("Gain", ElementType.Signed, null, null, null);
+
+            Assert.Equal(ParameterUpdateResult.Success, parameter.UpdateValueFromDevice(5L));
+            attribute.UpdateValueFromDevice("C");
+            edited.Value = 7L;
+
+            Assert.Equal(5L, parameter.Value);
+            Assert.Equal("C", attribute.Value);
+            Assert.True(edited.IsChanged);
+            // The device's parameters carry no communication data: id lookups pass them over.
+            Assert.Null(NewDevice().GetParameterCommunicationById("missing"));
+        }
+
+        [Fact]
         public void ValuesAreCopiedAndPastedAndABackedUpDeviceIsRestored()
         {
             var source = NewDevice(rights: AccessRights.Write);

@@ -44,6 +44,11 @@ namespace ConfigurerProjects.Tests
             Assert.Equal(new[] {Resources.SaveProjectDescriptionChanged}, configurer.User.Questions);
             Assert.Equal("Boiler room", model.Project.DeviceGroupName);
 
+            // Save as, cancelled in the dialog: nothing is written and the change stays unsaved.
+            configurer.User.FileToPick = null;
+            Press(configurer.ViewModel.ToolbarFileItems[3]);
+            Assert.True(configurer.ViewModel.IsChanged);
+
             // Save as: the file the user picks.
             configurer.User.FileToPick = path;
             Press(configurer.ViewModel.ToolbarFileItems[3]);
@@ -70,6 +75,14 @@ namespace ConfigurerProjects.Tests
             Press(configurer.ViewModel.ToolbarFileItems[1]);
             Assert.Equal(path, model.ProjectFilePath);
             Assert.Single(configurer.User.Notifications);
+
+            // A project file that cannot be read leaves the open project and its path.
+            var broken = Path.Combine(_folder, "broken" + Resources.ProjectFileExtension);
+            File.WriteAllText(broken, "not a project");
+            configurer.User.FileToPick = broken;
+            Press(configurer.ViewModel.ToolbarFileItems[1]);
+            Assert.Equal(path, model.ProjectFilePath);
+            Assert.Equal("line1", model.Project.ProjectName);
         }
 
         [Fact]

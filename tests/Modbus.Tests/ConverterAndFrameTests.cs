@@ -34,6 +34,8 @@ namespace Modbus.Tests
             RoundTrip(ElementType.Unsigned, 2, new byte[] {0x34, 0x12}, 0x1234UL);
             RoundTrip(ElementType.Signed, 2, new byte[] {0xFE, 0xFF}, -2L);
             RoundTrip(ElementType.Float, 4, BitConverter.GetBytes(1.5f), 1.5m);
+            // A sensor's "no reading" NaN has no decimal: it stays a float.
+            RoundTrip(ElementType.Float, 4, BitConverter.GetBytes(float.NaN), float.NaN);
             RoundTrip(ElementType.DateTime, 4, new byte[] {0x80, 0x51, 0x01, 0x00}, new DateTime(2000, 1, 2));
             RoundTrip(ElementType.Date, 4, new byte[] {0x80, 0x51, 0x01, 0x00}, new DateTime(2000, 1, 2));
             RoundTrip(ElementType.Time, 2, new byte[] {90, 0}, TimeSpan.FromSeconds(90));

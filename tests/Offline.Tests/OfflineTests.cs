@@ -103,6 +103,22 @@ namespace Offline.Tests
         }
 
         [Fact]
+        public void ADeviceWhoseNameHoldsAParenthesisIsListed()
+        {
+            var configurations = new Dictionary<string, IReadOnlyList<IDeviceConfiguration>>
+            {
+                [HddProtocol] = new IDeviceConfiguration[]
+                {
+                    new Configurer.CommonObjects.ConfigurationClasses.FileDeviceConfiguration("1", "MX-110 (AI)", "ModulesAI", "1.0", "h1", "mx110.owencfg"),
+                },
+            };
+
+            var listed = OfflineCommunication.InfrastructureLayer.Adapters.Presenters.ConfigurationsManager.SelectConfigs(HddProtocol, configurations);
+
+            Assert.Equal(new[] {"MX-110 (AI)"}, listed.Select(c => c.Name));
+        }
+
+        [Fact]
         public void J24_3_VersionedConfigurationOffersItsVersionsNewestFirstAndAnUnversionedOneIsSetDirectly()
         {
             Choose("MX-210");

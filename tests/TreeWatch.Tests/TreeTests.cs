@@ -56,6 +56,16 @@ namespace TreeWatch.Tests
             rows.FirstOrDefault(other => other.Id == row.ParentId)?.Name;
 
         [Fact]
+        public void CollapseExpandAndReadBeforeAnySelectionDoNothing()
+        {
+            // Made after the selection message above, so they have had none.
+            var expandCollapse = ExpandCollapseTreeNodesViewModel.Create(null);
+            expandCollapse.CollapseAllNodesAction();
+            expandCollapse.ExpandAllNodesAction();
+            ReadWriteTreeNodesViewModel.Create(null).ReadParameterAction(null);
+        }
+
+        [Fact]
         public void BothPluginsAreExportedFromTheConfigurersPluginsFolder()
         {
             var configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
