@@ -15,7 +15,7 @@ namespace CalibrationModels.Tests
     /// <summary>
     /// A calibratable Modbus device (the stand-in) answering its name, version and factory id in
     /// the identification registers, on TCP 127.0.0.1 and on one end of a socat pty pair under
-    /// /tmp/issue20. The process needs LD_PRELOAD of stubs/SerialLine (see tests/run.sh).
+    /// /tmp/CalibrationModels.Tests. The process needs LD_PRELOAD of stubs/SerialLine (see tests/run.sh).
     /// </summary>
     public sealed class Lines : IDisposable
     {
@@ -27,7 +27,7 @@ namespace CalibrationModels.Tests
 
         public Lines()
         {
-            var folder = Path.Combine("/tmp/issue20", Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine("/tmp/CalibrationModels.Tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             MasterPort = Path.Combine(folder, "master");
             var devicePort = Path.Combine(folder, "device");

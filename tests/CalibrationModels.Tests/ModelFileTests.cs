@@ -27,7 +27,7 @@ namespace CalibrationModels.Tests
     {
         private static string NewFolder()
         {
-            var folder = Path.Combine("/tmp/issue20", Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine("/tmp/CalibrationModels.Tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
         }

@@ -36,7 +36,7 @@ namespace CalibrationTool.Tests
 
         public Bench(params string[] registers)
         {
-            Folder = Path.Combine(Path.GetTempPath(), "issue21", Guid.NewGuid().ToString("N"));
+            Folder = Path.Combine(Path.GetTempPath(), "CalibrationTool.Tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             var registerFile = Path.Combine(Folder, "device.txt");
             File.WriteAllLines(registerFile, TextRegisters(0xF000, DeviceName).Concat(TextRegisters(0xF010, "V2.13"))

@@ -232,7 +232,7 @@ namespace ChartLink.Tests
             Assert.Equal(16, (int)devices[2]["Address"]);
             Assert.Equal(8, (int)devices[2]["AddressLengthType"]);
             Assert.True(JToken.DeepEquals(JObject.Parse(
-                "{'SerialPort':'/tmp/issue14/jalmenex','Address':'16','BaudRate':9600,'Parity':0,'DataBits':8,'StopBits':1,'ConnectionType':0}"),
+                "{'SerialPort':'/tmp/ChartLink.Tests/jalmenex','Address':'16','BaudRate':9600,'Parity':0,'DataBits':8,'StopBits':1,'ConnectionType':0}"),
                 devices[2]["DeviceConnection"]));
             Assert.Equal("t.in", (string)parameters[2]["Hash"]);
             Assert.Equal(0, (int)parameters[2]["JalmenexType"]);
@@ -250,7 +250,7 @@ namespace ChartLink.Tests
 
             // Mx (auto-detect): unit address, register and words, the float's error-code texts.
             Assert.Equal(5, (int)devices[5]["ModbusAddress"]);
-            Assert.Equal("/tmp/issue14/mx", (string)devices[5]["DeviceConnection"]["SerialPort"]);
+            Assert.Equal("/tmp/ChartLink.Tests/mx", (string)devices[5]["DeviceConnection"]["SerialPort"]);
             Assert.Equal(0x30, (int)parameters[5]["ModbusRegistry"]);
             Assert.Equal(2, (int)parameters[5]["WordsLength"]);
             var decoding = parameters[5]["AutodetectConverterData"];

@@ -64,7 +64,7 @@ namespace ChartLink.Tests
             return DeviceFactory.CreateDevice(config, "Offline", "Test");
         }
 
-        /// <summary>MK110 at address 16 (8-bit) on /tmp/issue14/jalmenex: t.in (float) and r.oe (enum).</summary>
+        /// <summary>MK110 at address 16 (8-bit) on /tmp/ChartLink.Tests/jalmenex: t.in (float) and r.oe (enum).</summary>
         public static Device JalmenexSerial()
         {
             var config = DeviceConfiguration.CreateJalmenexDevice("MK110");
@@ -74,11 +74,11 @@ namespace ChartLink.Tests
             DeviceConfiguration.AttachEnumeration(output, new Dictionary<int, string> {[0] = "off", [1] = "on"});
             config.Nodes.AddRange(new Node[] {temperature, output});
             return DeviceFactory.CreateDevice(config,
-                new JalmenexSerialPortDeviceCommunicationSettings("16", 9600, Parity.None, 8, StopBits.One, "/tmp/issue14/jalmenex", AddressLengthType.Bits8),
+                new JalmenexSerialPortDeviceCommunicationSettings("16", 9600, Parity.None, 8, StopBits.One, "/tmp/ChartLink.Tests/jalmenex", AddressLengthType.Bits8),
                 new List<AdditionalStatus>(), "Test");
         }
 
-        /// <summary>PD100 at polling address 2 on /tmp/issue14/hart: PV by command 1.</summary>
+        /// <summary>PD100 at polling address 2 on /tmp/ChartLink.Tests/hart: PV by command 1.</summary>
         public static Device HartSerial()
         {
             var config = new DeviceConfiguration {Name = "PD100", Version = "1.0", Protocol = new Protocol("HART", new[] {Channels.Com})};
@@ -88,11 +88,11 @@ namespace ChartLink.Tests
                 Communication = new HartCommunication {HartReadCommand = HartReadCommand.Command1, HartReadParameter = HartParameter.PrimaryVariableValue}
             });
             return DeviceFactory.CreateDevice(config,
-                new SerialPortDeviceCommunicationSettings("2", 1200, Parity.Odd, 8, StopBits.One, "/tmp/issue14/hart"),
+                new SerialPortDeviceCommunicationSettings("2", 1200, Parity.Odd, 8, StopBits.One, "/tmp/ChartLink.Tests/hart"),
                 new List<AdditionalStatus>(), "Test");
         }
 
-        /// <summary>An Mx device at Modbus address 5 on /tmp/issue14/mx: Temperature (float with error codes, register 0x30).</summary>
+        /// <summary>An Mx device at Modbus address 5 on /tmp/ChartLink.Tests/mx: Temperature (float with error codes, register 0x30).</summary>
         public static Device MxSerial()
         {
             var root = new ParameterCatalogue("Device", "1", new[] {0}, null, null, null, new IOption[0], AccessRights.ReadWrite);
@@ -100,7 +100,7 @@ namespace ChartLink.Tests
             var converter = ModbusConverterFactory.GetConverter(ElementType.Float, 4, ElementDesiredView.FloatWithErrorCode, ErrorCodeStringCollection.Strings);
             var communication = new ParameterCommunication(0, Guid.NewGuid(), 0x30, 4, ValueTypes.Float, converter);
             root.Parameters.Add(new Parameter("Temperature", ElementType.Float, communication, 21.5m, root));
-            return new Device(root, new MxRsDeviceCommunication("5", 115200, Parity.None, 8, StopBits.One, "/tmp/issue14/mx"), "MX-210");
+            return new Device(root, new MxRsDeviceCommunication("5", 115200, Parity.None, 8, StopBits.One, "/tmp/ChartLink.Tests/mx"), "MX-210");
         }
     }
 }

@@ -11,7 +11,7 @@ namespace ConfigurerProjects.Tests
 {
     public class ProjectTests
     {
-        private readonly string _folder = Path.Combine("/tmp/issue17", Guid.NewGuid().ToString("N"));
+        private readonly string _folder = Path.Combine("/tmp/ConfigurerProjects.Tests", Guid.NewGuid().ToString("N"));
 
         public ProjectTests()
         {

@@ -23,7 +23,7 @@ namespace DeviceServices.Tests
         [Fact]
         public async Task J29_J30_ZeroAdjustmentAndRebootOfAHartDevice()
         {
-            var folder = Path.Combine("/tmp/issue18", System.Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine("/tmp/DeviceServices.Tests", System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             var line = Path.Combine(folder, "hart");
             var socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={line} pty,raw,echo=0,link={line}.device") {UseShellExecute = false});
@@ -66,7 +66,7 @@ namespace DeviceServices.Tests
         [Fact]
         public void J32_CommunicationMapIsShownAndExported()
         {
-            var folder = Path.Combine("/tmp/issue18", System.Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine("/tmp/DeviceServices.Tests", System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             var device = FileDevices.Build(FileDevices.Jalmenex(), folder, FileDevices.JalmenexLine(Path.Combine(folder, "none")));
             var ui = new UiServices();
@@ -94,7 +94,7 @@ namespace DeviceServices.Tests
         [Fact]
         public async Task J31_J26_DeviceInfoAndClockOfAJalmenexDevice()
         {
-            var folder = Path.Combine("/tmp/issue18", System.Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine("/tmp/DeviceServices.Tests", System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             var line = Path.Combine(folder, "jalmenex");
             var socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={line} pty,raw,echo=0,link={line}.device") {UseShellExecute = false});

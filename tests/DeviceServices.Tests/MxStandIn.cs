@@ -25,7 +25,7 @@ namespace DeviceServices.Tests
         public MxStandIn(string[] archive = null, bool gateway = false)
         {
             Port = _nextPort++;
-            Folder = Path.Combine("/tmp/issue18", Guid.NewGuid().ToString("N"));
+            Folder = Path.Combine("/tmp/DeviceServices.Tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             var image = new MxImage();
             image.Folder(0x0100, "Device", () =>

@@ -39,7 +39,7 @@ namespace FileConfig.Tests
 
         public Bench()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "issue13", Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine(Path.GetTempPath(), "FileConfig.Tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             MasterPort = Path.Combine(folder, "master");
             var devicePort = Path.Combine(folder, "device");

@@ -31,7 +31,7 @@ namespace Firmware.Tests
     /// </summary>
     internal sealed class Configurer
     {
-        public static readonly string Root = Path.Combine("/tmp/issue19", Guid.NewGuid().ToString("N"));
+        public static readonly string Root = Path.Combine("/tmp/Firmware.Tests", Guid.NewGuid().ToString("N"));
 
         static Configurer()
         {

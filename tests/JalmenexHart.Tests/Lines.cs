@@ -15,7 +15,7 @@ namespace JalmenexHart.Tests
 {
     /// <summary>
     /// A Jalmenex, a HART and a Modbus device stand-in, each on one end of a socat pty pair under
-    /// /tmp/issue12; the tests talk to the other ends. Needs LD_PRELOAD of stubs/SerialLine.
+    /// /tmp/JalmenexHart.Tests; the tests talk to the other ends. Needs LD_PRELOAD of stubs/SerialLine.
     /// </summary>
     public sealed class Lines : IDisposable
     {
@@ -25,7 +25,7 @@ namespace JalmenexHart.Tests
         {
             // A loaded machine may answer slower than the 160 ms default.
             new JalmenexReadWriteTimeout {Value = 1000}.SaveChanges();
-            Folder = Path.Combine("/tmp/issue12", Guid.NewGuid().ToString("N"));
+            Folder = Path.Combine("/tmp/JalmenexHart.Tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             JalmenexPort = Pair(0, "jalmenex");
             HartPort = Pair(1, "hart");

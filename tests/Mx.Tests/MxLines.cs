@@ -25,7 +25,7 @@ namespace Mx.Tests
 
         public MxLines()
         {
-            Folder = Path.Combine("/tmp/issue10", Guid.NewGuid().ToString("N"));
+            Folder = Path.Combine("/tmp/Mx.Tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             File.WriteAllBytes(Path.Combine(Folder, "program.bin"), CryptoHelper.Encrypt(Image().Program(0x0301), ""));
             File.WriteAllLines(Path.Combine(Folder, "device.mx"), new[]

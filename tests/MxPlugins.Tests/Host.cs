@@ -20,7 +20,7 @@ namespace MxPlugins.Tests
         /// The auto-detection folder (033's Default) is pointed at a folder of this test run before
         /// any plug-in reads it.
         /// </summary>
-        public static readonly string AutoDetectionFolder = Path.Combine("/tmp/issue11", Guid.NewGuid().ToString("N"), "AutoDetection");
+        public static readonly string AutoDetectionFolder = Path.Combine("/tmp/MxPlugins.Tests", Guid.NewGuid().ToString("N"), "AutoDetection");
 
         /// <summary>The package every plug-in finds: the image of the device stand-ins.</summary>
         public const string PackageName = "MX-210 v1.04";

@@ -29,7 +29,7 @@ namespace MxPlugins.Tests
 
         public MxDevices()
         {
-            Folder = Path.Combine("/tmp/issue11", Guid.NewGuid().ToString("N"));
+            Folder = Path.Combine("/tmp/MxPlugins.Tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             Program = Image("Device").Program(0x0301);
             File.WriteAllBytes(Path.Combine(Folder, "program.bin"), CryptoHelper.Encrypt(Program, ""));

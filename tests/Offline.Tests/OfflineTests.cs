@@ -29,7 +29,7 @@ namespace Offline.Tests
     /// </summary>
     public class OfflineTests
     {
-        private static readonly string AutoDetection = Path.Combine("/tmp/issue15", Guid.NewGuid().ToString("N"), "AutoDetection");
+        private static readonly string AutoDetection = Path.Combine("/tmp/Offline.Tests", Guid.NewGuid().ToString("N"), "AutoDetection");
         private static readonly string FileProtocol = Resources.FileConfiguration_ProtocolName;
         private static readonly string HddProtocol = Resources.ConfigurationProtocol_HDD_Title;
 

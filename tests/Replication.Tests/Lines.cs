@@ -13,7 +13,7 @@ using Xunit;
 namespace Replication.Tests
 {
     /// <summary>
-    /// A socat pty pair under /tmp/issue22: the master's end and the device's end. The process
+    /// A socat pty pair under /tmp/Replication.Tests: the master's end and the device's end. The process
     /// needs LD_PRELOAD of stubs/SerialLine (see tests/run.sh).
     /// </summary>
     public sealed class Line : IDisposable
@@ -22,7 +22,7 @@ namespace Replication.Tests
 
         public Line()
         {
-            var folder = Path.Combine("/tmp/issue22", Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine("/tmp/Replication.Tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             Master = Path.Combine(folder, "master");
             Device = Path.Combine(folder, "device");

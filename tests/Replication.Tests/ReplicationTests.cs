@@ -59,8 +59,8 @@ namespace Replication.Tests
             var serialPort = new SerialPort();
             using (var startUp = new DefaultStartUp(serialPort, new Device(), new TransmitterLazySingleton(serialPort), new ResourceManager("external", typeof(Device).Assembly)))
             {
-                startUp.AplySerialPortSettings(new[] {"-PortName:/tmp/issue22/wizard", "/baudrate:19200", "-Address"});
-                Assert.Equal("/tmp/issue22/wizard", serialPort.PortName);
+                startUp.AplySerialPortSettings(new[] {"-PortName:/tmp/Replication.Tests/wizard", "/baudrate:19200", "-Address"});
+                Assert.Equal("/tmp/Replication.Tests/wizard", serialPort.PortName);
                 Assert.Equal(19200, serialPort.BaudRate);
                 startUp.AplySerialPortSettings(new[] {@"\BaudRate:fast"});
                 Assert.Equal(9600, serialPort.BaudRate);
@@ -252,11 +252,11 @@ namespace Replication.Tests
         [Fact]
         public void PortPageOffersThePortsAndTheProjectsConnectionTypesAndRefusesABadIpAddress()
         {
-            var serialPort = new SerialPort("/tmp/issue22/ports");
+            var serialPort = new SerialPort("/tmp/Replication.Tests/ports");
             var target = new Device();
             var series200 = new PortSettingsViewModel(new TransmitterLazySingleton(serialPort), serialPort, target, Verification(Series200), null);
             Assert.Equal(new[] {ConnectionType.SerialPort}, series200.ConnectionTypes);
-            Assert.Contains(series200.Ports, port => port.Name == "/tmp/issue22/ports");
+            Assert.Contains(series200.Ports, port => port.Name == "/tmp/Replication.Tests/ports");
 
             var page = new PortSettingsViewModel(new TransmitterLazySingleton(serialPort), serialPort, target, Verification(ContainersVer2), null);
             Assert.Equal(new[] {ConnectionType.SerialPort, ConnectionType.Ethernet}, page.ConnectionTypes);
