@@ -156,7 +156,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J9_DevicesAreAddedByScanAndOfflineFromAConfigurationAndAnEmptyAddressIsRefused()
+        public void DevicesAreAddedByScanAndOfflineFromAConfigurationAndAnEmptyAddressIsRefused()
         {
             var configurer = new Configurer();
             var project = configurer.Model.Project;
@@ -260,7 +260,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J6_J8_AProjectWithDevicesOfTwoProtocolsIsSavedAndOpenedBackEqual()
+        public void AProjectWithDevicesOfTwoProtocolsIsSavedAndOpenedBackEqual()
         {
             var configurer = new Configurer("MxCommunicationRS.dll");
             var model = configurer.Model;
@@ -312,7 +312,7 @@ namespace ConfigurerProjects.Tests
             configurer.ViewModel.DevicesWithoutGroup[0].DeviceContextMenu[group][place];
 
         [Fact]
-        public void J11_TheSelectedDevicesAreDeletedAfterTheUserSaysYes()
+        public void TheSelectedDevicesAreDeletedAfterTheUserSaysYes()
         {
             var configurer = WithDevices(MxStandIns.Port, MxStandIns.Port + 1);
             var model = configurer.Model;
@@ -344,7 +344,7 @@ namespace ConfigurerProjects.Tests
             BitConverter.ToSingle(BitConverter.GetBytes(device.Value("holding", 32) | (uint) device.Value("holding", 33) << 16), 0);
 
         [Fact]
-        public void J12_OneDevicesValuesAreCopiedPastedIntoAnotherAndWrittenToIt()
+        public void OneDevicesValuesAreCopiedPastedIntoAnotherAndWrittenToIt()
         {
             // The second device: a stand-in of its own (Address 3, Setpoint 1.0), as the write changes it.
             File.WriteAllLines(Path.Combine(_devices.Folder, "target.txt"), new[] {"holding 16 3", "holding 32 0", "holding 33 16256"});
@@ -373,7 +373,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J13_ADevicesConnectionIsReplacedAndTheDeviceReadsBackThroughTheNewOne()
+        public void ADevicesConnectionIsReplacedAndTheDeviceReadsBackThroughTheNewOne()
         {
             var configurer = WithDevices(MxStandIns.Port);
             var device = configurer.Model.Project.Devices.Single();
@@ -401,7 +401,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J14_ARenamedDeviceKeepsItsNewNameInTheProjectAndTheWatch()
+        public void ARenamedDeviceKeepsItsNewNameInTheProjectAndTheWatch()
         {
             var configurer = WithDevices(MxStandIns.Port);
             var device = configurer.Model.Project.Devices.Single();

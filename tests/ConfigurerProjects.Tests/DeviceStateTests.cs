@@ -104,7 +104,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J19_TheTreeShowsTheSelectedDeviceOrTheMergedTreeOfSeveral()
+        public void TheTreeShowsTheSelectedDeviceOrTheMergedTreeOfSeveral()
         {
             using (var first = new StandIn())
             using (var second = new StandIn())
@@ -125,7 +125,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J17_RebuildingTheTreeRereadsTheDevicesProgram()
+        public void RebuildingTheTreeRereadsTheDevicesProgram()
         {
             using (var standIn = new StandIn())
             {
@@ -154,7 +154,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J18_TheOnlineCheckMarksAStoppedDeviceOfflineAndARestartedOneOnline()
+        public void TheOnlineCheckMarksAStoppedDeviceOfflineAndARestartedOneOnline()
         {
             using (var first = new StandIn())
             using (var second = new StandIn())
@@ -186,7 +186,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J16_ADeviceWhoseProgramChangedIsShownInConflictAndResolvingItRereadsIt()
+        public void ADeviceWhoseProgramChangedIsShownInConflictAndResolvingItRereadsIt()
         {
             // The Mx configurations the plug-ins offer (group\model\version\package): the device's
             // new one, named by its factory number.
@@ -240,7 +240,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J15_AProtectedDeviceIsUnlockedWithTheRightPasswordAndAWrongOneIsRefused()
+        public void AProtectedDeviceIsUnlockedWithTheRightPasswordAndAWrongOneIsRefused()
         {
             using (var standIn = new StandIn("secret"))
             {

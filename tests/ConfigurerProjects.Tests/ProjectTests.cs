@@ -29,7 +29,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J6_J8_ProjectIsSavedAndOpenedBackAndAnUnsavedChangeAsksBeforeANewOne()
+        public void ProjectIsSavedAndOpenedBackAndAnUnsavedChangeAsksBeforeANewOne()
         {
             var configurer = new Configurer();
             var model = configurer.Model;
@@ -86,7 +86,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J10_IpDistributionRunsTheDhcpServerAndHandsOutNothing()
+        public void IpDistributionRunsTheDhcpServerAndHandsOutNothing()
         {
             var configurer = new Configurer();
             AddDeviceMainViewModel wizard = null;
@@ -106,7 +106,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J4_SettingsSaveTheChosenLanguageAndTheRestartAsksAboutAnUnsavedProjectFirst()
+        public void SettingsSaveTheChosenLanguageAndTheRestartAsksAboutAnUnsavedProjectFirst()
         {
             var configurer = new Configurer();
             var userSettings = Configurer.UserSettings;
@@ -145,7 +145,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public void J5_HelpWithoutItsFileTellsTheUserAndAboutNamesTheVersionAndSupport()
+        public void HelpWithoutItsFileTellsTheUserAndAboutNamesTheVersionAndSupport()
         {
             var configurer = new Configurer();
             var culture = System.Threading.Thread.CurrentThread.CurrentUICulture;

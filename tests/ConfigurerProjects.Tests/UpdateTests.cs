@@ -83,7 +83,7 @@ namespace ConfigurerProjects.Tests
         }
 
         [Fact]
-        public async Task J3_TheUpdateCheckOffersTheVersionsTheUpdateServerServes()
+        public async Task TheUpdateCheckOffersTheVersionsTheUpdateServerServes()
         {
             var notice = Assert.Single(await Check(true));
 

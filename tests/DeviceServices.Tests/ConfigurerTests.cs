@@ -61,7 +61,7 @@ namespace DeviceServices.Tests
         /// with two routes and after one is deleted; an invalid address disables Apply.
         /// </summary>
         [Fact]
-        public async Task J33_GatewayRoutesAreWrittenAtTheirPositionsAndTheOtherRecordsCleared()
+        public async Task GatewayRoutesAreWrittenAtTheirPositionsAndTheOtherRecordsCleared()
         {
             using (var standIn = new MxStandIn(gateway: true))
             {
@@ -99,7 +99,7 @@ namespace DeviceServices.Tests
         /// period from the archived parameters, and the settings written to the device.
         /// </summary>
         [Fact]
-        public async Task J35_ArchivePeriodFilesAndVolumeAreConfiguredWithTheirOverwritePeriod()
+        public async Task ArchivePeriodFilesAndVolumeAreConfiguredWithTheirOverwritePeriod()
         {
             using (var standIn = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
             {
@@ -139,7 +139,7 @@ namespace DeviceServices.Tests
         /// StartAdjustment itself disables the WPF main window) is read back as the tool reads it.
         /// </summary>
         [Fact]
-        public async Task J28_CalibrationHandOverIsWrittenForTheTool()
+        public async Task CalibrationHandOverIsWrittenForTheTool()
         {
             var programData = typeof(Jalmenex.Configuration.Default).GetField(nameof(Jalmenex.Configuration.Default.ProgramDataPath));
             var saved = programData.GetValue(null);
@@ -173,7 +173,7 @@ namespace DeviceServices.Tests
         /// parameter with a factory value takes it, and the device is written as any edit is.
         /// </summary>
         [Fact]
-        public async Task J23_FactoryDefaultsAreWritten()
+        public async Task FactoryDefaultsAreWritten()
         {
             using (var standIn = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
             {
@@ -198,7 +198,7 @@ namespace DeviceServices.Tests
         /// shape only, and the pasted values are written to the other device.
         /// </summary>
         [Fact]
-        public async Task J22_CatalogueValuesArePastedIntoACatalogueOfTheSameShapeAndWritten()
+        public async Task CatalogueValuesArePastedIntoACatalogueOfTheSameShapeAndWritten()
         {
             using (var first = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))
             using (var second = new MxStandIn(new[] {"T", "2026-01-01T00:00:00;1"}))

@@ -21,7 +21,7 @@ namespace DeviceServices.Tests
         /// file, against the HART device stand-in on a serial line; each notifies the result.
         /// </summary>
         [Fact]
-        public async Task J29_J30_ZeroAdjustmentAndRebootOfAHartDevice()
+        public async Task ZeroAdjustmentAndRebootOfAHartDevice()
         {
             var folder = Path.Combine("/tmp/DeviceServices.Tests", System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -64,7 +64,7 @@ namespace DeviceServices.Tests
         /// a cancelled dialog writes nothing.
         /// </summary>
         [Fact]
-        public void J32_CommunicationMapIsShownAndExported()
+        public void CommunicationMapIsShownAndExported()
         {
             var folder = Path.Combine("/tmp/DeviceServices.Tests", System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -92,7 +92,7 @@ namespace DeviceServices.Tests
         /// and the device clock read and the PC's time written through its time service.
         /// </summary>
         [Fact]
-        public async Task J31_J26_DeviceInfoAndClockOfAJalmenexDevice()
+        public async Task DeviceInfoAndClockOfAJalmenexDevice()
         {
             var folder = Path.Combine("/tmp/DeviceServices.Tests", System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);

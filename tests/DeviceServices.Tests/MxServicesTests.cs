@@ -22,7 +22,7 @@ namespace DeviceServices.Tests
             new ReadConfigurationService().ReadConfigurationAsync(IPAddress.Loopback, port, 1, password, CancellationToken.None);
 
         [Fact]
-        public async Task J27_PasswordIsSetChangedAndResetAndAWrongOldOneIsRefused()
+        public async Task PasswordIsSetChangedAndResetAndAWrongOldOneIsRefused()
         {
             using (var standIn = new MxStandIn())
             {
@@ -72,7 +72,7 @@ namespace DeviceServices.Tests
         }
 
         [Fact]
-        public async Task J35_ArchiveIsReadFromTheDeviceIntoCsv()
+        public async Task ArchiveIsReadFromTheDeviceIntoCsv()
         {
             using (var standIn = new MxStandIn(new[]
             {
@@ -119,7 +119,7 @@ namespace DeviceServices.Tests
         }
 
         [Fact]
-        public async Task J33_GatewayModeAndRoutingTableRecordsAreWrittenAndReadBack()
+        public async Task GatewayModeAndRoutingTableRecordsAreWrittenAndReadBack()
         {
             using (var standIn = new MxStandIn(gateway: true))
             {

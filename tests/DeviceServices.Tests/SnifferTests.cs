@@ -28,7 +28,7 @@ namespace DeviceServices.Tests
         /// table does (TableViewModel.AddMessage, whose parent window is a WPF view).
         /// </summary>
         [Fact]
-        public async Task J34_FramesTheGatewayPassesAreDecodedAndLogged()
+        public async Task FramesTheGatewayPassesAreDecodedAndLogged()
         {
             using (var standIn = new MxStandIn(gateway: true))
             {

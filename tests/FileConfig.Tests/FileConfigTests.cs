@@ -38,7 +38,7 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public void J034_1_MefFindsExactlyOneProtocolInTheConfigurersCommunicationsFolder()
+        public void MefFindsExactlyOneProtocolInTheConfigurersCommunicationsFolder()
         {
             var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../013_FenleLix/bin/Debug/net48/Communications");
             var container = new CompositionContainer(new DirectoryCatalog(folder, "FileConfigurationCommunication.dll"));
@@ -47,7 +47,7 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public void J034_2_ListsEachDescriptionWithTheNameOfItsCatalogue()
+        public void ListsEachDescriptionWithTheNameOfItsCatalogue()
         {
             var plugin = Bench.Plugin();
 
@@ -63,7 +63,7 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public async Task J034_3_FindsTheDeviceWithTheChosenDescriptionAndLineSettingsAndNothingWhereNothingAnswers()
+        public async Task FindsTheDeviceWithTheChosenDescriptionAndLineSettingsAndNothingWhereNothingAnswers()
         {
             var plugin = Manual("2.0");
             var speed = plugin.CommonViewModel.SpeedSettings;
@@ -82,7 +82,7 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public async Task J034_4_AutoModeTriesEveryDescription()
+        public async Task AutoModeTriesEveryDescription()
         {
             var plugin = Bench.Plugin();
             plugin.FindViewModel.DeviceAddress = "5";
@@ -94,7 +94,7 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public async Task J034_6_TakesTheDescriptionVersionThatMatchesTheFirmware()
+        public async Task TakesTheDescriptionVersionThatMatchesTheFirmware()
         {
             var plugin = Manual("1.0");
 
@@ -105,7 +105,7 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public async Task J034_5_ScansAnAddressRangeAndReportsEachDeviceFound()
+        public async Task ScansAnAddressRangeAndReportsEachDeviceFound()
         {
             var plugin = Manual("2.0");
             plugin.AddressStart = 4;
@@ -119,7 +119,7 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public async Task J034_7_OpensADeviceOfflineFromItsDescription()
+        public async Task OpensADeviceOfflineFromItsDescription()
         {
             var plugin = Bench.Plugin();
 
@@ -132,7 +132,7 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public async Task J034_8_ReplacesAnOfflineDevicesCommunicationWithTheLine()
+        public async Task ReplacesAnOfflineDevicesCommunicationWithTheLine()
         {
             var plugin = Bench.Plugin();
             var device = await plugin.ReadConfiguration(plugin.DeviceConfigurations.Single(c => c.Name == "MV110" && c.Version == "2.0"));
@@ -148,7 +148,7 @@ namespace FileConfig.Tests
         }
 
         [Fact]
-        public async Task J034_9_BringsAnOfflineJalmenexDeviceOnlineOnItsLineAndReportsTheChannelItsServicesUse()
+        public async Task BringsAnOfflineJalmenexDeviceOnlineOnItsLineAndReportsTheChannelItsServicesUse()
         {
             var plugin = Bench.Plugin();
             var device = await plugin.ReadConfiguration(Descriptions.SavedJalmenexDevice());

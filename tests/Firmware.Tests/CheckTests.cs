@@ -8,7 +8,7 @@ namespace Firmware.Tests
     public class CheckTests
     {
         /// <summary>
-        /// J21 at start: with "project devices only" off, the main view model's checker waits for the
+        /// At start: with "project devices only" off, the main view model's checker waits for the
         /// model, asks the feed for the newest packages of each protocol and compares them with the
         /// configurations the plug-ins list: the newer MX-210 is notified, the current MV-110 not.
         /// </summary>

@@ -14,7 +14,7 @@ namespace Firmware.Tests
     public class DownloadTests
     {
         /// <summary>
-        /// J22: after the check at start, the ribbon's firmware download button opens the download dialog; its loading page
+        /// After the check at start, the ribbon's firmware download button opens the download dialog; its loading page
         /// (OnLoaded, as the view calls it) checks the feed and lists the new package; Load installs
         /// it into the Mx configuration and firmware folders, marks it installed, drops it from the
         /// pending lists, and the Mx plug-in lists the new configuration after its refresh.
@@ -63,7 +63,7 @@ namespace Firmware.Tests
         }
 
         /// <summary>
-        /// J22 for file-configuration devices: a Jalmenex and a Modbus package on the feed are
+        /// For file-configuration devices: a Jalmenex and a Modbus package on the feed are
         /// downloaded by the dialog into their configuration folders; after the downloaders'
         /// refresh the file-configuration plug-in (034) and the offline plug-in (024) list both.
         /// </summary>

@@ -47,7 +47,7 @@ namespace Firmware.Tests
         });
 
         /// <summary>
-        /// J36: a manual update of one device from a file picked in the open-file dialog: the Mx
+        /// A manual update of one device from a file picked in the open-file dialog: the Mx
         /// plug-in's firmware service writes the file to the device, the device restarts with it and
         /// answers the ping; read again by the plug-in, it reports the file's version.
         /// </summary>
@@ -94,7 +94,7 @@ namespace Firmware.Tests
         }
 
         /// <summary>
-        /// J37 after a project loads: the device on 1.04 is found to need the feed's 1.05 and is
+        /// After a project loads: the device on 1.04 is found to need the feed's 1.05 and is
         /// notified, the device already on 1.05 is not.
         /// </summary>
         [Fact]
@@ -122,7 +122,7 @@ namespace Firmware.Tests
         }
 
         /// <summary>
-        /// J20: two selected devices on 1.04 with 1.05 on the feed: the wizard offers the newest
+        /// Two selected devices on 1.04 with 1.05 on the feed: the wizard offers the newest
         /// version, downloads it and flashes both; both report 1.05, and the wizard ends each with
         /// success: the device answers as the same device and replaces the project's one, online.
         /// </summary>
@@ -155,7 +155,7 @@ namespace Firmware.Tests
         }
     
         /// <summary>
-        /// J23: a device whose firmware was changed behind the project (1.04 recorded, 1.03 running,
+        /// A device whose firmware was changed behind the project (1.04 recorded, 1.03 running,
         /// whose parameters lie elsewhere) is in conflict; the conflict popup's default choice, flashing, opens the wizard on it with
         /// the newest firmware downloaded for it (1.04) selected; after the flash the device is
         /// online and no longer in conflict.

@@ -32,7 +32,7 @@ namespace JalmenexHart.Tests
 
         private SerialPortDeviceCommunicationSettings HartLine => new SerialPortDeviceCommunicationSettings("0", 1200, Parity.Odd, 8, StopBits.One, _lines.HartPort);
 
-        // J011-4: the protocol table of an offline device built from its file, for Jalmenex and
+        // The protocol table of an offline device built from its file, for Jalmenex and
         // for Modbus parameters.
         [Fact]
         public void ShowsTheProtocolTableOfJalmenexAndModbusParameters()
@@ -60,7 +60,7 @@ namespace JalmenexHart.Tests
             Assert.Equal((ushort) 2, row[4]);
         }
 
-        // J011-5 (HART) and J011-6: reboot and PV zero of a HART device built from its file.
+        // Reboot and PV zero of a HART device built from its file.
         [Fact]
         public async Task RebootsAndZeroesAHartDevice()
         {
@@ -81,7 +81,7 @@ namespace JalmenexHart.Tests
             Assert.Equal(0f, device.RootParameterCatalogue.Parameters.Single(p => p.Name == "PV").Value);
         }
 
-        // J011-5 (Modbus): the reboot parameter is written with its default value.
+        // The reboot parameter is written with its default value.
         [Fact]
         public async Task RebootsAModbusDevice()
         {
@@ -110,7 +110,7 @@ namespace JalmenexHart.Tests
             public void Report(int value) => Values.Add(value);
         }
 
-        // J011-7: the PR200 loader runs the loader program with the port, turns its progress lines
+        // The PR200 loader runs the loader program with the port, turns its progress lines
         // into percents, and fails on an error line.
         [Fact]
         public async Task Pr200LoaderRunsTheLoaderProgramAndReportsProgress()
@@ -134,7 +134,7 @@ namespace JalmenexHart.Tests
             Assert.False(await loader.UpdateFirmware(failing, new Progress()));
         }
 
-        // J011-9: a timeout out of range is refused with the range in the message, a good one is
+        // A timeout out of range is refused with the range in the message, a good one is
         // kept and the Jalmenex loader and the Modbus devices of the factory use it.
         [Fact]
         public void TimeoutsRefuseValuesOutOfRangeAndPersistGoodOnes()

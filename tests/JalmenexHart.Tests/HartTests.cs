@@ -45,7 +45,7 @@ namespace JalmenexHart.Tests
         private static HartParameterCommunication Parameter(HartReadCommand read, HartParameter parameter, HartWriteCommand? write, IHartValueConverter converter) =>
             new HartParameterCommunication(parameter.ToString(), read, parameter, write, write == null ? (HartParameter?) null : parameter, parameter, 1, converter);
 
-        // J032-1: a value read through a command's shared buffer, and served from it until reset.
+        // A value read through a command's shared buffer, and served from it until reset.
         [Fact]
         public async Task ReadsThroughTheCommandCacheUntilItIsReset()
         {
@@ -70,7 +70,7 @@ namespace JalmenexHart.Tests
             });
         }
 
-        // J032-2: a write through the write command, and a device's refusal as the caller's error.
+        // A write through the write command, and a device's refusal as the caller's error.
         [Fact]
         public async Task WritesAParameterAndARefusedWriteFails()
         {
@@ -95,7 +95,7 @@ namespace JalmenexHart.Tests
             });
         }
 
-        // J032-3: device reset (42) and PV zero (43).
+        // Device reset (42) and PV zero (43).
         [Fact]
         public async Task ResetsTheDeviceAndZeroesThePrimaryVariable()
         {
@@ -109,7 +109,7 @@ namespace JalmenexHart.Tests
             });
         }
 
-        // J032-4: HART value conversion (data arrive little-endian, as 032 reverses them).
+        // HART value conversion (data arrive little-endian, as 032 reverses them).
         [Fact]
         public void ConvertsHartValuesBothWays()
         {

@@ -32,7 +32,7 @@ namespace JalmenexHart.Tests
         private static Parameter Named(Configurer.CommonObjects.ProjectClasses.Device device, string name) =>
             device.RootParameterCatalogue.Parameters.Single(p => p.Name == name);
 
-        // J011-1: the device reads its parameters and writes a changed one; a parameter the device
+        // The device reads its parameters and writes a changed one; a parameter the device
         // does not know comes back failed.
         [Fact]
         public async Task ReadsAndWritesJalmenexParameters()
@@ -58,7 +58,7 @@ namespace JalmenexHart.Tests
             Assert.Equal(new byte[] {0xFF, 0xFD}, _lines.Jalmenex.Value("a.in", 2));
         }
     
-        // J011-2: device information read by the info service the file asks for.
+        // Device information read by the info service the file asks for.
         [Fact]
         public async Task ReadsDeviceInformation()
         {
@@ -67,7 +67,7 @@ namespace JalmenexHart.Tests
             Assert.Equal(new[] {"dev=MK110-22", "ver=V1.05"}, info.MainInfo.Select(i => i.Item1 + "=" + i.Item2));
         }
 
-        // J011-3: the device clock is read and set through the time service.
+        // The device clock is read and set through the time service.
         [Fact]
         public async Task ReadsAndSetsTheDeviceClock()
         {
@@ -81,7 +81,7 @@ namespace JalmenexHart.Tests
             Assert.Equal(before, _lines.Jalmenex.Value("clk"));
         }
 
-        // J011-8: the online check reads the version, the conflict check tells another device at
+        // The online check reads the version, the conflict check tells another device at
         // the address, a silent address is offline, and a write is followed by the save-config
         // parameters. Plain serial settings handed to a service's loader keep it working.
         [Fact]

@@ -31,7 +31,7 @@ namespace Mx.Tests
             File.WriteAllLines(Path.Combine(Folder, "device.mx"), new[]
                 {"name MX-210", "version 1.04", "factory 1234567", "protocol 4", "program program.bin"});
             // Parameter registers: Address 7, Name "PLC", Setpoint 20.5, Gain 17.5, Offset -10,
-            // Sensor 3, Temperature error code 0xF7, Limit (J001-8) 0.
+            // Sensor 3, Temperature error code 0xF7, Limit 0.
             File.WriteAllLines(Path.Combine(Folder, "registers.txt"), new[]
             {
                 "holding 16 7", "holding 17 19536", "holding 18 67"

@@ -89,7 +89,7 @@ namespace Offline.Tests
         private string[] ListedVersions => Plugin(HddProtocol).DeviceConfigurations.Where(c => c.Name == "MX-210").Select(c => c.Version).ToArray();
 
         [Fact]
-        public void J24_1_ListsTheConfigurationsOfEveryPluginThatOffersThemSkippingAutoDetection()
+        public void ListsTheConfigurationsOfEveryPluginThatOffersThemSkippingAutoDetection()
         {
             var mx = _container.GetExportedValues<ICommunication>().Where(c => c.ProtocolName == "Auto Detection Protocol").ToList();
             Assert.Equal(2, mx.Count);
@@ -119,7 +119,7 @@ namespace Offline.Tests
         }
 
         [Fact]
-        public void J24_3_VersionedConfigurationOffersItsVersionsNewestFirstAndAnUnversionedOneIsSetDirectly()
+        public void VersionedConfigurationOffersItsVersionsNewestFirstAndAnUnversionedOneIsSetDirectly()
         {
             Choose("MX-210");
 
@@ -137,7 +137,7 @@ namespace Offline.Tests
         }
 
         [Fact]
-        public async Task J24_4_CreatesTheDeviceThroughTheOwningPlugin()
+        public async Task CreatesTheDeviceThroughTheOwningPlugin()
         {
             Choose("MX-210");
             Picker.DeviceVersions.SelectedValue = Picker.DeviceVersions.PossibleValues.Single(v => v.Title == "1.03");
@@ -156,7 +156,7 @@ namespace Offline.Tests
         }
 
         [Fact]
-        public async Task J24_5_RewrapsADevicesCommunicationAsOffline()
+        public async Task RewrapsADevicesCommunicationAsOffline()
         {
             var device = await Plugin(HddProtocol).ReadConfiguration(Plugin(HddProtocol).DeviceConfigurations.First());
             var online = device.DeviceCommunication;
@@ -172,7 +172,7 @@ namespace Offline.Tests
         }
 
         [Fact]
-        public void J24_6_RefreshListsDownloadedConfigurationsOnceAndDropsTheSelection()
+        public void RefreshListsDownloadedConfigurationsOnceAndDropsTheSelection()
         {
             Choose("MX-210");
             var folder = Path.Combine(Bench.Root, "Regulators", "TRM201", "1.0");
@@ -203,7 +203,7 @@ namespace Offline.Tests
         }
 
         [Fact]
-        public void J24_7_CleanUpStopsFollowingTheVersionChoice()
+        public void CleanUpStopsFollowingTheVersionChoice()
         {
             Choose("MX-210");
             var chosen = Picker.SelectedConfigurationToAdd;
