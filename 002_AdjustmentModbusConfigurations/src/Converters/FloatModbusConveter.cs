@@ -21,30 +21,28 @@ namespace Adjustment.ModbusConfigurations.Converters {
          switch (_dataLength) {
             case 2: {
                var convArr = new byte[] {0, 0, rawValue[0], rawValue[1]};
-               var single = BitConverter.ToSingle(convArr, 0);
-               if (float.IsNaN(single) || float.IsInfinity(single)) return single;
-               return (decimal) single;
+               return ToValue(BitConverter.ToSingle(convArr, 0));
             }
             case 3: {
                var convArr = new byte[] {0, rawValue[0], rawValue[1], rawValue[2]};
-               var single = BitConverter.ToSingle(convArr, 0);
-               if (float.IsNaN(single) || float.IsInfinity(single)) return single;
-               return (decimal) single;
+               return ToValue(BitConverter.ToSingle(convArr, 0));
             }
             case 4: {
-               var single = BitConverter.ToSingle(rawValue, 0);
-               if (float.IsNaN(single) || float.IsInfinity(single)) return single;
-               return (decimal) single;
+               return ToValue(BitConverter.ToSingle(rawValue, 0));
             }
             case 8: {
-               var dbl = BitConverter.ToDouble(rawValue, 0);
-               if (double.IsNaN(dbl) || double.IsInfinity(dbl)) return dbl;
-               return (decimal) dbl;
+               return ToValue(BitConverter.ToDouble(rawValue, 0));
             }
             default:
                throw new ArgumentOutOfRangeException("Float");
          }
       }
+
+      // NaN and infinity are returned as float or double, since casting them to decimal throws
+      // OverflowException.
+      private static object ToValue(float single) => float.IsNaN(single) || float.IsInfinity(single) ? (object) single : (decimal) single;
+
+      private static object ToValue(double dbl) => double.IsNaN(dbl) || double.IsInfinity(dbl) ? (object) dbl : (decimal) dbl;
 
       public override byte[] ConvertBack(object value) {
          if (_dataLength < 5) {
