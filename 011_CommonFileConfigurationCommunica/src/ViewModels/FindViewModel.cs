@@ -121,13 +121,13 @@ namespace CommonFileConfigurationCommunication.ViewModels
         /// </summary>
         private bool ValidateAddressRange(string value)
         {
-            if (!int.TryParse(value, out _))
+            if (!int.TryParse(value, out var number))
                 return false;
 
-            if (Convert.ToInt32(value) < MinAddress)
+            if (number < MinAddress)
                 return false;
 
-            if (Convert.ToInt32(value) > MaxAddress)
+            if (number > MaxAddress)
                 return false;
 
             return true;

@@ -134,17 +134,17 @@ public class ScanNetworkViewModel : System.ComponentModel.IDataErrorInfo
 	/// </summary>
 	private bool ValidateAddressRange(string value)
 	{
-		if (!int.TryParse(value, out _))
+		if (!int.TryParse(value, out var number))
 		{
 			return false;
 		}
 
-		if (Convert.ToInt32(value) < MinAddress)
+		if (number < MinAddress)
 		{
 			return false;
 		}
 
-		if (Convert.ToInt32(value) > MaxAddress)
+		if (number > MaxAddress)
 		{
 			return false;
 		}
