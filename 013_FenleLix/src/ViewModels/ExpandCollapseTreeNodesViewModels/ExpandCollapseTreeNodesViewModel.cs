@@ -16,10 +16,10 @@ namespace FenleLix.ViewModels.ExpandCollapseTreeNodesViewModels
     {
         public MainWindowViewModel ParentViewModel { get; set; }
         /// <summary>
-        /// Null until the first selection message, and then CollapseAllNodes and ExpandAllNodes
+        /// Empty until the first selection message, and then CollapseAllNodes and ExpandAllNodes
         /// do nothing.
         /// </summary>
-        private IEnumerable<DeviceViewModel> SelectedDevices { get; set; }
+        private IEnumerable<DeviceViewModel> SelectedDevices { get; set; } = Enumerable.Empty<DeviceViewModel>();
         
         public Action CollapseAllNodesAction => CollapseAllNodes;
         
@@ -42,12 +42,12 @@ namespace FenleLix.ViewModels.ExpandCollapseTreeNodesViewModels
         private void CollapseAllNodes()
         {
             // An empty selection makes this a no-op through the null-conditional operator.
-            SelectedDevices?.FirstOrDefault()?.ExpandCollapseService.CollapseAllNodes(); 
+            SelectedDevices.FirstOrDefault()?.ExpandCollapseService.CollapseAllNodes(); 
         }
 
         private void ExpandAllNodes()
         {
-            SelectedDevices?.FirstOrDefault()?.ExpandCollapseService.ExpandAllNodes(); 
+            SelectedDevices.FirstOrDefault()?.ExpandCollapseService.ExpandAllNodes(); 
         }
     }
 }
