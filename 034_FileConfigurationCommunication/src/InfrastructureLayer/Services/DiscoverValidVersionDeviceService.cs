@@ -77,7 +77,7 @@ namespace FileConfigurationCommunication.InfrastructureLayer.Services
 						.FirstOrDefault(conf => normalizedVersion != null && conf.Name.Contains(configuration.Name) && conf.Version.Contains(normalizedVersion));
 					if (config == null)
 					{
-						return discoveredDevice;
+						return null;
 					}
 					var deviceConfiguration =
 						await _loadDeviceConfigurationService.LoadConfigurationAsync(config, cancellationToken);
