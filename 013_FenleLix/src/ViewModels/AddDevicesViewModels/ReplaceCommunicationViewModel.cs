@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -212,9 +212,11 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
         IsPasswordPopupOpen = false;
         var passwordService = _device.DeviceCommunication.GetService<IPasswordService>();
         passwordService.CurrentSessionPassword = DevicePassword;
-        // ReplaceCommunication catches its own errors, so the key is stored even if the device
-        // stayed offline.
+        // ReplaceCommunication catches its own errors, so the key is stored only when the device
+        // came online and did not ask for the password again.
         await ReplaceCommunication();
+        if (!_device.IsDeviceOnline || IsPasswordPopupOpen)
+          return;
         
         var cs = new CryptoService();
         var pswHash = cs.GenerateHash(DevicePassword);
