@@ -13,7 +13,7 @@ namespace FenleLix.ViewModels.ArchiveViewModels
         public ulong Min { get; set; }
         public ulong Max { get; set; }
 
-        protected ParameterCatalogue GetArchiveCatalog(IReadOnlyList<Parameter> allDeviceParameters)
+        internal ParameterCatalogue GetArchiveCatalog(IReadOnlyList<Parameter> allDeviceParameters)
         {
             // Takes the first parent catalogue whose Id, with the low byte dropped, equals 0x9f;
             // an Id of 0x9f05 matches. Returns null when none matches.

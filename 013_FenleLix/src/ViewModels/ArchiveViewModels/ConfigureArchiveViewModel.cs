@@ -211,33 +211,36 @@ namespace FenleLix.ViewModels.ArchiveViewModels
         }
 
         /// <summary>
-        /// Each parameter is found by option name; a missing one stays null and is still put in the
-        /// returned list.
+        /// Each parameter is found by option name, else in the archive catalogue as the settings
+        /// load it; a missing one stays null and is still put in the returned list.
         /// </summary>
         private IReadOnlyList<Parameter> GetParametersToWrite()
         {
             // Only the first parameter carrying the option is updated; others with the same option
             // keep their values.
-            var archivingPeriodParam = DeviceViewModel.Device.AllDeviceParameters.FirstOrDefault(param => param.Options.Any(option => option.Name == "ArchivingPeriodOption"));
+            var archivingPeriodParam = DeviceViewModel.Device.AllDeviceParameters.FirstOrDefault(param => param.Options.Any(option => option.Name == "ArchivingPeriodOption"))
+                ?? ArchivePeriodSettingContentControl.GetArchiveCatalog(DeviceViewModel.Device.AllDeviceParameters)?.Parameters[0];
             if (archivingPeriodParam != null)
             {
                 archivingPeriodParam.Value = ArchivePeriodSettingContentControl.ArchivePeriod;
             }
 
-            var archiveFilesAmountParam = DeviceViewModel.Device.AllDeviceParameters.FirstOrDefault(param => param.Options.Any(option => option.Name == "ArchiveFilesAmountOption"));
+            var archiveFilesAmountParam = DeviceViewModel.Device.AllDeviceParameters.FirstOrDefault(param => param.Options.Any(option => option.Name == "ArchiveFilesAmountOption"))
+                ?? ArchiveFilesAmountSettingContentControl.GetArchiveCatalog(DeviceViewModel.Device.AllDeviceParameters)?.Parameters[1];
             if (archiveFilesAmountParam != null)
             {
                 archiveFilesAmountParam.Value = ArchiveFilesAmountSettingContentControl.ArchiveFilesAmount;
             }
 
-            var archiveVolumeParam = DeviceViewModel.Device.AllDeviceParameters.FirstOrDefault(param => param.Options.Any(option => option.Name == "ArchiveVolumeOption"));
+            var archiveVolumeParam = DeviceViewModel.Device.AllDeviceParameters.FirstOrDefault(param => param.Options.Any(option => option.Name == "ArchiveVolumeOption"))
+                ?? ArchiveVolumeSettingContentControl.GetArchiveCatalog(DeviceViewModel.Device.AllDeviceParameters)?.Parameters[2];
             if (archiveVolumeParam != null)
             {
                 archiveVolumeParam.Value = ArchiveVolumeSettingContentControl.ArchiveVolume;
             }
 
-            // Order is period, files amount, volume; entries may be null when the device lacks
-            // that option.
+            // Order is period, files amount, volume; entries may be null when the device lacks both
+            // that option and the archive catalogue.
             return new List<Parameter>
             {
                 archivingPeriodParam,
