@@ -11,8 +11,8 @@ namespace Configurer.CommonObjects.Firmware
     public static class VersionChecker
     {
         /// <summary>
-        /// Both versions are padded to four parts, then compared part by part, not in lexicographic
-        /// order. Max 1.5 against current 2.0 gives false because minor 0 &lt; 5.
+        /// Both versions are padded to four parts, then compared in order, the first differing part
+        /// deciding: max 1.5 against current 2.0 gives true.
         /// </summary>
         public static bool IsCurrentVersionEqualOrHigher(
             Version maxAvailableVersion,
@@ -74,22 +74,18 @@ namespace Configurer.CommonObjects.Firmware
         
         private static bool IsVersionEqualOrHigher(Version maxAvailableVersion, Version currentVersion)
         {
-            // A current-version part of 65535 or -1 counts as equal or higher than any value.
+            // A current-version part of 65535 or -1 counts as equal to any value, so the next part
+            // decides.
             bool IsAsteriskOrEmpty(int value) => value == 65535 || value == -1;
+            int Compare(int current, int max) => IsAsteriskOrEmpty(current) ? 0 : current.CompareTo(max);
 
-            bool majorVersionEqualOrHigher = IsAsteriskOrEmpty(currentVersion.Major) ||
-                                             currentVersion.Major >= maxAvailableVersion.Major;
-            bool minorVersionEqualOrHigher = IsAsteriskOrEmpty(currentVersion.Minor) ||
-                                             currentVersion.Minor >= maxAvailableVersion.Minor;
-            bool buildVersionEqualOrHigher = IsAsteriskOrEmpty(currentVersion.Build) ||
-                                             currentVersion.Build >= maxAvailableVersion.Build;
-            bool revisionVersionEqualOrHigher = IsAsteriskOrEmpty(currentVersion.Revision) ||
-                                                currentVersion.Revision >= maxAvailableVersion.Revision;
-
-            return majorVersionEqualOrHigher
-                   && minorVersionEqualOrHigher
-                   && buildVersionEqualOrHigher
-                   && revisionVersionEqualOrHigher;
+            return new[]
+            {
+                Compare(currentVersion.Major, maxAvailableVersion.Major),
+                Compare(currentVersion.Minor, maxAvailableVersion.Minor),
+                Compare(currentVersion.Build, maxAvailableVersion.Build),
+                Compare(currentVersion.Revision, maxAvailableVersion.Revision)
+            }.FirstOrDefault(order => order != 0) >= 0;
         }
     }
 }
