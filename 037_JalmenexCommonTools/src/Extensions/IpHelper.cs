@@ -80,8 +80,8 @@ namespace Jalmenex.Common.Tools.Extensions
         }
 
         /// <summary>
-        /// Inclusive range, empty when start is above end. ToUint runs on first enumeration, so an
-        /// IPv6 argument throws only then.
+        /// Inclusive range, empty when start is above end, ending after 255.255.255.255 too. ToUint
+        /// runs on first enumeration, so an IPv6 argument throws only then.
         /// </summary>
         public static IEnumerable<IPAddress> GetIpRange(this IPAddress startIp, IPAddress endIp)
         {
@@ -91,7 +91,8 @@ namespace Jalmenex.Common.Tools.Extensions
             while (sIp <= eIp)
             {
                 yield return new IPAddress(ReverseBytesArray(sIp));
-                sIp++;
+                if (sIp++ == uint.MaxValue)
+                    yield break;
             }
         }
 
