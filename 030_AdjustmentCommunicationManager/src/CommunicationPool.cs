@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Net;
@@ -20,8 +21,10 @@ namespace Adjustment.CommunicationManager
         /// </summary>
         private static readonly Semaphore SemaphoreRelease = new Semaphore(1, 1);
 
-        private static readonly IDictionary<string, Connection> ConnectionsInUse = new Dictionary<string, Connection>();
-        private static readonly IDictionary<string, Connection> AvailableOpenConnections = new Dictionary<string, Connection>();
+        // Concurrent, since the Get methods and the close timers' threads change them without that
+        // semaphore.
+        private static readonly IDictionary<string, Connection> ConnectionsInUse = new ConcurrentDictionary<string, Connection>();
+        private static readonly IDictionary<string, Connection> AvailableOpenConnections = new ConcurrentDictionary<string, Connection>();
 
         public static async Task<TcpConnection> GetTcpConnection(IPAddress address, int port)
         {
