@@ -62,33 +62,32 @@ namespace Calibration.Configuration
             // ArgumentException.
             switch (Brand)
             {
-                // For this brand Russian is the base language. Another language is used only if
-                // its branch has at least one entry.
+                // For this brand Russian is the base language. Another language is used for the keys
+                // its branch holds.
                 case "Jalmenex":
                     switch (Language)
                     {
                         case "ru":
                             return Localization.Ru.Items[key];
                         case "en":
-                            // The fallback is decided per branch, not per key. If the English
-                            // branch is non-empty but lacks the key, the indexer throws
-                            // KeyNotFoundException.
-                            return Localization.En.Items.Any() ?
-                                Localization.En.Items[key] :
+                            // The fallback is decided per key: a key the branch lacks is taken
+                            // from the base language.
+                            return Localization.En.Items.TryGetValue(key, out var en) ?
+                                en :
                                 Localization.Ru.Items[key];
                         case "de":
-                            return Localization.De.Items.Any() ?
-                                Localization.De.Items[key] :
+                            return Localization.De.Items.TryGetValue(key, out var de) ?
+                                de :
                                 Localization.Ru.Items[key];
                         case "uk":
-                            return Localization.Uk.Items.Any() ?
-                                Localization.Uk.Items[key] :
+                            return Localization.Uk.Items.TryGetValue(key, out var uk) ?
+                                uk :
                                 Localization.Ru.Items[key];
                         default:
                             return Localization.Ru.Items[key];
                     }
 
-                // For this brand English is the base language. The same whole-branch fallback rule
+                // For this brand English is the base language. The same per-key fallback rule
                 // applies.
                 case "brireRen":
                     switch (Language)
@@ -96,16 +95,16 @@ namespace Calibration.Configuration
                         case "en":
                             return Localization.En.Items[key];
                         case "ru":
-                            return Localization.Ru.Items.Any() ?
-                                Localization.Ru.Items[key] :
+                            return Localization.Ru.Items.TryGetValue(key, out var ru) ?
+                                ru :
                                 Localization.En.Items[key];
                         case "de":
-                            return Localization.De.Items.Any() ?
-                                Localization.De.Items[key] :
+                            return Localization.De.Items.TryGetValue(key, out var de) ?
+                                de :
                                 Localization.En.Items[key];
                         case "uk":
-                            return Localization.Uk.Items.Any() ?
-                                Localization.Uk.Items[key] :
+                            return Localization.Uk.Items.TryGetValue(key, out var uk) ?
+                                uk :
                                 Localization.En.Items[key];
                         default:
                             return Localization.En.Items[key];
