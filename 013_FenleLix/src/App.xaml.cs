@@ -104,7 +104,9 @@ namespace FenleLix
                 bootstrapper.Run();
 
                 // Reached only after the shell is shown; on failure the splash is left open and
-                // ends with the process on Shutdown.
+                // ends with the process on Shutdown. The splash thread may not have made its window
+                // yet, so it is waited for.
+                SpinWait.SpinUntil(() => splash != null);
                 CloseWindowSafe(splash);
             }
             catch (Exception ex)
