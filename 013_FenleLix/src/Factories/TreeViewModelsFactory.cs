@@ -302,7 +302,7 @@ namespace FenleLix.Factories
                                                     && parameter.CommunicationParameters != null
                                                     && !parameter.IsValueError    //Запись значения доступна, если оно не сожержит ошибки
                                                     && parameter.IsChanged        //Запись значения доступна, если был внесён изменения в значение
-                                                    && (parameter.AccessRights != AccessRights.Read || 
+                                                    && (parameter.AccessRights != AccessRights.Read && 
                                                         !(parameter.AccessRights == AccessRights.Constructive))),
 
                                             new BitmapToImageSourceConverter().Convert(UIThemes.Icons16Pixel.Upload, typeof(ImageSource), null, System.Globalization.CultureInfo.CurrentCulture) as ImageSource,
@@ -512,12 +512,12 @@ namespace FenleLix.Factories
                                                     && !parameter.IsValueError
                                                     && parameter.IsChanged
                                                     && (parameter.AccessRights != AccessRights.Read
-                                                        || !(parameter.AccessRights == AccessRights.Constructive))))
+                                                        && !(parameter.AccessRights == AccessRights.Constructive))))
             {
                 return true;
             }
-            // Same walk as the read check. A changed, error-free parameter anywhere below this
-            // folder enables the folder-level write.
+            // Same walk as the read check. A changed, error-free parameter that is neither read-only
+            // nor constructive anywhere below this folder enables the folder-level write.
             return catalog.SubCatalogues.Aggregate(false, (current, subCatalog) => current || IsCatalogWritable(subCatalog));
         }
 
