@@ -109,9 +109,8 @@ namespace FenleLix.ViewModels
             foreach (var duplicatableDevice in DuplicatableDevices.Where(dev => dev.IsSelected))
             {
                 // Parameters are matched by position, so the target list must have the same order
-                // as the source and at least as many entries, or the source index goes out of
-                // range.
-                for (var i = 0; i < duplicatableDevice.Device.AllDeviceParameters.Count; i++)
+                // as the source; only the positions both lists hold are copied.
+                for (var i = 0; i < duplicatableDevice.Device.AllDeviceParameters.Count && i < _selectedDevice.AllDeviceParameters.Count; i++)
                 {
                     if (duplicatableDevice.Device.AllDeviceParameters[i].AccessRights != AccessRights.Read
                         && duplicatableDevice.Device.AllDeviceParameters[i].AccessRights != AccessRights.ParentEditInProjectModeOnly)
