@@ -84,9 +84,10 @@ namespace PluginsCommonAccessLibrary.BaseValueTypes
         /// <returns><see cref="int"/></returns>
         public int CompareTo(object obj)
         {
-            // The argument is handed to T's CompareTo unchanged. For built-in numbers it must be a
-            // boxed T or null, otherwise ArgumentException is thrown.
-            return _value.CompareTo(obj);
+            // Another NumericValue<T> is compared by its number; any other argument is handed to
+            // T's CompareTo, which for built-in numbers takes a boxed T or null and otherwise
+            // throws ArgumentException.
+            return _value.CompareTo(obj is NumericValue<T> other ? other._value : obj);
         }
 
         /// <summary>
