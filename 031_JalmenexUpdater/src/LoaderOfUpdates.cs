@@ -167,7 +167,7 @@ namespace Jalmenex.Updater
 				var srcName = Path.GetFullPath(Path.Combine(sourcePath, string.IsNullOrEmpty(param.SourceFileName) ? param.Name : param.SourceFileName));
 
 				var fileName = vcmp ? Path.GetFullPath(Path.Combine(sourcePath, param.FileComparison)) : srcName;
-				var version = vcmp || !string.IsNullOrEmpty(param.Version) ? Assembly.LoadFile(fileName).GetName().Version.ToString() : null;
+				var version = vcmp || !string.IsNullOrEmpty(param.Version) ? AssemblyName.GetAssemblyName(fileName).Version.ToString() : null;
 
 				sb.Append("File: " + param.Name + " " + (File.Exists(srcName) ? Hash.ComputeMD5Checksum(srcName) : "0"));
 				if (param.Flags != Flags.None)
@@ -340,7 +340,7 @@ namespace Jalmenex.Updater
 				if (string.IsNullOrEmpty(p.FileComparison))
 					return !string.Equals(p.Hash, Hash.ComputeMD5Checksum(localFile));
 
-				var enumVersion = new VersionChecker(Assembly.LoadFile(localFile).GetName().Version);
+				var enumVersion = new VersionChecker(AssemblyName.GetAssemblyName(localFile).Version);
 				if (!Version.TryParse(p.Version, out Version remoteVersion))
 					return false;
 				return enumVersion.IsNewVersionHigher(remoteVersion);
