@@ -384,7 +384,8 @@ namespace Jalmenex.Updater
 		/// <param name="parameters">Файлы для обновления.</param>
 		/// <param name="sourcePath">Путь к обновляемым файлам.</param>
 		/// <param name="host">Узел пользовательского интерфейса.</param>
-		private void Run(IEnumerable<Parameter> parameters, string sourcePath, IHost host)
+		/// <param name="isRetry">Повторный запуск для файлов с ошибками; после него ошибки остаются в параметрах.</param>
+		private void Run(IEnumerable<Parameter> parameters, string sourcePath, IHost host, bool isRetry = false)
 		{
 			if (host == null) throw new ArgumentNullException(nameof(host));
 			var listUpdated = new List<Parameter>(parameters);
@@ -442,14 +443,15 @@ namespace Jalmenex.Updater
 							if (!listUpdated.Exists(item => !item.IsUpdated))
 							{
 								// Если есть с ошибками файлы.
-								if (errorParameters.Count > 0)
+								if (errorParameters.Count > 0 && !isRetry)
 								{
-									// Повторное обновление с ошибками.
+									// Повторное обновление с ошибками, один раз.
 									foreach (var item in errorParameters)
 									{
 										item.IsUpdated = false;
+										item.Error = null;
 									}
-									Run(errorParameters, sourcePath, host);
+									Run(errorParameters, sourcePath, host, true);
 								}
 								else
 									FireAllTasksCompleted(listUpdated);
