@@ -404,6 +404,16 @@ namespace FenleLix.AdditionalControls.TimeSync
                     .ShowAsync().ContinueWith(OnWriteToDevices, TaskScheduler.FromCurrentSynchronizationContext()));
             }
 
+            if (failed.Any() && _mainView.IsActive)
+            {
+                var warningText = FenleLix.Localization.Properties.Resources.DeviceListColon + "\n" +
+                                  AppendDevicesNames(failed);
+
+                _mainView.Dispatcher.Invoke(() => NotificationService.CreateCustomNotification(
+                        new NotificationViewModel(FenleLix.Localization.Properties.Resources.TimeNotificationFailTitle, warningText))
+                    .ShowAsync().ContinueWith(OnWriteToDevices, TaskScheduler.FromCurrentSynchronizationContext()));
+            }
+
             if (success.Any() && _mainView.IsActive)
             {
                 var successText = FenleLix.Localization.Properties.Resources.TimeNotificationSuccess + "\n" +
