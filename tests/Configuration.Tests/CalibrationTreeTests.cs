@@ -14,7 +14,7 @@ public class CalibrationTreeTests
 {
     private const string Localization = "{" +
         " \"ru\": { \"dev\": \"Прибор\", \"in\": \"Входы\", \"pt\": \"Датчик\", \"deg\": \"град\", \"ch\": \"Канал \" }," +
-        " \"en\": { \"dev\": \"Device\", \"in\": \"Inputs\", \"pt\": \"Sensor\", \"deg\": \"degC\", \"ch\": \"Channel \" } }";
+        " \"en\": { \"dev\": \"Device\", \"in\": \"Inputs\", \"pt\": \"Sensor\", \"ch\": \"Channel \" } }";
 
     private const string Coefficient = "{ \"name\": \"K\", \"minValue\": 0.9, \"maxValue\": 1.1, \"error\": \"5%\", \"valueType\": \"Float\"," +
         " \"accessRule\": { \"type\": \"ContainerSystem\", \"accessParam\": { \"accessCode\": { \"param1\": 1, \"param2\": 2, \"param3\": 3 } } }," +
@@ -54,8 +54,9 @@ public class CalibrationTreeTests
         var modbus = Assert.IsType<ModbusCommunication>(coefficient.Communication);
         Assert.Equal((20, ModbusReadCommand.ReadHoldingRegisters), (modbus.Register, modbus.ModbusReadCommand.Value));
 
+        // English lacks "deg", which is taken from the base language.
         provider.SetDeviceLanguage("en");
-        Assert.Equal(("Device", "Inputs", "Sensor", "degC", "Channel 1"),
+        Assert.Equal(("Device", "Inputs", "Sensor", "град", "Channel 1"),
             (tree.DeviceName.ParameterValue, tree.Inputs.Name, sensor.FullName, sensor.Unit, channel.ChannelName.FullName));
         provider.SetDeviceLanguage("ru");
         Assert.Equal("Датчик", sensor.FullName);

@@ -17,6 +17,8 @@ namespace FileConfig.Tests
             Assert.True(versions.AreManyVersions);
             Assert.Equal(("base", "1.0", "1.0", "2.0"), (versions.GetConfigurationVersion("base", "0.5"), versions.GetConfigurationVersion("base", "1"),
                 versions.GetConfigurationVersion("base", "v1.9 beta"), versions.GetConfigurationVersion("base", "2.7")));
+            // Parts are compared in order: firmware 2.0 reaches a mapping for 1.5.
+            Assert.True(Configurer.CommonObjects.Firmware.VersionChecker.IsCurrentVersionEqualOrHigher(new System.Version(1, 5), new System.Version(2, 0)));
             var single = new DeviceVersionsProcessor(Descriptions.PathOf("Sensors", "PD100", "1.0"));
             Assert.False(single.AreManyVersions);
             Assert.Null(single.Versions);

@@ -89,6 +89,22 @@ namespace Jalmenex.Tests
         }
 
         [Fact]
+        public async Task AFileWhoseHashNeverMatchesEndsTheRunWithItsError()
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            File.WriteAllText(Path.Combine(_server, "data.txt"), "not what the list's hash says");
+            using (var server = new UpdateFileServer(_server))
+            {
+                var loader = await CheckAsync(server.BaseAddress, _tmp);
+                var done = new TaskCompletionSource<IList<Parameter>>();
+                loader.AllTasksCompleted += (s, e) => done.TrySetResult(e.List);
+                loader.Run(_local, new Host());
+                Assert.Same(done.Task, await Task.WhenAny(done.Task, Task.Delay(20000)));
+                Assert.Equal("data.txt", Assert.Single(done.Task.Result, p => p.Error != null).Name);
+            }
+        }
+
+        [Fact]
         public void GeneratesConfigFileFromFolder()
         {
             File.Copy(typeof(Hash).Assembly.Location, Path.Combine(_local, "lib.dll"));

@@ -80,6 +80,8 @@ namespace Tools.Tests
         {
             var range = IPAddress.Parse("10.0.0.254").GetIpRange(IPAddress.Parse("10.0.1.1")).Select(ip => ip.ToString());
             Assert.Equal(new[] { "10.0.0.254", "10.0.0.255", "10.0.1.0", "10.0.1.1" }, range);
+            // A range up to the last address ends there (the scan's default end when no address is known).
+            Assert.Equal(2, IPAddress.Parse("255.255.255.254").GetIpRange(IPAddress.Broadcast).Take(3).Count());
             Assert.Equal(1, IpHelper.Compare(IPAddress.Parse("10.0.1.0"), IPAddress.Parse("10.0.0.9")));
             Assert.Equal("10.0.0.1", IpHelper.ChangeLastOctet(IPAddress.Parse("10.0.0.77"), 1).ToString());
             Assert.Throws<NotSupportedException>(() => IPAddress.IPv6Loopback.GetIpRange(IPAddress.IPv6Loopback).ToList());

@@ -171,6 +171,8 @@ namespace TreeWatch.Tests
             Assert.Equal(new NumericValue<TimeSpan>(TimeSpan.Zero), Back(new TimeSpanConverter(), "1:x:0"));
             Assert.Equal("12(345)678-90-12", new PhoneStringConverter().Convert(new StringValue("123456789012"), typeof(string), null, culture));
             Assert.Equal(new StringValue("123456789012"), Back(new PhoneStringConverter(), "12(345)678-90-12"));
+            Assert.Equal(new[] { 1UL, 2UL, 3UL }, new[] { new NumericValue<ulong>(3), new NumericValue<ulong>(1), new NumericValue<ulong>(2) }
+                .OrderBy(value => value).Select(value => value.ModelTypeValue));
 
             // A value the type takes but the parameter's range does not is refused by the device model.
             var (standIn, port) = Host.StartStandIn((10, 120));
@@ -189,6 +191,26 @@ namespace TreeWatch.Tests
                 await Assert.ThrowsAsync<ParameterErrorValueException>(() => device.WriteParameters());
                 Assert.Equal(120, standIn.Value("holding", 10));
             }
+        }
+
+        [Fact]
+        public void WriteIsOfferedForAChangedParameterAndItsFoldersOnlyWhenTheParameterIsNotReadOnly()
+        {
+            var device = Host.NewDevice(null, 0);
+            var network = device.RootParameterCatalogue.SubCatalogues.Single();
+            var serial = new Parameter("Serial", "Serial", new[] { 0 }, AccessRights.Read, ElementType.Unsigned, new Configurer.CommonObjects.ConfigurationClasses.Attribute[0],
+                new Configurer.CommonObjects.Interfaces.IOption[0], Get(device, "Mode").CommunicationParameters, 0UL, network);
+            network.Parameters.Add(serial);
+            device.IsDeviceOnline = true;
+            serial.Value = 5UL;
+            var root = Tree(device);
+            var folder = root.Children.Single(node => node.Name == "Network");
+            bool CanWrite(ITreeNode node) =>
+                node.ContextCommand.Single(command => command.Title == FenleLix.Localization.Properties.Resources.WriteDataTxt).Command.CanExecute(null);
+
+            Assert.Equal((false, false, false), (CanWrite(folder.Children.Single(node => node.Name == "Serial")), CanWrite(folder), CanWrite(root)));
+            Get(device, "Address").Value = 7UL;
+            Assert.Equal((true, true, true), (CanWrite(folder.Children.Single(node => node.Name == "Address")), CanWrite(folder), CanWrite(root)));
         }
 
         [Fact]
