@@ -53,6 +53,10 @@ namespace Adjustment.CommunicationManager
 
         protected override void OnCloseConnectionTimerElapsed(object sender, ElapsedEventArgs elapsedEventArgs)
         {
+            // A link activated again since the timer fired belongs to its new holder and stays
+            // open; the holder's release starts the timer again.
+            if (!Semaphore.WaitOne(0))
+                return;
             try
             {
                 // Unsubscribing first makes the close run at most once for this link, even if the
@@ -66,6 +70,8 @@ namespace Adjustment.CommunicationManager
                 // Closed is raised even when closing or disposing throws, so the pool still drops
                 // the link.
                 OnClosed();
+                // A caller that found the link meanwhile gets it closed and drops it.
+                Semaphore.Release();
             }
         }
     }

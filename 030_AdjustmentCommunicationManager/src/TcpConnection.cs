@@ -21,6 +21,10 @@ namespace Adjustment.CommunicationManager
 
         protected override void OnCloseConnectionTimerElapsed(object sender, ElapsedEventArgs elapsedEventArgs)
         {
+            // A link activated again since the timer fired belongs to its new holder and stays
+            // open; the holder's release starts the timer again.
+            if (!Semaphore.WaitOne(0))
+                return;
             try
             {
                 // Unsubscribing first keeps a restarted timer from closing the client a second
@@ -31,6 +35,8 @@ namespace Adjustment.CommunicationManager
             finally
             {
                 OnClosed();
+                // A caller that found the link meanwhile gets it closed and drops it.
+                Semaphore.Release();
             }
         }
     }
